@@ -1,0 +1,238 @@
+using UnityEngine;
+
+/// <summary>
+/// One on-screen key; an empty _input makes it backspace, any other value is appended.
+/// </summary>
+public class Key : MonoBehaviour
+{
+	public enum KeyboardMode
+	{
+		Phone,
+		PinCode
+	}
+
+	public KeyboardMode _keyboardMode;
+
+	public UIPanel _panel;
+
+	public UILabel _buttonLabel;
+
+	public Color _normalLabelColor;
+
+	public Color _pressedLabelColor;
+
+	public UISprite _normal;
+
+	public UISprite _pressed;
+
+	public string _input;
+
+	public UILabel _hint;
+
+	public UILabel _ddd;
+
+	public UILabel _phone;
+
+	public UILabel _pinCode;
+
+	private bool _isPressed;
+
+	private float _time;
+
+	private float _speedCounter;
+
+	/// <summary>
+	/// Holding backspace waits 0.5 s, then removes one character every 0.25 s.
+	/// </summary>
+	private float _startTime = 0.5f;
+
+	private float _speed = 0.25f;
+
+	private int _dddLength = 2;
+
+	/// <summary>
+	/// Defaults until PhoneInputResizer sets the lengths.
+	/// </summary>
+	private int _phoneLength = 10;
+
+	public int DddLenght
+	{
+		set
+		{
+			_dddLength = value;
+		}
+	}
+
+	public int PhoneLength
+	{
+		set
+		{
+			_phoneLength = value;
+		}
+	}
+
+	private void OnEnable()
+	{
+		_normal.gameObject.SetActive(true);
+		_pressed.gameObject.SetActive(false);
+		_buttonLabel.color = _normalLabelColor;
+	}
+
+	/// <summary>
+	/// Press types once at once; Update repeats only backspace while held.
+	/// </summary>
+	private void OnPress(bool isPressed)
+	{
+		_isPressed = isPressed;
+		if (_isPressed)
+		{
+			_time = 0f;
+			_speedCounter = _speed;
+			_normal.gameObject.SetActive(false);
+			_pressed.gameObject.SetActive(true);
+			_buttonLabel.color = _pressedLabelColor;
+			Type();
+		}
+		else
+		{
+			_normal.gameObject.SetActive(true);
+			_pressed.gameObject.SetActive(false);
+			_buttonLabel.color = _normalLabelColor;
+		}
+	}
+
+	private void Type()
+	{
+		if (_keyboardMode == KeyboardMode.Phone)
+		{
+			string text = _ddd.text;
+			string text2 = _phone.text;
+			// A zero prefix length means everything goes into the phone field.
+			bool flag = _dddLength > 0;
+			int phoneLength = _phoneLength;
+			int dddLength = _dddLength;
+			if (_input != string.Empty && ((flag && text.Length == 0) || (!flag && text2.Length == 0)))
+			{
+				_hint.gameObject.SetActive(false);
+			}
+			// The prefix fills first; typing moves to the phone once it is full.
+			if (flag && text.Length < dddLength)
+			{
+				if (_input == string.Empty && text.Length > 0)
+				{
+					_ddd.text = _ddd.text.Substring(0, text.Length - 1);
+				}
+				else if (_input != string.Empty)
+				{
+					_ddd.text += _input;
+				}
+			}
+			else if (text2.Length < phoneLength)
+			{
+				// Backspace on an empty phone removes the last prefix character.
+				if (_input == string.Empty && text2.Length == 0 && flag)
+				{
+					_ddd.text = _ddd.text.Substring(0, text.Length - 1);
+				}
+				else if (_input == string.Empty && text2.Length > 0)
+				{
+					_phone.text = _phone.text.Substring(0, text2.Length - 1);
+				}
+				else if (_input != string.Empty)
+				{
+					_phone.text += _input;
+				}
+			}
+			else if (text2.Length == phoneLength && _input == string.Empty)
+			{
+				_phone.text = _phone.text.Substring(0, text2.Length - 1);
+			}
+			text = _ddd.text;
+			text2 = _phone.text;
+			// The hint reappears once the first field in use is empty; the panel is refreshed to
+			// redraw it.
+			if ((flag && text.Length == 0) || (!flag && text2.Length == 0))
+			{
+				_hint.gameObject.SetActive(true);
+				_panel.Refresh();
+			}
+			return;
+		}
+		string text3 = _pinCode.text;
+		if (_input != string.Empty && text3.Length == 0)
+		{
+			_hint.gameObject.SetActive(false);
+		}
+		if (_input == string.Empty && text3.Length > 0)
+		{
+			_pinCode.text = _pinCode.text.Substring(0, text3.Length - 1);
+		}
+		else if (_input != string.Empty && text3.Length < 4)
+		{
+			_pinCode.text += _input;
+		}
+		text3 = _pinCode.text;
+		if (text3.Length == 0)
+		{
+			_hint.gameObject.SetActive(true);
+			_panel.Refresh();
+		}
+	}
+
+	private void Update()
+	{
+		// Auto-repeat applies only to a held backspace key.
+		if (!_isPressed || !(_input == string.Empty))
+		{
+			return;
+		}
+		if (_keyboardMode == KeyboardMode.Phone)
+		{
+			string text = _ddd.text;
+			string text2 = _phone.text;
+			// With an empty prefix nothing repeats, even if phone digits remain.
+			if (text.Length > 0)
+			{
+				if (_time >= _startTime && _speedCounter >= _speed)
+				{
+					_speedCounter = 0f;
+					if (text2.Length > 0)
+					{
+						_phone.text = _phone.text.Substring(0, _phone.text.Length - 1);
+					}
+					else
+					{
+						_ddd.text = _ddd.text.Substring(0, _ddd.text.Length - 1);
+					}
+					text = _ddd.text;
+					if (text.Length == 0)
+					{
+						_hint.gameObject.SetActive(true);
+						_panel.Refresh();
+					}
+				}
+				// Timers advance only while there is text, so they stop once cleared.
+				_time += UnityEngine.Time.deltaTime;
+				_speedCounter += UnityEngine.Time.deltaTime;
+			}
+			return;
+		}
+		string text3 = _pinCode.text;
+		if (text3.Length > 0)
+		{
+			if (_time >= _startTime && _speedCounter >= _speed)
+			{
+				_speedCounter = 0f;
+				_pinCode.text = _pinCode.text.Substring(0, _pinCode.text.Length - 1);
+				text3 = _pinCode.text;
+				if (text3.Length == 0)
+				{
+					_hint.gameObject.SetActive(true);
+					_panel.Refresh();
+				}
+			}
+			_time += UnityEngine.Time.deltaTime;
+			_speedCounter += UnityEngine.Time.deltaTime;
+		}
+	}
+}

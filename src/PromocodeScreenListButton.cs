@@ -1,0 +1,28 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Forwards a click to TouchNotification after playing the "Select" sound.
+/// </summary>
+public class PromocodeScreenListButton : MonoBehaviour
+{
+	#region Public Members
+
+	public Action				TouchNotification;
+
+	#endregion //Public Members
+
+	#region Private Methods
+
+	private void OnClick()
+	{
+		if(TouchNotification != null)
+		{
+			if(AudioManager.Instance != null)
+				AudioManager.Instance.Play("Select");
+			TouchNotification();
+		}
+	}
+	
+	#endregion //Private Methods
+}

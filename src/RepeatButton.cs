@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class RepeatButton : GraphicalButton {
+
+	/// <summary>
+	/// Only writes a log line.
+	/// </summary>
+	void OnClick () {
+		Debug.Log("You clicked RepeatButton");
+	}
+}

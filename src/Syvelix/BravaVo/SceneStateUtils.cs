@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+
+namespace Syvelix.BravaVo
+{
+    /// <summary>
+    /// A static key/value store that lasts the whole process; the private constructor prevents
+    /// instances.
+    /// </summary>
+    public class SceneStateUtils
+    {
+            private SceneStateUtils(){
+            }
+            
+            private static Dictionary<string, object> sceneSate = new Dictionary<string, object>();
+            
+            public static void SetSceneState(string key, object o) {
+                    sceneSate[key] = o;
+            }
+            
+            /// <summary>
+            /// Returns defaultValue only for missing keys; a key stored with null returns null.
+            /// </summary>
+            public static object GetSceneState(string key, object defaultValue) { 
+                    if (sceneSate.ContainsKey(key)) {
+                            return sceneSate[key];
+                    }
+                    return defaultValue;
+            }
+    }
+}
