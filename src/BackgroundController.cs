@@ -1,6 +1,5 @@
 using Syvelix.BravaVo;
 using UnityEngine;
-using Vectrosity;
 
 /// <summary>
 /// A script which configures the background gradient for day and night.

@@ -1,5 +1,5 @@
 using System;
-using Syvelix.BravaVo.SubscriptionAction;
+using static Syvelix.BravaVo.SubscriptionAction;
 using Object = UnityEngine.Object;
 using UnityEngine;
 

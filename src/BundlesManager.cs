@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Syvelix.Commons.Unity.Domain;
 using Syvelix.BravaVo;
 
 /// <summary>

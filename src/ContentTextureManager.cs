@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Syvelix.BravaVo.Utils;
 
 /// <summary>
 /// Persistent holder of the per-template content sprite prefabs and of the names of the

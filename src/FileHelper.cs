@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 
 public class FileHelper
 {
@@ -50,7 +50,7 @@ public class FileHelper
 				int ret;
 				while ((ret = fileStream.Read(array, 0, array.Length)) > 0)
 				{
-					crc.Update(array, 0, ret);
+					crc.Update(new ArraySegment<byte>(array, 0, ret));
 				}
 			}
 		}

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Syvelix.BravaVo.SubscriptionAction;
+using static Syvelix.BravaVo.SubscriptionAction;
 
 /// <summary>
 /// The KiwiManager is a wrapper around the Kiwi plugininterface.

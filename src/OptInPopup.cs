@@ -1,4 +1,4 @@
-using Syvelix.BravaVo.SubscriptionAction;
+using static Syvelix.BravaVo.SubscriptionAction;
 using System;
 using System.Collections;
 using UnityEngine;

@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using MiniJSON;
 using Syvelix.BravaVo;
-using Syvelix.BravaVo.SubscriptionAction;
+using static Syvelix.BravaVo.SubscriptionAction;
 
 public class ScenarioManager : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using RestKit;
 
 /// <summary>
 /// Both paths default to empty strings rather than null.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Syvelix.BravaVo.Kiwi;
 
 namespace Syvelix.BravaVo
 {
