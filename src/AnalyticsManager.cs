@@ -23,6 +23,8 @@ public class AnalyticsManager : MonoBehaviour {
 	public const int TYPE_MIXPANEL = 2;
 	public const int TYPE_KIWI = 4;
 	public const int TYPE_LOCALYTICS = 8;
+	public const int TYPE_FIREBASE = 16;
+	public const int TYPE_FACEBOOK = 32;
 
     private const string DAY_OF_INSTALL = "DayOfInstall";
 	private const string LAST_LOGIN = "LastLogin";
@@ -440,7 +442,7 @@ public class AnalyticsManager : MonoBehaviour {
 		}
 	}
 
-	public void LogEvent(String eventId, int typeMask) {
+	public void LogEvent(String eventId, int typeMask = TYPE_FLURRY) {
 		_analyticsManagerClass.CallStatic("logEvent", eventId, typeMask);
 	}
 	
@@ -449,7 +451,7 @@ public class AnalyticsManager : MonoBehaviour {
 	/// this device is selected and resetExtraProperties is true. Any exception, such as from a null
 	/// parameters dictionary, is logged and swallowed.
 	/// </summary>
-	public void LogEvent(String eventId, Dictionary<string, string> parameters, int typeMask, bool resetExtraProperties = true) {
+	public void LogEvent(String eventId, Dictionary<string, string> parameters, int typeMask = MixpanelTool.FlagOptions.AllProviders, bool resetExtraProperties = true) {
 	
 		try {
 			if ((typeMask & TYPE_MIXPANEL) == TYPE_MIXPANEL) {

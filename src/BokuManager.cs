@@ -56,6 +56,7 @@ public class BokuManager : MonoBehaviour
 
         if (Application.platform == RuntimePlatform.Android)
         {
+            _plugin = new AndroidJavaClass("com.syvelix.bravavo.BokuPlugin").CallStatic<AndroidJavaObject>("instance");
         }
     }
 

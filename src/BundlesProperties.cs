@@ -80,11 +80,11 @@ public class BundlesProperties {
     }
 
     /// <summary>
-    /// Greetings scenes are keyed by their own name; every other scene by category plus type, e.g.
-    /// category Farm and type World give "farmworld".
+    /// Universal scenes are keyed by their own name; every other scene by category plus type, e.g.
+    /// category World and skin Farm give "worldfarm".
     /// </summary>
     public void AddSceneBundleInformation(SceneData sceneData, BundleInformation bundleInformation) {
-        if (sceneData.Type == SceneData.SceneType.Greetings) {
+        if (sceneData.Type == SceneData.SkinType.Universal) {
             string bundleName = sceneData.Name.ToLower();
             _bundles[bundleName] = bundleInformation;
         }
@@ -99,7 +99,7 @@ public class BundlesProperties {
     }
 
     /// <summary>
-    /// Only the category plus type key is looked up, so a Greetings entry stored under its scene
+    /// Only the category plus type key is looked up, so a Universal entry stored under its scene
     /// name is not found here; returns null when absent.
     /// </summary>
     public BundleInformation GetBundleInformation(SceneData sceneData) {

@@ -11,7 +11,7 @@ public class CarrierIAB
     private const string DDD_PLAYER_PREFS_KEY = "carrier.ddd";
     private const string PHONE_PLAYER_PREFS_KEY = "carrier.phone";
     private const string CARRIER_PLAYER_PREFS_KEY = "carrier.id";
-    private static AndroidJavaObject _plugin = null;
+    private static AndroidJavaObject _plugin = Application.platform == RuntimePlatform.Android ? new AndroidJavaClass("com.syvelix.bravavo.CarrierIABPlugin").CallStatic<AndroidJavaObject>("instance") : null;
 
     public static void ResolvePendingSubscription()
     {

@@ -8,6 +8,17 @@ using UnityEngine;
 /// </summary>
 public class MixpanelTool
 {
+	public static class FlagOptions
+	{
+		public const int AllProviders = AnalyticsManager.TYPE_FLURRY | AnalyticsManager.TYPE_MIXPANEL | AnalyticsManager.TYPE_KIWI |
+			AnalyticsManager.TYPE_LOCALYTICS | AnalyticsManager.TYPE_FIREBASE | AnalyticsManager.TYPE_FACEBOOK;
+	}
+
+	public static class Channel
+	{
+		public const int mixpanel = AnalyticsManager.TYPE_MIXPANEL;
+	}
+
 	/// <summary>
 	/// Maps scene or class names to the game names reported in events; a name not listed makes
 	/// BuildPlayAGameEvent throw KeyNotFoundException.

@@ -255,7 +255,7 @@ public class SceneManager : MonoBehaviour
 		}
 	}
 	
-	public void LoadScene(SceneData.SceneCategory scene, bool useFade)
+	public void LoadScene(SceneData.SceneCategory scene, bool useFade = true)
 	{
 		LoadScene(scene, useFade, Color.black, false);
 	}

@@ -92,8 +92,8 @@ public class SkinnableVideoWagonController : SkinnableWagonController, IDayCycle
             {
                 AnalyticsManager.Instance.CurrentCharacter = _wagonId;
                 AnalyticsManager.Instance.LogEvent("open_video_cart",
-                    MixpanelTool.BuildOpenedVideoCart(wagonPosition: _wagonPosition, characterName: _wagonId,
-                        isNew: _currentflagState == WagonBadgeInfo.FlagState.New ||
+                    MixpanelTool.BuildOpenedVideoCart(cartPosition: _wagonPosition, characterName: _wagonId,
+                        hasNewVideos: _currentflagState == WagonBadgeInfo.FlagState.New ||
                                _currentflagState == WagonBadgeInfo.FlagState.ReadyAndNew));
 
                 base.OnClick();

@@ -781,7 +781,7 @@ public class VideoManager : MonoBehaviour {
 
     public bool IsVideoAvailableForStream(VideoData video)
     {
-        if (_streamVideos && (IsVideoAvailable(video)|| SubscriptionManager.Instance.CurrentSubscriptionType != SubscriptionType.FREE))
+        if (_streamVideos && (IsVideoAvailable(video)|| SubscriptionManager.Instance.CurrentSubscriptionType != SubscriptionManager.SubscriptionType.None))
         {            
             return true;
         }

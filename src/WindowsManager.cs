@@ -750,7 +750,7 @@ public class WindowsManager : MonoBehaviour
         string titleKey,
         string messageKey,
         string buttonTextKey,
-        Action action)
+        Action action = null)
     {
         AlertPopupOneButton alertPopup = ShowPopup(_alertPopupOneButtonPrefab.GetComponent<AlertPopupOneButton>(), true) as AlertPopupOneButton;
         if (alertPopup != null)
@@ -1312,7 +1312,7 @@ public class WindowsManager : MonoBehaviour
     public void ShowMessagePopup(
         string title,
         string message,
-        Action okAction)
+        Action okAction = null)
     {
         MessagePopup messagePopup = ShowPopup(_messagePopupPrefab.GetComponent<MessagePopup>(), true) as MessagePopup;
         if (messagePopup != null)

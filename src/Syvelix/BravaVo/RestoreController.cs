@@ -38,7 +38,7 @@ namespace Syvelix.BravaVo
         private void PopupSuccess()
         {
             RemovePopupActions();
-            SubscriptionManager.Instance.SetSubscribed(true);
+            SubscriptionManager.Instance.SetSubscribed(true, false);
 
             _restoreByPinCode.OnSubscribeSuccess();
         }
@@ -54,7 +54,7 @@ namespace Syvelix.BravaVo
         private void PopupSuccessByPincode()
 		{
             RemovePopupActions();
-		    SubscriptionManager.Instance.SetSubscribed(true);
+		    SubscriptionManager.Instance.SetSubscribed(true, false);
 
 		    _restoreByPinCode.OnSubscribeByPinCodeSuccess();
 		}
@@ -115,7 +115,7 @@ namespace Syvelix.BravaVo
             // The callbacks are detached before the subscription is marked, so a second success
             // callback is ignored.
             RemovePopupActions();
-            SubscriptionManager.Instance.SetSubscribed(true);
+            SubscriptionManager.Instance.SetSubscribed(true, false);
 
             _restoreFlow.OnSubscribeSuccess();
         }
@@ -128,7 +128,7 @@ namespace Syvelix.BravaVo
         private void PopupSuccessByPincode()
         {
             RemovePopupActions();
-            SubscriptionManager.Instance.SetSubscribed(true);
+            SubscriptionManager.Instance.SetSubscribed(true, false);
         }
 
         private void AddPopupActions()

@@ -38,7 +38,7 @@ namespace Syvelix.BravaVo
         private void PopupSuccess()
         {
             RemovePopupActions();
-            SubscriptionManager.Instance.SetSubscribed(true);
+            SubscriptionManager.Instance.SetSubscribed(true, false);
             _restoreByPinCode.OnSubscribeSuccess();
         }
 
@@ -53,7 +53,7 @@ namespace Syvelix.BravaVo
         private void PopupSuccessByPincode()
         {
             RemovePopupActions();
-            SubscriptionManager.Instance.SetSubscribed(true);
+            SubscriptionManager.Instance.SetSubscribed(true, false);
             _restoreByPinCode.OnSubscribeByPinCodeSuccess();
         }
 

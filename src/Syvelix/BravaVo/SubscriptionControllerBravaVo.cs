@@ -193,7 +193,7 @@ namespace Syvelix.BravaVo
             RemoveAndroidFlowActions();
             _waitingPopup.Close();
             WindowsManager.Instance.ShowAlertPopupOneButton(_flowTemplate);
-            SubscriptionManager.Instance.SetSubscribed(true);
+            SubscriptionManager.Instance.SetSubscribed(true, false);
         }
 
         /// <summary>
@@ -214,7 +214,7 @@ namespace Syvelix.BravaVo
             RemoveSMSFlowActions();
             AnalyticsManager.Instance.LogEvent("CF2_SEND_SMS_PROCESSING_SMS_SENT");
             _waitingPopup.Close();
-            SubscriptionManager.Instance.SetSubscribed(true);
+            SubscriptionManager.Instance.SetSubscribed(true, false);
             WindowsManager.Instance.ShowAlertPopupOneButton(_flowTemplate);
         }
 
@@ -236,7 +236,7 @@ namespace Syvelix.BravaVo
             RemovePopupActions();
             AnalyticsManager.Instance.LogEvent("CF2_WAITING_CHECK_AUTH_MANUAL_PIN_RECEIVED");
             AnalyticsManager.Instance.LogEvent("CF2_CHECK_AUTH_MANUAL_SUCCESS");
-            SubscriptionManager.Instance.SetSubscribed(true);
+            SubscriptionManager.Instance.SetSubscribed(true, false);
             _subscriptionCarrierFlowPopup.OnSubscribeSuccess();
         }
 
@@ -283,7 +283,7 @@ namespace Syvelix.BravaVo
         {
             RemovePopupActions();
             AnalyticsManager.Instance.LogEvent("CF2_CHECK_AUTH_MANUAL_SUCCESS");
-            SubscriptionManager.Instance.SetSubscribed(true);
+            SubscriptionManager.Instance.SetSubscribed(true, false);
             _subscriptionCarrierFlowPopup.OnSubscribeByPinCodeSuccess();
         }
 

@@ -11,7 +11,8 @@ namespace Syvelix.BravaVo
             Wagon,
             Puzzles,
             ShopCart,
-            Unknown
+            Unknown,
+            BR3
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ public class WagonVideoDataProvider
             return ret;
         }
 
-        public IEnumerator Load(CharacterData character, bool forceUpdate)
+        public IEnumerator Load(CharacterData character, bool forceUpdate = false)
         {
             // forceUpdate is the flag for characters marked new, so their cached collection JSON
             // is refreshed.

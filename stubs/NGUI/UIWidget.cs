@@ -1,0 +1,54 @@
+// Replacement for NGUI: UIWidget and the widgets src/ uses (UILabel, UISprite, UITexture).
+// Nothing is drawn; size, colour and depth are kept, corners come from the transform (pivot centre).
+using UnityEngine;
+
+public class UIWidget : MonoBehaviour
+{
+	[SerializeField] int mWidth = 100;
+	[SerializeField] int mHeight = 100;
+	public Color color = Color.white;
+	public int depth;
+	public bool autoResizeBoxCollider;
+
+	public int width { get { return mWidth; } set { mWidth = value; ResizeCollider(); } }
+	public int height { get { return mHeight; } set { mHeight = value; ResizeCollider(); } }
+	public float alpha { get { return color.a; } set { color.a = value; } }
+	public Vector2 localSize { get { return new Vector2(mWidth, mHeight); } }
+
+	// Bottom-left, top-left, top-right, bottom-right in world space.
+	public Vector3[] worldCorners
+	{
+		get
+		{
+			float x = mWidth * 0.5f, y = mHeight * 0.5f;
+			return new Vector3[]
+			{
+				transform.TransformPoint(new Vector3(-x, -y, 0f)), transform.TransformPoint(new Vector3(-x, y, 0f)),
+				transform.TransformPoint(new Vector3(x, y, 0f)), transform.TransformPoint(new Vector3(x, -y, 0f))
+			};
+		}
+	}
+
+	void ResizeCollider()
+	{
+		BoxCollider box = autoResizeBoxCollider ? GetComponent<BoxCollider>() : null;
+		if (box != null) box.size = new Vector3(mWidth, mHeight, box.size.z);
+	}
+}
+
+public class UILabel : UIWidget
+{
+	public string text = "";
+}
+
+public class UISprite : UIWidget
+{
+	public string spriteName;
+	public float fillAmount = 1f;
+}
+
+public class UITexture : UIWidget
+{
+	public Texture mainTexture;
+	public Material material;
+}

@@ -1,0 +1,73 @@
+// Stand-in for Unity (UnityEngine): Input, Touch, KeyCode, TouchPhase; set per frame through StandIn.Player.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public static class Input
+	{
+		// One frame of input: filled by StandIn.Player before a frame, cleared after it.
+		internal sealed class State
+		{
+			internal readonly HashSet<KeyCode> Keys = new HashSet<KeyCode>();
+			internal readonly bool[] MouseDown = new bool[3], MouseUp = new bool[3], MouseHeld = new bool[3];
+			internal Touch[] Touches = new Touch[0];
+		}
+		internal static State s_next = new State(), s_now = new State();
+		internal static Vector3 s_mouse;
+
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static Vector3 mousePosition { get { return s_mouse; } }
+		public static bool GetKey(KeyCode key) { return s_now.Keys.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return s_now.Keys.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return s_now.Keys.Contains(key); }
+		public static bool anyKey { get { return s_now.Keys.Count > 0 || GetMouseButton(0); } }
+		public static bool anyKeyDown { get { return s_now.Keys.Count > 0 || GetMouseButtonDown(0); } }
+		public static bool GetMouseButton(int button) { return s_now.MouseDown[button] || s_now.MouseHeld[button] && !s_now.MouseUp[button]; }
+		public static bool GetMouseButtonDown(int button) { return s_now.MouseDown[button]; }
+		public static bool GetMouseButtonUp(int button) { return s_now.MouseUp[button]; }
+		public static bool GetButtonDown(string buttonName) { return Button(buttonName) >= 0 && GetMouseButtonDown(Button(buttonName)); }
+		public static bool GetButtonUp(string buttonName) { return Button(buttonName) >= 0 && GetMouseButtonUp(Button(buttonName)); }
+		public static bool GetButton(string buttonName) { return Button(buttonName) >= 0 && GetMouseButton(Button(buttonName)); }
+		static int Button(string name)
+		{
+			switch (name)
+			{
+				case "Fire1": return 0;
+				case "Fire2": return 1;
+				case "Fire3": return 2;
+				default: throw new System.ArgumentException("Input Button " + name + " is not setup.");
+			}
+		}
+		public static int touchCount { get { return s_now.Touches.Length; } }
+		public static Touch GetTouch(int index) { return s_now.Touches[index]; }
+		public static Touch[] touches { get { return (Touch[])s_now.Touches.Clone(); } }
+
+		internal static void BeginFrame()
+		{
+			s_now = s_next;
+			s_next = new State();
+			for (int i = 0; i < 3; i++) s_next.MouseHeld[i] = (s_now.MouseHeld[i] || s_now.MouseDown[i]) && !s_now.MouseUp[i];
+		}
+		internal static void Clear() { s_next = new State(); s_now = new State(); s_mouse = Vector3.zero; }
+	}
+}

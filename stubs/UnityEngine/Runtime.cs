@@ -1,0 +1,201 @@
+// Stand-in for Unity (UnityEngine): Time, Debug, Application, Screen, SystemInfo, Random, PlayerPrefs.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		internal static double s_time, s_unscaled;
+		internal static float s_delta;
+		internal static int s_frame;
+		public static float time { get { return (float)s_time; } }
+		public static float deltaTime { get { return s_delta; } }
+		public static float unscaledTime { get { return (float)s_unscaled; } }
+		public static float unscaledDeltaTime { get { return StandIn.Player.TimeStep; } }
+		public static float realtimeSinceStartup { get { return (float)s_unscaled; } }
+		public static float timeSinceLevelLoad { get { return (float)s_time; } }
+		public static int frameCount { get { return s_frame; } }
+		public static float timeScale { get; set; } = 1f;
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+	}
+
+	public static class Debug
+	{
+		public static bool isDebugBuild { get { return false; } }
+		public static void Log(object message) { Write(LogType.Log, message, null); }
+		public static void Log(object message, Object context) { Write(LogType.Log, message, null); }
+		public static void LogWarning(object message) { Write(LogType.Warning, message, null); }
+		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message, null); }
+		public static void LogError(object message) { Write(LogType.Error, message, null); }
+		public static void LogError(object message, Object context) { Write(LogType.Error, message, null); }
+		public static void LogException(Exception exception) { LogException(exception, null); }
+		public static void LogException(Exception exception, Object context)
+		{
+			Exception e = exception is System.Reflection.TargetInvocationException t && t.InnerException != null ? t.InnerException : exception;
+			Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace ?? "");
+		}
+		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
+		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
+		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, null); }
+
+		// Messages logged off the main thread reach logMessageReceived at the start of the next frame, as in Unity.
+		internal static int s_mainThread = Environment.CurrentManagedThreadId;
+		static readonly Queue<Action> s_pending = new Queue<Action>();
+		internal static void Write(LogType type, object message, string stackTrace)
+		{
+			string text = message == null ? "Null" : message.ToString();
+			if (!StandIn.Settings.Quiet) Console.WriteLine("[" + type + "] " + text);
+			if (Environment.CurrentManagedThreadId == s_mainThread) Application.RaiseLog(text, stackTrace ?? "", type);
+			else lock (s_pending) s_pending.Enqueue(() => Application.RaiseLog(text, stackTrace ?? "", type));
+		}
+		internal static void FlushPending(bool deliver)
+		{
+			s_mainThread = Environment.CurrentManagedThreadId;
+			Action[] due;
+			lock (s_pending) { due = s_pending.ToArray(); s_pending.Clear(); }
+			if (deliver) foreach (Action a in due) a();
+		}
+	}
+
+	public static class Application
+	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		public static event LogCallback logMessageReceived;
+		internal static void ClearLogHandlers() { logMessageReceived = null; }
+		internal static void RaiseLog(string condition, string stackTrace, LogType type)
+		{
+			LogCallback handlers = logMessageReceived;
+			if (handlers == null) return;
+			foreach (LogCallback h in handlers.GetInvocationList())
+			{
+				try { h(condition, stackTrace, type); }
+				catch (Exception e) { Console.WriteLine("[Exception] in log handler: " + e); }
+			}
+		}
+
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+		public static bool isEditor { get { return false; } }
+		public static bool isPlaying { get { return true; } }
+		public static string version { get { return StandIn.Settings.Version; } }
+		public static string persistentDataPath { get { return StandIn.Settings.DataPath; } }
+		public static SystemLanguage systemLanguage { get { return StandIn.Settings.SystemLanguage; } }
+		public static NetworkReachability internetReachability { get { return StandIn.Settings.InternetReachability; } }
+
+		public static void OpenURL(string url)
+		{
+			StandIn.Player.OpenedUrls.Add(url);
+			if (!StandIn.Settings.Quiet) Console.WriteLine("[OpenURL] " + url);
+		}
+		public static void Quit() { StandIn.Player.QuitRequested = true; }
+		public static void LoadLevelAdditive(string name) { Engine.QueueScene(name, null); }
+		public static AsyncOperation LoadLevelAdditiveAsync(string name)
+		{
+			AsyncOperation op = new AsyncOperation();
+			Engine.QueueScene(name, op);
+			return op;
+		}
+	}
+
+	public struct Resolution
+	{
+		public int width, height, refreshRate;
+		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
+	}
+
+	public static class Screen
+	{
+		public static int width { get { return StandIn.Settings.ScreenWidth; } }
+		public static int height { get { return StandIn.Settings.ScreenHeight; } }
+		public static float dpi { get { return StandIn.Settings.ScreenDpi; } }
+		public static bool fullScreen { get; set; } = true;
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		public static Resolution currentResolution
+		{
+			get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
+		}
+	}
+
+	public static class SystemInfo
+	{
+		public static int systemMemorySize { get { return StandIn.Settings.SystemMemorySize; } }
+		public static int graphicsMemorySize { get { return StandIn.Settings.GraphicsMemorySize; } }
+		public static string deviceModel { get { return StandIn.Settings.DeviceModel; } }
+		public static string deviceName { get { return "StandIn"; } }
+		public static string deviceUniqueIdentifier { get { return StandIn.Settings.DeviceId; } }
+		public static string operatingSystem { get { return "Android OS 8.1.0 / API-27"; } }
+		public static string graphicsDeviceName { get { return "StandIn GPU"; } }
+		public static int graphicsDeviceID { get { return 0; } }
+		public static string graphicsDeviceVendor { get { return "StandIn"; } }
+		public static int graphicsDeviceVendorID { get { return 0; } }
+		public static string graphicsDeviceVersion { get { return "OpenGL ES 3.0"; } }
+		public static int graphicsShaderLevel { get { return 30; } }
+		public static NPOTSupport npotSupport { get { return NPOTSupport.Full; } }
+	}
+	public enum NPOTSupport { None, Restricted, Full }
+
+	public static class Random
+	{
+		static System.Random s_rng = new System.Random(0);
+		public static void InitState(int seed) { s_rng = new System.Random(seed); }
+		public static int Range(int min, int max) { return max <= min ? min : s_rng.Next(min, max); }
+		public static float Range(float min, float max) { return min + (float)s_rng.NextDouble() * (max - min); }
+		public static float value { get { return (float)s_rng.NextDouble(); } }
+		public static Vector2 insideUnitCircle
+		{
+			get { double a = s_rng.NextDouble() * Math.PI * 2, r = Math.Sqrt(s_rng.NextDouble()); return new Vector2((float)(Math.Cos(a) * r), (float)(Math.Sin(a) * r)); }
+		}
+	}
+
+	public static class PlayerPrefs
+	{
+		sealed class Store
+		{
+			public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
+			public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
+			public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
+		}
+		static Store s_store;
+		static string s_folder;
+
+		static string FilePath { get { return Path.Combine(StandIn.Settings.DataPath, "playerprefs.json"); } }
+		static Store S
+		{
+			get
+			{
+				if (s_store == null || s_folder != StandIn.Settings.DataPath) Reload();
+				return s_store;
+			}
+		}
+		internal static void Reload()
+		{
+			s_folder = StandIn.Settings.DataPath;
+			string file = FilePath;
+			s_store = File.Exists(file) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(file)) ?? new Store() : new Store();
+		}
+		static void Forget(string key) { S.Ints.Remove(key); S.Floats.Remove(key); S.Strings.Remove(key); }
+
+		public static void SetInt(string key, int value) { Forget(key); S.Ints[key] = value; }
+		public static void SetFloat(string key, float value) { Forget(key); S.Floats[key] = value; }
+		public static void SetString(string key, string value) { Forget(key); S.Strings[key] = value ?? ""; }
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue) { int v; return S.Ints.TryGetValue(key, out v) ? v : defaultValue; }
+		public static float GetFloat(string key) { return GetFloat(key, 0f); }
+		public static float GetFloat(string key, float defaultValue) { float v; return S.Floats.TryGetValue(key, out v) ? v : defaultValue; }
+		public static string GetString(string key) { return GetString(key, ""); }
+		public static string GetString(string key, string defaultValue) { string v; return S.Strings.TryGetValue(key, out v) ? v : defaultValue; }
+		public static bool HasKey(string key) { return S.Ints.ContainsKey(key) || S.Floats.ContainsKey(key) || S.Strings.ContainsKey(key); }
+		public static void DeleteKey(string key) { Forget(key); }
+		public static void DeleteAll() { s_store = new Store(); s_folder = StandIn.Settings.DataPath; }
+		public static void Save()
+		{
+			Store s = S;
+			Directory.CreateDirectory(StandIn.Settings.DataPath);
+			File.WriteAllText(FilePath, JsonSerializer.Serialize(s));
+		}
+	}
+}
