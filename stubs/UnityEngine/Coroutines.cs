@@ -27,16 +27,11 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour Owner;
-		internal IEnumerator Routine;
-		internal string MethodName;
 		internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
 		internal Func<bool> Waiting;
 		internal bool AtEndOfFrame, Done;
@@ -49,7 +44,7 @@ namespace UnityEngine
 	{
 		internal static readonly List<Coroutine> All = new List<Coroutine>();
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (Object.Dead(owner) || !owner.gameObject.activeInHierarchy)
@@ -57,20 +52,16 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the game object '" + (Object.Dead(owner) ? "null" : owner.name) + "' is inactive!");
 				return null;
 			}
-			Coroutine c = new Coroutine { Owner = owner, Routine = routine, MethodName = methodName };
+			Coroutine c = new Coroutine { Owner = owner };
 			c.Stack.Push(routine);
 			All.Add(c);
 			Step(c);
 			return c;
 		}
 
-		internal static void Stop(MonoBehaviour owner, Func<Coroutine, bool> match)
+		internal static void Stop(MonoBehaviour owner)
 		{
-			foreach (Coroutine c in All.ToArray()) if (ReferenceEquals(c.Owner, owner) && !c.Done && match(c)) Finish(c);
-		}
-		internal static bool Any(MonoBehaviour owner, Func<Coroutine, bool> match)
-		{
-			return All.Exists(c => ReferenceEquals(c.Owner, owner) && !c.Done && match(c));
+			foreach (Coroutine c in All.ToArray()) if (ReferenceEquals(c.Owner, owner) && !c.Done) Finish(c);
 		}
 		internal static void StopOwnedBy(GameObject go)
 		{
@@ -111,7 +102,7 @@ namespace UnityEngine
 				try { more = top.MoveNext(); }
 				catch (Exception e)
 				{
-					Debug.LogException(e, c.Owner);
+					Debug.LogException(e);
 					Finish(c);
 					return;
 				}

@@ -43,7 +43,7 @@ namespace UnityEngine
 		static bool Safe(Action a, Object context)
 		{
 			try { a(); return true; }
-			catch (Exception e) { Debug.LogException(e, context); return false; }
+			catch (Exception e) { Debug.LogException(e); return false; }
 		}
 
 		internal static void Activate(Component c)
@@ -112,7 +112,7 @@ namespace UnityEngine
 					MethodInfo m = Messages.Find(c.GetType(), "Start", 0);
 					if (m == null) continue;
 					if (m.ReturnType == typeof(System.Collections.IEnumerator) && c is MonoBehaviour mb)
-						Safe(() => Coroutines.Start(mb, (System.Collections.IEnumerator)m.Invoke(c, null), null), c);
+						Safe(() => Coroutines.Start(mb, (System.Collections.IEnumerator)m.Invoke(c, null)), c);
 					else
 						Messages.Invoke(c, m, null);
 				}
@@ -181,7 +181,7 @@ namespace UnityEngine
 		{
 			if (c.m_destroyed) return;
 			Disable(c);
-			if (c is MonoBehaviour mb) Coroutines.Stop(mb, x => true);
+			if (c is MonoBehaviour mb) Coroutines.Stop(mb);
 			if (c.m_awoken) Messages.Send(c, "OnDestroy", null);
 			c.m_destroyed = true;
 			c.m_gameObject.m_components.Remove(c);
@@ -291,10 +291,10 @@ namespace UnityEngine
 				object[] a = m.GetParameters().Length == 0 ? null : new[] { arg };
 				object r = m.Invoke(target, a);
 				if (r is System.Collections.IEnumerator e && target is MonoBehaviour mb && m.Name != "Start" && mb.gameObject.activeInHierarchy)
-					Coroutines.Start(mb, e, null);
+					Coroutines.Start(mb, e);
 			}
-			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, target as Object); }
-			catch (Exception e) { Debug.LogException(e, target as Object); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+			catch (Exception e) { Debug.LogException(e); }
 		}
 
 		// Sends to one object (component or ScriptableObject); true when a receiver exists.
@@ -320,14 +320,14 @@ namespace UnityEngine
 		}
 		internal static void NoReceiver(GameObject go, string name)
 		{
-			Debug.LogError("SendMessage " + name + " has no receiver! (" + go.name + ")");
+			Debug.LogError("SendMessage " + name + " has no receiver!");
 		}
 	}
 
 	// Instantiate: clones a hierarchy with its components' serialised fields, re-pointing references inside it.
 	internal static class Cloner
 	{
-		internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation, Transform parent, bool worldPositionStays)
+		internal static Object Instantiate(Object original)
 		{
 			if (Object.Dead(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -338,15 +338,14 @@ namespace UnityEngine
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}
-			GameObject clone = CloneHierarchy(srcGo, true, parent, position, rotation, worldPositionStays);
-			ActivateNew(clone);
+			GameObject clone = CloneHierarchy(srcGo, true);
+			Engine.ActivateNew(clone);
 			if (original is GameObject) return clone;
 			int index = srcGo.m_components.IndexOf((Component)original);
 			return clone.m_components[index];
 		}
-		static void ActivateNew(GameObject g) { Engine.ActivateNew(g); }
 
-		internal static GameObject CloneHierarchy(GameObject src, bool rename, Transform parent = null, Vector3? position = null, Quaternion? rotation = null, bool worldPositionStays = false)
+		internal static GameObject CloneHierarchy(GameObject src, bool rename)
 		{
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			GameObject root = CloneObject(src, map);
@@ -354,12 +353,6 @@ namespace UnityEngine
 			foreach (KeyValuePair<Object, Object> p in map.ToList())
 				if (p.Key is Component c && !(c is Transform))
 					Serialization.CopyFields(c, p.Value, o => { Object m; return o != null && map.TryGetValue(o, out m) ? m : o; }, 0);
-			if (parent != null)
-			{
-				root.transform.SetParent(parent, worldPositionStays);
-			}
-			if (position.HasValue) root.transform.position = position.Value;
-			if (rotation.HasValue) root.transform.rotation = rotation.Value;
 			return root;
 		}
 

@@ -5,21 +5,14 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
+		None = 0, Escape = 27
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -38,16 +31,12 @@ namespace UnityEngine
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static Vector3 mousePosition { get { return s_mouse; } }
 		public static bool GetKey(KeyCode key) { return s_now.Keys.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return s_now.Keys.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_now.Keys.Contains(key); }
-		public static bool anyKey { get { return s_now.Keys.Count > 0 || GetMouseButton(0); } }
-		public static bool anyKeyDown { get { return s_now.Keys.Count > 0 || GetMouseButtonDown(0); } }
 		public static bool GetMouseButton(int button) { return s_now.MouseDown[button] || s_now.MouseHeld[button] && !s_now.MouseUp[button]; }
 		public static bool GetMouseButtonDown(int button) { return s_now.MouseDown[button]; }
 		public static bool GetMouseButtonUp(int button) { return s_now.MouseUp[button]; }
 		public static bool GetButtonDown(string buttonName) { return Button(buttonName) >= 0 && GetMouseButtonDown(Button(buttonName)); }
 		public static bool GetButtonUp(string buttonName) { return Button(buttonName) >= 0 && GetMouseButtonUp(Button(buttonName)); }
-		public static bool GetButton(string buttonName) { return Button(buttonName) >= 0 && GetMouseButton(Button(buttonName)); }
 		static int Button(string name)
 		{
 			switch (name)

@@ -13,35 +13,20 @@ namespace UnityEngine
 		internal static int s_frame;
 		public static float time { get { return (float)s_time; } }
 		public static float deltaTime { get { return s_delta; } }
-		public static float unscaledTime { get { return (float)s_unscaled; } }
-		public static float unscaledDeltaTime { get { return StandIn.Player.TimeStep; } }
-		public static float realtimeSinceStartup { get { return (float)s_unscaled; } }
-		public static float timeSinceLevelLoad { get { return (float)s_time; } }
 		public static int frameCount { get { return s_frame; } }
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 	}
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
 		public static void Log(object message) { Write(LogType.Log, message, null); }
-		public static void Log(object message, Object context) { Write(LogType.Log, message, null); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message, null); }
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message, null); }
 		public static void LogError(object message) { Write(LogType.Error, message, null); }
-		public static void LogError(object message, Object context) { Write(LogType.Error, message, null); }
-		public static void LogException(Exception exception) { LogException(exception, null); }
-		public static void LogException(Exception exception, Object context)
+		public static void LogException(Exception exception)
 		{
 			Exception e = exception is System.Reflection.TargetInvocationException t && t.InnerException != null ? t.InnerException : exception;
 			Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace ?? "");
 		}
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, null); }
 
 		// Messages logged off the main thread reach logMessageReceived at the start of the next frame, as in Unity.
 		internal static int s_mainThread = Environment.CurrentManagedThreadId;
@@ -49,7 +34,7 @@ namespace UnityEngine
 		internal static void Write(LogType type, object message, string stackTrace)
 		{
 			string text = message == null ? "Null" : message.ToString();
-			if (!StandIn.Settings.Quiet) Console.WriteLine("[" + type + "] " + text);
+			if (!StandIn.Settings.Quiet) Console.WriteLine("[" + type + "] " + text + (type == LogType.Exception ? "\n" + stackTrace : ""));
 			if (Environment.CurrentManagedThreadId == s_mainThread) Application.RaiseLog(text, stackTrace ?? "", type);
 			else lock (s_pending) s_pending.Enqueue(() => Application.RaiseLog(text, stackTrace ?? "", type));
 		}
@@ -80,7 +65,6 @@ namespace UnityEngine
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static string version { get { return StandIn.Settings.Version; } }
 		public static string persistentDataPath { get { return StandIn.Settings.DataPath; } }
 		public static SystemLanguage systemLanguage { get { return StandIn.Settings.SystemLanguage; } }
@@ -103,20 +87,18 @@ namespace UnityEngine
 
 	public struct Resolution
 	{
-		public int width, height, refreshRate;
-		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
+		public int width, height;
 	}
 
 	public static class Screen
 	{
 		public static int width { get { return StandIn.Settings.ScreenWidth; } }
 		public static int height { get { return StandIn.Settings.ScreenHeight; } }
-		public static float dpi { get { return StandIn.Settings.ScreenDpi; } }
 		public static bool fullScreen { get; set; } = true;
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		public static int sleepTimeout { get; set; } = -2;
 		public static Resolution currentResolution
 		{
-			get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
+			get { return new Resolution { width = width, height = height }; }
 		}
 	}
 
@@ -126,7 +108,6 @@ namespace UnityEngine
 		public static int graphicsMemorySize { get { return StandIn.Settings.GraphicsMemorySize; } }
 		public static string deviceModel { get { return StandIn.Settings.DeviceModel; } }
 		public static string deviceName { get { return "StandIn"; } }
-		public static string deviceUniqueIdentifier { get { return StandIn.Settings.DeviceId; } }
 		public static string operatingSystem { get { return "Android OS 8.1.0 / API-27"; } }
 		public static string graphicsDeviceName { get { return "StandIn GPU"; } }
 		public static int graphicsDeviceID { get { return 0; } }
@@ -144,11 +125,6 @@ namespace UnityEngine
 		public static void InitState(int seed) { s_rng = new System.Random(seed); }
 		public static int Range(int min, int max) { return max <= min ? min : s_rng.Next(min, max); }
 		public static float Range(float min, float max) { return min + (float)s_rng.NextDouble() * (max - min); }
-		public static float value { get { return (float)s_rng.NextDouble(); } }
-		public static Vector2 insideUnitCircle
-		{
-			get { double a = s_rng.NextDouble() * Math.PI * 2, r = Math.Sqrt(s_rng.NextDouble()); return new Vector2((float)(Math.Cos(a) * r), (float)(Math.Sin(a) * r)); }
-		}
 	}
 
 	public static class PlayerPrefs

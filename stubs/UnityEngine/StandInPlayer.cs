@@ -66,8 +66,8 @@ namespace StandIn
 			return true;
 		}
 
-		// Destroys every object at once, forgets scenes, coroutines and input, time back to 0,
-		// PlayerPrefs reloaded from Settings.DataPath, Random seeded with 0, log handlers dropped.
+		// Destroys every object at once, forgets scenes, coroutines and input, time back to 0, Screen/Input
+		// settings to defaults, PlayerPrefs reloaded from Settings.DataPath, Random seeded with 0, log handlers dropped.
 		public static void Reset()
 		{
 			Engine.Clear();
@@ -77,6 +77,9 @@ namespace StandIn
 			Time.timeScale = 1f;
 			TimeStep = DefaultTimeStep;
 			Input.Clear();
+			Input.multiTouchEnabled = true;
+			Screen.fullScreen = true;
+			Screen.sleepTimeout = -2;
 			UnityEngine.Random.InitState(0);
 			PlayerPrefs.Reload();
 			Application.ClearLogHandlers();

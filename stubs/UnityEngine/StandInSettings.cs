@@ -35,11 +35,9 @@ namespace StandIn
 		public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static int ScreenWidth { get; set; } = 1280;
 		public static int ScreenHeight { get; set; } = 720;
-		public static float ScreenDpi { get; set; } = 320f;
 		public static int SystemMemorySize { get; set; } = 2048;
 		public static int GraphicsMemorySize { get; set; } = 512;
 		public static string DeviceModel { get; set; } = "StandIn";
-		public static string DeviceId { get; set; } = "0123456789abcdef";
 		// Host name -> "127.0.0.1:port" (env BRAVAVO_HOSTS="a.example=127.0.0.1:5000;b.example=127.0.0.1:5001").
 		public static readonly Dictionary<string, string> HostMap = ParseHosts(Environment.GetEnvironmentVariable("BRAVAVO_HOSTS"));
 		static Dictionary<string, string> ParseHosts(string spec)
