@@ -26,7 +26,6 @@ namespace UnityEngine
 				Others.Add(new WeakReference<Object>(o));
 			}
 		}
-		internal static IEnumerable<GameObject> LiveObjects() { return Objects.Where(g => !g.m_destroyed).ToList(); }
 
 		internal static void MakeAsset(GameObject root)
 		{
@@ -40,12 +39,6 @@ namespace UnityEngine
 		}
 
 		// ---- life cycle ----
-		static bool Safe(Action a, Object context)
-		{
-			try { a(); return true; }
-			catch (Exception e) { Debug.LogException(e); return false; }
-		}
-
 		internal static void Activate(Component c)
 		{
 			if (c.m_destroyed) return;
@@ -112,7 +105,7 @@ namespace UnityEngine
 					MethodInfo m = Messages.Find(c.GetType(), "Start", 0);
 					if (m == null) continue;
 					if (m.ReturnType == typeof(System.Collections.IEnumerator) && c is MonoBehaviour mb)
-						Safe(() => Coroutines.Start(mb, (System.Collections.IEnumerator)m.Invoke(c, null)), c);
+						Coroutines.Start(mb, (System.Collections.IEnumerator)m.Invoke(c, null));
 					else
 						Messages.Invoke(c, m, null);
 				}
@@ -306,21 +299,17 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static bool Send(GameObject go, string name, object arg, SendMessageOptions options, Component only = null)
+		internal static bool Send(GameObject go, string name, object arg, SendMessageOptions options)
 		{
 			if (Object.Dead(go) || !go.activeInHierarchy) return false;
 			bool any = false;
 			foreach (Component c in go.m_components.ToList())
 			{
-				if (c.m_destroyed || (only != null && c != only) || !(c is MonoBehaviour)) continue;
+				if (c.m_destroyed || !(c is MonoBehaviour)) continue;
 				any |= Send(c, name, arg);
 			}
-			if (!any && options == SendMessageOptions.RequireReceiver) NoReceiver(go, name);
+			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + name + " has no receiver!");
 			return any;
-		}
-		internal static void NoReceiver(GameObject go, string name)
-		{
-			Debug.LogError("SendMessage " + name + " has no receiver!");
 		}
 	}
 

@@ -91,7 +91,6 @@ namespace UnityEngine
 			if (was != now && Live) Engine.HierarchyActiveChanged(this, now);
 		}
 
-
 		internal void Attach(Component c)
 		{
 			c.m_gameObject = this;
