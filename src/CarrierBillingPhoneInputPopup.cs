@@ -39,11 +39,11 @@ public abstract class CarrierBillingPhoneInputPopup : AbstractPopup
 					UILabel label = phoneInput as UILabel;
 					if (input != null)
 					{
-						input.value = input.value;
+						input.value = "9" + input.value;
 					}
 					else if (label != null)
 					{
-						label.text = label.text;
+						label.text = "9" + label.text;
 					}
 				}
 				else
@@ -55,7 +55,7 @@ public abstract class CarrierBillingPhoneInputPopup : AbstractPopup
 		else
 		{
 			int length = ddd.Length + phone.Length;
-			valid = phone.Length > 0 && (length == 10 || length == 12);
+			valid = phone.Length > 0 && (length == 10 || length == 11);
 		}
 		Debug.Log("isValidMsisdn: " + valid);
 		if (!valid)
