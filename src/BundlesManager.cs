@@ -536,6 +536,8 @@ public class BundlesManager : MonoBehaviour
         yield return StartCoroutine(DownloadSkinChangeWagonBundle());
 
         yield return StartCoroutine(DownloadWorldBundle());
+
+        StartCoroutine(StartDownloadBundles());
     }
 
     private void RegisterWorldNotifiers()
@@ -550,6 +552,7 @@ public class BundlesManager : MonoBehaviour
             downloader.NotifySuccess += SetWorldBundleReady;
             downloader.NotifyInternetError += InternetError;
             downloader.NotifyGenericError += GenericDownloadError;
+            downloader.NotifyCorruptedFileError += CorruptedFileError;
             downloader.NotifyJsonDownloaded += MainJsonDownloaded;
             downloader.ProgressOffset = progressOffset;
             downloader.ProgressWeight = weight;
@@ -569,6 +572,7 @@ public class BundlesManager : MonoBehaviour
             downloader.NotifySuccess -= SetWorldBundleReady;
             downloader.NotifyInternetError -= InternetError;
             downloader.NotifyGenericError -= GenericDownloadError;
+            downloader.NotifyCorruptedFileError -= CorruptedFileError;
             downloader.NotifyJsonDownloaded -= MainJsonDownloaded;
             downloader.NotifyProgress -= SetProgress;
         }

@@ -182,6 +182,7 @@ public class CircleController : MonoBehaviour
         	// Each Init call looks up the pivot by name, and it throws if the scene has no object
         	// called "WorldLayersPivot".
         	_circleOrigin = GameObject.Find("WorldLayersPivot").transform;
+            _arcAngle = arcAngle;
             _wrapAroundArc = wrapAround;
             _radius = radius;
             _currentAngle = angle;

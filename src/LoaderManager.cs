@@ -216,6 +216,7 @@ public class LoaderManager : MonoBehaviour
         AnalyticsManager.Instance.LogFlurryTimedEvent("Loader - Step 3 (CharacterJson)");
 
         yield return StartCoroutine(LoadDataManager.Instance.LoadCharacters());
+        DownloadManager.Instance.LoadCharactersThumbs();
 
         stopWatch.Stop();
 
@@ -254,6 +255,7 @@ public class LoaderManager : MonoBehaviour
         VideoManager.Instance.VideoManagerReady = true;
 
         SceneManager.Instance.LoadScene(SceneData.SceneCategory.World, true, new Color(0.35f, 0.86f, 0.90f, 1.0f), true);
+        BundlesManager.Instance.StartCoroutine(BundlesManager.Instance.StartDownloadBundles());
         CarrierIAB.SetLocationCode();
     }
 

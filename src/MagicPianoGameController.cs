@@ -62,7 +62,7 @@ public class MagicPianoGameController : MiniGameBase, ISceneLifeCycleListener
 	
 	public void Activated(bool reuse, string lastSceneName)
 	{
-		// Runs on every activation, so the handlers are added again each time.
+		// Runs on every activation; see InitializeGame for the handlers.
 		this.InitializeGame();
 		if(reuse)
 		{
@@ -82,8 +82,8 @@ public class MagicPianoGameController : MiniGameBase, ISceneLifeCycleListener
 	
 	public void InitializeGame()
 	{
-		// += appends, so repeated activations add the handler again; the button handler below uses
-		// = and is not duplicated.
+		// += appends, so repeated activations add the mode handler again; a repeated change to the
+		// current board does nothing. The back handler is removed before it is added.
 		_carouselController.PerformModeChange += PerformModeChange;
 		_currentGame = _pianoGame;
 		this.SetupButtons();
@@ -92,6 +92,7 @@ public class MagicPianoGameController : MiniGameBase, ISceneLifeCycleListener
 	
 	private void SetupButtons()
 	{
+		this._backButton.TouchNotification -= this.GoToPlaygroundHandler;
 		this._backButton.TouchNotification += this.GoToPlaygroundHandler;
 
 		PianoHeroMusicController pianoHeroMusicController =  _pianoGame.GetComponent<PianoHeroMusicController>();

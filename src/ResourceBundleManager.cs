@@ -29,6 +29,7 @@ public class ResourceBundleManager : MonoBehaviour {
         if (_downloader != null) {
             _downloader.NotifyInternetError += InternetError;
             _downloader.NotifyCorruptedFileError += CorruptedFileError;
+            _downloader.NotifyGenericError += InternetError;
             _downloader.NotifyProgress += SetProgress;
             _downloader.NotifyJsonDownloaded += PropertiesDownloaded;
             _downloader.NotifySuccess += DownloadSuccessful;

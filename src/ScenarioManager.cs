@@ -54,6 +54,8 @@ public class ScenarioManager : MonoBehaviour
 		public bool _enableCarrierBilling;
 		private bool _scenarioProcessed = false;
 		private static Action _currentFallbackOnPaymentFailure;
+		private bool _opened;
+		private UrlSchemeAction _launchAction;
 		
 	#endregion
 
@@ -394,6 +396,12 @@ public class ScenarioManager : MonoBehaviour
 	/// </summary>
 	public void HandleOnOpen()
 	{
+		_opened = true;
+		// The launch URL's action runs first; it yields to the open offers below when there are any.
+		if( _launchAction != null )
+			_launchAction.Execute();
+		_launchAction = null;
+
 		if( PlatformUtils.ShowPopupOnNextOpen()
 			&& CheckCarrierBillingParameters() )
 		{
@@ -416,6 +424,19 @@ public class ScenarioManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Receives a URL from the Android side (UnitySendMessage). One that comes before the world has
+	/// opened is the launch URL and waits for HandleOnOpen; a later one runs at once.
+	/// </summary>
+	public void OpenUrl( string url )
+	{
+		UrlSchemeAction action = UrlSchemeAction.BuildAction( url, !_opened );
+		if( !_opened )
+			_launchAction = action;
+		else if( action != null )
+			action.Execute();
+	}
+
 	bool CheckCarrierBillingParameters()
 	{
 		return ShowPopupNextOpenAction( false);
@@ -429,10 +450,11 @@ public class ScenarioManager : MonoBehaviour
 
 	bool ShowPopupNextOpenAction(bool subscribe)
 	{
-		// The stored value is JSON; if it is not a list of strings, DDDNineDigits is null, which
-		// fails the check below and is passed as is when subscribing.
+		// The stored value is a JSON list, which MiniJSON reads as List<object>; anything else
+		// leaves DDDNineDigits null, which fails the check below.
 		string tempDddsString = PlayerPrefs.GetString( SubscriptionControllerBravaVo.DDD_NINE_DIGITS_KEY, string.Empty );
-		List<string> DDDNineDigits = Json.Deserialize(tempDddsString) as List<string>;
+		List<object> storedDdds = Json.Deserialize(tempDddsString) as List<object>;
+		List<string> DDDNineDigits = (storedDdds == null) ? null : storedDdds.ConvertAll( ddd => (string)ddd );
 		string carrierSKU = PlayerPrefs.GetString ( SubscriptionControllerBravaVo.CARRIER_SKU_KEY, string.Empty );
 		string waitingTitle = PlayerPrefs.GetString ( SubscriptionControllerBravaVo.WAITING_TITLE_KEY, string.Empty );
 		string waitingMessage = PlayerPrefs.GetString ( SubscriptionControllerBravaVo.WAITING_MESSAGE_KEY, string.Empty );

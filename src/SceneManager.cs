@@ -364,6 +364,9 @@ public class SceneManager : MonoBehaviour
 			
 			// Check if is already loaded (in cache)
 			_loadedSceneControllers.TryGetValue(sceneName, out sceneController);
+			_previousSceneName = _currentSceneName;
+			_currentSceneCategory = scene;
+			_currentSceneName = sceneName;
 			if(sceneController != null)
 			{
 				yield return StartCoroutine(ReuseScene(sceneController));
@@ -373,8 +376,6 @@ public class SceneManager : MonoBehaviour
 				// A new scene is only requested here; it registers and is activated later in
 				// SceneControllerStarted, matched by _currentSceneName.
 				ApplicationLoadScene(sceneName);
-				_currentSceneCategory = scene;
-				_currentSceneName = sceneName;
 	        }
 		}
 		finally

@@ -79,6 +79,7 @@ public class SkinnableLocomotiveController : MonoBehaviour
 	private void Start()
 	{
 		SetupWagons();
+		StartCoroutine(WaitIntroForMotor());
 	}
 	
 	private void SetupWagons()
@@ -355,6 +356,7 @@ public class SkinnableLocomotiveController : MonoBehaviour
 		};
 		
 		videoWagon.GetComponent<WagonController>().WagonId = character.id;
+		videoWagon.GetComponent<WagonController>().WagonPosition = count;
         CircleController wagonCircle = videoWagon.GetComponent<CircleController>();
 		// Each newly added wagon becomes the tail for the spring until a later part replaces it.
 		WorldManager.LastLocomotiveCircleController = wagonCircle;

@@ -40,6 +40,7 @@ public class SkinnablePlaygroundGameButton : MonoBehaviour
     void Awake()
     {
         _skeleton = GetComponent<SkeletonAnimation>();
+        TouchNotification = scene => SceneManager.Instance.LoadScene(scene, true);
     }
 
     void OnEnable()

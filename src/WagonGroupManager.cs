@@ -82,6 +82,7 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
     public int _minNumberOfCenterTiles = 5;
 
     public BackButton _backButton;
+    public WagonDragBehaviour _dragBehaviour;
     private float _videoBoxSizeX;
     private VideoGroupResponse _groupResponse;
     private List<VideoResponse> _response;
@@ -140,6 +141,7 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
     private void CleanupWagon()
     {
         base.StopAllCoroutines();
+        this._dragBehaviour.DisableDrag();
 		// Only the last box lives outside _cleanupParent, under _lastGroupPosition, so it is
 		// destroyed on its own; the rest go with the parent.
 		if(_videoGroupBoxController.Length > 0)
@@ -174,6 +176,7 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 		this.CreateGroupBoxes();
         this.UpdateGroupStates();
         StartCoroutine(CreateVideoThumbs());
+        this._backButton.TouchNotification -= this.GoToWorld;
         this._backButton.TouchNotification += this.GoToWorld;
     }
 
@@ -255,6 +258,7 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 		// the resize.
 		this._rightBackground.width += 1;
 		this._rightBackground.width -= 1;
+		this._dragBehaviour.EnableDrag();
 	}
 
     private void CreateGroupBoxes()

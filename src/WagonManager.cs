@@ -68,6 +68,7 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
 	private static string[] _videoList;
 
 	public BackButton _backButton;
+	public WagonDragBehaviour _dragBehaviour;
 
 	private float _videoBoxSizeX; 
 	private VideoResponse _response;
@@ -151,6 +152,7 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
 	private void CleanupWagon()
 	{
 		StopAllCoroutines();
+		_dragBehaviour.DisableDrag();
 				
 		// The array is built in InitilizeWagon, so deactivating before any activation would throw
 		// here.
@@ -202,6 +204,7 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
 		
 		StartCoroutine(CreateVideoThumbs());
 		
+		_backButton.TouchNotification -= GoBack;
 		_backButton.TouchNotification += GoBack;
 		ShowInformationPopup();
 		
@@ -283,6 +286,7 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
 		// was resized.
 		_rightBackground.width += 1;
 		_rightBackground.width -= 1;
+		_dragBehaviour.EnableDrag();
 	}
 	
 	//Creates the video boxes from the prefab

@@ -61,9 +61,8 @@ public class WorldBackground : MonoBehaviour, IDayCycleListener {
 			_fadeOutVertexColors [2 * i + 1] = _fadeOutColor;
 		}
 
-		// Each loop pass writes 6 indices, so a stripe count that is not even overruns this array;
-		// quads use vertex pairs i and i+1 as rows.
-		int[] triangles = new int[(_stripes.Length + 2) * 3];
+		// One quad (6 indices) between each pair of neighbouring stripe rows.
+		int[] triangles = new int[(_stripes.Length - 1) * 6];
 		int trianglesCount = 0;
 		int verticesCount  = 0;
 		while (trianglesCount < triangles.Length) {

@@ -19,7 +19,7 @@ namespace StandIn
 {
 	public static class ContentServer
 	{
-		public static readonly string[] Hosts = { "cdn.example", "stage.example", "content.example" };
+		static readonly string[] Hosts = { "cdn.example", "stage.example", "content.example" };
 
 		static readonly object Lock = new object();
 		static readonly List<string> RequestLog = new List<string>();

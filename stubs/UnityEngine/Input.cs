@@ -3,10 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum KeyCode
-	{
-		None = 0, Escape = 27
-	}
+	public enum KeyCode { None = 0, Escape = 27 }
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
@@ -18,7 +15,7 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		// One frame of input: filled by StandIn.Player before a frame, cleared after it.
+		// One frame of input: StandIn.Player fills s_next; Frame() makes it the current frame's state.
 		internal sealed class State
 		{
 			internal readonly HashSet<KeyCode> Keys = new HashSet<KeyCode>();
@@ -35,17 +32,12 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return s_now.MouseDown[button] || s_now.MouseHeld[button] && !s_now.MouseUp[button]; }
 		public static bool GetMouseButtonDown(int button) { return s_now.MouseDown[button]; }
 		public static bool GetMouseButtonUp(int button) { return s_now.MouseUp[button]; }
-		public static bool GetButtonDown(string buttonName) { return Button(buttonName) >= 0 && GetMouseButtonDown(Button(buttonName)); }
-		public static bool GetButtonUp(string buttonName) { return Button(buttonName) >= 0 && GetMouseButtonUp(Button(buttonName)); }
+		public static bool GetButtonDown(string buttonName) { return GetMouseButtonDown(Button(buttonName)); }
+		public static bool GetButtonUp(string buttonName) { return GetMouseButtonUp(Button(buttonName)); }
 		static int Button(string name)
 		{
-			switch (name)
-			{
-				case "Fire1": return 0;
-				case "Fire2": return 1;
-				case "Fire3": return 2;
-				default: throw new System.ArgumentException("Input Button " + name + " is not setup.");
-			}
+			if (name != "Fire1") throw new System.ArgumentException("Input Button " + name + " is not setup.");
+			return 0;
 		}
 		public static int touchCount { get { return s_now.Touches.Length; } }
 		public static Touch GetTouch(int index) { return s_now.Touches[index]; }

@@ -125,7 +125,7 @@ namespace UnityEngine
 			if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializable(t.GetElementType()) && !IsList(t.GetElementType());
 			if (IsList(t)) return IsSerializable(t.GetGenericArguments()[0]) && !IsList(t.GetGenericArguments()[0]);
 			if (t.IsAbstract || t.IsInterface || t.IsGenericType || t.IsPointer || typeof(Delegate).IsAssignableFrom(t)) return false;
-			return t.IsDefined(typeof(SerializableAttribute), false);
+			return t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly;
 		}
 		internal static bool IsList(Type t) { return t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)); }
 		static Type ElementType(Type t) { return t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0]; }
@@ -186,11 +186,11 @@ namespace UnityEngine
 			{
 				case string s: w.WriteStringValue(s); return;
 				case bool b: w.WriteBooleanValue(b); return;
-				case float f: w.WriteRawValue(f.ToString("R", CultureInfo.InvariantCulture)); return;
-				case double d: w.WriteRawValue(d.ToString("R", CultureInfo.InvariantCulture)); return;
+				case float f: w.WriteNumberValue(f); return;
+				case double d: w.WriteNumberValue(d); return;
 				case char c: w.WriteNumberValue(c); return;
 			}
-			if (type.IsEnum || type.IsPrimitive) { w.WriteRawValue(Convert.ToInt64(value, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture)); return; }
+			if (type.IsEnum || type.IsPrimitive) { w.WriteNumberValue(Convert.ToInt64(value, CultureInfo.InvariantCulture)); return; }
 			if (IsList(type))
 			{
 				w.WriteStartArray();

@@ -224,6 +224,7 @@ namespace Syvelix.BravaVo
             SetDownloadStarted();
 
             yield return _coroutineStarter.StartCoroutine(WaitForCachingSystem());
+            NotifyJsonDownloaded.Fire();
 
             yield return _coroutineStarter.StartCoroutine(DownloadingAndCachingBundle());                               
         }

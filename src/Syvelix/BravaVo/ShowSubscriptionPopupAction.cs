@@ -303,9 +303,9 @@ namespace Syvelix.BravaVo
 				invalid = true;
 			}
 			
-			invalid = _button1 != null && !_button1.IsValid ();
-			invalid = _button2 != null && !_button2.IsValid ();
-			invalid = _button3 != null && !_button3.IsValid ();
+			invalid |= _button1 != null && !_button1.IsValid ();
+			invalid |= _button2 != null && !_button2.IsValid ();
+			invalid |= _button3 != null && !_button3.IsValid ();
 			
 			// No sku keys at all means no buttons, so there would be nothing to buy.
 			if (_button1 == null && _button2 == null && _button3 == null) {

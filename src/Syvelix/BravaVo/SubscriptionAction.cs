@@ -55,6 +55,7 @@ namespace Syvelix.BravaVo
 		/// </summary>
 		public SubscriptionAction (Dictionary<string, object> context, string sku = "", bool nativeCall = false)
 		{
+			_type = ActionType.ShowNativeSubscription;
 			_nativeCall = nativeCall;
 
 			_dddNineDigits = new List <string> ();

@@ -1,0 +1,256 @@
+// The scenes as Unity would read them from the scene files: the entry scene's managers, the
+// Loader and World scenes and the scenes the loader pulls in (localized audio, content), built as
+// prefab roots with blank art and registered with the stand-in player.
+using System;
+using System.Linq;
+using System.Reflection;
+using LanleNia.Data;
+using StandIn;
+using Syvelix.BravaVo;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace BravaVo.Host
+{
+	public static class Scenes
+	{
+		public const string EntryScene = "EntryPoint";
+
+		/// <summary>Registers every scene; Application.LoadLevelAdditive(EntryScene) then opens the app.</summary>
+		public static void Register()
+		{
+			ScenesList scenesList = Start.Asset<ScenesList>("ScenesList.json");
+			SupportedLocations locations = Start.Asset<SupportedLocations>("SupportedLocations.json");
+			foreach (LocationData location in locations.Locations)
+			{
+				location._embeddedScenario = new TextAsset(Start.ReadAsset("Scenarios/" + location.LocationCode + ".json"));
+				Player.RegisterScene("LocalizedAudio_" + location.LocationLanguage, LocalizedAudio(location.LocationLanguage));
+				string content = ContentTextureManager.GetContentSceneName(location.LocationGroup);
+				Player.RegisterScene(content, Content(content));
+			}
+			Player.RegisterScene(EntryScene, Entry(scenesList, locations, Start.Asset<LocalizationData>("Localization.json")));
+			foreach (SceneData scene in scenesList.SceneData)
+			{
+				if (scene.Category == SceneData.SceneCategory.Loader)
+					Player.RegisterScene(scene.Name, Loader(scene.Name));
+				else if (scene.Category == SceneData.SceneCategory.World)
+					Player.RegisterScene(scene.Name, World(scene.Name));
+			}
+		}
+
+		/// <summary>Sets a serialised field, as a scene file does; private fields too.</summary>
+		public static void Wire(object target, string field, object value)
+		{
+			Type type = target.GetType();
+			FieldInfo info = null;
+			for (; info == null && type != null; type = type.BaseType)
+				info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			info.SetValue(target, value);
+		}
+
+		static GameObject[] Entry(ScenesList scenesList, SupportedLocations locations, LocalizationData localization)
+		{
+			GameObject scene = Manager<SceneManager>(out SceneManager sceneManager);
+			sceneManager._scenesList = scenesList;
+			sceneManager._camera = Child(scene, "StartupCamera").AddComponent<Camera>();
+			GameObject fade = Player.NewPrefab("Fade");
+			fade.AddComponent<MeshRenderer>();
+			sceneManager._fadeControllerPrefab = fade.AddComponent<FadeController>();
+
+			GameObject audio = Manager<AudioManager>(out AudioManager audioManager);
+			audioManager.DayBackgroundMusic = Clip("Day", 60f);
+			audioManager.NightBackgroundMusic = Clip("Night", 60f);
+			audioManager.ChinaBackgroundMusic = Clip("China", 60f);
+			audioManager._loadingBackgroundMusic = Clip("Loading", 60f);
+
+			GameObject location = Manager<LocationProvider>(out LocationProvider locationProvider);
+			locationProvider._supportedLocations = locations;
+			locationProvider._localizationData = localization;
+			locationProvider._fonts = new UIFont[0];
+			locationProvider._charactersToPreload = ScriptableObject.CreateInstance<FontCharacters>();
+
+			GameObject bundles = Manager<BundlesManager>(out BundlesManager bundlesManager);
+			GameObject resourceBundle = Player.NewPrefab("ResourceBundle");
+			bundlesManager._prefabResourceBundle = resourceBundle.AddComponent<ResourceBundleManager>();
+
+			GameObject windows = Manager<WindowsManager>(out WindowsManager windowsManager);
+			windowsManager._camera = Child(windows, "WindowsCamera").AddComponent<Camera>();
+			GameObject wrapper = Player.NewPrefab("WindowWrapper");
+			windowsManager._windowWrapperPrefab = wrapper.AddComponent<WindowWrapper>();
+			windowsManager._windowWrapperPrefab._collider = wrapper.AddComponent<BoxCollider>();
+			windowsManager._windowWrapperPrefab._windowHolder = Child(wrapper, "WindowHolder");
+			windowsManager._loadNewDataScreenPrefab = Player.NewPrefab("LoadNewDataScreen");
+			LoadNewDataScreen loadNewData = windowsManager._loadNewDataScreenPrefab.AddComponent<LoadNewDataScreen>();
+			loadNewData._message = Child(loadNewData.gameObject, "Message").AddComponent<UILabel>();
+			loadNewData._errorLabel = Child(loadNewData.gameObject, "Error").AddComponent<UILabel>();
+
+			GameObject startup = Manager<ApplicationStartup>(out ApplicationStartup applicationStartup);
+			applicationStartup._logoAnimation = Child(startup, "Logo").AddComponent<Animation>();
+			applicationStartup._logoAnimation.clip = new AnimationClip { name = "Logo", length = 2f };
+
+			return new[]
+			{
+				Manager<AnalyticsManager>(out _), scene, Manager<SkinManager>(out _), audio, location,
+				Manager<KiwiManager>(out _), Manager<LoadDataManager>(out _), bundles,
+				Manager<DownloadManager>(out _), Manager<VideoManager>(out _), Manager<ZipManager>(out _), windows,
+				Manager<ScenarioManager>(out _), Manager<SubscriptionManager>(out _), Manager<GoogleIABManager>(out _),
+				Manager<InAppBillingEventListener>(out _), Manager<CarrierIABManager>(out _), Manager<BokuManager>(out _),
+				Manager<FortumoManager>(out _), Manager<FlurryManager>(out _), Manager<DayCycleManager>(out _), startup
+			};
+		}
+
+		static GameObject Loader(string name)
+		{
+			GameObject root = SceneRoot(name, true, out _);
+			AudioDataCollection sounds = root.AddComponent<AudioDataCollection>();
+			sounds.Sounds = new[] { new AudioData { Id = "Vignette", Audio = Clip("Vignette", 2f) } };
+			root.GetComponent<SceneController>()._audioDataCollection = sounds;
+
+			LoaderManager loader = Child(root, "LoaderManager").AddComponent<LoaderManager>();
+			loader._camera = Child(root, "LoaderCamera").AddComponent<Camera>();
+			loader._errorLabel = Child(root, "ErrorLabel").AddComponent<UILabel>();
+			loader._errorLabel.gameObject.SetActive(false);
+			loader._syvelixLogo = Child(root, "Logo");
+			loader._spinner = Child(root, "Spinner");
+			loader._progressBar = Child(root, "ProgressBar");
+			LoadingController loading = loader._loadingController = Child(root, "Loading").AddComponent<LoadingController>();
+			loading._camera = loader._camera;
+			loading._messageLabel = Child(root, "MessageLabel").AddComponent<UILabel>();
+			loading._progressLabel = Child(loader._progressBar, "ProgressLabel").AddComponent<UILabel>();
+			loading._logoSpriteRender = loader._syvelixLogo.AddComponent<SpriteRenderer>();
+			loading._background = Child(root, "Background").AddComponent<UITexture>();
+			loading._littleWorldSkeletonAnimation = Child(root, "LittleWorld").AddComponent<SkeletonAnimation>();
+			return root;
+		}
+
+		static GameObject World(string name)
+		{
+			GameObject root = SceneRoot(name, false, out _);
+			GameObject camera = Child(root, "Main Camera");
+			camera.tag = "MainCamera";
+			camera.transform.localPosition = new Vector3(0f, 2f, -10f);
+			camera.AddComponent<Camera>();
+			camera.AddComponent<Animation>();
+			WorldCameraController cameraController = camera.AddComponent<WorldCameraController>();
+			cameraController._zoomIn = new AnimationClip { name = "ZoomIn", length = 1f };
+			cameraController._zoomOut = new AnimationClip { name = "ZoomOut", length = 1f };
+			Child(root, "WorldLayersPivot");
+			Child(root, "WorldManager").AddComponent<WorldManager>()._randomWorldSounds = new string[0];
+
+			SkinnableLocomotiveController train = Child(root, "Train").AddComponent<SkinnableLocomotiveController>();
+			train._locomotivePrefab = Car<WagonController>("Locomotive", out _);
+			train._wagonPrefab = Car<SkinnableVideoWagonController>("VideoWagon", out SkinnableVideoWagonController video, "flag_position", "blue_stripe", "banner_position");
+			video._flagObject = Child(video.gameObject, "Flag");
+			video._flagObject.AddComponent<SkeletonAnimation>();
+			video._spinObject = Child(video.gameObject, "Spinner");
+			video._retryButton = Child(video.gameObject, "Retry");
+			video._imagePivot = Child(video.gameObject, "ImagePivot");
+			video._imageObject = Child(video._imagePivot, "Image");
+			video._imageObject.AddComponent<MeshFilter>();
+			video._imageObject.AddComponent<MeshRenderer>();
+			video._blueStripeWithText = Child(video.gameObject, "BlueStripe");
+			video._badgeLabel = video._blueStripeWithText.AddComponent<TextMesh>();
+			video._whiteBackground = Child(video.gameObject, "WhiteBackground");
+			video._loadingCartState = new DoubleStateAttachments { SlotName = "", State1 = "loaded", State2 = "loading" };
+			video._doubleStateElements = new DoubleStateAttachments[0];
+			train._playgroundPrefab = Car<SkinnablePlaygroundWagonController>("Playground", out SkinnablePlaygroundWagonController playground, "text_position_01", "text_position_02");
+			playground._spinObject = Spinner(playground.gameObject);
+			playground._title1 = Child(playground.gameObject, "Title1").AddComponent<TextMesh>();
+			playground._title2 = Child(playground.gameObject, "Title2").AddComponent<TextMesh>();
+			playground._attachObjects = new ObjectSlotPair[0];
+			train._lullabyPrefab = Car<SkinnableLullabyWagonController>("Lullaby", out SkinnableLullabyWagonController lullaby);
+			lullaby._spinObject = Spinner(lullaby.gameObject);
+			lullaby._attachObjects = new ObjectSlotPair[0];
+			train._rearPrefab = Car<CircleController>("Rear", out _);
+
+			ParachuteController intro = Child(root, "Intro").AddComponent<ParachuteController>();
+			intro._lupi = Child(intro.gameObject, "Lupi");
+			intro._lupi.AddComponent<SpriteRenderer>();
+			intro._background = Child(intro.gameObject, "Gradient");
+			intro._background.AddComponent<MeshRenderer>();
+
+			GameObject tvAnchor = Child(root, "TvAnchor");
+			Child(tvAnchor, "RandomTvButton").AddComponent<RandomTvButton>()._anchor = tvAnchor.AddComponent<UIAnchor>();
+			Child(Child(root, "ParentMenuPivot"), "ParentMenu").AddComponent<ParentMenu>();
+			Child(root, "SwitchSkinButton").AddComponent<SwitchSkinButton>()._skinAnchor = Child(root, "SkinAnchor").AddComponent<UIAnchor>();
+			Child(root, "ShopCartButton").AddComponent<ShopCartButton>()._skinAnchor = Child(root, "ShopAnchor").AddComponent<UIAnchor>();
+			return root;
+		}
+
+		static GameObject LocalizedAudio(string language)
+		{
+			GameObject root = Player.NewPrefab("LocalizedAudio_" + language);
+			root.AddComponent<LocalizedAudioDataCollection>().Sounds = new AudioData[0];
+			return root;
+		}
+
+		static GameObject Content(string name)
+		{
+			GameObject root = Player.NewPrefab(name);
+			ContentTextureManager textures = root.AddComponent<ContentTextureManager>();
+			textures._purpleSubscriptionPopupContentTexture = Player.NewPrefab("Purple").AddComponent<UISprite>();
+			textures._whiteSubscriptionPopupContentTexture = Player.NewPrefab("White").AddComponent<UISprite>();
+			textures._orangeSubscriptionPopupContentTexture = Player.NewPrefab("Orange").AddComponent<UISprite>();
+			return root;
+		}
+
+		static GameObject Manager<T>(out T component) where T : Component
+		{
+			GameObject g = Player.NewPrefab(typeof(T).Name);
+			component = g.AddComponent<T>();
+			return g;
+		}
+
+		static GameObject SceneRoot(string name, bool deleteOnChange, out SceneController controller)
+		{
+			GameObject root = Player.NewPrefab(name);
+			controller = root.AddComponent<SceneController>();
+			controller.Name = name;
+			controller.DeleteOnChangeScene = deleteOnChange;
+			controller.PreLoadScenes = new SceneData.SceneCategory[0];
+			return root;
+		}
+
+		// A train car: on its circle (placed by the train), with a Spine body 390 units long between
+		// its connection bones, so each car takes 10 degrees of the circle.
+		static GameObject Car<T>(string name, out T component, params string[] slots) where T : Component
+		{
+			GameObject car = Player.NewPrefab(name);
+			car.AddComponent<CircleController>()._autoInitialize = false;
+			component = car.GetComponent<T>() ?? car.AddComponent<T>();
+			if (component is SkinnableWagonController || typeof(T) == typeof(WagonController))
+			{
+				SkeletonAnimation body = car.AddComponent<SkeletonAnimation>();
+				body.skeletonData = new Spine.SkeletonData
+				{
+					Bones = new[] { new Spine.BoneData { Name = "front", X = 0f }, new Spine.BoneData { Name = "rear", X = 390f } },
+					Slots = new[] { new Spine.SlotData { Name = "front_connection", Bone = "front" }, new Spine.SlotData { Name = "rear_connection", Bone = "rear" } }
+						.Concat(slots.Select(slot => new Spine.SlotData { Name = slot, Bone = "front" })).ToArray()
+				};
+				if (component is SkinnableWagonController wagon)
+					wagon._skeletonAnimation = body;
+			}
+			return car;
+		}
+
+		static GameObject Spinner(GameObject parent)
+		{
+			GameObject spinner = Child(parent, "Spinner");
+			spinner.AddComponent<Animation>().clip = new AnimationClip { name = "Spin", length = 1f };
+			spinner.AddComponent<MeshRenderer>();
+			return spinner;
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			GameObject g = new GameObject(name);
+			g.transform.SetParent(parent.transform, false);
+			return g;
+		}
+
+		static AudioClip Clip(string name, float seconds)
+		{
+			return AudioClip.Create(name, (int)(seconds * 8000), 1, 8000, false);
+		}
+	}
+}

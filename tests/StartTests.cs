@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Linq;
+using BravaVo.Host;
+using StandIn;
+using Syvelix.BravaVo;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// J1-J5: the start as the host runs it (its scenes and set-up), each test with its own data
+// folder and content server; Start.Open resets the player.
+public class StartTests : IDisposable
+{
+	const string World = "WorldSubmarine";
+
+	public StartTests()
+	{
+		Settings.DataPath = Path.Combine(Path.GetTempPath(), "bravavo-start-" + Guid.NewGuid().ToString("N"));
+		Start.Serve();
+	}
+
+	public void Dispose()
+	{
+		ContentServer.Stop();
+		Player.Reset();
+	}
+
+	[Fact]
+	public void StartReachesTheWorldWithItsTrain()
+	{
+		Start.Open();
+		Assert.True(Start.RunToWorld());
+		Assert.Equal(new[] { Scenes.EntryScene, "Loader", "LocalizedAudio_zh", "ContentCN", World }, Player.LoadedScenes);
+		Assert.Contains("/bravavo_android/cn/data/bravavo_main_v2.json", ContentServer.Requests);
+		string[] characters = WagonCharacterDataProvider.Instance.CharacterResponse.data.characters.Select(c => c.id).ToArray();
+		Assert.NotEmpty(characters);
+		Assert.Equal(new[] { "Locomotive(Clone)", "Playground(Clone)" }.Concat(characters).Concat(new[] { "Lullaby(Clone)", "Rear(Clone)" }), Start.Train());
+	}
+
+	[Fact]
+	public void LoaderShowsTheErrorWhileTheServerIsDownAndGoesOnWhenItIsBack()
+	{
+		ContentServer.Stop();
+		Start.Open();
+		Assert.True(Player.RunUntil(() => Object.FindObjectOfType<LoaderManager>() != null && Object.FindObjectOfType<LoaderManager>()._errorLabel.text != "", 30f));
+		Assert.Equal("没有网络连接。", Object.FindObjectOfType<LoaderManager>()._errorLabel.text);
+		Start.Serve();
+		Assert.True(Start.RunToWorld());
+	}
+
+	[Fact]
+	public void ResumeReturnsToTheWorld()
+	{
+		Start.Open();
+		Assert.True(Start.RunToWorld());
+		OpenBlankSkinChange();
+		Player.Pause(true);
+		Player.Pause(false);
+		Assert.True(Player.RunUntil(() => GameObject.Find(World) != null && !SceneManager.IsLoading, 10f));
+		Assert.Equal(World, SceneManager.Instance.CurrentSceneName);
+		Assert.Equal(SceneManager.SkinChangeWagonName, SceneManager.Instance.PreviousSceneName);
+	}
+
+	[Fact]
+	public void OnlyTheFirstLoggedExceptionIsReported()
+	{
+		Start.Open();
+		Assert.True(Start.RunToWorld());
+		Debug.LogException(new InvalidOperationException("first"));
+		Debug.LogException(new InvalidOperationException("second"));
+		AndroidCall report = Assert.Single(StandIn.Android.Calls, c => c.Method == "logEvent" && Equals(c.Args[0], "Exception"));
+		Assert.Contains("first", string.Join(" ", ((System.Collections.IDictionary)report.Args[1]).Values.Cast<object>()));
+	}
+
+	[Fact]
+	public void StaleDataScreenOpensWhenTheWorldComesBackAfterThirtyMinutes()
+	{
+		Start.Open();
+		Assert.True(Start.RunToWorld());
+		PlayerPrefs.SetString("LastUpdateCheckInTicks", DateTime.Now.AddMinutes(-31).Ticks.ToString());
+		OpenBlankSkinChange();
+		SceneManager.Instance.LoadScene(SceneData.SceneCategory.World, true);
+		Assert.True(Player.RunUntil(() => Object.FindObjectOfType<LoadNewDataScreen>() != null, 10f));
+	}
+
+	// A blank scene in the SkinChange slot, so the world is left for another scene.
+	static void OpenBlankSkinChange()
+	{
+		GameObject root = Player.NewPrefab(SceneManager.SkinChangeWagonName);
+		SceneController scene = root.AddComponent<SceneController>();
+		scene.Name = root.name;
+		scene.DeleteOnChangeScene = true;
+		scene.PreLoadScenes = new SceneData.SceneCategory[0];
+		Player.RegisterScene(root.name, root);
+		SceneManager.Instance.LoadScene(SceneData.SceneCategory.SkinChange, true);
+		Assert.True(Player.RunUntil(() => GameObject.Find(root.name) != null && GameObject.Find(World) == null && !SceneManager.IsLoading, 10f));
+	}
+}
