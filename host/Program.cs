@@ -13,7 +13,7 @@ namespace BravaVo.Host
 			Start.Serve();
 			Start.Open();
 			bool up = Start.RunToWorld();
-			Console.WriteLine("[Host] server requests: " + string.Join(", ", ContentServer.Requests));
+			Console.WriteLine("[Host] requests the server saw:\n  " + string.Join("\n  ", ContentServer.Requests));
 			Console.WriteLine("[Host] scenes loaded: " + string.Join(", ", Player.LoadedScenes));
 			Console.WriteLine("[Host] train: " + string.Join(", ", Start.Train()));
 			Console.WriteLine(up ? "[Host] world up, intro run at " + Time.time.ToString("0.0") + " s; quitting" : "[Host] the world did not come up");

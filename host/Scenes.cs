@@ -1,14 +1,11 @@
 // The scenes as Unity would read them from the scene files: the entry scene's managers, the
 // Loader and World scenes and the scenes the loader pulls in (localized audio, content), built as
 // prefab roots with blank art and registered with the stand-in player.
-using System;
 using System.Linq;
-using System.Reflection;
 using LanleNia.Data;
 using StandIn;
 using Syvelix.BravaVo;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 namespace BravaVo.Host
 {
@@ -36,16 +33,6 @@ namespace BravaVo.Host
 				else if (scene.Category == SceneData.SceneCategory.World)
 					Player.RegisterScene(scene.Name, World(scene.Name));
 			}
-		}
-
-		/// <summary>Sets a serialised field, as a scene file does; private fields too.</summary>
-		public static void Wire(object target, string field, object value)
-		{
-			Type type = target.GetType();
-			FieldInfo info = null;
-			for (; info == null && type != null; type = type.BaseType)
-				info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			info.SetValue(target, value);
 		}
 
 		static GameObject[] Entry(ScenesList scenesList, SupportedLocations locations, LocalizationData localization)
@@ -101,7 +88,7 @@ namespace BravaVo.Host
 
 		static GameObject Loader(string name)
 		{
-			GameObject root = SceneRoot(name, true, out _);
+			GameObject root = SceneRoot(name, true);
 			AudioDataCollection sounds = root.AddComponent<AudioDataCollection>();
 			sounds.Sounds = new[] { new AudioData { Id = "Vignette", Audio = Clip("Vignette", 2f) } };
 			root.GetComponent<SceneController>()._audioDataCollection = sounds;
@@ -125,7 +112,7 @@ namespace BravaVo.Host
 
 		static GameObject World(string name)
 		{
-			GameObject root = SceneRoot(name, false, out _);
+			GameObject root = SceneRoot(name, false);
 			GameObject camera = Child(root, "Main Camera");
 			camera.tag = "MainCamera";
 			camera.transform.localPosition = new Vector3(0f, 2f, -10f);
@@ -201,34 +188,32 @@ namespace BravaVo.Host
 			return g;
 		}
 
-		static GameObject SceneRoot(string name, bool deleteOnChange, out SceneController controller)
+		static GameObject SceneRoot(string name, bool deleteOnChange)
 		{
 			GameObject root = Player.NewPrefab(name);
-			controller = root.AddComponent<SceneController>();
+			SceneController controller = root.AddComponent<SceneController>();
 			controller.Name = name;
 			controller.DeleteOnChangeScene = deleteOnChange;
 			controller.PreLoadScenes = new SceneData.SceneCategory[0];
 			return root;
 		}
 
-		// A train car: on its circle (placed by the train), with a Spine body 390 units long between
-		// its connection bones, so each car takes 10 degrees of the circle.
+		// A train car: on its circle (placed by the train); a wagon has a Spine body 390 units long
+		// between its connection bones, so it takes 10 degrees of the circle.
 		static GameObject Car<T>(string name, out T component, params string[] slots) where T : Component
 		{
 			GameObject car = Player.NewPrefab(name);
 			car.AddComponent<CircleController>()._autoInitialize = false;
 			component = car.GetComponent<T>() ?? car.AddComponent<T>();
-			if (component is SkinnableWagonController || typeof(T) == typeof(WagonController))
+			if (component is SkinnableWagonController wagon)
 			{
-				SkeletonAnimation body = car.AddComponent<SkeletonAnimation>();
+				SkeletonAnimation body = wagon._skeletonAnimation = car.AddComponent<SkeletonAnimation>();
 				body.skeletonData = new Spine.SkeletonData
 				{
 					Bones = new[] { new Spine.BoneData { Name = "front", X = 0f }, new Spine.BoneData { Name = "rear", X = 390f } },
 					Slots = new[] { new Spine.SlotData { Name = "front_connection", Bone = "front" }, new Spine.SlotData { Name = "rear_connection", Bone = "rear" } }
 						.Concat(slots.Select(slot => new Spine.SlotData { Name = slot, Bone = "front" })).ToArray()
 				};
-				if (component is SkinnableWagonController wagon)
-					wagon._skeletonAnimation = body;
 			}
 			return car;
 		}

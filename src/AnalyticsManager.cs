@@ -142,10 +142,10 @@ public class AnalyticsManager : MonoBehaviour {
 			// both must run under the same culture.
 			var lastLogin = DateTime.Parse(PlayerPrefs.GetString(LAST_LOGIN, DateTime.Now.ToString()));
 			var diff = DateTime.Now - lastLogin;
+			_sessionNumber = PlayerPrefs.GetInt(SESSION_NUMBER, 0);
 
 			if (diff.TotalSeconds > 300)
 			{
-				_sessionNumber = PlayerPrefs.GetInt(SESSION_NUMBER, 0);
 				_sessionNumber++;
 				PlayerPrefs.SetInt(SESSION_NUMBER, _sessionNumber);
 				PlayerPrefs.SetString(LAST_LOGIN, DateTime.Now.ToString());

@@ -64,7 +64,8 @@ public class AudioManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        _instance = null;
+        if (_instance == this)
+            _instance = null;
     }
 
     private void Update()

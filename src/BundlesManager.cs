@@ -536,8 +536,6 @@ public class BundlesManager : MonoBehaviour
         yield return StartCoroutine(DownloadSkinChangeWagonBundle());
 
         yield return StartCoroutine(DownloadWorldBundle());
-
-        StartCoroutine(StartDownloadBundles());
     }
 
     private void RegisterWorldNotifiers()

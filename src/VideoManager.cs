@@ -80,7 +80,7 @@ public class VideoManager : MonoBehaviour {
             VideoName = videoData.name;
             IsStream = isStream;
             int days = BadgeManager.DaysFromNow(videoData.publishDate);
-            IsNewVideo = days >= 7;
+            IsNewVideo = days < 7;
         }
 
         public PlaybackVideoData(VideosInfoRandom videoData, int videoIndex, string videoPath, bool isStream) {
@@ -89,11 +89,11 @@ public class VideoManager : MonoBehaviour {
             Url = videoData.videoInfo.url;
             Path = videoPath;
             HasSubtitle = videoData.videoInfo.hasSubtitle;
-            VideoType = ScenarioManager.Instance.IsVideoFree(videoData.characterId) ? "Free" : "Paid";
+            VideoType = ScenarioManager.Instance.IsVideoFree(VideoId) ? "Free" : "Paid";
             VideoName = videoData.videoResponse.data.videos[videoIndex].name;
             IsStream = isStream;
             int days = BadgeManager.DaysFromNow(videoData.videoResponse.data.videos[videoIndex].publishDate);
-            IsNewVideo = days >= 7;
+            IsNewVideo = days < 7;
         }
 
         public string CharacterId { get; private set; }
@@ -273,7 +273,7 @@ public class VideoManager : MonoBehaviour {
                 _videos[characterId][videoData.id] = videoStatus;
             }
 
-            string CharacterFolder = Application.persistentDataPath + "/Videos/" + characterId;
+            string CharacterFolder = GetCharacterVideoFolder(characterId);
 
             if (!Directory.Exists(CharacterFolder))
             {
@@ -697,14 +697,13 @@ public class VideoManager : MonoBehaviour {
                
 	private void EraseVideo(string characterId, string videoId, Dictionary<string, Dictionary<string, VideoStatus>> videos, bool videoCrypt)
     {
-        if (_videos != null && _videos.ContainsKey(characterId) && _videos[characterId].ContainsKey(videoId))
+        if (videos != null && videos.ContainsKey(characterId) && videos[characterId].ContainsKey(videoId))
         {
             VideoStatus videoStatus = videos[characterId][videoId];
 
             if (videoStatus.State == VideoState.Downloaded)
             {
                 string filePath = GetVideoPath(characterId, videoId, videoCrypt);
-                filePath = filePath.Substring(0, filePath.LastIndexOf('/') + 1);
                 try
                 {
                     File.Delete(filePath);
@@ -738,6 +737,7 @@ public class VideoManager : MonoBehaviour {
     public void ClearVideoList()
     {
         _videos.Clear();
+        _freeVideos = 0;
     }
 
     public void EraseVideosFromRemovedCharacters()
@@ -757,22 +757,11 @@ public class VideoManager : MonoBehaviour {
         {
             if (_videos.ContainsKey(characterId))
             {
-                foreach (string videoId in _videos[characterId].Keys)
+                foreach (string videoId in _videosCopy[characterId].Keys)
                 {
-                    if (!_videosCopy[characterId].ContainsKey(videoId))
+                    if (!_videos[characterId].ContainsKey(videoId))
                     {
-                        VideoResponse videoResponse = WagonVideoDataProvider.Instance.GetVideoResponseById(characterId);
-                        for (int i = 0; i < videoResponse.data.videos.Length; i++)
-                        {
-                            VideoData videoData = videoResponse.data.videos[i];
-                            if (String.Equals(videoData.id, videoId))
-                            {
-                                EraseVideo(characterId, videoId, _videosCopy,videoData.IsEncrypted());
-                                return;
-                            }
-
-                        }
-
+                        EraseVideo(characterId, videoId, _videosCopy, File.Exists(GetVideoPath(characterId, videoId, true)));
                     }
                 }
             }
@@ -918,7 +907,8 @@ public class VideoManager : MonoBehaviour {
             _startIndex = startIndex;
 
             if (AudioManager.Instance != null &&
-                AudioManager.Instance.GetAudioDataById(audioName) != null)
+                AudioManager.Instance.GetAudioDataById(audioName) != null &&
+                AudioManager.Instance.GetAudioSource() != null)
             {
                 AudioManager.Instance.Play(audioName, PlayCallback);
             }

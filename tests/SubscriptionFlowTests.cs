@@ -104,6 +104,299 @@ public class SubscriptionFlowTests : IDisposable
 		Assert.Equal(1, passed);
 	}
 
+	[Fact]
+	public void NativeOfferIsHeldBackWhileSubscribed()
+	{
+		string json = "{\"id\": 1, \"version\": 1, \"events\": [{\"trigger\": \"first_open\", \"action\": \"native_subscription\", \"context\": {\"product_sku\": \"monthly\"}}]}";
+		ScenarioManager scenario = Build("US", json, unpaid: false);
+		scenario.HandleOnOpen();
+		Player.RunFrames(2);
+		Assert.Null(Open<ParentalGateOrangePopup>());
+
+		Android.UnitySendMessage("GoogleIABManager", "queryInventorySucceeded", "{\"purchases\": []}");
+		Player.RunFrames(2);
+		scenario.HandleOnOpen();
+		Player.RunFrames(2);
+		Assert.NotNull(Open<ParentalGateOrangePopup>());
+	}
+
+	[Fact]
+	public void PopupWithoutTitleIsNotShown()
+	{
+		Build("US");
+		Dictionary<string, object> context = Context("US", "click_locked_video");
+		context.Remove("popup_title");
+		Assert.False(ScenarioAction.BuildAction("show_subscription_popup", context).Execute());
+		context["popup_title"] = "Unlock";
+		Assert.True(ScenarioAction.BuildAction("show_subscription_popup", context).Execute());
+	}
+
+	[Fact]
+	public void CarrierRetryCheckReadsTheSettingsACarrierOfferStored()
+	{
+		MethodInfo check = typeof(ScenarioManager).GetMethod("CheckCarrierBillingParameters", BindingFlags.Instance | BindingFlags.NonPublic);
+		Assert.False((bool)check.Invoke(Build("US"), null));
+		Player.Reset();
+		Assert.True((bool)check.Invoke(Build("BR"), null));
+	}
+
+	// ---- popups and parental gate
+
+	[Fact]
+	public void EachTemplatesPopupIsSetUpAndItsButtonsReachTheParentalGate()
+	{
+		ContentServer.Start();
+		ContentServer.MapHosts();
+		Build("BR");
+		Dictionary<string, object> context = Context("BR", "click_locked_video");
+		foreach (string template in new[] { "white", "purple", "orange", "orangegoogleplay", "orangefortumo", "orangeboku", "orangegoogleplaypartnerrestore" })
+		{
+			context["template"] = context["popup_title"] = template;
+			Assert.True(ScenarioAction.BuildAction("show_subscription_popup", context).Execute());
+			Player.RunFrames(2);
+			SubscriptionPopup popup = Object.FindObjectsOfType<SubscriptionPopup>().Single();
+			Assert.Equal(template, ((dynamic)popup)._layoutComponents._title.text);
+			Tap(popup._dualButton02);
+			ParentalGateOrangePopup gate = Open<ParentalGateOrangePopup>();
+			Tap(gate._closeButton);
+			Assert.True(Player.RunUntil(() => Open<ParentalGateOrangePopup>() == null && Object.FindObjectOfType<SubscriptionPopup>() == null, 3));
+		}
+		Assert.Contains("/carriers/vivo.png", ContentServer.Requests);
+	}
+
+	// ---- purchase flows
+
+	[Fact]
+	public void GoogleFlowEndsInTheStoreLinkMessage()
+	{
+		ScenarioManager scenario = Build("US");
+		scenario.HandleOnClickLockedVideo("dino");
+		Player.RunFrames(2);
+		Tap(Open<SubscriptionPopupOrange>()._singleButton);
+		Assert.True(PassGate());
+		Tap(Open<MessagePopup>()._okButton);
+		Assert.Equal(new[] { PlayUrl }, Player.OpenedUrls);
+		Assert.False(SubscriptionManager.Instance.Subscribed);
+	}
+
+	[Fact]
+	public void SimAndSmsRoutesFallThroughToThePhonePopup()
+	{
+		Android.Msisdn = "+55 11 98765-4321";
+		Build("BR", carrierBilling: true);
+		StartCarrierSubscription();
+		Assert.True(Player.RunUntil(() => Open<CarrierBillingPhoneInputOrangePopup>() != null && Open<WaitingPopup>() == null, 3));
+		Assert.Equal("11987654321", Call("getAsyncCarrierId").Args[0]);
+		Assert.NotNull(Call("sendSMS"));
+		Assert.False(SubscriptionManager.Instance.Subscribed);
+	}
+
+	[Fact]
+	public void PhoneAndPinRouteFailsUnpaidAndSubscribesWhenApproved()
+	{
+		Android.Billing.PinCaptureSeconds = 1f;
+		Build("BR", carrierBilling: true);
+		StartCarrierSubscription();
+		CarrierBillingPhoneInputOrangePopup phone = Open<CarrierBillingPhoneInputOrangePopup>();
+		phone._ddd.text = "11";
+		phone._phone.text = "87654321";
+		Tap(phone._submitButton);
+		Assert.Equal("Check the number", phone._errorMessage.text);
+
+		Android.Billing.CarrierId = "7";
+		Tap(phone._submitButton);
+		Assert.True(Player.RunUntil(() => Open<CarrierBillingPinInputOrangePopup>() != null, 3));
+		Assert.Contains("\"number\":\"987654321\"", (string)Call("subscribe").Args[0]);
+		Assert.False(SubmitPin());
+		Assert.Equal("Not subscribed", Open<CarrierBillingPinInputOrangePopup>()._errorMessage.text);
+
+		Android.Billing.ApproveCarrierPin = true;
+		Assert.True(SubmitPin());
+		Assert.Equal(SubscriptionManager.SubscriptionType.Carrier, SubscriptionManager.Instance.CurrentSubscriptionType);
+		Assert.Equal("Subscribed", Open<CarrierBillingSuccessPopup>()._title.text);
+	}
+
+	[Fact]
+	public void FortumoReportsItselfUnsupported()
+	{
+		ScenarioManager scenario = Build("FR", carrierBilling: true);
+		scenario.HandleOnClickLockedVideo("dino");
+		Player.RunFrames(2);
+		Tap(Open<SubscriptionPopupOrange>()._singleButton);
+		Assert.True(PassGate());
+		Tap(Open<SubscriptionConfirmationPopup>()._confirmButton);
+		Assert.Equal("Subscription failed", Open<MessagePopup>()._title.text);
+		Assert.False(SubscriptionManager.Instance.Subscribed);
+	}
+
+	[Fact]
+	public void BokuFailsUnpaidAndSubscribesWhenApproved()
+	{
+		Build("GB", carrierBilling: true);
+		Dictionary<string, object> context = Context("BR", "open_expired", "native_subscription");
+		context["product_carrier_sku"] = BokuManager.SKU1;
+		context.Remove("optin_title");
+		for (int approved = 0; approved < 2; approved++)
+		{
+			Android.Billing.ApproveBoku = approved == 1;
+			Assert.True(ScenarioAction.BuildAction("native_subscription", context).Execute());
+			Player.RunFrames(2);
+			Assert.True(PassGate());
+			Player.RunFrames(2);
+			Assert.Null(Open<WaitingPopup>());
+			Assert.Equal(approved == 1, SubscriptionManager.Instance.Subscribed);
+		}
+		Assert.Equal(2, Android.Calls.Count(c => c.Method == "subscribeBoku"));
+		Assert.Equal(0, PlayerPrefs.GetInt("BokuPendingSubscriptionKey"));
+	}
+
+	// ---- restore and cancel
+
+	[Fact]
+	public void CarrierRestoreAsksThePinAndRestoresWhenApproved()
+	{
+		Android.Billing.PinCaptureSeconds = 1f;
+		Android.Billing.CarrierId = "7";
+		Build("BR", carrierBilling: true);
+		Assert.True(ScenarioAction.BuildAction("show_subscription_popup", Context("BR", "open")).Execute());
+		Player.RunFrames(2);
+		Tap(Open<SubscriptionPopupOrange>()._clickHere);
+		CarrierBillingPhoneInputOrangePopup phone = Open<CarrierBillingPhoneInputOrangePopup>();
+		phone._ddd.text = "11";
+		phone._phone.text = "987654321";
+		Tap(phone._submitButton);
+		Assert.True(Player.RunUntil(() => Open<CarrierBillingPinInputOrangePopup>() != null, 3));
+		Assert.NotNull(Call("restoreSubscription"));
+		Assert.False(SubmitPin());
+		Android.Billing.ApproveCarrierPin = true;
+		Assert.True(SubmitPin());
+		Assert.NotNull(Open<CarrierBillingSuccessPopup>());
+	}
+
+	[Fact]
+	public void KiwiRestoreTriesEachSkuAndRestoresWhenKiwiHoldsOne()
+	{
+		ScenarioManager scenario = Build("FR", carrierBilling: true);
+		for (int approved = 0; approved < 2; approved++)
+		{
+			Android.Billing.KiwiSku = approved == 1 ? FortumoManager.SKU2 : null;
+			scenario.HandleOnClickLockedVideo("dino");
+			Player.RunFrames(2);
+			Tap(Open<SubscriptionPopupOrange>()._clickHere);
+			Player.RunFrames(2);
+			Assert.Equal(approved == 1, SubscriptionManager.Instance.Subscribed);
+		}
+		Assert.Equal("Nothing to restore", Open<MessagePopup>()._title.text);
+		Assert.NotNull(Open<CarrierBillingSuccessPopup>());
+		Assert.Equal(4, Android.Calls.Count(c => c.Method == "restoreSubscription"));
+	}
+
+	[Fact]
+	public void PartnerRestoreSendsTheCarrierAndRestoresWhenApproved()
+	{
+		Android.Billing.PinCaptureSeconds = 1f;
+		ContentServer.Start();
+		ContentServer.MapHosts();
+		ScenarioManager scenario = Build("BR");
+		scenario.HandleOnClickLockedVideo("dino");
+		Player.RunFrames(2);
+		Tap(Object.FindObjectOfType<RestoreItemController>());
+		CarrierBillingRestorePhoneInputOrangePopup phone = Open<CarrierBillingRestorePhoneInputOrangePopup>();
+		Assert.Null(Open<SubscriptionPopupOrangePartnerRestore>());
+		phone._ddd.text = "11";
+		phone._phone.text = "987654321";
+		Tap(phone._submitButton);
+		Assert.True(Player.RunUntil(() => Open<CarrierBillingPinInputOrangePopup>() != null, 3));
+		Assert.Equal("{\"countryCode\":\"55\",\"ddd\":\"11\",\"number\":\"987654321\",\"carrierId\":\"1\"}", Call("partnerRestoreSubscription").Args[0]);
+		Assert.False(SubmitPin());
+		Android.Billing.ApproveCarrierPin = true;
+		Assert.True(SubmitPin());
+	}
+
+	[Fact]
+	public void CancelIsRefusedUnpaidAndUnsubscribesWhenTheCarrierHoldsOne()
+	{
+		Build("BR", unpaid: false);
+		ListItemSubscriptionPanel row = Inactive<ListItemSubscriptionPanel>();
+		Fill(row, row.gameObject, 2);
+		row._settingsBackButton.TouchNotification = () => { };
+		row.gameObject.SetActive(true);
+		for (int approved = 0; approved < 2; approved++)
+		{
+			Android.Billing.CarrierSubscribed = approved == 1;
+			Tap(row._button);
+			Tap(Open<AlertPopup>()._rightButton);
+			Assert.Equal(approved == 0 ? "Not cancelled" : "Cancelled", Open<AlertPopupOneButton>()._title.text);
+			Tap(Open<AlertPopupOneButton>()._button);
+			Assert.Equal(approved == 0, SubscriptionManager.Instance.Subscribed);
+		}
+		Assert.NotNull(Call("synSubscription"));
+	}
+
+	// ---- promocode, free days, start checks
+
+	[Fact]
+	public void PromocodeIsFormattedCheckedAndAddsFreeDaysWhenApproved()
+	{
+		Build("BR");
+		WindowsManager.Instance.ShowPromocodeScreen();
+		Player.RunFrames(2);
+		PromocodeScreen screen = Open<PromocodeScreen>();
+		UIInput input = screen._promocodeItem._codeInput;
+		foreach (string code in new[] { "abc1234", "abcdefghi", "abcdefghi" })
+		{
+			input.value = code;
+			input.Submit();
+			Tap(screen._redeemCodeItem._button);
+			Assert.Equal("Invalid code", Open<AlertPopupOneButton>()._title.text);
+			Tap(Open<AlertPopupOneButton>()._button);
+		}
+		Assert.Equal("ABC-DEF-GHI", input.value);
+		Assert.Equal(2, Android.Calls.Count(c => c.Method == "validatePromocode"));
+
+		Android.Billing.Promocodes["ABC-DEF-GHI"] = "{\"trial_days\": 30}";
+		Tap(screen._redeemCodeItem._button);
+		Assert.Equal(30, SubscriptionManager.FreeDaysLeft());
+		Assert.Equal("You won 30 free days", Open<InformationPopup>()._message.text);
+		Assert.True(Player.RunUntil(() => Open<PromocodeScreen>() == null && Open<LoadingPopup>() == null, 3));
+	}
+
+	[Fact]
+	public void FreeDaysWonOnResumeAndTheStartTrialMoveTheExpiry()
+	{
+		ScenarioManager scenario = Build("US");
+		Player.Pause(false);
+		Player.RunFrames(2);
+		Assert.False(SubscriptionManager.Instance.Subscribed);
+
+		Android.Billing.FreeDays = 5;
+		Player.Pause(false);
+		Player.RunFrames(2);
+		Assert.Equal("You won 5 free days", Open<InformationPopup>()._message.text);
+		Assert.Equal(5, SubscriptionManager.FreeDaysLeft());
+
+		scenario.HandleOnOpen();
+		Assert.Equal(12, SubscriptionManager.FreeDaysLeft());
+		Assert.Equal(SubscriptionManager.SubscriptionType.FreeDays, SubscriptionManager.Instance.CurrentSubscriptionType);
+	}
+
+	[Fact]
+	public void StartChecksLockOnUnpaidAnswersAndSubscribeOnKiwisSku()
+	{
+		Build("US", unpaid: false);
+		Assert.True(SubscriptionManager.Instance.Subscribed);
+		Android.UnitySendMessage("GoogleIABManager", "billingSupported", "");
+		Android.UnitySendMessage("GoogleIABManager", "queryInventorySucceeded", "{\"purchases\": []}");
+		Player.RunFrames(2);
+		Assert.False(SubscriptionManager.Instance.Subscribed);
+		Assert.Equal(SubscriptionManager.SubscriptionType.None, SubscriptionManager.Instance.CurrentSubscriptionType);
+
+		Player.Reset();
+		Android.Billing.KiwiSku = FortumoManager.SKU1;
+		Build("US", unpaid: false);
+		Assert.Equal(SubscriptionManager.SubscriptionType.Carrier, SubscriptionManager.Instance.CurrentSubscriptionType);
+	}
+
 	// ---- builder and Unity's part
 
 	ScenarioManager Build(string location, string scenario = null, bool carrierBilling = false, bool unpaid = true)
@@ -171,8 +464,8 @@ public class SubscriptionFlowTests : IDisposable
 	}
 
 	// A popup prefab as its asset holds it: the popup (with its panel) on the root, and every
-	// serialised object field it leaves empty pointing at a part of it: a child carrying that type
-	// (buttons with a collider), a [Serializable] layout class, or another prefab for "...Prefab".
+	// serialised field it leaves empty filled as Unity reads it: a child carrying that type (buttons
+	// with a collider), another prefab for "...Prefab", a [Serializable] class, "", an empty list.
 	static GameObject Prefab(Type type)
 	{
 		GameObject prefab = Player.NewPrefab(type.Name);
@@ -217,13 +510,49 @@ public class SubscriptionFlowTests : IDisposable
 					Fill(part, child, depth - 1);
 					field.SetValue(target, part);
 				}
-				else if (kind.IsClass && kind.IsDefined(typeof(SerializableAttribute)) && kind.GetConstructor(Type.EmptyTypes) != null && kind != typeof(string))
+				else if (kind == typeof(string))
+					field.SetValue(target, "");
+				else if (kind.IsArray)
+					field.SetValue(target, Array.CreateInstance(kind.GetElementType(), 0));
+				else if (kind.IsGenericType && kind.GetGenericTypeDefinition() == typeof(List<>) || kind.IsClass && kind.IsDefined(typeof(SerializableAttribute)) && kind.GetConstructor(Type.EmptyTypes) != null)
 				{
 					object layout = Activator.CreateInstance(kind);
 					Fill(layout, owner, depth - 1);
 					field.SetValue(target, layout);
 				}
 			}
+	}
+
+	// A scenario event's context from the shipped scenario of a location.
+	static Dictionary<string, object> Context(string location, string trigger, string action = "show_subscription_popup")
+	{
+		List<object> events = (List<object>)((Dictionary<string, object>)Json.Deserialize(ShippedScenario(location)))["events"];
+		return (Dictionary<string, object>)events.Cast<Dictionary<string, object>>().First(e => (string)e["trigger"] == trigger && (string)e["action"] == action)["context"];
+	}
+
+	// The carrier offer of the shipped BR scenario: its popup, its button, the gate, the opt-in.
+	static void StartCarrierSubscription()
+	{
+		Assert.True(ScenarioAction.BuildAction("show_subscription_popup", Context("BR", "open")).Execute());
+		Player.RunFrames(2);
+		Tap(Open<SubscriptionPopupOrange>()._singleButton);
+		Assert.True(PassGate());
+		Tap(Open<SubscriptionConfirmationPopup>()._confirmButton);
+	}
+
+	// Types a PIN into the open PIN popup; true when it then closes.
+	static bool SubmitPin()
+	{
+		CarrierBillingPinInputOrangePopup pin = Open<CarrierBillingPinInputOrangePopup>();
+		pin._pinCode.text = "1234";
+		Tap(pin._submitButton);
+		Player.RunFrames(2);
+		return Open<CarrierBillingPinInputOrangePopup>() == null && SubscriptionManager.Instance.Subscribed;
+	}
+
+	static AndroidCall Call(string method)
+	{
+		return Android.Calls.LastOrDefault(c => c.Method == method);
 	}
 
 	static T Open<T>() where T : Component

@@ -1,0 +1,434 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BravaVo.Host;
+using StandIn;
+using Syvelix.BravaVo;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// J2, J13-J19, J42, J43: the content jobs from the host's start, each test with its own data folder
+// and content server. The test plays Unity's part for the shelf scenes (blank art).
+public class ContentTests : IDisposable
+{
+	const string Bundles = "bravavo_unity/bundles/android/2.2.5.unity5.0China";
+	const string Cn = "bravavo_android/cn";
+
+	public ContentTests()
+	{
+		Settings.DataPath = Path.Combine(Path.GetTempPath(), "bravavo-content-" + Guid.NewGuid().ToString("N"));
+		Settings.Quiet = true;
+		NewProcess();
+	}
+
+	public void Dispose()
+	{
+		ContentServer.Stop();
+		Player.Reset();
+		Settings.SystemLanguage = SystemLanguage.English;
+		Settings.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+	}
+
+	[Fact]
+	public void LoaderShowsItsErrorsThenOpensTheWorldAndFetchesTheRestInTheBackground()
+	{
+		string data = CopyServerData();
+		string world = Path.Combine(data, Bundles, "bravavoWorldClassic_none_normal.unity3d");
+		byte[] bundle = File.ReadAllBytes(world);
+		Settings.InternetReachability = NetworkReachability.NotReachable;
+		Serve(data);
+		Start.Open();
+		Assert.True(Player.RunUntil(() => LoaderError() == Text("InternetNotFoundKey"), 30));
+		Settings.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Assert.True(Player.RunUntil(() => ContentServer.Requests.Contains("/" + Cn + "/data/bravavo_main_v2.json"), 30));
+		File.WriteAllBytes(world, bundle.Concat(new byte[] { 0 }).ToArray());
+		Assert.True(Player.RunUntil(() => LoaderError() == Text("CorruptedFileErrorKey"), 30));
+		File.WriteAllBytes(world, bundle);
+		Assert.True(Player.RunUntil(() => Player.LoadedScenes.Contains("WorldSubmarine"), 60));
+
+		Assert.True(Player.RunUntil(() => BundlesManager.Instance.IsVideoWagonBundlesChainReady() && BundlesManager.Instance.IsPlaygroundBundleReady() && BundlesManager.Instance.IsLullabyBundleReady(), 30));
+		Assert.Contains("/" + Bundles + "/bravavoPuzzlesGame_none_normal.unity3d", ContentServer.Requests);
+		Assert.True(Player.RunUntil(() => File.Exists(Path.Combine(Settings.DataPath, "WagonTextures", "owl.jpg")), 10));
+	}
+
+	[Fact]
+	public void VideoShelfShowsTheCollectionWithItsStatesBadgesAndThumbnails()
+	{
+		OpenWorld();
+		VideoBoxController[] boxes = OpenShelf("owl");
+
+		Assert.Equal(new[] { true, false, true }, boxes.Select(b => b._addIcon.activeSelf));
+		Assert.True(boxes[1]._lockIcon.activeSelf);
+		Assert.Equal(new[] { true, false, false }, boxes.Select(b => b._badgeController._badgeNew.activeSelf));
+		Assert.Equal(Text("BadgeNewVideoKey"), boxes[0]._badgeController._badgeLabel.text);
+		Assert.True(Player.RunUntil(() => boxes.All(b => b.Preview.material != null), 10));
+		Assert.Contains("/" + Cn + "/images/thumbs/owl3.jpg", ContentServer.Requests);
+		Player.Click(WagonManager.Instance._backButton.gameObject);
+		Assert.True(Player.RunUntil(() => SceneManager.Instance.CurrentSceneName == "WorldSubmarine" && !SceneManager.IsLoading, 10));
+	}
+
+	[Fact]
+	public void GroupShelfOpensTheFilteredShelfOfTheTappedGroup()
+	{
+		OpenWorld();
+		OpenWagon("dino");
+		Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<VideoGroupBoxController>().Length == 2, 10));
+		VideoGroupBoxController cat = Object.FindObjectsOfType<VideoGroupBoxController>().Single(b => b.VideoIndex == 1);
+		Assert.True(cat._badgeController._badgeNew.activeSelf);
+		Assert.True(Player.RunUntil(() => cat.Preview.mainTexture != null, 10));
+
+		Player.Click(cat.gameObject);
+		Assert.True(Player.RunUntil(() => SceneManager.Instance.CurrentSceneName == "VideoChest" && Boxes().Length == 2, 10));
+		Assert.Equal(new[] { "cat1", "cat2" }, WagonManager.VideoList);
+		Player.Click(WagonManager.Instance._backButton.gameObject);
+		Assert.True(Player.RunUntil(() => SceneManager.Instance.CurrentSceneName == "VideoGroupWagonSubmarine" && !SceneManager.IsLoading, 10));
+	}
+
+	[Fact]
+	public void TappingATileDownloadsTheVideoAndItsSubtitleAndTheBadgeBecomesReady()
+	{
+		OpenWorld();
+		VideoBoxController owl1 = OpenShelf("owl")[0];
+		Player.Click(owl1.gameObject);
+
+		Assert.True(Player.RunUntil(() => owl1._playIcon.activeSelf, 30));
+		Assert.True(File.Exists(VideoFile("owl", "owl1.mp4")) && File.Exists(VideoFile("owl", "owl1.srt")));
+		Assert.Equal(Text("BadgeVideoReadyKey"), owl1._badgeController._badgeLabel.text);
+		Assert.Contains("{\"id\":\"owl1\",\"state\":1}", File.ReadAllText(Path.Combine(Settings.DataPath, "Data", "badge.info")));
+	}
+
+	[Fact]
+	public void PlaySendsTheDownloadedVideosToThePlayerAndStreamsTheRestWhenStreamingIsOn()
+	{
+		Place("owl", "owl1.mp4");
+		OpenWorld();
+		VideoBoxController[] boxes = OpenShelf("owl");
+		Player.Click(boxes[0].gameObject);
+		Assert.True(Player.RunUntil(() => StandIn.Android.PlayedVideos.Count > 0, 5));
+		Assert.Equal(new object[] { "owl", "owl1", "Owl 1", true, false, true, "Free", "car" }, Playlist().Single().Where((a, i) => i != 3 && i != 4));
+		Assert.Equal(new[] { VideoFile("owl", "owl1.mp4") }, StandIn.Android.PlayedVideos.Select(Path.GetFullPath));
+
+		// Streaming on, every effect source busy: the start sound is skipped, the video still plays.
+		VideoManager.Instance.StreamVideos = true;
+		for (int i = 0; i < 4; i++)
+			AudioManager.Instance.Play("Confirm", true);
+		Player.Click(boxes[2].gameObject);
+		Assert.True(Player.RunUntil(() => StandIn.Android.PlayedVideos.Count == 2, 5));
+		Assert.Equal("http://content.example/" + Cn + "/videos/owl/owl3.mp4", StandIn.Android.PlayedVideos[1]);
+		Assert.Equal(new object[] { false, true }, Playlist().Skip(1).Select(a => a[6]));
+	}
+
+	[Fact]
+	public void RandomTvPlaysTheAvailableDownloadedVideos()
+	{
+		Place("owl", "owl1.mp4");
+		Place("owl", "owl2.enc");
+		Place("dino", "dino2.mp4");
+		OpenWorld();
+		Player.Click(RandomTvButton.Instance.gameObject);
+		Player.Frame();
+
+		object[][] items = Playlist();
+		Assert.Equal(new[] { "dino2", "owl1" }, items.Select(a => (string)a[1]).OrderBy(id => id));
+		Assert.All(items, a => Assert.Equal("tv", a[9]));
+		Assert.Equal(new object[] { false, "Free" }, items.Single(a => (string)a[1] == "dino2").Skip(7).Take(2));
+		Assert.Equal(2, StandIn.Android.PlayedVideos.Count);
+	}
+
+	[Fact]
+	public void EraseAllVideosDeletesEveryFileAndStopsTheDownloads()
+	{
+		Place("owl", "owl1.mp4");
+		Place("owl", "owl1.srt");
+		Place("dino", "dino1.mp4");
+		OpenWorld();
+		Assert.Equal(VideoManager.VideoState.Downloaded, VideoManager.Instance.GetVideoStateById("owl", "owl1"));
+
+		VideoManager.Instance.EraseAllVideos();
+		Assert.Empty(Directory.GetFiles(Path.Combine(Settings.DataPath, "Videos"), "*", SearchOption.AllDirectories));
+		Assert.Equal(VideoManager.VideoState.Empty, VideoManager.Instance.GetVideoStateById("dino", "dino1"));
+		Assert.Contains(StandIn.Android.Calls, c => c.Method == "StopAllDownloads");
+	}
+
+	[Fact]
+	public void RefreshErasesAVideoRemovedFromItsCharacter()
+	{
+		string data = CopyServerData();
+		Place("owl", "owl1.mp4");
+		Place("owl", "owl3.mp4");
+		OpenWorld(data);
+		int free = VideoManager.Instance.GetNumberOfFreeVideos();
+		// The next catalogue: owl's version moves on, its collection loses owl3 and gains owl4.
+		Edit(Path.Combine(data, Cn, "data", "bravavo_main_v2.json"), "\"id\":\"owl\",\"version\":\"1\"", "\"id\":\"owl\",\"version\":\"2\"");
+		Edit(Path.Combine(data, Cn, "data", "collections", "owl.json.tmpl"), "\"id\":\"owl3\"", "\"id\":\"owl4\"");
+
+		WindowsManager.Instance.ShowLoadNewDataScreen();
+		Assert.True(Player.RunUntil(() => !File.Exists(VideoFile("owl", "owl3.mp4")), 30));
+		Assert.True(File.Exists(VideoFile("owl", "owl1.mp4")));
+		Assert.Equal(VideoManager.VideoState.Empty, VideoManager.Instance.GetVideoStateById("owl", "owl4"));
+		Assert.Equal(free, VideoManager.Instance.GetNumberOfFreeVideos());
+	}
+
+	[Fact]
+	public void BadgesAreKeptInBadgeInfoAcrossARestart()
+	{
+		Place("owl", "owl1.mp4");
+		OpenWorld();
+		Assert.Equal(WagonBadgeInfo.FlagState.New, BadgeManager.GetWagonState("owl"));
+		Player.Click(OpenShelf("owl")[0].gameObject);
+		Assert.True(Player.RunUntil(() => StandIn.Android.PlayedVideos.Count > 0, 5));
+
+		NewProcess();
+		OpenWorld();
+		Assert.Equal(VideoBadgeInfo.BadgeState.None, VideoManager.Instance.GetVideoBadgeStateById("owl", "owl1"));
+		Assert.Equal(WagonBadgeInfo.FlagState.None, BadgeManager.GetWagonState("owl"));
+	}
+
+	[Fact]
+	public void LocationComesFromTheSystemLanguageThenFromTheCountry()
+	{
+		Settings.SystemLanguage = SystemLanguage.French;
+		Serve(null);
+		Start.Open();
+		Player.Frame();
+		Assert.Equal("FR", LocationProvider.Instance.LocationCode);
+		Assert.Equal("Pas de connexion internet.", Text("InternetNotFoundKey"));
+		Assert.True(Player.RunUntil(() => LocationProvider.Instance.ContentLocationResolved, 10));
+		Assert.Equal("CN", PlayerPrefs.GetString("CountryCodeKey"));
+		Assert.Equal("没有网络连接。", Text("InternetNotFoundKey"));
+
+		// The next start uses the saved country.
+		Start.Open();
+		PlayerPrefs.SetString("CountryCodeKey", "DE");
+		Assert.True(Start.RunToWorld());
+		Assert.Equal("Keine Internetverbindung.", Text("InternetNotFoundKey"));
+		Assert.Contains("LocalizedAudio_de-de", Player.LoadedScenes);
+		Assert.Contains("ContentDE", Player.LoadedScenes);
+		LocationProvider.Instance.SetContentLocation("xx");
+		Assert.Equal("GLOBAL", LocationProvider.Instance.LocationCode);
+	}
+
+	[Fact]
+	public void WorldMusicFollowsDayAndNightAndMuteSilencesIt()
+	{
+		OpenWorld();
+		AudioManager audio = AudioManager.Instance;
+		AudioSource music = audio.GetComponent<AudioSource>();
+		bool night = DayCycleManager.CachedIsNight;
+		Assert.True(Player.RunUntil(() => music.isPlaying && music.volume >= 1f, 10));
+		Assert.Equal(night ? "Night" : "Day", music.clip.name);
+
+		// The clock passes 06:00 or 19:00.
+		WorldManager world = Object.FindObjectOfType<WorldManager>();
+		if (night)
+			world.HandleDay();
+		else
+			world.HandleNight();
+		Assert.True(Player.RunUntil(() => music.clip.name == (night ? "Day" : "Night") && music.volume >= 1f, 15));
+
+		new GameObject("AudioManager").AddComponent<AudioManager>();
+		Player.Frame();
+		Assert.Same(audio, AudioManager.Instance);
+		audio.SetMute(true);
+		Assert.All(audio.GetComponents<AudioSource>().Take(5), s => Assert.True(s.mute));
+	}
+
+	[Fact]
+	public void AMissingResourceBundleEndsItsDownloadSoTheNextTapRetries()
+	{
+		string data = CopyServerData();
+		OpenWorld(data);
+		string file = Path.Combine(data, Bundles, "resources", "bravavo_animalsgameresource_etc_normal.unity3d");
+		byte[] bytes = File.ReadAllBytes(file);
+		File.Delete(file);
+		bool? finished = null;
+		BundlesManager.Instance.AnimalsResource.NotifyDownloadFinished = ok => finished = ok;
+
+		BundlesManager.Instance.Load(SceneData.SceneCategory.AnimalsGame);
+		Assert.True(Player.RunUntil(() => finished == false, 10));
+		Assert.False(BundlesManager.Instance.ExecutingDownload(SceneData.SceneCategory.AnimalsGame));
+		File.WriteAllBytes(file, bytes);
+		BundlesManager.Instance.Load(SceneData.SceneCategory.AnimalsGame);
+		Assert.True(Player.RunUntil(() => BundlesManager.Instance.IsResourcesBundleReady(SceneData.SceneCategory.AnimalsGame), 10));
+	}
+
+	// A new app process: the badges it held in memory are gone.
+	static void NewProcess()
+	{
+		((IDictionary)typeof(BadgeManager).GetField("_wagons", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+	}
+
+	static void Serve(string data)
+	{
+		ContentServer.Start(data);
+		ContentServer.MapHosts();
+	}
+
+	static void OpenWorld(string data = null)
+	{
+		Serve(data);
+		Start.Open();
+		Player.RegisterScene("VideoWagonSubmarine", Shelf("VideoWagonSubmarine"));
+		Player.RegisterScene("VideoChest", Shelf("VideoChest"));
+		Player.RegisterScene("VideoGroupWagonSubmarine", GroupShelf("VideoGroupWagonSubmarine"));
+		Assert.True(Start.RunToWorld());
+	}
+
+	// Taps a wagon once its pictures, videos and scene bundles are in, and waits for the scene it opens.
+	static void OpenWagon(string id)
+	{
+		SkinnableVideoWagonController wagon = Object.FindObjectsOfType<SkinnableVideoWagonController>().Single(w => w.WagonId == id);
+		Assert.True(Player.RunUntil(() => wagon._spinObject == null, 30));
+		Player.Click(wagon.gameObject);
+		Assert.True(Player.RunUntil(() => SceneManager.Instance.CurrentSceneName != "WorldSubmarine" && !SceneManager.IsLoading, 30));
+	}
+
+	static VideoBoxController[] OpenShelf(string id)
+	{
+		OpenWagon(id);
+		return Boxes();
+	}
+
+	static VideoBoxController[] Boxes()
+	{
+		return Object.FindObjectsOfType<VideoBoxController>().OrderBy(b => b.VideoIndex).ToArray();
+	}
+
+	static object[][] Playlist()
+	{
+		return StandIn.Android.Calls.Where(c => c.Method == "addVideoToPlayList").Select(c => c.Args).ToArray();
+	}
+
+	static string Text(string key)
+	{
+		return LocationProvider.Instance.GetString(key);
+	}
+
+	static string LoaderError()
+	{
+		LoaderManager loader = Object.FindObjectOfType<LoaderManager>();
+		return loader != null && loader._errorLabel.gameObject.activeSelf ? loader._errorLabel.text : null;
+	}
+
+	static string VideoFile(string character, string file)
+	{
+		return Path.Combine(Settings.DataPath, "Videos", character, file);
+	}
+
+	// A file already downloaded in an earlier run.
+	static void Place(string character, string file)
+	{
+		Directory.CreateDirectory(Path.Combine(Settings.DataPath, "Videos", character));
+		File.WriteAllText(VideoFile(character, file), file);
+	}
+
+	static void Edit(string file, string from, string to)
+	{
+		File.WriteAllText(file, File.ReadAllText(file).Replace(from, to));
+	}
+
+	static string CopyServerData()
+	{
+		string from = Path.Combine(AppContext.BaseDirectory, "ContentServer", "data");
+		string to = Path.Combine(Settings.DataPath + "-server");
+		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(to, Path.GetRelativePath(from, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy);
+		}
+		return to;
+	}
+
+	// The scene files of the shelves (WagonManager) and the group shelf (WagonGroupManager).
+	static GameObject ShelfScene<T>(string name, out T shelf) where T : Component
+	{
+		GameObject root = Player.NewPrefab(name);
+		root.AddComponent<UIRoot>();
+		SceneController scene = root.AddComponent<SceneController>();
+		scene.Name = name;
+		scene.DeleteOnChangeScene = true;
+		scene.PreLoadScenes = new SceneData.SceneCategory[0];
+		scene._audioDataCollection = root.AddComponent<AudioDataCollection>();
+		scene._audioDataCollection.Sounds = new[] { new AudioData { Id = "Confirm", Audio = AudioClip.Create("Confirm", 8000, 1, 8000, false) } };
+		GameObject hierarchy = Child(root, "Hierarchy");
+		hierarchy.AddComponent<UIPanel>();
+		WagonDragBehaviour drag = Child(root, "Drag").AddComponent<WagonDragBehaviour>();
+		drag._root = root.transform;
+		drag._offset = hierarchy.transform;
+		drag._lastTile = Child(hierarchy, "LastTile").transform;
+		drag._camera = Child(root, "Camera").AddComponent<Camera>();
+		shelf = Child(root, "Shelf").AddComponent<T>();
+		Scenes.Wire(shelf, "_camera", drag._camera);
+		Scenes.Wire(shelf, "_root", root.transform);
+		Scenes.Wire(shelf, "_hierarchy", hierarchy.transform);
+		Scenes.Wire(shelf, "_scrollView", hierarchy.AddComponent<UIScrollView>());
+		Scenes.Wire(shelf, "_dragBehaviour", drag);
+		Scenes.Wire(shelf, "_backButton", Child(root, "Back").AddComponent<BackButton>());
+		foreach (string field in new[] { "_leftBackground", "_centerBackgroundSprite", "_rightBackground" })
+			Scenes.Wire(shelf, field, Child(root, field).AddComponent<UISprite>());
+		foreach (string field in new[] { "_shelfFirstPositionUp", "_shelfFirstPositionDown" })
+			Scenes.Wire(shelf, field, Child(hierarchy, field).transform);
+		return root;
+	}
+
+	static GameObject Shelf(string name)
+	{
+		GameObject root = ShelfScene(name, out WagonManager shelf);
+		shelf._bannerLocation = Child(root, "Banner").AddComponent<UITexture>();
+		VideoBoxController box = shelf._videoBoxPrefab = Box<VideoBoxController>("VideoBox", out GameObject prefab);
+		box._playIcon = Child(prefab, "Play");
+		box._playIcon.AddComponent<UISprite>();
+		box._addIcon = Child(prefab, "Add");
+		box._downloadingIcon = Child(prefab, "Downloading");
+		box._lockIcon = Child(prefab, "Lock");
+		box._badgeController = Badge<BadgeController>(prefab, "_badgeNew", "_badgeReady");
+		box._downloadProgressBar = Child(prefab, "Progress").AddComponent<UISlider>();
+		box._unavailable = Child(prefab, "Unavailable").AddComponent<VideoUnavailableController>();
+		box._unavailable._frame = box._unavailable.gameObject.AddComponent<UISprite>();
+		return root;
+	}
+
+	static GameObject GroupShelf(string name)
+	{
+		GameObject root = ShelfScene(name, out WagonGroupManager shelf);
+		shelf._lastGroupPosition = Child(root, "LastGroup");
+		shelf._lastGroupSupport = Child(root, "LastGroupSupport");
+		VideoGroupBoxController box = shelf._videoGroupBoxPrefab = Box<VideoGroupBoxController>("GroupBox", out GameObject prefab);
+		box._badgeController = Badge<GroupBadgeController>(prefab, "_badgeNew", "_badgeReady", "_badgeReadyAndNew", "_badgeAllNew");
+		box._bannerParent = Child(prefab, "Banner");
+		box._offsetPivot = Child(prefab, "Offset");
+		return root;
+	}
+
+	// A tile prefab with its thumbnail frame and preview.
+	static T Box<T>(string name, out GameObject prefab) where T : Component
+	{
+		prefab = Player.NewPrefab(name);
+		T box = prefab.AddComponent<T>();
+		GameObject thumb = Child(prefab, "Thumb");
+		thumb.AddComponent<UISprite>();
+		Scenes.Wire(box, "_thumb", thumb);
+		Scenes.Wire(box, "_preview", Child(prefab, "Preview").AddComponent<UITexture>());
+		return box;
+	}
+
+	static T Badge<T>(GameObject box, params string[] badges) where T : Component
+	{
+		T badge = Child(box, "Badge").AddComponent<T>();
+		foreach (string field in badges)
+			Scenes.Wire(badge, field, Child(badge.gameObject, field));
+		Scenes.Wire(badge, "_badgeLabel", Child(badge.gameObject, "Label").AddComponent<UILabel>());
+		return badge;
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject g = new GameObject(name);
+		g.transform.SetParent(parent.transform, false);
+		return g;
+	}
+}

@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using BravaVo.Host;
+using StandIn;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// The URL the Android side hands to Unity (UnitySendMessage to ScenarioManager.OpenUrl), on the app
+// the host starts: each deep link action reaches its scene or screen.
+public class DeepLinkTests : IDisposable
+{
+	public DeepLinkTests()
+	{
+		Settings.DataPath = Path.Combine(Path.GetTempPath(), "subs-" + Guid.NewGuid().ToString("N"));
+		Player.Reset();
+		Start.Serve();
+		Start.Open();
+	}
+
+	public void Dispose()
+	{
+		ContentServer.Stop();
+	}
+
+	[Theory]
+	[InlineData("bravavo://character/dino", SceneData.SceneCategory.VideoWagon)]
+	[InlineData("bravavo://group/dino", SceneData.SceneCategory.VideoGroupWagon)]
+	[InlineData("bravavo://lullaby", SceneData.SceneCategory.Lullaby)]
+	[InlineData("bravavo://playground/piano", SceneData.SceneCategory.MagicPianoGame)]
+	public void DeepLinkOpensItsScene(string url, SceneData.SceneCategory category)
+	{
+		Assert.True(Start.RunToWorld());
+		string scene = SkinManager.Instance.GetSceneName(category);
+		Player.RegisterScene(scene, Player.NewPrefab(scene));
+		Android.UnitySendMessage("ScenarioManager", "OpenUrl", url);
+		Assert.True(Player.RunUntil(() => Player.LoadedScenes.Contains(scene), 5));
+	}
+
+	[Fact]
+	public void FeedbackLinkOpensTheFeedbackScreen()
+	{
+		Assert.True(Start.RunToWorld());
+		WindowsManager.Instance._feedbackScreenPrefab = SubscriptionFlowTests.Prefab(typeof(FeedbackScreen));
+		Android.UnitySendMessage("ScenarioManager", "OpenUrl", "bravavo://feedback");
+		Assert.True(Player.RunUntil(() => Object.FindObjectOfType<FeedbackScreen>() != null, 1));
+	}
+
+	[Fact]
+	public void LaunchLinkWaitsForTheWorldAndYieldsToItsOpenOffer()
+	{
+		Assert.True(Player.RunUntil(() => ScenarioManager.Instance != null, 1));
+		Android.UnitySendMessage("ScenarioManager", "OpenUrl", "bravavo://playground");
+		Assert.True(Start.RunToWorld());
+		Player.RunFrames(30);
+		Assert.DoesNotContain(SkinManager.Instance.GetSceneName(SceneData.SceneCategory.Playground), Player.LoadedScenes);
+		Assert.Equal(SubscriptionManager.SubscriptionType.FreeDays, SubscriptionManager.Instance.CurrentSubscriptionType);
+	}
+}

@@ -1,0 +1,476 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BravaVo.Host;
+using StandIn;
+using Syvelix.BravaVo;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// J34, J35, J37-J40: windows, popups, parent menu, keypad, data-use consent and mute, on the
+// host's start (its scenes and managers) with the popup prefabs WindowsManager's fields hold.
+public class WindowsTests : IDisposable
+{
+	readonly WindowsManager _windows = Ui.Open();
+
+	public void Dispose()
+	{
+		Ui.Close();
+	}
+
+	[Fact]
+	public void BlockingWindowsStackBlockDragAndCloseByBackKeyAndTapOutside()
+	{
+		_windows.ShowLoadingPopup();
+		_windows.ShowLegalTextInformationPopup();
+		_windows.ShowInformationPopup("toast", 30f);
+		Player.Frame();
+		WindowWrapper[] wrappers = Object.FindObjectsOfType<WindowWrapper>().OrderBy(w => -w.transform.position.z).ToArray();
+		Assert.Equal(2, _windows.GetStackSize());
+		Assert.True(WorldManager.BlockDrag && WagonManager.BlockDrag);
+		Assert.Equal(_windows._camera.transform.position.z + 10f, wrappers[0].transform.position.z);
+		Assert.Equal(wrappers[0].transform.position.z - 1f, wrappers[1].transform.position.z);
+		Assert.False(Ui.Open<InformationPopup>().GetComponentInParent<WindowWrapper>()._collider.enabled);
+
+		Player.PressKey(KeyCode.Escape);
+		Player.RunFrames(3);
+		Assert.Null(Ui.Open<LegalTextPopup>());
+		Assert.NotNull(Ui.Open<LoadingPopup>());
+		Assert.True(WorldManager.BlockDrag);
+
+		_windows.ShowLegalTextInformationPopup();
+		Ui.Tap(Ui.Open<LegalTextPopup>().GetComponentInParent<WindowWrapper>());
+		Assert.Null(Ui.Open<LegalTextPopup>());
+		_windows.HideLoadingPopup();
+		Player.RunFrames(2);
+		Assert.Equal(0, _windows.GetStackSize());
+		Assert.False(WorldManager.BlockDrag || WagonManager.BlockDrag);
+		Assert.NotNull(Ui.Open<InformationPopup>());
+	}
+
+	[Fact]
+	public void AlertsShowTheirLocalizedKeysAndRunTheTappedButtonsActionBeforeFadingOut()
+	{
+		_windows._alertPopupPrefab.GetComponent<AlertPopup>()._backgroundTransform.gameObject.AddComponent<UISprite>();
+		List<string> done = new List<string>();
+		_windows.ShowAlertPopup(AlertPopup.PopupSize.Big, "AlertPopupCancelSubscription", "SettingsMenuItemSupport", "No", "Yes", () => done.Add("no"), () => done.Add("yes"));
+		AlertPopup alert = Ui.Open<AlertPopup>();
+		Assert.Equal(Ui.Text("SettingsMenuItemSupport"), alert._message.text);
+		Assert.Equal(Ui.Text("Yes"), alert._rightButtonText.text);
+		Assert.Equal(1030, alert._backgroundTransform.GetComponent<UISprite>().width);
+		Player.Frame();
+		Ui.Tap(alert._rightButton);
+		Assert.Equal(new[] { "yes" }, done);
+		Assert.Null(Ui.Open<AlertPopup>());
+
+		_windows.ShowAlertPopupOneButton("AlertPopupCancelSubscription", "SettingsMenuItemSupport", "OK");
+		Assert.Equal(Ui.Text("OK"), Ui.Open<AlertPopupOneButton>()._buttonText.text);
+		Player.Frame();
+		Player.PressKey(KeyCode.Escape);
+		Player.RunFrames(3);
+		Assert.Null(Ui.Open<AlertPopupOneButton>());
+		_windows.ShowAlertPopupOneButton("t", "m", "OK", () => done.Add("ok"));
+		Player.Frame();
+		Ui.Tap(Ui.Open<AlertPopupOneButton>()._button);
+		Assert.Equal(new[] { "yes", "ok" }, done);
+		Assert.Equal(0, _windows.GetStackSize());
+	}
+
+	[Fact]
+	public void ToastClosesWhenItsTimeIsUpOrOnItsButtonThenCallsBack()
+	{
+		_windows.ShowInformationPopup("saved", 2f);
+		Assert.False(Ui.Open<InformationPopup>()._button.gameObject.activeSelf);
+		Player.RunFor(1.9f);
+		Assert.Equal("saved", Ui.Open<InformationPopup>()._message.text);
+		Player.RunFor(0.2f);
+		Assert.Null(Ui.Open<InformationPopup>());
+
+		int stackWhenCalled = -1;
+		_windows.ShowInformationPopupWithButton("new videos", "Go", () => stackWhenCalled = Object.FindObjectsOfType<InformationPopup>().Length, 10f);
+		Assert.Equal("Go", Ui.Open<InformationPopup>()._buttonLabel.text);
+		Ui.Tap(Ui.Open<InformationPopup>()._button);
+		Assert.Equal(0, stackWhenCalled);
+	}
+
+	[Fact]
+	public void OneLoadingPopupAtATimeUntilHidden()
+	{
+		_windows.ShowLoadingPopup();
+		_windows.ShowLoadingPopup();
+		Player.Frame();
+		Assert.Single(Object.FindObjectsOfType<LoadingPopup>());
+		Assert.True(Ui.Open<LoadingPopup>()._spinner.activeSelf);
+		_windows.HideLoadingPopup();
+		Player.RunFrames(2);
+		Assert.Null(Ui.Open<LoadingPopup>());
+		_windows.ShowLoadingPopup();
+		Assert.NotNull(Ui.Open<LoadingPopup>());
+	}
+
+	[Fact]
+	public void MessageAndRewardPopupsShowTheirTextsAndCallBackAfterClosing()
+	{
+		int stackWhenCalled = -1;
+		_windows.ShowMessagePopup("Title", "Body", () => stackWhenCalled = _windows.GetStackSize());
+		Assert.Equal(Ui.Text("OK"), Ui.Open<MessagePopup>()._buttonLabel.text);
+		Player.PressKey(KeyCode.Escape);
+		Player.RunFrames(2);
+		Assert.Equal(0, stackWhenCalled);
+		Assert.Null(Ui.Open<MessagePopup>());
+
+		_windows.ShowWonFreeMinutesPopup(15);
+		Assert.Equal(string.Format(Ui.Text("FreeMinutesPopupMsg"), 15), Ui.Open<FreeMinutesPopup>()._message.text);
+		_windows.ShowFreeMinutesOverPopup(15, 2);
+		Assert.Equal(string.Format(Ui.Text("FreeMinutesOverPopupMsg"), 15, 2), Ui.Open<FreeMinutesOverPopup>()._message.text);
+		_windows.ShowFreeDaysWonPopup(3);
+		Assert.Equal(string.Format(Ui.Text("won_free_days_msg"), 3), Ui.Open<FreeDaysWonPopup>()._message.text);
+		bool closed = false;
+		_windows.ShowCarrierBillingSuccessPopup(SubscriptionAction.SubscriptionPopupFlowTemplate.Orange, () => closed = true);
+		CarrierBillingSuccessPopup success = Ui.Open<CarrierBillingSuccessPopup>();
+		Assert.StartsWith("_carrierBillingSuccessOrangePopupPrefab", success.name);
+		Assert.Equal(Ui.Text("CarrierBillingSuccessTitle"), success._title.text);
+		Ui.Tap(success._okButton);
+		Assert.True(closed);
+		Assert.Equal(3, _windows.GetStackSize());
+	}
+
+	[Fact]
+	public void YesNoAndConfirmationRunTheCallersActionThenClose()
+	{
+		List<string> done = new List<string>();
+		_windows.ShowOptInPopup("t", "m", () => done.Add("yes"), () => done.Add("no"), SubscriptionAction.SubscriptionPopupFlowTemplate.Orange);
+		OptInPopup optIn = Ui.Open<OptInPopup>();
+		Assert.Equal(Ui.Text("No").ToUpper(), optIn._noLabel.text);
+		Ui.Tap(optIn._yesButton);
+		Assert.Null(Ui.Open<OptInPopup>());
+
+		_windows.ShowSubscriptionConfirmation("t", "m", () => done.Add("confirm"), SubscriptionAction.SubscriptionPopupFlowTemplate.Blue);
+		Assert.Equal(Ui.Text("Subscribe"), Ui.Open<SubscriptionConfirmationPopup>()._confirmButtonLabel.text);
+		Ui.Tap(Ui.Open<SubscriptionConfirmationPopup>()._quitButton);
+		_windows.ShowSubscriptionConfirmation("t", "m", () => done.Add("confirm"), SubscriptionAction.SubscriptionPopupFlowTemplate.Blue);
+		Ui.Tap(Ui.Open<SubscriptionConfirmationPopup>()._confirmButton);
+		Assert.Equal(new[] { "yes", "confirm" }, done);
+		Assert.Equal(0, _windows.GetStackSize());
+
+		WaitingPopup waiting = _windows.CreateWaitingPopup("Wait", "Sending", SubscriptionAction.SubscriptionPopupFlowTemplate.Orange);
+		Assert.StartsWith("_waitingOrangePopupPrefab", waiting.name);
+		Assert.Equal("Sending", waiting._message.text);
+	}
+
+	[Fact]
+	public void LegalTextsInformOrAskAndTheBackKeyRefuses()
+	{
+		List<string> done = new List<string>();
+		_windows.ShowLegalTextConfirmationPopup(() => done.Add("agree"), () => done.Add("disagree"));
+		LegalTextPopup legal = Ui.Open<LegalTextPopup>();
+		Assert.Equal(Ui.Text("TermsAndConditionsText"), legal._text.text);
+		Assert.False(legal._closeButton.gameObject.activeSelf);
+		Player.PressKey(KeyCode.Escape);
+		Player.RunFrames(2);
+		Assert.Equal(new[] { "disagree" }, done);
+
+		_windows.ShowLegalTextConfirmationPopup(() => done.Add("agree"), () => done.Add("disagree"));
+		Ui.Tap(Ui.Open<LegalTextPopup>()._agreeButton);
+		Assert.Equal(new[] { "disagree", "agree" }, done);
+
+		_windows.ShowFortumoFRInfoServicePopup();
+		legal = Ui.Open<LegalTextPopup>();
+		Assert.StartsWith("_fortumoFRInfoServicePrefab", legal.name);
+		Ui.Tap(legal._closeButton);
+		Assert.Equal(0, _windows.GetStackSize());
+	}
+
+	[Fact]
+	public void ParentMenuFollowsTheDragAndSettlesOnTheSideItIsReleasedOn()
+	{
+		ParentMenu menu = ParentMenu.Instance;
+		menu.leftX = -2f;
+		menu.rightX = 2f;
+		menu.speed = 8f;
+		menu.Disable();
+		Assert.False(menu.transform.parent.gameObject.activeSelf);
+		menu.Enable();
+		for (int i = 0; i < 5; i++) { Player.Frame(); Console.WriteLine("DBG " + ParentMenu._state + " " + menu.transform.localPosition.x + " " + menu.gameObject.activeInHierarchy + " " + menu.transform.lossyScale); }
+		Assert.True(Player.RunUntil(() => ParentMenu._state == ParentMenu.States.idle, 2f));
+		Assert.Equal(2f, menu.transform.localPosition.x);
+
+		menu.SendMessage("OnPress", true);
+		Assert.False(WorldManager.DragReleased);
+		Player.Drag(menu.gameObject, new Vector2(-150f, 0f));
+		Assert.Equal(-1f, menu.transform.localPosition.x, 3);
+		Player.Drag(menu.gameObject, new Vector2(-150f, 0f));
+		Assert.Equal(-2f, menu.transform.localPosition.x);
+		Player.Drag(menu.gameObject, new Vector2(75f, 0f));
+		menu.SendMessage("OnPress", false);
+		Assert.True(WorldManager.DragReleased);
+		Assert.True(Player.RunUntil(() => ParentMenu._state == ParentMenu.States.idle, 2f));
+		Assert.Equal(-2f, menu.transform.localPosition.x);
+
+		Player.Drag(menu.gameObject, new Vector2(150f, 0f));
+		Ui.Tap(menu);
+		Assert.True(Player.RunUntil(() => ParentMenu._state == ParentMenu.States.idle, 2f));
+		Assert.Equal(2f, menu.transform.localPosition.x);
+	}
+
+	[Fact]
+	public void FeedbackButtonOpensTheChooserBehindTheGateForHelpLinkAndOpinionScreen()
+	{
+		FeedbackButton feedback = Ui.Add<FeedbackButton>(new GameObject("Feedback"));
+		Ui.Tap(feedback);
+		Assert.Null(Ui.Open<OpinionHelpSupportPopup>());
+		Assert.True(Ui.PassGate());
+		OpinionHelpSupportPopup chooser = Ui.Open<OpinionHelpSupportPopup>();
+		Assert.Equal(Ui.Text("OpinionDescription"), chooser._opinionDescriptionText.text);
+		Player.Frame();
+		Ui.Tap(chooser._helpSupportButton);
+		Assert.Equal("http://support.vendor.example/hc/", Player.OpenedUrls.Last());
+		Assert.NotNull(Ui.Open<OpinionHelpSupportPopup>());
+
+		Ui.Tap(chooser._opinionButton);
+		Assert.Null(Ui.Open<OpinionHelpSupportPopup>());
+		FeedbackScreen opinion = Ui.Open<FeedbackScreen>();
+		Assert.Equal(Ui.Text("OpinionButton"), opinion._title.text);
+		Player.Frame();
+		Ui.Tap(opinion._rateButton);
+		Assert.Contains(Android.Calls, c => c.Method == "rateApp");
+		Assert.Null(Ui.Open<FeedbackScreen>());
+		Assert.Contains(File.ReadAllLines(Android.AnalyticsLogPath), l => l.Contains("\"Feature Hit\",{\"Name\":\"OpinionScreenButton\",\"Context/State\":\"Support\"},16]"));
+	}
+
+	[Fact]
+	public void KeypadFillsAreaCodeThenPhoneAndPinWithBackspaceRepeatingWhileHeld()
+	{
+		Dictionary<string, Key> keys = Keypad(Key.KeyboardMode.Phone);
+		Key back = keys[""];
+		foreach (char digit in "11987")
+			Ui.Tap(keys[digit.ToString()]);
+		Assert.Equal("11", back._ddd.text);
+		Assert.Equal("987", back._phone.text);
+		Assert.False(back._hint.gameObject.activeSelf);
+		for (int i = 0; i < 4; i++)
+			Ui.Tap(back);
+		Assert.Equal("1", back._ddd.text);
+		Assert.Equal("", back._phone.text);
+		foreach (char digit in "123456789012")
+			Ui.Tap(keys[digit.ToString()]);
+		Assert.Equal("11", back._ddd.text);
+		Assert.Equal("2345678901", back._phone.text);
+
+		back.SendMessage("OnPress", true);
+		Player.RunFor(0.4f);
+		Assert.Equal("234567890", back._phone.text);
+		Player.RunFor(1f);
+		string held = back._phone.text;
+		Assert.True(held.Length < 9);
+		back.SendMessage("OnPress", false);
+		Player.RunFor(1f);
+		Assert.Equal(held, back._phone.text);
+
+		keys = Keypad(Key.KeyboardMode.PinCode);
+		foreach (char digit in "98765")
+			Ui.Tap(keys[digit.ToString()]);
+		Assert.Equal("9876", keys[""]._pinCode.text);
+		back = keys[""];
+		back.SendMessage("OnPress", true);
+		Player.RunFor(2f);
+		Assert.Equal("", back._pinCode.text);
+		Assert.True(back._hint.gameObject.activeSelf);
+	}
+
+	// The keys of an on-screen keypad (an empty input is backspace) sharing the fields they type into.
+	static Dictionary<string, Key> Keypad(Key.KeyboardMode mode)
+	{
+		GameObject pad = new GameObject("Keypad");
+		Key shared = null;
+		Dictionary<string, Key> keys = new Dictionary<string, Key>();
+		foreach (string input in "0123456789".Select(c => c.ToString()).Append(""))
+		{
+			GameObject key = new GameObject("Key" + input);
+			key.transform.SetParent(pad.transform);
+			key.SetActive(false);
+			Key part = keys[input] = Ui.Add<Key>(key);
+			part._keyboardMode = mode;
+			part._input = input;
+			if (shared != null)
+				(part._panel, part._hint, part._ddd, part._phone, part._pinCode) = (shared._panel, shared._hint, shared._ddd, shared._phone, shared._pinCode);
+			shared = shared ?? part;
+			key.SetActive(true);
+		}
+		return keys;
+	}
+
+	[Fact]
+	public void VolumeButtonMutesAndUnmutesMusicAndEffects()
+	{
+		VolumeButton volume = Ui.Add<VolumeButton>(new GameObject("Volume"));
+		AudioSource[] sources = AudioManager.Instance.GetComponentsInChildren<AudioSource>();
+		Assert.NotEmpty(sources);
+		Ui.Tap(volume);
+		Assert.All(sources, s => Assert.True(s.mute));
+		Assert.Equal(Vector3.one, volume.transform.localScale);
+		Ui.Tap(volume);
+		Assert.All(sources, s => Assert.False(s.mute));
+	}
+}
+
+// J39: the consent asked in Brazil on mobile data before the first world bundle downloads.
+public class DataUseConsentTests : IDisposable
+{
+	public void Dispose()
+	{
+		Ui.Close();
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void BrazilOnMobileDataAsksBeforeTheWorldDownloadAndRefusingQuits(bool agree)
+	{
+		Settings.InternetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+		Ui.Open("BR", false);
+		Assert.True(Player.RunUntil(() => Ui.Open<DataUseTextPopup>() != null, 30f));
+		Assert.DoesNotContain(ContentServer.Requests, r => r.Contains("bravavoWorld"));
+		DataUseTextPopup popup = Ui.Open<DataUseTextPopup>();
+		Player.Frame();
+		Ui.Tap(agree ? popup._agreeButton : popup._disagreeButton);
+
+		Assert.Equal(agree ? 1 : 0, PlayerPrefs.GetInt("DataUseTextAgreedIntro", 0));
+		Assert.Equal(!agree, Player.QuitRequested);
+		Assert.Equal(agree, Start.RunToWorld(agree ? 60f : 10f));
+		Assert.Equal(agree, ContentServer.Requests.Any(r => r.Contains("bravavoWorld")));
+	}
+}
+
+// Plays Unity's part for the window jobs: the host's start, the popup prefabs WindowsManager's
+// fields hold (each class on its root with a panel, every UI field it leaves empty pointing at a
+// child carrying that type, buttons with a collider), and the player's taps.
+static class Ui
+{
+	static readonly Dictionary<string, Type> Popups = new Dictionary<string, Type>
+	{
+		{ "_informationPopupPrefab", typeof(InformationPopup) }, { "_alertPopupPrefab", typeof(AlertPopup) },
+		{ "_alertPopupOneButtonPrefab", typeof(AlertPopupOneButton) }, { "_loadingPopupPrefab", typeof(LoadingPopup) },
+		{ "_settingsScreenPrefab", typeof(SettingsScreen) }, { "_fortumoFRSettingsScreenPrefab", typeof(SettingsScreen) },
+		{ "_opinionHelpSupportSelectionScreen", typeof(OpinionHelpSupportPopup) }, { "_feedbackScreenPrefab", typeof(FeedbackScreen) },
+		{ "_promocodeScreenPrefab", typeof(PromocodeScreen) }, { "_legalTextPopupPrefab", typeof(LegalTextPopup) },
+		{ "_fortumoFRInfoServicePrefab", typeof(LegalTextPopup) }, { "_fortumoFRCancelInfoPrefab", typeof(LegalTextPopup) },
+		{ "_dataUseTextPopupPrefab", typeof(DataUseTextPopup) }, { "_messagePopupPrefab", typeof(MessagePopup) },
+		{ "_carrierBillingSuccessBluePopupPrefab", typeof(CarrierBillingSuccessPopup) }, { "_carrierBillingSuccessOrangePopupPrefab", typeof(CarrierBillingSuccessPopup) },
+		{ "_waitingBluePopupPrefab", typeof(WaitingPopup) }, { "_waitingOrangePopupPrefab", typeof(WaitingPopup) },
+		{ "_optInBluePopupPrefab", typeof(OptInPopup) }, { "_optInOrangePopupPrefab", typeof(OptInPopup) },
+		{ "_subscriptionConfirmationBluePopup", typeof(SubscriptionConfirmationPopup) }, { "_subscriptionConfirmationOrangePopup", typeof(SubscriptionConfirmationPopup) },
+		{ "_parentalGateOrangePopupPrefab", typeof(ParentalGateOrangePopup) }, { "_freeMinutesPopupPrefab", typeof(FreeMinutesPopup) },
+		{ "_freeMinutesOverPopupPrefab", typeof(FreeMinutesOverPopup) }, { "_freeDaysWonPopupPrefab", typeof(FreeDaysWonPopup) },
+	};
+
+	/// <summary>A fresh data folder and the host's start with the popup prefabs wired, run up to the world.</summary>
+	public static WindowsManager Open(string country = null, bool toWorld = true)
+	{
+		Settings.DataPath = Path.Combine(Path.GetTempPath(), "windows-" + Guid.NewGuid().ToString("N"));
+		Settings.Quiet = true;
+		Player.Reset();
+		Start.Serve();
+		Start.Open();
+		if (country != null)
+			PlayerPrefs.SetString("CountryCodeKey", country);
+		Player.Frame();
+		WindowsManager windows = WindowsManager.Instance;
+		foreach (FieldInfo field in typeof(WindowsManager).GetFields())
+			if (Popups.TryGetValue(field.Name, out Type type))
+				field.SetValue(windows, Prefab(type, field.Name));
+		windows._optInOrangePopupPrefab.GetComponent<OptInPopup>()._flowTemplate = SubscriptionAction.SubscriptionPopupFlowTemplate.Orange;
+		ParentalGateOrangePopup gate = windows._parentalGateOrangePopupPrefab.GetComponent<ParentalGateOrangePopup>();
+		gate._keys = Enumerable.Range(1, 9).Select(n => Add<ParentalButton>(Child(gate.gameObject, "Key" + n))).ToList();
+		gate._keys.ForEach(key => key._input = gate._keys.IndexOf(key) + 1);
+		LocalizationData strings = LocationProvider.Instance._localizationData;
+		strings._data.Add(new LocalizationEntry { _key = "NumbersParentalGateStringSecret", _value = strings._supportedLanguages.Select(l => "{0}{1}{2}").ToList() });
+		for (int n = 1; n <= 9; n++)
+			strings._data.Add(new LocalizationEntry { _key = "NumbersParentalGateValue" + n, _value = strings._supportedLanguages.Select(l => "" + n).ToList() });
+		if (toWorld)
+			Assert.True(Start.RunToWorld());
+		return windows;
+	}
+
+	public static void Close()
+	{
+		Settings.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		ContentServer.Stop();
+		Player.Reset();
+	}
+
+	public static string Text(string key)
+	{
+		return LocationProvider.Instance.GetString(key);
+	}
+
+	/// <summary>The last live window of exactly this class.</summary>
+	public static T Open<T>() where T : Component
+	{
+		return Object.FindObjectsOfType<T>().LastOrDefault(popup => popup.GetType() == typeof(T));
+	}
+
+	public static void Tap(Component button)
+	{
+		Player.Click(button.gameObject);
+		Player.RunFrames(2);
+	}
+
+	/// <summary>Types the three digits the open gate shows; true when it then closes.</summary>
+	public static bool PassGate()
+	{
+		ParentalGateOrangePopup gate = Open<ParentalGateOrangePopup>();
+		foreach (char digit in gate._randomNumbers.text)
+			Player.Click(gate._keys[digit - '1'].gameObject);
+		return Player.RunUntil(() => Open<ParentalGateOrangePopup>() == null, 3f);
+	}
+
+	public static GameObject Prefab(Type type, string name)
+	{
+		GameObject prefab = Player.NewPrefab(name);
+		prefab.AddComponent<UIPanel>();
+		Fill(prefab.AddComponent(type), prefab, 3);
+		return prefab;
+	}
+
+	public static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform);
+		return child;
+	}
+
+	/// <summary>Adds the part to the object and fills the fields it leaves empty, as its prefab holds them.</summary>
+	public static T Add<T>(GameObject owner) where T : Component
+	{
+		T part = owner.GetComponent<T>() ?? owner.AddComponent<T>();
+		Fill(part, owner, 2);
+		return part;
+	}
+
+	static void Fill(Component target, GameObject owner, int depth)
+	{
+		for (Type type = target.GetType(); type.Assembly == typeof(AbstractPopup).Assembly; type = type.BaseType)
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+			{
+				Type kind = field.FieldType;
+				if (depth == 0 || field.GetValue(target) as Object != null || !(kind == typeof(GameObject) || typeof(Component).IsAssignableFrom(kind)) || kind.IsAbstract)
+					continue;
+				GameObject child = Child(owner, field.Name);
+				if (kind == typeof(GameObject))
+					field.SetValue(target, child);
+				else
+				{
+					Component part = kind == typeof(Transform) ? child.transform : child.AddComponent(kind);
+					if (part is Clickable || part is AlertButton)
+						child.AddComponent<BoxCollider>();
+					if (kind.Assembly == type.Assembly)
+						Fill(part, child, depth - 1);
+					field.SetValue(target, part);
+				}
+			}
+	}
+}
