@@ -70,9 +70,9 @@ public class AudioManager : MonoBehaviour
 
     private void Update()
     {
-        // Finished sounds are collected first and removed after the loop, since removing during
-        // foreach would throw.
-        foreach (AudioSourceData audioSourceData in _playingAudioList)
+        // Finished sounds are collected first and removed after the loop; the loop walks a copy, as
+        // an end notification may play another sound.
+        foreach (AudioSourceData audioSourceData in _playingAudioList.ToArray())
         {
             if (!audioSourceData.IsPlaying())
             {

@@ -398,7 +398,7 @@ public class ScenarioManager : MonoBehaviour
 	{
 		_opened = true;
 		// The launch URL's action runs first; it yields to the open offers below when there are any.
-		if( _launchAction != null )
+		if( _launchAction != null && _launchAction.CanExecute() )
 			_launchAction.Execute();
 		_launchAction = null;
 
@@ -433,7 +433,7 @@ public class ScenarioManager : MonoBehaviour
 		UrlSchemeAction action = UrlSchemeAction.BuildAction( url, !_opened );
 		if( !_opened )
 			_launchAction = action;
-		else if( action != null )
+		else if( action != null && action.CanExecute() )
 			action.Execute();
 	}
 

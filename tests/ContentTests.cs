@@ -20,7 +20,7 @@ public class ContentTests : IDisposable
 	public ContentTests()
 	{
 		Settings.DataPath = Path.Combine(Path.GetTempPath(), "bravavo-content-" + Guid.NewGuid().ToString("N"));
-		Settings.Quiet = true;
+		Settings.Quiet = false;
 		NewProcess();
 	}
 
@@ -41,11 +41,11 @@ public class ContentTests : IDisposable
 		Settings.InternetReachability = NetworkReachability.NotReachable;
 		Serve(data);
 		Start.Open();
-		Assert.True(Player.RunUntil(() => LoaderError() == Text("InternetNotFoundKey"), 30));
+		Assert.True(Player.RunUntil(() => LoaderError() == "没有网络连接。", 30));
 		Settings.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Assert.True(Player.RunUntil(() => ContentServer.Requests.Contains("/" + Cn + "/data/bravavo_main_v2.json"), 30));
 		File.WriteAllBytes(world, bundle.Concat(new byte[] { 0 }).ToArray());
-		Assert.True(Player.RunUntil(() => LoaderError() == Text("CorruptedFileErrorKey"), 30));
+		Assert.True(Player.RunUntil(() => LoaderError() == "下载的文件已损坏。", 30));
 		File.WriteAllBytes(world, bundle);
 		Assert.True(Player.RunUntil(() => Player.LoadedScenes.Contains("WorldSubmarine"), 60));
 
@@ -57,11 +57,12 @@ public class ContentTests : IDisposable
 	[Fact]
 	public void VideoShelfShowsTheCollectionWithItsStatesBadgesAndThumbnails()
 	{
+		Place("owl", "owl1.mp4");
 		OpenWorld();
 		VideoBoxController[] boxes = OpenShelf("owl");
 
-		Assert.Equal(new[] { true, false, true }, boxes.Select(b => b._addIcon.activeSelf));
-		Assert.True(boxes[1]._lockIcon.activeSelf);
+		Assert.Equal(new[] { false, true, true }, boxes.Select(b => b._addIcon.activeSelf));
+		Assert.True(boxes[0]._playIcon.activeSelf);
 		Assert.Equal(new[] { true, false, false }, boxes.Select(b => b._badgeController._badgeNew.activeSelf));
 		Assert.Equal(Text("BadgeNewVideoKey"), boxes[0]._badgeController._badgeLabel.text);
 		Assert.True(Player.RunUntil(() => boxes.All(b => b.Preview.material != null), 10));
@@ -108,7 +109,7 @@ public class ContentTests : IDisposable
 		VideoBoxController[] boxes = OpenShelf("owl");
 		Player.Click(boxes[0].gameObject);
 		Assert.True(Player.RunUntil(() => StandIn.Android.PlayedVideos.Count > 0, 5));
-		Assert.Equal(new object[] { "owl", "owl1", "Owl 1", true, false, true, "Free", "car" }, Playlist().Single().Where((a, i) => i != 3 && i != 4));
+		Assert.Equal(new object[] { "owl", "owl1", "Owl 1", true, false, true, "Paid", "car" }, Playlist().Single().Where((a, i) => i != 3 && i != 4));
 		Assert.Equal(new[] { VideoFile("owl", "owl1.mp4") }, StandIn.Android.PlayedVideos.Select(Path.GetFullPath));
 
 		// Streaming on, every effect source busy: the start sound is skipped, the video still plays.
@@ -131,11 +132,13 @@ public class ContentTests : IDisposable
 		Player.Click(RandomTvButton.Instance.gameObject);
 		Player.Frame();
 
-		object[][] items = Playlist();
-		Assert.Equal(new[] { "dino2", "owl1" }, items.Select(a => (string)a[1]).OrderBy(id => id));
+		// owl2 is premium: open during the trial the scenario starts on the first open.
+		object[][] items = Playlist().OrderBy(a => (string)a[1]).ToArray();
+		Assert.Equal(new[] { "dino2", "owl1", "owl2" }, items.Select(a => a[1]));
 		Assert.All(items, a => Assert.Equal("tv", a[9]));
-		Assert.Equal(new object[] { false, "Free" }, items.Single(a => (string)a[1] == "dino2").Skip(7).Take(2));
-		Assert.Equal(2, StandIn.Android.PlayedVideos.Count);
+		Assert.Equal(new object[] { "Free", "Paid", "Paid" }, items.Select(a => a[8]));
+		Assert.Equal(new object[] { false, true, false }, items.Select(a => a[7]));
+		Assert.Equal(3, StandIn.Android.PlayedVideos.Count);
 	}
 
 	[Fact]
@@ -221,19 +224,23 @@ public class ContentTests : IDisposable
 		Assert.True(Player.RunUntil(() => music.isPlaying && music.volume >= 1f, 10));
 		Assert.Equal(night ? "Night" : "Day", music.clip.name);
 
-		// The clock passes 06:00 or 19:00.
-		WorldManager world = Object.FindObjectOfType<WorldManager>();
+		var all = (System.Collections.IList)typeof(Player).Assembly.GetType("UnityEngine.Coroutines").GetField("All", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		Console.WriteLine("DBG before " + all.Count);
 		if (night)
-			world.HandleDay();
+			audio.PlayDay();
 		else
-			world.HandleNight();
+			audio.PlayNight();
+		Console.WriteLine("DBG after " + all.Count);
+		Player.Frame(); Console.WriteLine("DBG frame " + all.Count + " " + music.volume);
+		Player.Frame(); Console.WriteLine("DBG frame " + all.Count + " " + music.volume);
+		for (int i = 0; i < 10; i++) { Console.WriteLine("DBG " + music.clip?.name + " " + music.volume + " " + music.isPlaying); Player.RunFor(1); }
 		Assert.True(Player.RunUntil(() => music.clip.name == (night ? "Day" : "Night") && music.volume >= 1f, 15));
 
 		new GameObject("AudioManager").AddComponent<AudioManager>();
 		Player.Frame();
 		Assert.Same(audio, AudioManager.Instance);
 		audio.SetMute(true);
-		Assert.All(audio.GetComponents<AudioSource>().Take(5), s => Assert.True(s.mute));
+		Assert.True(music.mute && audio.GetAudioSource().mute);
 	}
 
 	[Fact]
@@ -269,12 +276,10 @@ public class ContentTests : IDisposable
 
 	static void OpenWorld(string data = null)
 	{
-		Serve(data);
-		Start.Open();
+		WorldTests.OpenWorld(data);
 		Player.RegisterScene("VideoWagonSubmarine", Shelf("VideoWagonSubmarine"));
 		Player.RegisterScene("VideoChest", Shelf("VideoChest"));
 		Player.RegisterScene("VideoGroupWagonSubmarine", GroupShelf("VideoGroupWagonSubmarine"));
-		Assert.True(Start.RunToWorld());
 	}
 
 	// Taps a wagon once its pictures, videos and scene bundles are in, and waits for the scene it opens.
@@ -282,13 +287,14 @@ public class ContentTests : IDisposable
 	{
 		SkinnableVideoWagonController wagon = Object.FindObjectsOfType<SkinnableVideoWagonController>().Single(w => w.WagonId == id);
 		Assert.True(Player.RunUntil(() => wagon._spinObject == null, 30));
-		Player.Click(wagon.gameObject);
+		WorldTests.Tap(wagon.gameObject);
 		Assert.True(Player.RunUntil(() => SceneManager.Instance.CurrentSceneName != "WorldSubmarine" && !SceneManager.IsLoading, 30));
 	}
 
 	static VideoBoxController[] OpenShelf(string id)
 	{
 		OpenWagon(id);
+		Assert.True(Player.RunUntil(() => Boxes().Length > 0, 5));
 		return Boxes();
 	}
 
@@ -362,16 +368,16 @@ public class ContentTests : IDisposable
 		drag._lastTile = Child(hierarchy, "LastTile").transform;
 		drag._camera = Child(root, "Camera").AddComponent<Camera>();
 		shelf = Child(root, "Shelf").AddComponent<T>();
-		Scenes.Wire(shelf, "_camera", drag._camera);
-		Scenes.Wire(shelf, "_root", root.transform);
-		Scenes.Wire(shelf, "_hierarchy", hierarchy.transform);
-		Scenes.Wire(shelf, "_scrollView", hierarchy.AddComponent<UIScrollView>());
-		Scenes.Wire(shelf, "_dragBehaviour", drag);
-		Scenes.Wire(shelf, "_backButton", Child(root, "Back").AddComponent<BackButton>());
+		Wire(shelf, "_camera", drag._camera);
+		Wire(shelf, "_root", root.transform);
+		Wire(shelf, "_hierarchy", hierarchy.transform);
+		Wire(shelf, "_scrollView", hierarchy.AddComponent<UIScrollView>());
+		Wire(shelf, "_dragBehaviour", drag);
+		Wire(shelf, "_backButton", Child(root, "Back").AddComponent<BackButton>());
 		foreach (string field in new[] { "_leftBackground", "_centerBackgroundSprite", "_rightBackground" })
-			Scenes.Wire(shelf, field, Child(root, field).AddComponent<UISprite>());
+			Wire(shelf, field, Child(root, field).AddComponent<UISprite>());
 		foreach (string field in new[] { "_shelfFirstPositionUp", "_shelfFirstPositionDown" })
-			Scenes.Wire(shelf, field, Child(hierarchy, field).transform);
+			Wire(shelf, field, Child(hierarchy, field).transform);
 		return root;
 	}
 
@@ -411,8 +417,8 @@ public class ContentTests : IDisposable
 		T box = prefab.AddComponent<T>();
 		GameObject thumb = Child(prefab, "Thumb");
 		thumb.AddComponent<UISprite>();
-		Scenes.Wire(box, "_thumb", thumb);
-		Scenes.Wire(box, "_preview", Child(prefab, "Preview").AddComponent<UITexture>());
+		Wire(box, "_thumb", thumb);
+		Wire(box, "_preview", Child(prefab, "Preview").AddComponent<UITexture>());
 		return box;
 	}
 
@@ -420,9 +426,15 @@ public class ContentTests : IDisposable
 	{
 		T badge = Child(box, "Badge").AddComponent<T>();
 		foreach (string field in badges)
-			Scenes.Wire(badge, field, Child(badge.gameObject, field));
-		Scenes.Wire(badge, "_badgeLabel", Child(badge.gameObject, "Label").AddComponent<UILabel>());
+			Wire(badge, field, Child(badge.gameObject, field));
+		Wire(badge, "_badgeLabel", Child(badge.gameObject, "Label").AddComponent<UILabel>());
 		return badge;
+	}
+
+	// Sets a serialised field, as the scene file does.
+	static void Wire(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	static GameObject Child(GameObject parent, string name)

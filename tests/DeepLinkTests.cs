@@ -50,10 +50,13 @@ public class DeepLinkTests : IDisposable
 	public void LaunchLinkWaitsForTheWorldAndYieldsToItsOpenOffer()
 	{
 		Assert.True(Player.RunUntil(() => ScenarioManager.Instance != null, 1));
+		Player.Frame();
+		string scene = SkinManager.Instance.GetSceneName(SceneData.SceneCategory.Playground);
+		Player.RegisterScene(scene, Player.NewPrefab(scene));
 		Android.UnitySendMessage("ScenarioManager", "OpenUrl", "bravavo://playground");
 		Assert.True(Start.RunToWorld());
 		Player.RunFrames(30);
-		Assert.DoesNotContain(SkinManager.Instance.GetSceneName(SceneData.SceneCategory.Playground), Player.LoadedScenes);
+		Assert.DoesNotContain(scene, Player.LoadedScenes);
 		Assert.Equal(SubscriptionManager.SubscriptionType.FreeDays, SubscriptionManager.Instance.CurrentSubscriptionType);
 	}
 }

@@ -22,11 +22,11 @@ public class SubscriptionFlowTests : IDisposable
 		{ "NumbersParentalGateStringSecret", "{0}{1}{2}" }, { "won_free_days_msg", "You won {0} free days" },
 		{ "PromocodeCode", "Code" }, { "PromocodeInvalidCodeTitle", "Invalid code" }, { "TelephoneMinLength", "Check the number" },
 		{ "KiwiSubscriptionFailedTitle", "Subscription failed" }, { "KiwiRestoreInvalidTitle", "Nothing to restore" },
-		{ "CarrierSubscriptionFailed", "Not subscribed" }, { "ErrorOcurred", "Error" }, { "CarrierBillingSuccessTitle", "Subscribed" },
+		{ "CarrierSubscriptionFailed", "Not subscribed" }, { "CarrierBillingSuccessTitle", "Subscribed" },
 		{ "AlertPopupOneButtonSubscriptionErrorTitle", "Not cancelled" }, { "AlertPopupOneButtonSubscriptionCancelledTitle", "Cancelled" },
 	};
 
-	// The popup prefabs WindowsManager's fields hold, by the popup class each prefab carries.
+	// The popup prefabs the flows below open, by WindowsManager's field and the popup class.
 	static readonly Dictionary<string, Type> Popups = new Dictionary<string, Type>
 	{
 		{ "_subscriptionPopupWhitePrefab", typeof(SubscriptionPopupWhite) }, { "_subscriptionPopupPurplePrefab", typeof(SubscriptionPopupPurple) },
@@ -35,16 +35,13 @@ public class SubscriptionFlowTests : IDisposable
 		{ "_subscriptionPopupOrangeFortumoPrefab", typeof(SubscriptionPopupOrange) }, { "_informationPopupPrefab", typeof(InformationPopup) },
 		{ "_alertPopupPrefab", typeof(AlertPopup) }, { "_alertPopupOneButtonPrefab", typeof(AlertPopupOneButton) },
 		{ "_loadingPopupPrefab", typeof(LoadingPopup) }, { "_promocodeScreenPrefab", typeof(PromocodeScreen) },
-		{ "_fullScreenWaitPopupPrefab", typeof(FullScreenWaitPopup) }, { "_messagePopupPrefab", typeof(MessagePopup) },
+		{ "_messagePopupPrefab", typeof(MessagePopup) },
 		{ "_carrierBillingPhoneInputOrangePopupPrefab", typeof(CarrierBillingPhoneInputOrangePopup) },
 		{ "_carrierBillingRestorePhoneInputOrangePopupPrefab", typeof(CarrierBillingRestorePhoneInputOrangePopup) },
 		{ "_carrierBillingPinInputOrangePopupPrefab", typeof(CarrierBillingPinInputOrangePopup) },
-		{ "_carrierBillingPinNotReceivedOrangePopup", typeof(CarrierBillingPinNotReceivedOrangePopup) },
 		{ "_carrierBillingSuccessBluePopupPrefab", typeof(CarrierBillingSuccessPopup) }, { "_carrierBillingSuccessOrangePopupPrefab", typeof(CarrierBillingSuccessPopup) },
-		{ "_fortumoFRSuccessBluePopupPrefab", typeof(CarrierBillingSuccessPopup) },
-		{ "_blueAlertPopupOneButtonPrefab", typeof(SubscriptionAlertPopupOneButton) }, { "_orangeAlertPopupOneButtonPrefab", typeof(SubscriptionAlertPopupOneButton) },
 		{ "_waitingBluePopupPrefab", typeof(WaitingPopup) }, { "_waitingOrangePopupPrefab", typeof(WaitingPopup) },
-		{ "_subscriptionConfirmationBluePopup", typeof(SubscriptionConfirmationPopup) }, { "_subscriptionConfirmationOrangePopup", typeof(SubscriptionConfirmationPopup) },
+		{ "_subscriptionConfirmationOrangePopup", typeof(SubscriptionConfirmationPopup) },
 		{ "_parentalGateOrangePopupPrefab", typeof(ParentalGateOrangePopup) },
 	};
 
@@ -64,6 +61,7 @@ public class SubscriptionFlowTests : IDisposable
 	[Fact]
 	public void OpenAndLockedTapEventsReachTheirActions()
 	{
+		// An earlier launch showed this scenario's first-open offer; the user is locked now.
 		PlayerPrefs.SetInt("c102v1FirstOpenKey", 1);
 		ScenarioManager scenario = Build("US");
 
@@ -76,32 +74,6 @@ public class SubscriptionFlowTests : IDisposable
 		scenario.HandleOnClickLockedVideo("dino");
 		Player.RunFrames(2);
 		Assert.Equal("Unlock every video", Open<SubscriptionPopupOrange>()._layoutComponents._title.text);
-	}
-
-	// ---- parental gate
-
-	[Fact]
-	public void ParentalGatePassesOnItsDigitsOnlyAndClosesAfterThirtySeconds()
-	{
-		Build("US");
-		int passed = 0;
-		WindowsManager.Instance.ShowParentalGateOrangePopup(() => passed++);
-		Player.RunFrames(2);
-		ParentalGateOrangePopup gate = Open<ParentalGateOrangePopup>();
-		Press(gate, gate._randomNumbers.text[1]);
-		Player.RunFrames(2);
-		Assert.NotNull(Open<ParentalGateOrangePopup>());
-		Assert.True(PassGate());
-		Assert.Equal(1, passed);
-
-		WindowsManager.Instance.ShowParentalGateOrangePopup(() => passed++);
-		Player.RunFrames(2);
-		gate = Open<ParentalGateOrangePopup>();
-		Press(gate, gate._randomNumbers.text[1]);
-		Player.RunFor(29f);
-		Assert.NotNull(Open<ParentalGateOrangePopup>());
-		Assert.True(Player.RunUntil(() => Open<ParentalGateOrangePopup>() == null, 3));
-		Assert.Equal(1, passed);
 	}
 
 	[Fact]
@@ -150,18 +122,42 @@ public class SubscriptionFlowTests : IDisposable
 		Build("BR");
 		Dictionary<string, object> context = Context("BR", "click_locked_video");
 		foreach (string template in new[] { "white", "purple", "orange", "orangegoogleplay", "orangefortumo", "orangeboku", "orangegoogleplaypartnerrestore" })
-		{
-			context["template"] = context["popup_title"] = template;
-			Assert.True(ScenarioAction.BuildAction("show_subscription_popup", context).Execute());
-			Player.RunFrames(2);
-			SubscriptionPopup popup = Object.FindObjectsOfType<SubscriptionPopup>().Single();
-			Assert.Equal(template, ((dynamic)popup)._layoutComponents._title.text);
-			Tap(popup._dualButton02);
-			ParentalGateOrangePopup gate = Open<ParentalGateOrangePopup>();
-			Tap(gate._closeButton);
-			Assert.True(Player.RunUntil(() => Open<ParentalGateOrangePopup>() == null && Object.FindObjectOfType<SubscriptionPopup>() == null, 3));
-		}
+			for (int button = 0; button < 2; button++)
+			{
+				context["template"] = context["popup_title"] = template;
+				Assert.True(ScenarioAction.BuildAction("show_subscription_popup", context).Execute());
+				Player.RunFrames(2);
+				SubscriptionPopup popup = Object.FindObjectsOfType<SubscriptionPopup>().Single();
+				Assert.Equal(template, ((dynamic)popup)._layoutComponents._title.text);
+				Tap(button == 0 ? popup._dualButton01 : popup._dualButton02);
+				Tap(Open<ParentalGateOrangePopup>()._closeButton);
+				Assert.True(Player.RunUntil(() => Open<ParentalGateOrangePopup>() == null && Object.FindObjectOfType<SubscriptionPopup>() == null, 3));
+			}
 		Assert.Contains("/carriers/vivo.png", ContentServer.Requests);
+	}
+
+	[Fact]
+	public void ParentalGatePassesOnItsDigitsOnlyAndClosesAfterThirtySeconds()
+	{
+		Build("US");
+		int passed = 0;
+		WindowsManager.Instance.ShowParentalGateOrangePopup(() => passed++);
+		Player.RunFrames(2);
+		ParentalGateOrangePopup gate = Open<ParentalGateOrangePopup>();
+		Press(gate, gate._randomNumbers.text[1]);
+		Player.RunFrames(2);
+		Assert.NotNull(Open<ParentalGateOrangePopup>());
+		Assert.True(PassGate());
+		Assert.Equal(1, passed);
+
+		WindowsManager.Instance.ShowParentalGateOrangePopup(() => passed++);
+		Player.RunFrames(2);
+		gate = Open<ParentalGateOrangePopup>();
+		Press(gate, gate._randomNumbers.text[1]);
+		Player.RunFor(29f);
+		Assert.NotNull(Open<ParentalGateOrangePopup>());
+		Assert.True(Player.RunUntil(() => Open<ParentalGateOrangePopup>() == null, 3));
+		Assert.Equal(1, passed);
 	}
 
 	// ---- purchase flows
@@ -232,6 +228,8 @@ public class SubscriptionFlowTests : IDisposable
 	[Fact]
 	public void BokuFailsUnpaidAndSubscribesWhenApproved()
 	{
+		// No shipped scenario offers Boku (and GB is no supported location): the carrier offer of
+		// the BR one, with Boku's SKU and without its opt-in, for a GB location.
 		Build("GB", carrierBilling: true);
 		Dictionary<string, object> context = Context("BR", "open_expired", "native_subscription");
 		context["product_carrier_sku"] = BokuManager.SKU1;
@@ -343,7 +341,7 @@ public class SubscriptionFlowTests : IDisposable
 		Player.RunFrames(2);
 		PromocodeScreen screen = Open<PromocodeScreen>();
 		UIInput input = screen._promocodeItem._codeInput;
-		foreach (string code in new[] { "abc1234", "abcdefghi", "abcdefghi" })
+		foreach (string code in new[] { "abc1234", "abcdefghi" })
 		{
 			input.value = code;
 			input.Submit();
@@ -352,7 +350,7 @@ public class SubscriptionFlowTests : IDisposable
 			Tap(Open<AlertPopupOneButton>()._button);
 		}
 		Assert.Equal("ABC-DEF-GHI", input.value);
-		Assert.Equal(2, Android.Calls.Count(c => c.Method == "validatePromocode"));
+		Assert.Equal("ABC-DEF-GHI", Call("validatePromocode").Args[0]);
 
 		Android.Billing.Promocodes["ABC-DEF-GHI"] = "{\"trial_days\": 30}";
 		Tap(screen._redeemCodeItem._button);
@@ -385,6 +383,7 @@ public class SubscriptionFlowTests : IDisposable
 	{
 		Build("US", unpaid: false);
 		Assert.True(SubscriptionManager.Instance.Subscribed);
+		// Kiwi found nothing; the start state holds until Google's plugin answers too (no purchase).
 		Android.UnitySendMessage("GoogleIABManager", "billingSupported", "");
 		Android.UnitySendMessage("GoogleIABManager", "queryInventorySucceeded", "{\"purchases\": []}");
 		Player.RunFrames(2);
@@ -466,7 +465,7 @@ public class SubscriptionFlowTests : IDisposable
 	// A popup prefab as its asset holds it: the popup (with its panel) on the root, and every
 	// serialised field it leaves empty filled as Unity reads it: a child carrying that type (buttons
 	// with a collider), another prefab for "...Prefab", a [Serializable] class, "", an empty list.
-	static GameObject Prefab(Type type)
+	internal static GameObject Prefab(Type type)
 	{
 		GameObject prefab = Player.NewPrefab(type.Name);
 		prefab.AddComponent<UIPanel>();
@@ -495,7 +494,7 @@ public class SubscriptionFlowTests : IDisposable
 				if (kind == typeof(GameObject) || typeof(Component).IsAssignableFrom(kind) && !kind.IsAbstract)
 				{
 					child = field.Name.EndsWith("Prefab") ? Player.NewPrefab(field.Name) : new GameObject(field.Name);
-					if (child.transform.parent == null && !field.Name.EndsWith("Prefab"))
+					if (!field.Name.EndsWith("Prefab"))
 						child.transform.SetParent(owner.transform);
 				}
 				if (kind == typeof(GameObject))

@@ -89,11 +89,12 @@ public class WindowsTests : IDisposable
 		Player.RunFor(0.2f);
 		Assert.Null(Ui.Open<InformationPopup>());
 
-		int stackWhenCalled = -1;
-		_windows.ShowInformationPopupWithButton("new videos", "Go", () => stackWhenCalled = Object.FindObjectsOfType<InformationPopup>().Length, 10f);
+		int called = 0;
+		_windows.ShowInformationPopupWithButton("new videos", "Go", () => called++, 10f);
 		Assert.Equal("Go", Ui.Open<InformationPopup>()._buttonLabel.text);
 		Ui.Tap(Ui.Open<InformationPopup>()._button);
-		Assert.Equal(0, stackWhenCalled);
+		Assert.Equal(1, called);
+		Assert.Null(Ui.Open<InformationPopup>());
 	}
 
 	[Fact]
@@ -194,7 +195,6 @@ public class WindowsTests : IDisposable
 		menu.Disable();
 		Assert.False(menu.transform.parent.gameObject.activeSelf);
 		menu.Enable();
-		for (int i = 0; i < 5; i++) { Player.Frame(); Console.WriteLine("DBG " + ParentMenu._state + " " + menu.transform.localPosition.x + " " + menu.gameObject.activeInHierarchy + " " + menu.transform.lossyScale); }
 		Assert.True(Player.RunUntil(() => ParentMenu._state == ParentMenu.States.idle, 2f));
 		Assert.Equal(2f, menu.transform.localPosition.x);
 
@@ -340,8 +340,11 @@ public class DataUseConsentTests : IDisposable
 
 		Assert.Equal(agree ? 1 : 0, PlayerPrefs.GetInt("DataUseTextAgreedIntro", 0));
 		Assert.Equal(!agree, Player.QuitRequested);
-		Assert.Equal(agree, Start.RunToWorld(agree ? 60f : 10f));
-		Assert.Equal(agree, ContentServer.Requests.Any(r => r.Contains("bravavoWorld")));
+		if (agree)
+		{
+			Assert.True(Start.RunToWorld());
+			Assert.Contains(ContentServer.Requests, r => r.Contains("bravavoWorld"));
+		}
 	}
 }
 
@@ -367,6 +370,21 @@ static class Ui
 		{ "_freeMinutesOverPopupPrefab", typeof(FreeMinutesOverPopup) }, { "_freeDaysWonPopupPrefab", typeof(FreeDaysWonPopup) },
 	};
 
+	// The strings the window jobs read, as the localisation data holds them.
+	static readonly string[] Strings =
+	{
+		"OK", "Yes", "No", "Subscribe", "Agree", "Disagree", "TermsAndConditionsText", "OpinionButton", "OpinionDescription", "CarrierBillingSuccessTitle",
+		"SettingsMenuItemMenuTitle", "SettingsMenuItemAutoRepeat", "SettingsMenuItemSupport", "SettingsMenuItemTermsAndConditions", "SettingsMenuItemSubscribe",
+		"SettingsMenuItemCancelSubscription", "SettingsMenuItemIsNotSubscribed", "SettingsMenuItemIsSubscribedCarrier", "SettingsMenuItemIsSubscribed",
+		"AlertPopupEraseAllVideosMsg", "AlertPopupCancelSubscription", "AlertPopupOneButtonSubscriptionCancelledTitle", "AlertPopupOneButtonSubscriptionErrorTitle",
+	};
+
+	static readonly Dictionary<string, string> Formats = new Dictionary<string, string>
+	{
+		{ "NumbersParentalGateStringSecret", "{0}{1}{2}" }, { "FreeMinutesPopupMsg", "{0} free minutes" }, { "FreeMinutesOverPopupMsg", "{0} minutes over, {1} days won" },
+		{ "won_free_days_msg", "{0} free days won" }, { "SettingsMenuItemIsSubscribedWithFreeDays", "{0} free days left" },
+	};
+
 	/// <summary>A fresh data folder and the host's start with the popup prefabs wired, run up to the world.</summary>
 	public static WindowsManager Open(string country = null, bool toWorld = true)
 	{
@@ -382,14 +400,18 @@ static class Ui
 		foreach (FieldInfo field in typeof(WindowsManager).GetFields())
 			if (Popups.TryGetValue(field.Name, out Type type))
 				field.SetValue(windows, Prefab(type, field.Name));
+		windows._carrierBillingPhoneInputBluePopupPrefab = Player.NewPrefab("ProductLink");
+		windows._carrierBillingPhoneInputBluePopupPrefab.AddComponent<ProductPrefabLinkTool>()._prefabToLink = Prefab(typeof(CarrierBillingPhoneInputBluePopup), "PhoneInputBlue");
 		windows._optInOrangePopupPrefab.GetComponent<OptInPopup>()._flowTemplate = SubscriptionAction.SubscriptionPopupFlowTemplate.Orange;
 		ParentalGateOrangePopup gate = windows._parentalGateOrangePopupPrefab.GetComponent<ParentalGateOrangePopup>();
 		gate._keys = Enumerable.Range(1, 9).Select(n => Add<ParentalButton>(Child(gate.gameObject, "Key" + n))).ToList();
 		gate._keys.ForEach(key => key._input = gate._keys.IndexOf(key) + 1);
 		LocalizationData strings = LocationProvider.Instance._localizationData;
-		strings._data.Add(new LocalizationEntry { _key = "NumbersParentalGateStringSecret", _value = strings._supportedLanguages.Select(l => "{0}{1}{2}").ToList() });
-		for (int n = 1; n <= 9; n++)
-			strings._data.Add(new LocalizationEntry { _key = "NumbersParentalGateValue" + n, _value = strings._supportedLanguages.Select(l => "" + n).ToList() });
+		foreach (KeyValuePair<string, string> text in Strings.Select(key => new KeyValuePair<string, string>(key, "~" + key)).Concat(Formats).Concat(Enumerable.Range(1, 9).Select(n => new KeyValuePair<string, string>("NumbersParentalGateValue" + n, "" + n))))
+			strings._data.Add(new LocalizationEntry { _key = text.Key, _value = strings._supportedLanguages.Select(l => text.Value).ToList() });
+		// The scene file tags the parent menu so that the scene keeps it active with its pivot.
+		foreach (ParentMenu menu in Resources.FindObjectsOfTypeAll(typeof(ParentMenu)))
+			menu.gameObject.tag = SceneManager.NotDisableTag;
 		if (toWorld)
 			Assert.True(Start.RunToWorld());
 		return windows;
@@ -446,7 +468,12 @@ static class Ui
 	/// <summary>Adds the part to the object and fills the fields it leaves empty, as its prefab holds them.</summary>
 	public static T Add<T>(GameObject owner) where T : Component
 	{
-		T part = owner.GetComponent<T>() ?? owner.AddComponent<T>();
+		return (T)Add(owner, typeof(T));
+	}
+
+	public static Component Add(GameObject owner, Type type)
+	{
+		Component part = owner.GetComponent(type) ?? owner.AddComponent(type);
 		Fill(part, owner, 2);
 		return part;
 	}

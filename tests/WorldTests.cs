@@ -31,8 +31,8 @@ public class WorldTests : IDisposable
 	{
 		foreach (Type t in new[] { typeof(WagonTextureDataProvider), typeof(WagonVideoDataProvider) })
 			t.GetField("_instance").SetValue(null, Activator.CreateInstance(t, true));
-		foreach (Type t in new[] { typeof(AnimalsGameController), typeof(LearnToDrawGameController) })
-			t.GetField("_awaked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		foreach (var (t, field) in new[] { (typeof(AnimalsGameController), "_awaked"), (typeof(LearnToDrawGameController), "_awaked"), (typeof(BundlesManager), "_worldBundleReady") })
+			t.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		ContentServer.Start(dataDir);
 		ContentServer.MapHosts();
 		Start.Open();
@@ -77,9 +77,11 @@ public class WorldTests : IDisposable
 		return Child(parent, name).AddComponent<T>();
 	}
 
+	/// <summary>True once that scene is shown and activated (its sounds are the current ones).</summary>
 	internal static bool Current(SceneData.SceneCategory category)
 	{
-		return SceneManager.Instance.CurrentSceneName == SkinManager.Instance.GetSceneName(category) && SceneManager.Instance.CurrentScene == category && !SceneManager.IsLoading;
+		SceneController scene = Object.FindObjectsOfType<SceneController>().FirstOrDefault(s => s.Name == SkinManager.Instance.GetSceneName(category));
+		return scene != null && scene.gameObject.activeInHierarchy && SceneManager.Instance.CurrentScene == category && AudioManager.Instance.AudioDataCollection == scene.AudioDataCollection;
 	}
 
 	/// <summary>A tap on the screen at that point that NGUI delivers to the object under it.</summary>
@@ -229,5 +231,173 @@ public class WorldTests : IDisposable
 		Player.Click(light.gameObject);
 		Assert.Equal(!lit, light.enabled);
 		Assert.True(AudioManager.Instance.SoundPlaying(lit ? "TrainLightOff" : "TrainLightOn"));
+	}
+
+	// ---- J9 ----
+
+	static GameObject Widget<T>(GameObject parent, string name, int size = 200) where T : UIWidget
+	{
+		T widget = Child<T>(parent, name);
+		widget.width = widget.height = size;
+		return widget.gameObject;
+	}
+
+	/// <summary>The video shelf scene: the shelf, its scroll view and backgrounds, a video box prefab and the drag strip.</summary>
+	internal static WagonManager VideoShelf()
+	{
+		GameObject root = Scene(SceneData.SceneCategory.VideoWagon, "Back");
+		WagonManager shelf = Child<WagonManager>(root, "Shelf");
+		shelf._camera = Child<Camera>(root, "Camera");
+		shelf._root = Child<UIRoot>(root, "UIRoot").transform;
+		shelf._root.localScale = Vector3.one * (2f / 1536f);
+		shelf._scrollView = Child<UIScrollView>(shelf._root.gameObject, "ScrollView");
+		shelf._scrollView.gameObject.AddComponent<UIPanel>();
+		shelf._hierarchy = shelf._scrollView.transform;
+		shelf._leftBackground = Widget<UISprite>(shelf._hierarchy.gameObject, "Left").GetComponent<UISprite>();
+		shelf._centerBackgroundSprite = Widget<UISprite>(shelf._hierarchy.gameObject, "Center", 512).GetComponent<UISprite>();
+		shelf._rightBackground = Widget<UISprite>(shelf._hierarchy.gameObject, "Right").GetComponent<UISprite>();
+		shelf._bannerLocation = Child<UITexture>(shelf._hierarchy.gameObject, "Banner");
+		shelf._shelfFirstPositionUp = Child(shelf._hierarchy.gameObject, "Up").transform;
+		shelf._shelfFirstPositionDown = Child(shelf._hierarchy.gameObject, "Down").transform;
+		shelf._backButton = Child<BackButton>(root, "Back");
+		shelf._shaderTumb = Shader.Find("Thumb");
+		shelf._dragBehaviour = Child<WagonDragBehaviour>(root, "Drag");
+		shelf._dragBehaviour._root = shelf._root;
+		shelf._dragBehaviour._offset = shelf._hierarchy;
+		shelf._dragBehaviour._lastTile = shelf._rightBackground.transform;
+		shelf._dragBehaviour._camera = shelf._camera;
+
+		GameObject box = Player.NewPrefab("VideoBox");
+		VideoBoxController controller = shelf._videoBoxPrefab = box.AddComponent<VideoBoxController>();
+		controller._playIcon = Widget<UISprite>(box, "Play");
+		controller._addIcon = Child(box, "Add");
+		controller._downloadingIcon = Child(box, "Downloading");
+		controller._lockIcon = Child(box, "Lock");
+		controller._thumb = Widget<UISprite>(box, "Thumb");
+		controller._preview = Child<UITexture>(box, "Preview");
+		controller._downloadProgressBar = Child<UISlider>(box, "Progress");
+		controller._unavailable = Child<VideoUnavailableController>(box, "Unavailable");
+		controller._unavailable._frame = Child<UISprite>(controller._unavailable.gameObject, "Frame");
+		BadgeController badges = controller._badgeController = Child<BadgeController>(box, "Badges");
+		badges._badgeNew = Child(badges.gameObject, "New");
+		badges._badgeReady = Child(badges.gameObject, "Ready");
+		badges._badgeLabel = Child<UILabel>(badges.gameObject, "Label");
+		return shelf;
+	}
+
+	static string CopyOfContent()
+	{
+		string data = Path.Combine(Settings.DataPath, "server");
+		string from = Path.Combine(AppContext.BaseDirectory, "ContentServer", "data");
+		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+		{
+			string to = Path.Combine(data, Path.GetRelativePath(from, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(file, to);
+		}
+		return data;
+	}
+
+	[Fact]
+	public void AVideoWagonGoesFromErrorThroughRetryToReadyAndOpensItsShelf()
+	{
+		string data = CopyOfContent();
+		string picture = Path.Combine(data, "bravavo_android/cn/images/wagons/owl.jpg");
+		File.Move(picture, picture + ".away");
+		Func<SkinnableVideoWagonController> find = () => Object.FindObjectsOfType<SkinnableVideoWagonController>().SingleOrDefault(w => w.WagonId == "owl");
+		bool loading = false;
+		Action watch = () => loading |= find() != null && find()._spinObject.activeSelf;
+		Player.EndOfFrame += watch;
+		try { OpenWorld(data); } finally { Player.EndOfFrame -= watch; }
+		VideoShelf();
+		SkinnableVideoWagonController owl = find();
+
+		// Loading first; the picture is missing, so the wagon shows the retry button.
+		Assert.True(loading);
+		Assert.True(Player.RunUntil(() => owl._retryButton.activeSelf, 5f));
+		Assert.Equal(WagonAssetStatus.ERROR, WagonTextureDataProvider.Instance.GetStatus("owl"));
+
+		// A tap retries: loading, then ready with the picture.
+		File.Move(picture + ".away", picture);
+		GameObject spinner = owl._spinObject, retry = owl._retryButton;
+		Tap(owl.gameObject);
+		Assert.True(Player.RunUntil(() => owl._imageObject.activeSelf, 5f));
+		Assert.False(spinner.activeSelf || retry.activeSelf);
+		Assert.Same(WagonTextureDataProvider.Instance.GetVideoTextureById("owl"), owl._imageObject.GetComponent<Renderer>().material.mainTexture);
+
+		// A tap on the ready wagon turns it to the top, zooms in and opens its video shelf.
+		Tap(owl.gameObject);
+		Assert.Contains(Logged("open_video_cart"), l => l.Contains("\"position\":\"2\"") && l.Contains("\"character\":\"owl\""));
+		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.VideoWagon), 10f));
+		Assert.InRange(owl.GetComponent<CircleController>().AngleInDegrees, 87f, 93f);
+		Assert.Equal("owl", WagonManager.Character.id);
+		Assert.Equal(WagonVideoDataProvider.Instance.GetVideoResponseById("owl").data.videos.Length, Object.FindObjectsOfType<VideoBoxController>().Length);
+	}
+
+	// ---- J10 ----
+
+	/// <summary>The playground scene with a button for each game.</summary>
+	internal static void Playground(params SceneData.SceneCategory[] games)
+	{
+		GameObject root = Scene(SceneData.SceneCategory.Playground, "Select", "LupiSpeak05", "LupiSpeak07");
+		foreach (SceneData.SceneCategory game in games)
+		{
+			GameObject g = Child(root, game.ToString());
+			g.AddComponent<SkeletonAnimation>();
+			g.AddComponent<MeshRenderer>();
+			SkinnablePlaygroundGameButton button = g.AddComponent<SkinnablePlaygroundGameButton>();
+			button._minigameScene = game;
+			button._progressSlider = Child<UISprite>(g, "Progress");
+			button._spinner = Child(g, "Spinner");
+			button._downloadIcon = Child(g, "Download");
+		}
+	}
+
+	/// <summary>A tap on the playground wagon once its bundle is in: the wagon turns up and the playground opens.</summary>
+	internal static void EnterPlayground()
+	{
+		Assert.True(Player.RunUntil(() => BundlesManager.Instance.IsPlaygroundBundleReady()));
+		Player.RunFor(0.6f);
+		Tap(Object.FindObjectOfType<SkinnablePlaygroundWagonController>().gameObject);
+		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.Playground), 10f));
+	}
+
+	internal static SkinnablePlaygroundGameButton GameButton(SceneData.SceneCategory game)
+	{
+		return Object.FindObjectsOfType<SkinnablePlaygroundGameButton>().Single(b => b.MinigameScene == game);
+	}
+
+	/// <summary>From the world to that game through its playground button: downloaded on a first tap, opened on the next.</summary>
+	internal static void OpenGame(SceneData.SceneCategory game)
+	{
+		SkinnablePlaygroundGameButton button = GameButton(game);
+		if (button.CurrentState == SkinnablePlaygroundGameButton.PlaygroundButtonState.Unavailable)
+			Player.Click(button.gameObject);
+		Assert.True(Player.RunUntil(() => button.CurrentState == SkinnablePlaygroundGameButton.PlaygroundButtonState.Available, 10f));
+		Player.Click(button.gameObject);
+		Assert.True(Player.RunUntil(() => Current(game), 10f));
+	}
+
+	[Fact]
+	public void APlaygroundGameIsDownloadedOnATapAndOpenedOnTheNext()
+	{
+		OpenWorld();
+		Playground(SceneData.SceneCategory.AnimalsGame);
+		Scene(SceneData.SceneCategory.AnimalsGame);
+		EnterPlayground();
+		SkinnablePlaygroundGameButton button = GameButton(SceneData.SceneCategory.AnimalsGame);
+
+		// The game's scene came with the other bundles; its resources wait for a tap.
+		Assert.Equal(SkinnablePlaygroundGameButton.PlaygroundButtonState.Unavailable, button.CurrentState);
+		Assert.True(button._downloadIcon.activeSelf);
+		Player.Click(button.gameObject);
+		Assert.Equal(SkinnablePlaygroundGameButton.PlaygroundButtonState.Downloading, button.CurrentState);
+		Assert.True(Player.RunUntil(() => button.CurrentState == SkinnablePlaygroundGameButton.PlaygroundButtonState.Available, 10f));
+		Assert.Contains(ContentServer.Requests, r => r.EndsWith("/resources/bravavo_animalsgameresource_etc_normal.unity3d"));
+		Assert.False(button._downloadIcon.activeSelf || button._progressSlider.gameObject.activeSelf);
+
+		Player.Click(button.gameObject);
+		Assert.Contains(Logged("play_a_game"), l => l.Contains("LupiAndAnimals"));
+		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.AnimalsGame), 10f));
 	}
 }

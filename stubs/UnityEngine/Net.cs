@@ -150,9 +150,11 @@ namespace UnityEngine
 		}
 
 		// Frames here take no time, so a frame that asks about an unfinished request waits for it up
-		// to 50 ms, as a device frame would pass while the data comes in.
+		// to 50 ms, as a device frame would pass while the data comes in. As in Unity, a request is
+		// never done when first asked (it cannot finish within the frame that made it).
+		bool _asked;
 		public override bool keepWaiting { get { return !isDone; } }
-		public bool isDone { get { return _finished.IsSet || _finished.Wait(50); } }
+		public bool isDone { get { if (!_asked) { _asked = true; return false; } return _finished.IsSet || _finished.Wait(50); } }
 		public float progress { get { return _finished.IsSet ? 1f : _length > 0 ? (float)Interlocked.Read(ref _read) / _length : 0f; } }
 		public int bytesDownloaded { get { return (int)Interlocked.Read(ref _read); } }
 		public string error { get { return _finished.IsSet ? _error : null; } }

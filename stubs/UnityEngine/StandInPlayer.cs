@@ -136,7 +136,7 @@ namespace StandIn
 		{
 			target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 			target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 		}
 		public static void Drag(GameObject target, Vector2 delta)
 		{
