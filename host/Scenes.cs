@@ -158,7 +158,9 @@ namespace BravaVo.Host
 
 			GameObject tvAnchor = Child(root, "TvAnchor");
 			Child(tvAnchor, "RandomTvButton").AddComponent<RandomTvButton>()._anchor = tvAnchor.AddComponent<UIAnchor>();
-			Child(Child(root, "ParentMenuPivot"), "ParentMenu").AddComponent<ParentMenu>();
+			GameObject parentMenu = Child(Child(root, "ParentMenuPivot"), "ParentMenu");
+			parentMenu.tag = SceneManager.NotDisableTag;
+			parentMenu.AddComponent<ParentMenu>();
 			Child(root, "SwitchSkinButton").AddComponent<SwitchSkinButton>()._skinAnchor = Child(root, "SkinAnchor").AddComponent<UIAnchor>();
 			Child(root, "ShopCartButton").AddComponent<ShopCartButton>()._skinAnchor = Child(root, "ShopAnchor").AddComponent<UIAnchor>();
 			return root;

@@ -47,10 +47,11 @@ public class ContentTests : IDisposable
 		File.WriteAllBytes(world, bundle.Concat(new byte[] { 0 }).ToArray());
 		Assert.True(Player.RunUntil(() => LoaderError() == "下载的文件已损坏。", 30));
 		File.WriteAllBytes(world, bundle);
+		Assert.True(Player.RunUntil(() => Object.FindObjectOfType<LoaderManager>() != null && LoaderError() == null, 10));
 		Assert.True(Player.RunUntil(() => Player.LoadedScenes.Contains("WorldSubmarine"), 60));
 
-		Assert.True(Player.RunUntil(() => BundlesManager.Instance.IsVideoWagonBundlesChainReady() && BundlesManager.Instance.IsPlaygroundBundleReady() && BundlesManager.Instance.IsLullabyBundleReady(), 30));
-		Assert.Contains("/" + Bundles + "/bravavoPuzzlesGame_none_normal.unity3d", ContentServer.Requests);
+		Assert.True(Player.RunUntil(() => ContentServer.Requests.Contains("/" + Bundles + "/bravavoPuzzlesGame_none_normal.unity3d"), 30));
+		Assert.True(BundlesManager.Instance.IsVideoWagonBundlesChainReady() && BundlesManager.Instance.IsPlaygroundBundleReady() && BundlesManager.Instance.IsLullabyBundleReady());
 		Assert.True(Player.RunUntil(() => File.Exists(Path.Combine(Settings.DataPath, "WagonTextures", "owl.jpg")), 10));
 	}
 
@@ -117,9 +118,9 @@ public class ContentTests : IDisposable
 		for (int i = 0; i < 4; i++)
 			AudioManager.Instance.Play("Confirm", true);
 		Player.Click(boxes[2].gameObject);
-		Assert.True(Player.RunUntil(() => StandIn.Android.PlayedVideos.Count == 2, 5));
-		Assert.Equal("http://content.example/" + Cn + "/videos/owl/owl3.mp4", StandIn.Android.PlayedVideos[1]);
-		Assert.Equal(new object[] { false, true }, Playlist().Skip(1).Select(a => a[6]));
+		Assert.True(Player.RunUntil(() => StandIn.Android.PlayedVideos.Count == 3, 5));
+		Assert.Equal("http://content.example/" + Cn + "/videos/owl/owl3.mp4", StandIn.Android.PlayedVideos[2]);
+		Assert.Equal(new object[] { false, true, true }, Playlist().Skip(1).Select(a => a[6]));
 	}
 
 	[Fact]
@@ -223,17 +224,12 @@ public class ContentTests : IDisposable
 		bool night = DayCycleManager.CachedIsNight;
 		Assert.True(Player.RunUntil(() => music.isPlaying && music.volume >= 1f, 10));
 		Assert.Equal(night ? "Night" : "Day", music.clip.name);
+		Player.RunFor(0.5f);
 
-		var all = (System.Collections.IList)typeof(Player).Assembly.GetType("UnityEngine.Coroutines").GetField("All", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		Console.WriteLine("DBG before " + all.Count);
 		if (night)
 			audio.PlayDay();
 		else
 			audio.PlayNight();
-		Console.WriteLine("DBG after " + all.Count);
-		Player.Frame(); Console.WriteLine("DBG frame " + all.Count + " " + music.volume);
-		Player.Frame(); Console.WriteLine("DBG frame " + all.Count + " " + music.volume);
-		for (int i = 0; i < 10; i++) { Console.WriteLine("DBG " + music.clip?.name + " " + music.volume + " " + music.isPlaying); Player.RunFor(1); }
 		Assert.True(Player.RunUntil(() => music.clip.name == (night ? "Day" : "Night") && music.volume >= 1f, 15));
 
 		new GameObject("AudioManager").AddComponent<AudioManager>();

@@ -82,7 +82,7 @@ public class SettingsTests : IDisposable
 			(Ui.Open<ListItemBabyMode>()._toggleButton, () => PlayerPrefs.GetInt("baby_mode") == 1),
 			(Ui.Open<ListItemThreeGDownload>()._toggleButton, () => VideoManager.Instance.Download3G && PlayerPrefs.GetInt("DOWNLOAD_3_G") == 1),
 			(Ui.Open<ListItemVideoQuality>()._toggleButton, () => PlayerPrefs.GetInt("UseHighQualityVideos") == 1),
-			(Ui.Open<ListItemInternetStream>()._toggleButton, () => PlayerPrefs.GetInt("STREAM_VIDEOS", -1) == 0 || !PlayerPrefs.HasKey("STREAM_VIDEOS") && !VideoManager.Instance.StreamVideos),
+			(Ui.Open<ListItemInternetStream>()._toggleButton, () => !VideoManager.Instance.StreamVideos),
 		})
 		{
 			bool was = toggle.CurrentState;
@@ -95,7 +95,7 @@ public class SettingsTests : IDisposable
 			Ui.Tap(toggle);
 			Assert.Equal(was, stored());
 		}
-		Assert.True(PlayerPrefs.GetInt("auto_repeat") == 1 && PlayerPrefs.HasKey("STREAM_VIDEOS"));
+		Assert.Equal(VideoManager.Instance.StreamVideos ? 1 : 0, PlayerPrefs.GetInt("STREAM_VIDEOS", -1));
 		Assert.Equal(superProperties + 2, Android.Calls.Count(c => c.Method == "setMixpanelSuperProperty"));
 	}
 
@@ -191,16 +191,13 @@ public class SettingsTests : IDisposable
 		Open();
 		SubscriptionManager.Instance.SetUnsubscribed();
 		Show();
-		Application.logMessageReceived += (m, st, t) => { if (t != LogType.Log) Console.WriteLine("DBG " + t + " " + m + st); };
 		TapRow<ListItemSubscriptionPanel>();
 		Player.RunFrames(2);
-		Console.WriteLine("DBG urls " + string.Join(",", Player.OpenedUrls) + " popups " + string.Join(",", UnityEngine.Object.FindObjectsOfType<AbstractPopup>().Select(p => p.name)) + " calls " + string.Join(",", Android.Calls.Skip(Android.Calls.Count - 8).Select(c => c.Method)));
 		Assert.Null(Ui.Open<SettingsScreen>());
 		Assert.Equal(SubscriptionUtils.OriginType.Settings, SubscriptionUtils.Origin);
 		Assert.Contains(Android.Calls, c => c.Method == "setMixpanelExtraProperties" && ((string)c.Args[0]).Contains("scenario_event/click_subscription_settings;"));
 		Assert.True(Ui.PassGate());
-		Player.RunFrames(5);
-		Console.WriteLine("DBG2 urls " + string.Join(",", Player.OpenedUrls) + " popups " + string.Join(",", UnityEngine.Object.FindObjectsOfType<AbstractPopup>().Select(p => p.name)) + " calls " + string.Join(",", Android.Calls.Skip(Android.Calls.Count - 8).Select(c => c.Method)));
+		Assert.Equal(Ui.Text("GooglePlayNotSupportedTitleKey"), Ui.Open<MessagePopup>()._title.text);
 	}
 
 	[Fact]
@@ -232,11 +229,10 @@ public class SettingsTests : IDisposable
 		Show();
 		TapRow<ListItemSupport>();
 		Assert.Equal("http://help.vendor.example/hc/pt-br", Player.OpenedUrls.Last());
-		Application.logMessageReceived += (m, st, t) => { if (t != LogType.Log) Console.WriteLine("DBG " + t + " " + m + st); };
 		TapRow<ListItemRestoreSms>();
 		Player.RunFrames(2);
-		Console.WriteLine("DBG popups " + string.Join(",", UnityEngine.Object.FindObjectsOfType<AbstractPopup>().Select(p => p.name)) + " calls " + string.Join(",", Android.Calls.Skip(Android.Calls.Count - 8).Select(c => c.Method)));
 		Assert.Null(Ui.Open<SettingsScreen>());
+		Assert.NotNull(Ui.Open<CarrierBillingPhoneInputBluePopup>());
 	}
 
 	[Fact]

@@ -40,6 +40,7 @@ public class WindowsTests : IDisposable
 		Assert.Null(Ui.Open<LegalTextPopup>());
 		Assert.NotNull(Ui.Open<LoadingPopup>());
 		Assert.True(WorldManager.BlockDrag);
+		Assert.False(Player.QuitRequested);
 
 		_windows.ShowLegalTextInformationPopup();
 		Ui.Tap(Ui.Open<LegalTextPopup>().GetComponentInParent<WindowWrapper>());
@@ -377,6 +378,7 @@ static class Ui
 		"SettingsMenuItemMenuTitle", "SettingsMenuItemAutoRepeat", "SettingsMenuItemSupport", "SettingsMenuItemTermsAndConditions", "SettingsMenuItemSubscribe",
 		"SettingsMenuItemCancelSubscription", "SettingsMenuItemIsNotSubscribed", "SettingsMenuItemIsSubscribedCarrier", "SettingsMenuItemIsSubscribed",
 		"AlertPopupEraseAllVideosMsg", "AlertPopupCancelSubscription", "AlertPopupOneButtonSubscriptionCancelledTitle", "AlertPopupOneButtonSubscriptionErrorTitle",
+		"GooglePlayNotSupportedTitleKey",
 	};
 
 	static readonly Dictionary<string, string> Formats = new Dictionary<string, string>
@@ -385,8 +387,8 @@ static class Ui
 		{ "won_free_days_msg", "{0} free days won" }, { "SettingsMenuItemIsSubscribedWithFreeDays", "{0} free days left" },
 	};
 
-	/// <summary>A fresh data folder and the host's start with the popup prefabs wired, run up to the world.</summary>
-	public static WindowsManager Open(string country = null, bool toWorld = true)
+	/// <summary>A fresh data folder and the host's start (its prefs set by before) with the popup prefabs wired, run up to the world.</summary>
+	public static WindowsManager Open(string country = null, bool toWorld = true, Action before = null)
 	{
 		Settings.DataPath = Path.Combine(Path.GetTempPath(), "windows-" + Guid.NewGuid().ToString("N"));
 		Settings.Quiet = true;
@@ -395,6 +397,7 @@ static class Ui
 		Start.Open();
 		if (country != null)
 			PlayerPrefs.SetString("CountryCodeKey", country);
+		before?.Invoke();
 		Player.Frame();
 		WindowsManager windows = WindowsManager.Instance;
 		foreach (FieldInfo field in typeof(WindowsManager).GetFields())
@@ -409,9 +412,6 @@ static class Ui
 		LocalizationData strings = LocationProvider.Instance._localizationData;
 		foreach (KeyValuePair<string, string> text in Strings.Select(key => new KeyValuePair<string, string>(key, "~" + key)).Concat(Formats).Concat(Enumerable.Range(1, 9).Select(n => new KeyValuePair<string, string>("NumbersParentalGateValue" + n, "" + n))))
 			strings._data.Add(new LocalizationEntry { _key = text.Key, _value = strings._supportedLanguages.Select(l => text.Value).ToList() });
-		// The scene file tags the parent menu so that the scene keeps it active with its pivot.
-		foreach (ParentMenu menu in Resources.FindObjectsOfTypeAll(typeof(ParentMenu)))
-			menu.gameObject.tag = SceneManager.NotDisableTag;
 		if (toWorld)
 			Assert.True(Start.RunToWorld());
 		return windows;

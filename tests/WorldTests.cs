@@ -72,6 +72,15 @@ public class WorldTests : IDisposable
 		return g;
 	}
 
+	/// <summary>Sets a serialised field, private ones too, as a scene file does.</summary>
+	internal static void Wire(object target, string field, object value)
+	{
+		Type type = target.GetType();
+		while (type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) == null)
+			type = type.BaseType;
+		type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+	}
+
 	internal static T Child<T>(GameObject parent, string name) where T : Component
 	{
 		return Child(parent, name).AddComponent<T>();
@@ -399,5 +408,128 @@ public class WorldTests : IDisposable
 		Player.Click(button.gameObject);
 		Assert.Contains(Logged("play_a_game"), l => l.Contains("LupiAndAnimals"));
 		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.AnimalsGame), 10f));
+	}
+
+	// ---- J11 ----
+
+	/// <summary>A tap on a world wagon once its bundle is in: it turns up, zooms in and its scene opens.</summary>
+	static void EnterWagon<T>(Func<bool> bundleReady, SceneData.SceneCategory scene) where T : WagonController
+	{
+		Assert.True(Player.RunUntil(bundleReady));
+		Player.RunFor(0.6f);
+		Tap(Object.FindObjectOfType<T>().gameObject);
+		Assert.True(Player.RunUntil(() => Current(scene), 10f));
+	}
+
+	/// <summary>A tap on the screen that the lullaby lamp's collider (filling the view) catches.</summary>
+	static void TapScreen()
+	{
+		Player.SetTouches(new Touch { position = new Vector2(640f, 360f), phase = TouchPhase.Began });
+		Player.Frame();
+		Player.SetTouches(new Touch { position = new Vector2(640f, 360f), phase = TouchPhase.Ended });
+		Player.Frame();
+	}
+
+	[Fact]
+	public void TheLullabyRoomPlaysItsPlaylistAndTheLampTogglesIt()
+	{
+		OpenWorld();
+		GameObject root = Scene(SceneData.SceneCategory.Lullaby, "Back", "Lamp", "Song1", "Song2");
+		GameObject lamp = Player.NewPrefab("LampLullaby");
+		lamp.AddComponent<SkeletonAnimation>();
+		lamp.AddComponent<BoxCollider>().size = new Vector3(1e6f, 1e6f, 1f);
+		SkinnableLullabyPlayer player = lamp.AddComponent<SkinnableLullabyPlayer>();
+		foreach (var (field, value) in new (string, object)[] { ("_songs", new[] { "Song1", "Song2" }), ("_lampOnAnimation", "on"), ("_lampOffAnimation", "off"), ("_lampSound", "Lamp"), ("_lightFxPrefab", Player.NewPrefab("LightFx")) })
+			Wire(player, field, value);
+		GameObject roomObject = Child(root, "Room");
+		SkinnableLullabyController room = roomObject.AddComponent<SkinnableLullabyController>();
+		SkinnableLullabyController.LullabyObject lampSlot = new SkinnableLullabyController.LullabyObject();
+		Wire(lampSlot, "_slotName", "lamp");
+		Wire(lampSlot, "_prefab", lamp);
+		Camera camera = Child<Camera>(root, "Camera");
+		camera.transform.localPosition = new Vector3(0f, 0f, -10f);
+		foreach (var (field, value) in new (string, object)[] { ("_lullabyObjects", new[] { lampSlot }), ("_backButton", Child<BackButton>(root, "Back")), ("_background", Child<SkeletonAnimation>(roomObject, "Background")), ("_backgroundAspectRatio", 16f / 9f), ("_camera", camera), ("_lampSlot", "lamp") })
+			Wire(room, field, value);
+
+		EnterWagon<SkinnableLullabyWagonController>(() => BundlesManager.Instance.IsLullabyBundleReady(), SceneData.SceneCategory.Lullaby);
+		Func<string> song = () => new[] { "Song1", "Song2" }.SingleOrDefault(AudioManager.Instance.SoundPlaying);
+		SkeletonAnimation lampBody = Object.FindObjectOfType<SkinnableLullabyPlayer>().GetComponent<SkeletonAnimation>();
+
+		// The playlist starts by itself a second in, and goes on to the next song when one ends.
+		Assert.True(Player.RunUntil(() => song() != null, 2f));
+		Assert.Equal("on", lampBody.state.GetCurrent(0).Animation.Name);
+		string first = song();
+		Assert.True(Player.RunUntil(() => song() != null && song() != first, 2f));
+
+		// A tap on the lamp stops it; another starts it again.
+		TapScreen();
+		Assert.Null(song());
+		Assert.Equal("off", lampBody.state.GetCurrent(0).Animation.Name);
+		TapScreen();
+		Assert.NotNull(song());
+		Assert.Contains(Logged("App Interaction"), l => l.Contains("\"Name\":\"Lamp\""));
+
+		// Back to the world, the playlist stopped.
+		Player.Click(Object.FindObjectOfType<BackButton>().gameObject);
+		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.World), 10f));
+		Player.Frame();
+		Assert.Null(song());
+	}
+
+	// ---- J12 ----
+
+	[Fact]
+	public void TheSkinSelectorCentresTheSkinSendsLockedOnesToTheScenarioAndSwitchesTheWorld()
+	{
+		OpenWorld();
+		GameObject root = Scene(SceneData.SceneCategory.SkinChange, "Back", "EnterWagon");
+		SkinWagonController selector = Child<SkinWagonController>(root, "Selector");
+		selector._titleLabel = Child<UILabel>(root, "Title");
+		selector._backButton = Child<BackButton>(root, "Back");
+		selector._scrollView = Child<UIScrollView>(root, "Cards");
+		selector._scrollView.gameObject.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 1280f, 720f);
+		SceneData.SkinType[] skins = { SceneData.SkinType.Classic, SceneData.SkinType.Submarine, SceneData.SkinType.Farm };
+		selector._skinCards = skins.Select((skin, i) =>
+		{
+			SkinCardController card = Child(selector._scrollView.gameObject, skin.ToString()).AddComponent<SkinCardController>();
+			card.gameObject.AddComponent<SkeletonAnimation>();
+			card.transform.localPosition = new Vector3(600f * i, 0f, 0f);
+			card._skin = skin;
+			card._wagonController = selector;
+			card._spineSkinName = "open";
+			card._spineSkinLockedName = "locked";
+			return card;
+		}).ToArray();
+
+		Player.Click(SwitchSkinButton.Instance.gameObject);
+		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.SkinChange), 10f));
+		Player.RunFrames(2);
+		SkinCardController[] cards = Object.FindObjectsOfType<SkinCardController>();
+		SkinCardController Card(SceneData.SkinType skin) => cards.Single(c => c.Skin == skin);
+
+		// The current skin's card is in the middle of the view. This build starts subscribed (free
+		// in China stores), so every card is open; once the subscription is gone the cards lock,
+		// all but the free skins.
+		Assert.Equal(SceneData.SkinType.Submarine, SkinManager.Instance.CurrentSkin);
+		Vector3[] view = Card(SceneData.SkinType.Submarine).GetComponentInParent<UIPanel>().worldCorners;
+		Assert.Equal((view[0].x + view[2].x) / 2f, Card(SceneData.SkinType.Submarine).transform.position.x, 3);
+		Assert.All(cards, c => Assert.Equal("open", c.GetComponent<SkeletonAnimation>().skeleton.Skin));
+		SubscriptionManager.Instance.Subscribed = false;
+		Assert.Equal("open", Card(SceneData.SkinType.Classic).GetComponent<SkeletonAnimation>().skeleton.Skin);
+		Assert.Equal("locked", Card(SceneData.SkinType.Farm).GetComponent<SkeletonAnimation>().skeleton.Skin);
+
+		// A locked card goes to the scenario (its subscription offer); the skin stays.
+		Player.Click(Card(SceneData.SkinType.Farm).gameObject);
+		Assert.Contains(Logged("show_subscription_banner"), l => l.Contains("orangegoogleplay"));
+		Player.RunFor(1.5f);
+		Assert.Equal(SceneData.SkinType.Submarine, SkinManager.Instance.CurrentSkin);
+
+		// A free card switches: saved, the old skin's scenes gone, the world opened in the new skin.
+		Player.Click(Card(SceneData.SkinType.Classic).gameObject);
+		Assert.Equal("Classic", PlayerPrefs.GetString("selectedSkin"));
+		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.World), 10f));
+		Assert.Equal("WorldClassic", SceneManager.Instance.CurrentSceneName);
+		Assert.DoesNotContain(Object.FindObjectsOfType<SceneController>(), s => s.Name == "WorldSubmarine");
+		Assert.NotEmpty(Start.Train());
 	}
 }

@@ -156,24 +156,11 @@ namespace StandIn
 					return DateTimeOffset.UtcNow.AddDays(-days).ToUnixTimeMilliseconds().ToString(CultureInfo.InvariantCulture);
 				}
 				byte[] data = File.ReadAllBytes(Path.Combine(dir, arg));
-				string crc = Crc32(data).ToString(CultureInfo.InvariantCulture);
+				string crc = UnityEngine.WWW.Crc32(data).ToString(CultureInfo.InvariantCulture);
 				if (m.Groups[1].Value == "crc")
 					return crc;
 				return "{\"path\":\"" + Path.GetFileName(dir) + "\",\"fileSize\":" + data.Length + ",\"fileCrc\":" + crc + ",\"bundleCrc\":" + crc + "}";
 			});
-		}
-
-		// IEEE CRC-32, as FileHelper and the game's downloads compute it.
-		static uint Crc32(byte[] data)
-		{
-			uint c = 0xFFFFFFFF;
-			foreach (byte b in data)
-			{
-				c ^= b;
-				for (int k = 0; k < 8; k++)
-					c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
-			}
-			return ~c;
 		}
 	}
 }

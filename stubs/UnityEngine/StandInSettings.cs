@@ -50,14 +50,14 @@ namespace StandIn
 			}
 			return map;
 		}
-		// The URL to really fetch: a mapped host goes to its loopback address over http; loopback stays;
+		// The URL to really fetch: a host mapped to a loopback address goes there over http; loopback stays;
 		// any other http(s) host is refused (InvalidOperationException). Other schemes are returned unchanged.
 		public static string MapUrl(string url)
 		{
 			Uri uri = new Uri(url);
 			if (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps) return url;
 			string target;
-			if (HostMap.TryGetValue(uri.Host, out target))
+			if (HostMap.TryGetValue(uri.Host, out target) && new Uri("http://" + target).IsLoopback)
 				return "http://" + target + uri.PathAndQuery;
 			if (uri.IsLoopback) return url;
 			throw new InvalidOperationException("Host not reachable from the stand-in network: " + uri.Host);
