@@ -20,7 +20,7 @@ public class ContentTests : IDisposable
 	public ContentTests()
 	{
 		Settings.DataPath = Path.Combine(Path.GetTempPath(), "bravavo-content-" + Guid.NewGuid().ToString("N"));
-		Settings.Quiet = false;
+		Settings.Quiet = true;
 		NewProcess();
 	}
 
@@ -237,6 +237,8 @@ public class ContentTests : IDisposable
 		Assert.Same(audio, AudioManager.Instance);
 		audio.SetMute(true);
 		Assert.True(music.mute && audio.GetAudioSource().mute);
+		// The train's motor sound loops through its end notification without an error.
+		Assert.Empty(WorldTests.Logged("Exception"));
 	}
 
 	[Fact]
@@ -335,7 +337,7 @@ public class ContentTests : IDisposable
 	static string CopyServerData()
 	{
 		string from = Path.Combine(AppContext.BaseDirectory, "ContentServer", "data");
-		string to = Path.Combine(Settings.DataPath + "-server");
+		string to = Settings.DataPath + "-server";
 		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
 		{
 			string copy = Path.Combine(to, Path.GetRelativePath(from, file));

@@ -244,7 +244,7 @@ public class WorldTests : IDisposable
 
 	// ---- J9 ----
 
-	static GameObject Widget<T>(GameObject parent, string name, int size = 200) where T : UIWidget
+	internal static GameObject Widget<T>(GameObject parent, string name, int size = 200) where T : UIWidget
 	{
 		T widget = Child<T>(parent, name);
 		widget.width = widget.height = size;
@@ -531,5 +531,74 @@ public class WorldTests : IDisposable
 		Assert.Equal("WorldClassic", SceneManager.Instance.CurrentSceneName);
 		Assert.DoesNotContain(Object.FindObjectsOfType<SceneController>(), s => s.Name == "WorldSubmarine");
 		Assert.NotEmpty(Start.Train());
+	}
+
+	// ---- rules the jobs rest on ----
+
+	[Fact]
+	public void TheVideoShelfDragsBetweenItsEndsAndItsBackButtonGoesBackOnce()
+	{
+		OpenWorld();
+		WagonManager prefab = VideoShelf();
+		prefab._rightBackground.transform.localPosition = new Vector3(5000f, 0f, 0f);
+		SkinnableVideoWagonController owl = Object.FindObjectsOfType<SkinnableVideoWagonController>().Single(w => w.WagonId == "owl");
+		Assert.True(Player.RunUntil(() => owl._imageObject.activeSelf, 5f));
+		Tap(owl.gameObject);
+		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.VideoWagon), 10f));
+		Player.RunFrames(3);
+		WagonManager shelf = Object.FindObjectOfType<WagonManager>();
+		Transform strip = shelf._hierarchy;
+
+		// A flick to the left scrolls the shelf and it glides on after release...
+		Swipe(640f, 560f, 4);
+		float released = strip.localPosition.x;
+		Assert.True(released < 0f);
+		Player.RunFrames(5);
+		Assert.True(strip.localPosition.x < released);
+		// ...but never past either end.
+		Swipe(100f, 1200f, 10);
+		Player.RunFor(1f);
+		Assert.Equal(0f, strip.localPosition.x);
+		Swipe(1200f, 100f, 10);
+		Player.RunFor(1f);
+		Assert.Equal(-(5000f + 1f - 2f * shelf._camera.aspect / shelf._root.localScale.x), strip.localPosition.x, 1);
+
+		// Back to the world and in again: one press of back plays one "Back" and goes back once.
+		Player.Click(shelf._backButton.gameObject);
+		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.World), 10f));
+		Player.RunFor(3f);
+		Tap(owl.gameObject);
+		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.VideoWagon), 10f));
+		Player.RunFor(2f);
+		Player.Click(shelf._backButton.gameObject);
+		Assert.Equal(1, AudioManager.Instance.GetComponentsInChildren<AudioSource>().Count(s => s.isPlaying && s.clip != null && s.clip.name == "Back"));
+		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.World), 10f));
+	}
+
+	[Fact]
+	public void TheWorldsBackdropHasABandBetweenEachPairOfStripesAndTheMountainsWrapOverTheirArc()
+	{
+		OpenWorld();
+		WorldBackground backdrop = Player.NewPrefab("Backdrop").AddComponent<WorldBackground>();
+		backdrop._stripes = new[] { 1f, 0.5f, 0f }.Select(h => new WorldBackground.Stripe { _color = Color.white, _height = h }).ToArray();
+		backdrop = Object.Instantiate(backdrop);
+		int[] triangles = backdrop.GetComponent<MeshFilter>().mesh.triangles;
+		Assert.Equal(12, triangles.Length);
+		Assert.Equal(5, triangles.Max());
+
+		GameObject mountain = Player.NewPrefab("Mountain");
+		mountain.AddComponent<CircleController>()._autoInitialize = false;
+		mountain.AddComponent<SpriteRenderer>();
+		MountainsController mountains = Player.NewPrefab("Mountains").AddComponent<MountainsController>();
+		mountains._mountainPrefab = mountain;
+		CircleController[] ring = Object.Instantiate(mountains).GetComponentsInChildren<CircleController>();
+		WorldManager.RotateWorld(80f);
+		Assert.Equal(Enumerable.Range(0, 6).Select(i => (22.5f * i + 80f) % 180f), ring.Select(c => c.AngleInDegrees), new FloatNear());
+	}
+
+	class FloatNear : System.Collections.Generic.IEqualityComparer<float>
+	{
+		public bool Equals(float a, float b) { return Math.Abs(a - b) < 0.01f; }
+		public int GetHashCode(float f) { return 0; }
 	}
 }
