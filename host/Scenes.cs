@@ -61,15 +61,7 @@ namespace BravaVo.Host
 			bundlesManager._prefabResourceBundle = resourceBundle.AddComponent<ResourceBundleManager>();
 
 			GameObject windows = Manager<WindowsManager>(out WindowsManager windowsManager);
-			windowsManager._camera = Child(windows, "WindowsCamera").AddComponent<Camera>();
-			GameObject wrapper = Player.NewPrefab("WindowWrapper");
-			windowsManager._windowWrapperPrefab = wrapper.AddComponent<WindowWrapper>();
-			windowsManager._windowWrapperPrefab._collider = wrapper.AddComponent<BoxCollider>();
-			windowsManager._windowWrapperPrefab._windowHolder = Child(wrapper, "WindowHolder");
-			windowsManager._loadNewDataScreenPrefab = Player.NewPrefab("LoadNewDataScreen");
-			LoadNewDataScreen loadNewData = windowsManager._loadNewDataScreenPrefab.AddComponent<LoadNewDataScreen>();
-			loadNewData._message = Child(loadNewData.gameObject, "Message").AddComponent<UILabel>();
-			loadNewData._errorLabel = Child(loadNewData.gameObject, "Error").AddComponent<UILabel>();
+			Popups.Wire(windowsManager);
 
 			GameObject startup = Manager<ApplicationStartup>(out ApplicationStartup applicationStartup);
 			applicationStartup._logoAnimation = Child(startup, "Logo").AddComponent<Animation>();
@@ -228,7 +220,7 @@ namespace BravaVo.Host
 			return spinner;
 		}
 
-		static GameObject Child(GameObject parent, string name)
+		public static GameObject Child(GameObject parent, string name)
 		{
 			GameObject g = new GameObject(name);
 			g.transform.SetParent(parent.transform, false);

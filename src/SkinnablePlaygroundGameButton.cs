@@ -249,8 +249,8 @@ public class SkinnablePlaygroundGameButton : MonoBehaviour
 
     public void OnClick()
     {       
-        // Nothing happens until a listener is set. A ready game logs the play event and then
-        // notifies. Otherwise a tap starts the download, unless one is already running.
+        // A ready game logs the play event and then notifies (Awake's listener loads its scene).
+        // Otherwise a tap starts the download, unless one is already running.
         if (TouchNotification != null)
         {
             if (IsReady())

@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using BravaVo.Host;
 using StandIn;
 using Syvelix.BravaVo;
@@ -32,7 +33,8 @@ public class WorldTests : IDisposable
 		foreach (Type t in new[] { typeof(WagonTextureDataProvider), typeof(WagonVideoDataProvider) })
 			t.GetField("_instance").SetValue(null, Activator.CreateInstance(t, true));
 		foreach (var (t, field) in new[] { (typeof(AnimalsGameController), "_awaked"), (typeof(LearnToDrawGameController), "_awaked"), (typeof(BundlesManager), "_worldBundleReady") })
-			t.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+			t.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		WorldManager.BlockDrag = WagonManager.BlockDrag = false;
 		ContentServer.Start(dataDir);
 		ContentServer.MapHosts();
 		Start.Open();
@@ -75,10 +77,11 @@ public class WorldTests : IDisposable
 	/// <summary>Sets a serialised field, private ones too, as a scene file does.</summary>
 	internal static void Wire(object target, string field, object value)
 	{
+		const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 		Type type = target.GetType();
-		while (type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) == null)
+		while (type.GetField(field, all) == null)
 			type = type.BaseType;
-		type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+		type.GetField(field, all).SetValue(target, value);
 	}
 
 	internal static T Child<T>(GameObject parent, string name) where T : Component
@@ -93,13 +96,13 @@ public class WorldTests : IDisposable
 		return scene != null && scene.gameObject.activeInHierarchy && SceneManager.Instance.CurrentScene == category && AudioManager.Instance.AudioDataCollection == scene.AudioDataCollection;
 	}
 
-	/// <summary>A tap on the screen at that point that NGUI delivers to the object under it.</summary>
-	internal static void Tap(GameObject target, Vector2 at = default(Vector2))
+	/// <summary>A tap that NGUI delivers to the object under the finger.</summary>
+	internal static void Tap(GameObject target)
 	{
-		Player.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+		Player.SetTouches(new Touch { phase = TouchPhase.Began });
 		Player.Frame();
 		Player.Click(target);
-		Player.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
+		Player.SetTouches(new Touch { phase = TouchPhase.Ended });
 		Player.Frame();
 	}
 
@@ -146,14 +149,14 @@ public class WorldTests : IDisposable
 	}
 
 	/// <summary>A finger drawn across the screen from x0 to x1 (pixels) in that many frames, then lifted.</summary>
-	internal static void Swipe(float x0, float x1, int frames, float y = 360f)
+	internal static void Swipe(float x0, float x1, int frames)
 	{
 		for (int i = 0; i <= frames; i++)
 		{
-			Player.SetTouches(new Touch { position = new Vector2(x0 + (x1 - x0) * i / frames, y), phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved });
+			Player.SetTouches(new Touch { position = new Vector2(x0 + (x1 - x0) * i / frames, 360f), phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved });
 			Player.Frame();
 		}
-		Player.SetTouches(new Touch { position = new Vector2(x1, y), phase = TouchPhase.Ended });
+		Player.SetTouches(new Touch { position = new Vector2(x1, 360f), phase = TouchPhase.Ended });
 		Player.Frame();
 	}
 
@@ -187,6 +190,9 @@ public class WorldTests : IDisposable
 	/// <summary>The phone's clock at that local hour: DateTime.Now follows the time zone.</summary>
 	static void ClockAt(int hour)
 	{
+		// The offset is taken from the current UTC hour: not in the last seconds before it turns.
+		while (DateTime.UtcNow.Minute == 59 && DateTime.UtcNow.Second >= 50)
+			System.Threading.Thread.Sleep(500);
 		int offset = (hour - DateTime.UtcNow.Hour + 36) % 24 - 12;
 		Environment.SetEnvironmentVariable("TZ", offset == 0 ? "UTC" : "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs(offset));
 		TimeZoneInfo.ClearCachedData();
@@ -199,6 +205,7 @@ public class WorldTests : IDisposable
 		SkinnableVideoWagonController wagon = Object.FindObjectOfType<SkinnableVideoWagonController>();
 		wagon._doubleStateElements = new[] { new DoubleStateAttachments { SlotName = "", State1 = "lights_on", State2 = "lights_off" } };
 		Func<string> music = () => AudioManager.Instance.GetComponent<AudioSource>().clip.name;
+		// The intro's music has faded in before the clock moves.
 		Player.RunFor(4f);
 		try
 		{

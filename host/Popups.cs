@@ -1,0 +1,119 @@
+// The entry scene's WindowsManager as its scene file holds it (blank art): its camera, the window
+// wrapper and every popup prefab: the popup class on the root with a panel, every field the class
+// leaves empty filled as Unity reads it (a child carrying that type, buttons with a collider; another
+// prefab for "...Prefab"; "", empty arrays and lists, [Serializable] classes), orange variants set
+// to the orange template, the parental gate's nine keys and the clips it plays.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using StandIn;
+using Syvelix.BravaVo;
+using UnityEngine;
+
+namespace BravaVo.Host
+{
+	public static class Popups
+	{
+		static readonly Dictionary<string, Type> Prefabs = new Dictionary<string, Type>
+		{
+			{ "_subscriptionPopupWhitePrefab", typeof(SubscriptionPopupWhite) }, { "_subscriptionPopupPurplePrefab", typeof(SubscriptionPopupPurple) },
+			{ "_subscriptionPopupOrangePrefab", typeof(SubscriptionPopupOrange) }, { "_subscriptionPopupOrangeGooglePlayPrefab", typeof(SubscriptionPopupOrange) },
+			{ "_subscriptionPopupOrangeGooglePlayPartnerRestorePrefab", typeof(SubscriptionPopupOrangePartnerRestore) },
+			{ "_subscriptionPopupOrangeFortumoPrefab", typeof(SubscriptionPopupOrange) }, { "_informationPopupPrefab", typeof(InformationPopup) },
+			{ "_alertPopupPrefab", typeof(AlertPopup) }, { "_alertPopupOneButtonPrefab", typeof(AlertPopupOneButton) },
+			{ "_loadingPopupPrefab", typeof(LoadingPopup) }, { "_settingsScreenPrefab", typeof(SettingsScreen) },
+			{ "_opinionHelpSupportSelectionScreen", typeof(OpinionHelpSupportPopup) }, { "_feedbackScreenPrefab", typeof(FeedbackScreen) },
+			{ "_promocodeScreenPrefab", typeof(PromocodeScreen) }, { "_loadNewDataScreenPrefab", typeof(LoadNewDataScreen) },
+			{ "_fullScreenWaitPopupPrefab", typeof(FullScreenWaitPopup) }, { "_legalTextPopupPrefab", typeof(LegalTextPopup) },
+			{ "_dataUseTextPopupPrefab", typeof(DataUseTextPopup) }, { "_carrierBillingPhoneInputBluePopupPrefab", typeof(ProductPrefabLinkTool) },
+			{ "_carrierBillingPhoneInputOrangePopupPrefab", typeof(CarrierBillingPhoneInputOrangePopup) },
+			{ "_carrierBillingRestorePhoneInputOrangePopupPrefab", typeof(CarrierBillingRestorePhoneInputOrangePopup) },
+			{ "_carrierBillingPinInputBluePopupPrefab", typeof(CarrierBillingPinInputBluePopup) },
+			{ "_carrierBillingPinInputOrangePopupPrefab", typeof(CarrierBillingPinInputOrangePopup) },
+			{ "_carrierBillingPinNotReceivedOrangePopup", typeof(CarrierBillingPinNotReceivedOrangePopup) },
+			{ "_carrierBillingSuccessBluePopupPrefab", typeof(CarrierBillingSuccessPopup) }, { "_carrierBillingSuccessOrangePopupPrefab", typeof(CarrierBillingSuccessPopup) },
+			{ "_blueAlertPopupOneButtonPrefab", typeof(SubscriptionAlertPopupOneButton) }, { "_orangeAlertPopupOneButtonPrefab", typeof(SubscriptionAlertPopupOneButton) },
+			{ "_waitingBluePopupPrefab", typeof(WaitingPopup) }, { "_waitingOrangePopupPrefab", typeof(WaitingPopup) },
+			{ "_optInBluePopupPrefab", typeof(OptInPopup) }, { "_optInOrangePopupPrefab", typeof(OptInPopup) }, { "_messagePopupPrefab", typeof(MessagePopup) },
+			{ "_subscriptionConfirmationBluePopup", typeof(SubscriptionConfirmationPopup) }, { "_subscriptionConfirmationOrangePopup", typeof(SubscriptionConfirmationPopup) },
+			{ "_parentalGateOrangePopupPrefab", typeof(ParentalGateOrangePopup) }, { "_fortumoFRSuccessBluePopupPrefab", typeof(CarrierBillingSuccessPopup) },
+			{ "_fortumoFRInfoServicePrefab", typeof(LegalTextPopup) }, { "_fortumoFRCancelInfoPrefab", typeof(LegalTextPopup) },
+			{ "_fortumoFRSettingsScreenPrefab", typeof(SettingsScreen) }, { "_freeMinutesPopupPrefab", typeof(FreeMinutesPopup) },
+			{ "_freeMinutesOverPopupPrefab", typeof(FreeMinutesOverPopup) }, { "_freeDaysWonPopupPrefab", typeof(FreeDaysWonPopup) },
+		};
+
+		public static void Wire(WindowsManager windows)
+		{
+			windows._camera = Scenes.Child(windows.gameObject, "WindowsCamera").AddComponent<Camera>();
+			WindowWrapper wrapper = windows._windowWrapperPrefab = Add<WindowWrapper>(Player.NewPrefab("WindowWrapper"));
+			wrapper._collider = wrapper.GetComponent<Collider>();
+			foreach (KeyValuePair<string, Type> popup in Prefabs)
+			{
+				GameObject prefab = Prefab(popup.Key, popup.Value);
+				if (popup.Key.Contains("Orange"))
+					popup.Value.GetField("_flowTemplate")?.SetValue(prefab.GetComponent(popup.Value), SubscriptionAction.SubscriptionPopupFlowTemplate.Orange);
+				typeof(WindowsManager).GetField(popup.Key).SetValue(windows, prefab);
+			}
+			windows._carrierBillingPhoneInputBluePopupPrefab.GetComponent<ProductPrefabLinkTool>()._prefabToLink = Prefab("PhoneInputBlue", typeof(CarrierBillingPhoneInputBluePopup));
+			ParentalGateOrangePopup gate = windows._parentalGateOrangePopupPrefab.GetComponent<ParentalGateOrangePopup>();
+			for (int n = 1; n <= 9; n++)
+				gate._keys.Add(Add<ParentalButton>(Scenes.Child(gate.gameObject, "Key" + n)));
+			gate._keys.ForEach(key => key._input = gate._keys.IndexOf(key) + 1);
+			foreach (string clip in new[] { "LupiMoveIn", "LupiMoveOut", "FadeIn", "FadeOut", "ShakeFast" })
+			{
+				gate._lupiAnimation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
+				gate._contentAnimation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
+			}
+		}
+
+		static GameObject Prefab(string name, Type popup)
+		{
+			GameObject prefab = Player.NewPrefab(name);
+			prefab.AddComponent<UIPanel>();
+			Add(prefab, popup, 3);
+			return prefab;
+		}
+
+		public static T Add<T>(GameObject owner) where T : Component
+		{
+			return (T)Add(owner, typeof(T));
+		}
+
+		/// <summary>Adds the part (a collider too if it takes taps) and fills the fields it leaves empty, as its prefab holds them.</summary>
+		public static Component Add(GameObject owner, Type type, int depth = 2)
+		{
+			Component part = owner.GetComponent(type) ?? owner.AddComponent(type);
+			if (new[] { "OnClick", "OnPress" }.Any(tap => type.GetMethod(tap, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null))
+				owner.AddComponent<BoxCollider>();
+			Fill(part, owner, depth);
+			return part;
+		}
+
+		static void Fill(object target, GameObject owner, int depth)
+		{
+			for (Type type = target.GetType(); depth > 0 && type.Assembly == typeof(WindowsManager).Assembly; type = type.BaseType)
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					Type kind = field.FieldType;
+					if (field.GetValue(target) != null)
+						continue;
+					if (kind == typeof(GameObject) || typeof(Component).IsAssignableFrom(kind) && !kind.IsAbstract)
+					{
+						GameObject child = field.Name.EndsWith("Prefab") ? Player.NewPrefab(field.Name) : Scenes.Child(owner, field.Name);
+						field.SetValue(target, kind == typeof(GameObject) ? child : kind == typeof(Transform) ? child.transform : Add(child, kind, depth - 1));
+					}
+					else if (kind == typeof(string))
+						field.SetValue(target, "");
+					else if (kind.IsArray)
+						field.SetValue(target, Array.CreateInstance(kind.GetElementType(), 0));
+					else if (kind.IsGenericType && kind.GetGenericTypeDefinition() == typeof(List<>) || kind.IsDefined(typeof(SerializableAttribute)) && kind.GetConstructor(Type.EmptyTypes) != null)
+					{
+						object value = Activator.CreateInstance(kind);
+						Fill(value, owner, depth - 1);
+						field.SetValue(target, value);
+					}
+				}
+		}
+	}
+}
