@@ -92,7 +92,8 @@ namespace BravaVo.Host
 
 		static void Fill(object target, GameObject owner, int depth)
 		{
-			for (Type type = target.GetType(); depth > 0 && type.Assembly == typeof(WindowsManager).Assembly; type = type.BaseType)
+			// The game's and the widgets' fields (an input's label too), not the engine's own.
+			for (Type type = target.GetType(); depth > 0 && type != typeof(object) && type.Namespace != "UnityEngine"; type = type.BaseType)
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				{
 					Type kind = field.FieldType;

@@ -98,6 +98,8 @@ public class BundlesManager : MonoBehaviour
         get { return _useStageHost; }
     }
 
+    public string MainUrl { get { return _mainUrl; } }
+
     private string Host
     {
         get { return (!UseStageHost) ? ProductionHost : StageHost; }

@@ -17,13 +17,6 @@ public class ZipManager : MonoBehaviour
     public const string LearnToDrawResourceName = "_learntodrawgameresource";
     public const string LearnToDrawFolder = "MiniGames/LearnToDraw/";
 
-    // The same hosts and folders as the bundles, chosen by the bundle manager's stage flag.
-    private const string StageHost = "https://stage.example/";
-    private const string ProductionHost = "https://cdn.example/";
-    private const string StageFolder = "bravavo_unity_homolog/bundles/";
-    private const string ProductionFolder = "bravavo_unity/bundles/";
-    private const string PlatformFolder = "android/";
-
     private ResourceZipManager _learnToDrawResource;
 
     private static ZipManager _instance;
@@ -69,8 +62,7 @@ public class ZipManager : MonoBehaviour
     /// </summary>
     public IEnumerator SetupZip()
     {
-        bool useStageHost = BundlesManager.Instance != null && BundlesManager.Instance.UseStageHost;
-        string mainUrl = (useStageHost ? StageHost + StageFolder : ProductionHost + ProductionFolder) + PlatformFolder + BundlesManagerConfig.Path;
+        string mainUrl = BundlesManager.Instance.MainUrl + BundlesManagerConfig.Path;
         string fileName = BundlesManager.Product + ZipsPropertiesFileName + BundlesManager.JsonExtension;
         string localFolder = Application.persistentDataPath + "/" + ZipsPropertiesFolder;
         FileHelper.CheckDirectory(localFolder);

@@ -159,6 +159,8 @@ public class ContentHelpersTests : IDisposable
 	{
 		GameObject managers = new GameObject("Managers");
 		managers.AddComponent<DownloadManager>();
+		managers.AddComponent<AnalyticsManager>();
+		managers.AddComponent<BundlesManager>();
 		return managers.AddComponent<ZipManager>();
 	}
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using BravaVo.Host;
+using static BravaVo.Host.Scenes;
 using StandIn;
 using Syvelix.BravaVo;
 using UnityEngine;
@@ -65,7 +66,7 @@ public class ContentTests : IDisposable
 		Assert.Equal(new[] { false, true, true }, boxes.Select(b => b._addIcon.activeSelf));
 		Assert.True(boxes[0]._playIcon.activeSelf);
 		Assert.Equal(new[] { true, false, false }, boxes.Select(b => b._badgeController._badgeNew.activeSelf));
-		Assert.Equal(Text("BadgeNewVideoKey"), boxes[0]._badgeController._badgeLabel.text);
+		Assert.Equal(Ui.Text("BadgeNewVideoKey"), boxes[0]._badgeController._badgeLabel.text);
 		Assert.True(Player.RunUntil(() => boxes.All(b => b.Preview.material != null), 10));
 		Assert.Contains("/" + Cn + "/images/thumbs/owl3.jpg", ContentServer.Requests);
 		Player.Click(WagonManager.Instance._backButton.gameObject);
@@ -97,8 +98,11 @@ public class ContentTests : IDisposable
 		Player.Click(owl1.gameObject);
 
 		Assert.True(Player.RunUntil(() => owl1._playIcon.activeSelf, 30));
-		Assert.True(File.Exists(VideoFile("owl", "owl1.mp4")) && File.Exists(VideoFile("owl", "owl1.srt")));
-		Assert.Equal(Text("BadgeVideoReadyKey"), owl1._badgeController._badgeLabel.text);
+		Assert.True(File.Exists(VideoFile("owl", "owl1.srt")));
+		Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "ContentServer", "data", Cn, "videos", "owl", "owl1.mp4")), File.ReadAllBytes(VideoFile("owl", "owl1.mp4")));
+		Assert.Equal(new[] { "Download", "Download" }, StandIn.Android.Calls.Where(c => c.Class == "com.syvelix.bravavo.download.DownloadManager").Select(c => c.Method));
+		Assert.Contains(File.ReadAllLines(StandIn.Android.AnalyticsLogPath), l => l.Contains("\"Video Download - ByteRate CN\",{\"ByteRate\":") && l.EndsWith(",1]}"));
+		Assert.Equal(Ui.Text("BadgeVideoReadyKey"), owl1._badgeController._badgeLabel.text);
 		Assert.Contains("{\"id\":\"owl1\",\"state\":1}", File.ReadAllText(Path.Combine(Settings.DataPath, "Data", "badge.info")));
 	}
 
@@ -199,16 +203,16 @@ public class ContentTests : IDisposable
 		Start.Open();
 		Player.Frame();
 		Assert.Equal("FR", LocationProvider.Instance.LocationCode);
-		Assert.Equal("Pas de connexion internet.", Text("InternetNotFoundKey"));
+		Assert.Equal("Pas de connexion internet.", Ui.Text("InternetNotFoundKey"));
 		Assert.True(Player.RunUntil(() => LocationProvider.Instance.ContentLocationResolved, 10));
 		Assert.Equal("CN", PlayerPrefs.GetString("CountryCodeKey"));
-		Assert.Equal("没有网络连接。", Text("InternetNotFoundKey"));
+		Assert.Equal("没有网络连接。", Ui.Text("InternetNotFoundKey"));
 
 		// The next start uses the saved country.
 		Start.Open();
 		PlayerPrefs.SetString("CountryCodeKey", "DE");
 		Assert.True(Start.RunToWorld());
-		Assert.Equal("Keine Internetverbindung.", Text("InternetNotFoundKey"));
+		Assert.Equal("Keine Internetverbindung.", Ui.Text("InternetNotFoundKey"));
 		Assert.Contains("LocalizedAudio_de-de", Player.LoadedScenes);
 		Assert.Contains("ContentDE", Player.LoadedScenes);
 		LocationProvider.Instance.SetContentLocation("xx");
@@ -304,11 +308,6 @@ public class ContentTests : IDisposable
 	static object[][] Playlist()
 	{
 		return StandIn.Android.Calls.Where(c => c.Method == "addVideoToPlayList").Select(c => c.Args).ToArray();
-	}
-
-	static string Text(string key)
-	{
-		return LocationProvider.Instance.GetString(key);
 	}
 
 	static string LoaderError()
@@ -433,12 +432,5 @@ public class ContentTests : IDisposable
 	static void Wire(object target, string field, object value)
 	{
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject g = new GameObject(name);
-		g.transform.SetParent(parent.transform, false);
-		return g;
 	}
 }

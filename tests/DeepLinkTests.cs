@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using BravaVo.Host;
 using StandIn;
-using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -12,15 +10,12 @@ public class DeepLinkTests : IDisposable
 {
 	public DeepLinkTests()
 	{
-		Settings.DataPath = Path.Combine(Path.GetTempPath(), "subs-" + Guid.NewGuid().ToString("N"));
-		Player.Reset();
-		Start.Serve();
-		Start.Open();
+		Ui.Open(toWorld: false);
 	}
 
 	public void Dispose()
 	{
-		ContentServer.Stop();
+		Ui.Close();
 	}
 
 	[Theory]
@@ -41,7 +36,6 @@ public class DeepLinkTests : IDisposable
 	public void FeedbackLinkOpensTheFeedbackScreen()
 	{
 		Assert.True(Start.RunToWorld());
-		WindowsManager.Instance._feedbackScreenPrefab = SubscriptionFlowTests.Prefab(typeof(FeedbackScreen));
 		Android.UnitySendMessage("ScenarioManager", "OpenUrl", "bravavo://feedback");
 		Assert.True(Player.RunUntil(() => Object.FindObjectOfType<FeedbackScreen>() != null, 1));
 	}

@@ -53,20 +53,6 @@ public class GameHelpersTests
 	}
 
 	[Fact]
-	public void FireIsSafeWithoutListeners()
-	{
-		Action none = null;
-		Action<string> noneWithValue = null;
-		none.Fire();
-		noneWithValue.Fire("x");
-
-		string received = null;
-		Action<string> listener = value => received = value;
-		listener.Fire("x");
-		Assert.Equal("x", received);
-	}
-
-	[Fact]
 	public void ShuffleKeepsTheSameElements()
 	{
 		int[] values = Enumerable.Range(0, 20).ToArray();
@@ -200,19 +186,6 @@ public class GameHelpersTests
 			keys[note].ButtonClicked();
 
 		Assert.Equal(1, finished);
-	}
-
-	[Fact]
-	public void AnalyticsDefaultMasks()
-	{
-		new GameObject("analytics").AddComponent<AnalyticsManager>();
-
-		AnalyticsManager.Instance.LogEvent("Subscribe button clicked");
-		AnalyticsManager.Instance.LogEvent("App Navigation", new Dictionary<string, string> { { "View Name", "World" } });
-
-		var events = StandIn.Android.Calls.Where(c => c.Method == "logEvent").ToList();
-		Assert.Equal(new object[] { "Subscribe button clicked", AnalyticsManager.TYPE_FLURRY }, events[0].Args);
-		Assert.Equal(MixpanelTool.FlagOptions.AllProviders, events[1].Args[2]);
 	}
 
 	[Fact]

@@ -15,47 +15,13 @@ public class PopupRulesTests : IDisposable
 		Settings.DataPath = Path.Combine(Path.GetTempPath(), "gamed-" + Guid.NewGuid().ToString("N"));
 		Player.Reset();
 		new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>().enabled = false;
-
-		GameObject locationObject = new GameObject("LocationProvider");
-		locationObject.SetActive(false);
-		LocationProvider locationProvider = locationObject.AddComponent<LocationProvider>();
-		locationProvider._supportedLocations = ScriptableObject.CreateInstance<SupportedLocations>();
-		locationProvider._supportedLocations._locations = new[] { new LocationData { _locationCode = "US", _locationLanguage = "English" } };
-		locationProvider._localizationData = ScriptableObject.CreateInstance<LocalizationData>();
-		locationProvider._localizationData._supportedLanguages = new List<string> { "English" };
-		locationProvider._localizationData._data = new List<LocalizationEntry>();
-		locationObject.SetActive(true);
-
-		GameObject windowsObject = new GameObject("WindowsManager");
-		windowsObject.SetActive(false);
-		_windows = windowsObject.AddComponent<WindowsManager>();
-		_windows._camera = new GameObject("Camera").AddComponent<Camera>();
-		GameObject wrapper = Player.NewPrefab("WindowWrapper");
-		WindowWrapper windowWrapper = wrapper.AddComponent<WindowWrapper>();
-		windowWrapper._collider = wrapper.AddComponent<BoxCollider>();
-		windowWrapper._windowHolder = Child<Transform>(wrapper, "WindowHolder").gameObject;
-		_windows._windowWrapperPrefab = windowWrapper;
-		windowsObject.SetActive(true);
+		Ui.Locations();
+		_windows = Ui.Windows();
 	}
 
 	public void Dispose()
 	{
-		ContentServer.Stop();
-		Player.Reset();
-	}
-
-	static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform);
-		return child.GetComponent<T>() ?? child.AddComponent<T>();
-	}
-
-	static Clickable Button(GameObject parent, string name)
-	{
-		Clickable button = Child<Clickable>(parent, name);
-		button.gameObject.AddComponent<BoxCollider>();
-		return button;
+		Ui.Close();
 	}
 
 	[Theory]
@@ -81,23 +47,6 @@ public class PopupRulesTests : IDisposable
 
 	string SubmitPhone(List<string> dddNineDigits, string ddd, string phone)
 	{
-		GameObject prefab = Player.NewPrefab("PhoneInputOrange");
-		CarrierBillingPhoneInputOrangePopup popup = prefab.AddComponent<CarrierBillingPhoneInputOrangePopup>();
-		popup._closeButton = Button(prefab, "Close");
-		popup._submitButton = Button(prefab, "Submit");
-		popup._freeDaysLabel = Child<UILabel>(prefab, "FreeDays");
-		popup._title = Child<UILabel>(prefab, "Title");
-		popup._hint = Child<UILabel>(prefab, "Hint");
-		popup._ddd = Child<UILabel>(prefab, "Ddd");
-		popup._phone = Child<UILabel>(prefab, "Phone");
-		popup._submitButtonLabel = Child<UILabel>(prefab, "SubmitLabel");
-		popup._errorMessage = Child<UILabel>(prefab, "Error");
-		popup._bottomText = Child<UILabel>(prefab, "Bottom");
-		popup._countdown = Child<UILabel>(prefab, "Countdown");
-		popup._keyboard = Child<Transform>(prefab, "Keyboard").gameObject;
-		popup._waitingSprite = Child<Transform>(prefab, "Waiting").gameObject;
-		_windows._carrierBillingPhoneInputOrangePopupPrefab = prefab;
-
 		string sent = null;
 		CarrierBillingPhoneInputPopup shown = _windows.CreateCarrierBillingPhoneInputPopup(ddd, phone, dddNineDigits, true,
 			(sentDdd, sentPhone) => sent = sentPhone, null, SubscriptionAction.SubscriptionPopupFlowTemplate.Orange);
@@ -107,16 +56,6 @@ public class PopupRulesTests : IDisposable
 
 	DataUseTextPopup ShowDataUse(Action agree, Action disagree, DataUseHelper.DataUseLocation location)
 	{
-		GameObject prefab = Player.NewPrefab("DataUseText");
-		DataUseTextPopup popup = prefab.AddComponent<DataUseTextPopup>();
-		popup._title = Child<UILabel>(prefab, "Title");
-		popup._text = Child<UILabel>(prefab, "Text");
-		popup._agreeLabel = Child<UILabel>(prefab, "AgreeLabel");
-		popup._disagreeLabel = Child<UILabel>(prefab, "DisagreeLabel");
-		popup._closeButton = Button(prefab, "Close");
-		popup._agreeButton = Button(prefab, "Agree");
-		popup._disagreeButton = Button(prefab, "Disagree");
-		_windows._dataUseTextPopupPrefab = prefab;
 		_windows.ShowDataUseTextPopup(agree, disagree, location);
 		return UnityEngine.Object.FindObjectOfType<DataUseTextPopup>();
 	}
@@ -163,8 +102,6 @@ public class PopupRulesTests : IDisposable
 	[Fact]
 	public void FullScreenWaitBlocksUntilHiddenThenCallsBackOnce()
 	{
-		_windows._fullScreenWaitPopupPrefab = Player.NewPrefab("FullScreenWait");
-		_windows._fullScreenWaitPopupPrefab.AddComponent<FullScreenWaitPopup>();
 		int closed = 0;
 		FullScreenWaitPopup popup = _windows.ShowFullScreenWaitPopup(() => closed++);
 		Player.RunFrames(5);
@@ -189,11 +126,6 @@ public class PopupRulesTests : IDisposable
 		WagonCharacterDataProvider._instance = new WagonCharacterDataProvider();
 		WagonCharacterDataProvider.Instance.Init();
 		PlayerPrefs.SetString("LastUpdateCheckInTicks", "1");
-		GameObject prefab = Player.NewPrefab("LoadNewData");
-		LoadNewDataScreen screen = prefab.AddComponent<LoadNewDataScreen>();
-		screen._message = Child<UILabel>(prefab, "Message");
-		screen._errorLabel = Child<UILabel>(prefab, "Error");
-		_windows._loadNewDataScreenPrefab = prefab;
 
 		_windows.ShowLoadNewDataScreen();
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using BravaVo.Host;
 using StandIn;
 using Syvelix.BravaVo;
 using UnityEngine;
@@ -34,7 +35,7 @@ public class SettingsTests : IDisposable
 			screen._secretScreenController._predefinedPressSequence = new[] { SettingsScreenSecretButtonController.PressPosition.Left, SettingsScreenSecretButtonController.PressPosition.Right, SettingsScreenSecretButtonController.PressPosition.Right };
 			foreach (Type row in Rows)
 			{
-				Component item = Ui.Add(Ui.Child(prefab, row.Name), row);
+				Component item = Popups.Add(Scenes.Child(prefab, row.Name), row);
 				item.GetType().GetField("_settingsBackButton")?.SetValue(item, screen._backButtonController._button);
 			}
 		}
@@ -56,7 +57,7 @@ public class SettingsTests : IDisposable
 	public void SettingsButtonOpensSettingsBehindTheParentalGateAndBackClosesThem()
 	{
 		Open();
-		Ui.Tap(Ui.Add<SettingsButton>(new GameObject("Settings")));
+		Ui.Tap(Popups.Add<SettingsButton>(new GameObject("Settings")));
 		Assert.Null(Ui.Open<SettingsScreen>());
 		Assert.True(Ui.PassGate());
 		SettingsScreen screen = Ui.Open<SettingsScreen>();

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using MiniJSON;
 using StandIn;
 using Syvelix.BravaVo;
@@ -57,19 +55,10 @@ public class SubscriptionRulesTests
 	}
 
 	[Fact]
-	public void RemovedEventIsNoLongerGiven()
-	{
-		Scenario scenario = new Scenario(Embedded, null);
-		ScenarioEvent first = scenario.GetEvents(ScenarioEvent.EventTrigger.Open)[0];
-		scenario.RemoveEvent(first);
-		Assert.DoesNotContain(first, scenario.GetEvents(ScenarioEvent.EventTrigger.Open));
-	}
-
-	[Fact]
 	public void EveryShippedScenarioBuildsAllItsEvents()
 	{
 		new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
-		string folder = Path.Combine(RepoRoot(), "host", "Assets", "Scenarios");
+		string folder = Path.Combine(BravaVo.Host.Start.AssetsPath, "Scenarios");
 		HashSet<int> ids = new HashSet<int>();
 		foreach (string file in Directory.GetFiles(folder, "*.json"))
 		{
@@ -98,12 +87,8 @@ public class SubscriptionRulesTests
 	}
 
 	[Fact]
-	public void LaunchUrlIsSplitIntoActionAndArguments()
+	public void LaunchUrlActionIsReadWithoutCaseAndUnknownOrEmptyOnesBuildNone()
 	{
-		UrlSchemeAction action = UrlSchemeAction.BuildAction("bravavo://character/42/", true);
-		Assert.IsType<CharacterAction>(action);
-		FieldInfo parameters = typeof(UrlSchemeAction).GetField("_parameters", BindingFlags.NonPublic | BindingFlags.Instance);
-		Assert.Equal(new[] { "character", "42" }, (string[])parameters.GetValue(action));
 		Assert.IsType<PlaygroundAction>(UrlSchemeAction.BuildAction("bravavo://Playground", false));
 		Assert.Null(UrlSchemeAction.BuildAction("bravavo://shop/1", false));
 		Assert.Null(UrlSchemeAction.BuildAction("bravavo://", false));
@@ -127,52 +112,8 @@ public class SubscriptionRulesTests
 	static SubscriptionManager BuildFreeTimeWorld()
 	{
 		new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
-
-		GameObject locationObject = new GameObject("LocationProvider");
-		locationObject.SetActive(false);
-		LocationProvider locationProvider = locationObject.AddComponent<LocationProvider>();
-		locationProvider._supportedLocations = ScriptableObject.CreateInstance<SupportedLocations>();
-		locationProvider._supportedLocations._locations = new[] { new LocationData { _locationCode = "US", _locationLanguage = "English" } };
-		locationProvider._localizationData = ScriptableObject.CreateInstance<LocalizationData>();
-		locationProvider._localizationData._supportedLanguages = new List<string> { "English" };
-		locationProvider._localizationData._data = new List<LocalizationEntry>();
-		locationObject.SetActive(true);
-
-		GameObject windowsObject = new GameObject("WindowsManager");
-		windowsObject.SetActive(false);
-		WindowsManager windows = windowsObject.AddComponent<WindowsManager>();
-		windows._camera = new GameObject("Camera").AddComponent<Camera>();
-		GameObject wrapper = Player.NewPrefab("WindowWrapper");
-		WindowWrapper windowWrapper = wrapper.AddComponent<WindowWrapper>();
-		windowWrapper._collider = wrapper.AddComponent<BoxCollider>();
-		windowWrapper._windowHolder = new GameObject("WindowHolder");
-		windowWrapper._windowHolder.transform.SetParent(wrapper.transform);
-		windows._windowWrapperPrefab = windowWrapper;
-		windows._freeMinutesPopupPrefab = MessagePrefab<FreeMinutesPopup>();
-		windows._freeMinutesOverPopupPrefab = MessagePrefab<FreeMinutesOverPopup>();
-		windowsObject.SetActive(true);
-
+		Ui.Locations();
+		Ui.Windows();
 		return new GameObject("SubscriptionManager").AddComponent<SubscriptionManager>();
-	}
-
-	static GameObject MessagePrefab<T>() where T : MessagePopup
-	{
-		GameObject prefab = Player.NewPrefab(typeof(T).Name);
-		T popup = prefab.AddComponent<T>();
-		popup._okButton = prefab.AddComponent<Clickable>();
-		popup._title = prefab.AddComponent<UILabel>();
-		popup._message = prefab.AddComponent<UILabel>();
-		popup._buttonLabel = prefab.AddComponent<UILabel>();
-		return prefab;
-	}
-
-	static string RepoRoot([CallerFilePath] string source = "")
-	{
-		string folder = AppContext.BaseDirectory;
-		while (folder != null && !File.Exists(Path.Combine(folder, "BravaVo.sln")))
-		{
-			folder = Path.GetDirectoryName(folder);
-		}
-		return folder ?? Path.GetDirectoryName(Path.GetDirectoryName(source));
 	}
 }

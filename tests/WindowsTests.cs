@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using BravaVo.Host;
 using StandIn;
 using Syvelix.BravaVo;
@@ -220,7 +219,7 @@ public class WindowsTests : IDisposable
 	[Fact]
 	public void FeedbackButtonOpensTheChooserBehindTheGateForHelpLinkAndOpinionScreen()
 	{
-		FeedbackButton feedback = Ui.Add<FeedbackButton>(new GameObject("Feedback"));
+		FeedbackButton feedback = Popups.Add<FeedbackButton>(new GameObject("Feedback"));
 		Ui.Tap(feedback);
 		Assert.Null(Ui.Open<OpinionHelpSupportPopup>());
 		Assert.True(Ui.PassGate());
@@ -293,7 +292,7 @@ public class WindowsTests : IDisposable
 			GameObject key = new GameObject("Key" + input);
 			key.transform.SetParent(pad.transform);
 			key.SetActive(false);
-			Key part = keys[input] = Ui.Add<Key>(key);
+			Key part = keys[input] = Popups.Add<Key>(key);
 			part._keyboardMode = mode;
 			part._input = input;
 			if (shared != null)
@@ -307,7 +306,7 @@ public class WindowsTests : IDisposable
 	[Fact]
 	public void VolumeButtonMutesAndUnmutesMusicAndEffects()
 	{
-		VolumeButton volume = Ui.Add<VolumeButton>(new GameObject("Volume"));
+		VolumeButton volume = Popups.Add<VolumeButton>(new GameObject("Volume"));
 		AudioSource[] sources = AudioManager.Instance.GetComponentsInChildren<AudioSource>();
 		Assert.NotEmpty(sources);
 		Ui.Tap(volume);
@@ -346,158 +345,5 @@ public class DataUseConsentTests : IDisposable
 			Assert.True(Start.RunToWorld());
 			Assert.Contains(ContentServer.Requests, r => r.Contains("bravavoWorld"));
 		}
-	}
-}
-
-// Plays Unity's part for the window jobs: the host's start, the popup prefabs WindowsManager's
-// fields hold (each class on its root with a panel, every UI field it leaves empty pointing at a
-// child carrying that type, buttons with a collider), and the player's taps.
-static class Ui
-{
-	static readonly Dictionary<string, Type> Popups = new Dictionary<string, Type>
-	{
-		{ "_informationPopupPrefab", typeof(InformationPopup) }, { "_alertPopupPrefab", typeof(AlertPopup) },
-		{ "_alertPopupOneButtonPrefab", typeof(AlertPopupOneButton) }, { "_loadingPopupPrefab", typeof(LoadingPopup) },
-		{ "_settingsScreenPrefab", typeof(SettingsScreen) }, { "_fortumoFRSettingsScreenPrefab", typeof(SettingsScreen) },
-		{ "_opinionHelpSupportSelectionScreen", typeof(OpinionHelpSupportPopup) }, { "_feedbackScreenPrefab", typeof(FeedbackScreen) },
-		{ "_promocodeScreenPrefab", typeof(PromocodeScreen) }, { "_legalTextPopupPrefab", typeof(LegalTextPopup) },
-		{ "_fortumoFRInfoServicePrefab", typeof(LegalTextPopup) }, { "_fortumoFRCancelInfoPrefab", typeof(LegalTextPopup) },
-		{ "_dataUseTextPopupPrefab", typeof(DataUseTextPopup) }, { "_messagePopupPrefab", typeof(MessagePopup) },
-		{ "_carrierBillingSuccessBluePopupPrefab", typeof(CarrierBillingSuccessPopup) }, { "_carrierBillingSuccessOrangePopupPrefab", typeof(CarrierBillingSuccessPopup) },
-		{ "_waitingBluePopupPrefab", typeof(WaitingPopup) }, { "_waitingOrangePopupPrefab", typeof(WaitingPopup) },
-		{ "_optInBluePopupPrefab", typeof(OptInPopup) }, { "_optInOrangePopupPrefab", typeof(OptInPopup) },
-		{ "_subscriptionConfirmationBluePopup", typeof(SubscriptionConfirmationPopup) }, { "_subscriptionConfirmationOrangePopup", typeof(SubscriptionConfirmationPopup) },
-		{ "_parentalGateOrangePopupPrefab", typeof(ParentalGateOrangePopup) }, { "_freeMinutesPopupPrefab", typeof(FreeMinutesPopup) },
-		{ "_freeMinutesOverPopupPrefab", typeof(FreeMinutesOverPopup) }, { "_freeDaysWonPopupPrefab", typeof(FreeDaysWonPopup) },
-	};
-
-	// The strings the window jobs read, as the localisation data holds them.
-	static readonly string[] Strings =
-	{
-		"OK", "Yes", "No", "Subscribe", "Agree", "Disagree", "TermsAndConditionsText", "OpinionButton", "OpinionDescription", "CarrierBillingSuccessTitle",
-		"SettingsMenuItemMenuTitle", "SettingsMenuItemAutoRepeat", "SettingsMenuItemSupport", "SettingsMenuItemTermsAndConditions", "SettingsMenuItemSubscribe",
-		"SettingsMenuItemCancelSubscription", "SettingsMenuItemIsNotSubscribed", "SettingsMenuItemIsSubscribedCarrier", "SettingsMenuItemIsSubscribed",
-		"AlertPopupEraseAllVideosMsg", "AlertPopupCancelSubscription", "AlertPopupOneButtonSubscriptionCancelledTitle", "AlertPopupOneButtonSubscriptionErrorTitle",
-		"GooglePlayNotSupportedTitleKey",
-	};
-
-	static readonly Dictionary<string, string> Formats = new Dictionary<string, string>
-	{
-		{ "NumbersParentalGateStringSecret", "{0}{1}{2}" }, { "FreeMinutesPopupMsg", "{0} free minutes" }, { "FreeMinutesOverPopupMsg", "{0} minutes over, {1} days won" },
-		{ "won_free_days_msg", "{0} free days won" }, { "SettingsMenuItemIsSubscribedWithFreeDays", "{0} free days left" },
-	};
-
-	/// <summary>A fresh data folder and the host's start (its prefs set by before) with the popup prefabs wired, run up to the world.</summary>
-	public static WindowsManager Open(string country = null, bool toWorld = true, Action before = null)
-	{
-		Settings.DataPath = Path.Combine(Path.GetTempPath(), "windows-" + Guid.NewGuid().ToString("N"));
-		Settings.Quiet = true;
-		Player.Reset();
-		Start.Serve();
-		Start.Open();
-		if (country != null)
-			PlayerPrefs.SetString("CountryCodeKey", country);
-		before?.Invoke();
-		Player.Frame();
-		WindowsManager windows = WindowsManager.Instance;
-		foreach (FieldInfo field in typeof(WindowsManager).GetFields())
-			if (Popups.TryGetValue(field.Name, out Type type))
-				field.SetValue(windows, Prefab(type, field.Name));
-		windows._carrierBillingPhoneInputBluePopupPrefab = Player.NewPrefab("ProductLink");
-		windows._carrierBillingPhoneInputBluePopupPrefab.AddComponent<ProductPrefabLinkTool>()._prefabToLink = Prefab(typeof(CarrierBillingPhoneInputBluePopup), "PhoneInputBlue");
-		windows._optInOrangePopupPrefab.GetComponent<OptInPopup>()._flowTemplate = SubscriptionAction.SubscriptionPopupFlowTemplate.Orange;
-		ParentalGateOrangePopup gate = windows._parentalGateOrangePopupPrefab.GetComponent<ParentalGateOrangePopup>();
-		gate._keys = Enumerable.Range(1, 9).Select(n => Add<ParentalButton>(Child(gate.gameObject, "Key" + n))).ToList();
-		gate._keys.ForEach(key => key._input = gate._keys.IndexOf(key) + 1);
-		LocalizationData strings = LocationProvider.Instance._localizationData;
-		foreach (KeyValuePair<string, string> text in Strings.Select(key => new KeyValuePair<string, string>(key, "~" + key)).Concat(Formats).Concat(Enumerable.Range(1, 9).Select(n => new KeyValuePair<string, string>("NumbersParentalGateValue" + n, "" + n))))
-			strings._data.Add(new LocalizationEntry { _key = text.Key, _value = strings._supportedLanguages.Select(l => text.Value).ToList() });
-		if (toWorld)
-			Assert.True(Start.RunToWorld());
-		return windows;
-	}
-
-	public static void Close()
-	{
-		Settings.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		ContentServer.Stop();
-		Player.Reset();
-	}
-
-	public static string Text(string key)
-	{
-		return LocationProvider.Instance.GetString(key);
-	}
-
-	/// <summary>The last live window of exactly this class.</summary>
-	public static T Open<T>() where T : Component
-	{
-		return Object.FindObjectsOfType<T>().LastOrDefault(popup => popup.GetType() == typeof(T));
-	}
-
-	public static void Tap(Component button)
-	{
-		Player.Click(button.gameObject);
-		Player.RunFrames(2);
-	}
-
-	/// <summary>Types the three digits the open gate shows; true when it then closes.</summary>
-	public static bool PassGate()
-	{
-		ParentalGateOrangePopup gate = Open<ParentalGateOrangePopup>();
-		foreach (char digit in gate._randomNumbers.text)
-			Player.Click(gate._keys[digit - '1'].gameObject);
-		return Player.RunUntil(() => Open<ParentalGateOrangePopup>() == null, 3f);
-	}
-
-	public static GameObject Prefab(Type type, string name)
-	{
-		GameObject prefab = Player.NewPrefab(name);
-		prefab.AddComponent<UIPanel>();
-		Fill(prefab.AddComponent(type), prefab, 3);
-		return prefab;
-	}
-
-	public static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform);
-		return child;
-	}
-
-	/// <summary>Adds the part to the object and fills the fields it leaves empty, as its prefab holds them.</summary>
-	public static T Add<T>(GameObject owner) where T : Component
-	{
-		return (T)Add(owner, typeof(T));
-	}
-
-	public static Component Add(GameObject owner, Type type)
-	{
-		Component part = owner.GetComponent(type) ?? owner.AddComponent(type);
-		Fill(part, owner, 2);
-		return part;
-	}
-
-	static void Fill(Component target, GameObject owner, int depth)
-	{
-		for (Type type = target.GetType(); type.Assembly == typeof(AbstractPopup).Assembly; type = type.BaseType)
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-			{
-				Type kind = field.FieldType;
-				if (depth == 0 || field.GetValue(target) as Object != null || !(kind == typeof(GameObject) || typeof(Component).IsAssignableFrom(kind)) || kind.IsAbstract)
-					continue;
-				GameObject child = Child(owner, field.Name);
-				if (kind == typeof(GameObject))
-					field.SetValue(target, child);
-				else
-				{
-					Component part = kind == typeof(Transform) ? child.transform : child.AddComponent(kind);
-					if (part is Clickable || part is AlertButton)
-						child.AddComponent<BoxCollider>();
-					if (kind.Assembly == type.Assembly)
-						Fill(part, child, depth - 1);
-					field.SetValue(target, part);
-				}
-			}
 	}
 }

@@ -36,8 +36,6 @@ namespace StandIn
 
 		/// <summary>Every call made through AndroidJavaObject/AndroidJavaClass, in order.</summary>
 		public static readonly List<AndroidCall> Calls = new List<AndroidCall>();
-		/// <summary>Free storage in bytes; null (default): the drive of the data folder.</summary>
-		public static long? FreeSpace;
 		/// <summary>Default 1.</summary>
 		public static int VersionCode;
 		/// <summary>The SIM's number; empty (default): no SIM.</summary>
@@ -122,14 +120,12 @@ namespace StandIn
 			Calls.Clear();
 			Playlist.Clear();
 			PlayedVideos.Clear();
-			FreeSpace = null;
 			VersionCode = 1;
 			Msisdn = "";
 			Billing.CarrierId = null;
 			Billing.ApproveCarrierPin = Billing.CarrierSubscribed = Billing.ApproveBoku = false;
 			Billing.PinCaptureSeconds = 45f;
 			Billing.KiwiSku = null;
-			Billing.SubscriptionType = "None";
 			Billing.Promocodes.Clear();
 			Billing.FreeDays = 0;
 		}
@@ -147,8 +143,6 @@ namespace StandIn
 			public static float PinCaptureSeconds;
 			/// <summary>The SKU Kiwi holds for this user; null: none.</summary>
 			public static string KiwiSku;
-			/// <summary>Kiwi's getSubscriptionType (default "None").</summary>
-			public static string SubscriptionType;
 			public static bool ApproveBoku;
 			/// <summary>Promocode (as typed, with dashes) to the validation reply JSON; others get "".</summary>
 			public static readonly Dictionary<string, string> Promocodes = new Dictionary<string, string>();

@@ -41,7 +41,7 @@ namespace StandIn.Java.com.syvelix.bravavo
 			Android.Send("SubscriptionManager", "PromocodeValidationCallback", reply ?? "", 0f);
 		}
 
-		public string getSubscriptionType() { return Android.Billing.SubscriptionType; }
+		public string getSubscriptionType() { return "None"; }
 		public string getGoogleAccountEmail() { return ""; }
 		public void registerSubscription(string sku) { Reply(sku == Android.Billing.KiwiSku ? "RegisterOnRegisteredSubscription" : "RegisterOnInvalidSubscription", sku); }
 		public void restoreSubscription(string sku) { Reply(sku == Android.Billing.KiwiSku ? "RestoreOnRestoredSubscription" : "RestoreOnInvalidSubscription", sku); }

@@ -74,11 +74,9 @@ public class UIScrollView : MonoBehaviour
 
 public class UIDragScrollView : MonoBehaviour
 {
-	public UIScrollView scrollView;
-
 	void OnDrag(Vector2 delta)
 	{
-		UIScrollView view = scrollView != null ? scrollView : GetComponentInParent<UIScrollView>();
+		UIScrollView view = GetComponentInParent<UIScrollView>();
 		if (view != null) view.Drag(delta);
 	}
 }

@@ -8,19 +8,11 @@ public class SkeletonAnimation : MonoBehaviour
 {
 	public Spine.SkeletonData skeletonData;
 	public float zSpacing;
-	// The starting animation on track 0, as set on the prefab.
-	public string AnimationName;
-	public bool loop;
 	Spine.Skeleton mSkeleton;
 	Spine.AnimationState mState;
 
 	public Spine.Skeleton skeleton { get { return mSkeleton ?? (mSkeleton = new Spine.Skeleton(this)); } }
 	public Spine.AnimationState state { get { return mState ?? (mState = new Spine.AnimationState(() => skeletonData)); } }
-
-	void Awake()
-	{
-		if (!string.IsNullOrEmpty(AnimationName)) state.SetAnimation(0, AnimationName, loop);
-	}
 
 	void Update()
 	{

@@ -138,24 +138,18 @@ namespace UnityEngine
 		readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
 		internal Renderer _owner;
 
-		public Shader shader;
 		public Color color = Color.white;
 
 		public Material(Shader shader)
 		{
-			this.shader = shader;
 		}
 
-		// The source's first quoted word is the shader name: Shader "Name" { ... }.
 		public Material(string contents)
 		{
-			string[] parts = (contents ?? "").Split('"');
-			shader = new Shader { name = parts.Length > 1 ? parts[1] : "" };
 		}
 
 		public Material(Material source)
 		{
-			shader = source.shader;
 			color = source.color;
 			name = source.name;
 			_textures = new Dictionary<string, Texture>(source._textures);

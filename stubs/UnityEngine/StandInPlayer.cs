@@ -7,8 +7,7 @@ namespace StandIn
 {
 	public static partial class Player
 	{
-		public const float DefaultTimeStep = 1f / 30f;
-		public static float TimeStep { get; set; } = DefaultTimeStep;
+		public const float TimeStep = 1f / 30f;
 		public static bool QuitRequested { get; set; }
 		public static readonly List<string> OpenedUrls = new List<string>();
 		public static readonly List<string> LoadedScenes = new List<string>();
@@ -75,7 +74,6 @@ namespace StandIn
 			Time.s_delta = 0f;
 			Time.s_frame = 0;
 			Time.timeScale = 1f;
-			TimeStep = DefaultTimeStep;
 			Input.Clear();
 			Input.multiTouchEnabled = true;
 			Screen.fullScreen = true;

@@ -29,15 +29,12 @@ namespace StandIn
 			}
 		}
 		// Folder Resources.Load reads (env BRAVAVO_RESOURCES); null: nothing to load.
-		public static string ResourcesPath { get; set; } = Environment.GetEnvironmentVariable("BRAVAVO_RESOURCES");
-		public static string Version { get; set; } = "1.0";
+		public static readonly string ResourcesPath = Environment.GetEnvironmentVariable("BRAVAVO_RESOURCES");
+		public const string Version = "1.0";
 		public static SystemLanguage SystemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static int ScreenWidth { get; set; } = 1280;
-		public static int ScreenHeight { get; set; } = 720;
-		public static int SystemMemorySize { get; set; } = 2048;
-		public static int GraphicsMemorySize { get; set; } = 512;
-		public static string DeviceModel { get; set; } = "StandIn";
+		public const int ScreenWidth = 1280, ScreenHeight = 720, SystemMemorySize = 2048, GraphicsMemorySize = 512;
+		public const string DeviceModel = "StandIn";
 		// Host name -> "127.0.0.1:port" (env BRAVAVO_HOSTS="a.example=127.0.0.1:5000;b.example=127.0.0.1:5001").
 		public static readonly Dictionary<string, string> HostMap = ParseHosts(Environment.GetEnvironmentVariable("BRAVAVO_HOSTS"));
 		static Dictionary<string, string> ParseHosts(string spec)

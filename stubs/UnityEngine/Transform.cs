@@ -1,10 +1,9 @@
 // Stand-in for Unity (UnityEngine): Transform, the hierarchy and local/world placement.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal readonly List<Transform> m_children = new List<Transform>();
 		Transform _parent;
@@ -48,7 +47,6 @@ namespace UnityEngine
 
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
-		public IEnumerator GetEnumerator() { return new List<Transform>(m_children).GetEnumerator(); }
 		public Transform Find(string n)
 		{
 			Transform t = this;

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BravaVo.Host;
+using StandIn;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// The player's part in the window and subscription jobs (taps, the parental gate's digits) and the
+// strings the tests read, on the host's start or on the entry scene's LocationProvider and
+// WindowsManager alone (the host wires the popup prefabs).
+static class Ui
+{
+	// As the localisation data holds them: "~key" where a test reads the text by its key.
+	static readonly string[] Keys =
+	{
+		"OK", "Yes", "No", "Subscribe", "Agree", "Disagree", "TermsAndConditionsText", "OpinionButton", "OpinionDescription",
+		"SettingsMenuItemMenuTitle", "SettingsMenuItemAutoRepeat", "SettingsMenuItemSupport", "SettingsMenuItemTermsAndConditions", "SettingsMenuItemSubscribe",
+		"SettingsMenuItemCancelSubscription", "SettingsMenuItemIsNotSubscribed", "SettingsMenuItemIsSubscribedCarrier", "SettingsMenuItemIsSubscribed",
+		"AlertPopupEraseAllVideosMsg", "AlertPopupCancelSubscription", "GooglePlayNotSupportedTitleKey",
+	};
+
+	static readonly Dictionary<string, string> Strings = new Dictionary<string, string>
+	{
+		{ "NumbersParentalGateStringSecret", "{0}{1}{2}" }, { "FreeMinutesPopupMsg", "{0} free minutes" }, { "FreeMinutesOverPopupMsg", "{0} minutes over, {1} days won" },
+		{ "won_free_days_msg", "You won {0} free days" }, { "SettingsMenuItemIsSubscribedWithFreeDays", "{0} free days left" },
+		{ "PromocodeCode", "Code" }, { "PromocodeInvalidCodeTitle", "Invalid code" }, { "TelephoneMinLength", "Check the number" },
+		{ "KiwiSubscriptionFailedTitle", "Subscription failed" }, { "KiwiRestoreInvalidTitle", "Nothing to restore" },
+		{ "CarrierSubscriptionFailed", "Not subscribed" }, { "CarrierBillingSuccessTitle", "Subscribed" },
+		{ "AlertPopupOneButtonSubscriptionErrorTitle", "Not cancelled" }, { "AlertPopupOneButtonSubscriptionCancelledTitle", "Cancelled" },
+	};
+
+	static void AddStrings(LocalizationData data)
+	{
+		foreach (KeyValuePair<string, string> text in Keys.ToDictionary(key => key, key => "~" + key).Concat(Strings).Concat(Enumerable.Range(1, 9).ToDictionary(n => "NumbersParentalGateValue" + n, n => "" + n)))
+			data.AddEntry(text.Key, data.SupportedLanguages.Select(language => text.Value).ToList());
+	}
+
+	/// <summary>A fresh data folder and the host's start (its prefs set by before), run up to the world.</summary>
+	public static WindowsManager Open(string country = null, bool toWorld = true, Action before = null)
+	{
+		Settings.DataPath = Path.Combine(Path.GetTempPath(), "windows-" + Guid.NewGuid().ToString("N"));
+		Settings.Quiet = true;
+		Start.Serve();
+		Start.Open();
+		if (country != null)
+			PlayerPrefs.SetString("CountryCodeKey", country);
+		before?.Invoke();
+		Player.Frame();
+		AddStrings(LocationProvider.Instance._localizationData);
+		if (toWorld)
+			Assert.True(Start.RunToWorld());
+		return WindowsManager.Instance;
+	}
+
+	public static void Close()
+	{
+		Settings.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		ContentServer.Stop();
+		Player.Reset();
+	}
+
+	/// <summary>The entry scene's LocationProvider alone: the location, US and GLOBAL, each with its shipped scenario or the one given.</summary>
+	public static LocationProvider Locations(string location = "US", string scenario = null)
+	{
+		LocationProvider provider = Inactive<LocationProvider>();
+		provider._supportedLocations = ScriptableObject.CreateInstance<SupportedLocations>();
+		provider._supportedLocations._locations = new[] { "US", "GLOBAL", location }.Distinct().Select(code => new LocationData
+		{
+			_locationCode = code, _locationLanguage = "en-us", _embeddedScenario = new TextAsset(code == location && scenario != null ? scenario : Scenario(code)),
+		}).ToArray();
+		provider._localizationData = ScriptableObject.CreateInstance<LocalizationData>();
+		provider._localizationData.AddLanguages(new List<string> { "en-us" });
+		AddStrings(provider._localizationData);
+		provider.gameObject.SetActive(true);
+		return provider;
+	}
+
+	/// <summary>The entry scene's WindowsManager alone.</summary>
+	public static WindowsManager Windows()
+	{
+		WindowsManager windows = Inactive<WindowsManager>();
+		Popups.Wire(windows);
+		windows.gameObject.SetActive(true);
+		return windows;
+	}
+
+	/// <summary>The shipped scenario of a location (GLOBAL's where it has none).</summary>
+	public static string Scenario(string code)
+	{
+		return Start.ReadAsset(Path.Combine("Scenarios", (File.Exists(Path.Combine(Start.AssetsPath, "Scenarios", code + ".json")) ? code : "GLOBAL") + ".json"));
+	}
+
+	public static T Inactive<T>() where T : Component
+	{
+		GameObject owner = new GameObject(typeof(T).Name);
+		owner.SetActive(false);
+		return owner.AddComponent<T>();
+	}
+
+	public static string Text(string key)
+	{
+		return LocationProvider.Instance.GetString(key);
+	}
+
+	/// <summary>The last live window of exactly this class.</summary>
+	public static T Open<T>() where T : Component
+	{
+		return Object.FindObjectsOfType<T>().LastOrDefault(popup => popup.GetType() == typeof(T));
+	}
+
+	public static void Tap(Component button)
+	{
+		Player.Click(button.gameObject);
+		Player.RunFrames(2);
+	}
+
+	public static void Press(ParentalGateOrangePopup gate, char digit)
+	{
+		Player.Click(gate._keys[digit - '1'].gameObject);
+	}
+
+	/// <summary>Types the three digits the open gate shows; true when it then closes.</summary>
+	public static bool PassGate()
+	{
+		ParentalGateOrangePopup gate = Open<ParentalGateOrangePopup>();
+		foreach (char digit in gate._randomNumbers.text)
+			Press(gate, digit);
+		return Player.RunUntil(() => Open<ParentalGateOrangePopup>() == null, 3f);
+	}
+}
