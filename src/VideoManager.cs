@@ -483,6 +483,7 @@ public class VideoManager : MonoBehaviour {
                         if (!PlatformUtils.HasSufficientMemory(20, 100))
                         {
                             WindowsManager.Instance.ShowInformationPopup(LocationProvider.Instance.GetString("LowMemoryMessageKey"), 10.0f);
+                            yield break;
                         }
                         if (DownloadingVideo(videoCollection))
                         {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using BravaVo.Host;
 using static BravaVo.Host.Scenes;
 using StandIn;
@@ -11,7 +12,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// J2, J13-J19, J42, J43: the content jobs from the host's start, each test with its own data folder
+// J2, J13-J20, J42, J43: the content jobs from the host's start, each test with its own data folder
 // and content server. The test plays Unity's part for the shelf scenes (blank art).
 public class ContentTests : IDisposable
 {
@@ -69,6 +70,10 @@ public class ContentTests : IDisposable
 		Assert.Equal(Ui.Text("BadgeNewVideoKey"), boxes[0]._badgeController._badgeLabel.text);
 		Assert.True(Player.RunUntil(() => boxes.All(b => b.Preview.material != null), 10));
 		Assert.Contains("/" + Cn + "/images/thumbs/owl3.jpg", ContentServer.Requests);
+		// The grid lays the tiles in two rows of cells a thumb plus the gap wide: 0 and 2 on top, 1 under 0.
+		UIGrid grid = boxes[0].transform.parent.GetComponent<UIGrid>();
+		Assert.Equal(boxes[0].Thumb.GetComponent<UISprite>().width + WagonManager.Instance._distanceBetweenVideoBoxes, grid.cellWidth);
+		Assert.Equal(new[] { Vector3.zero, new Vector3(0f, -grid.cellHeight, 0f), new Vector3(grid.cellWidth, 0f, 0f) }, boxes.Select(b => b.transform.localPosition - boxes[0].transform.localPosition));
 		Player.Click(WagonManager.Instance._backButton.gameObject);
 		Assert.True(Player.RunUntil(() => SceneManager.Instance.CurrentSceneName == "WorldSubmarine" && !SceneManager.IsLoading, 10));
 	}
@@ -262,6 +267,101 @@ public class ContentTests : IDisposable
 		File.WriteAllBytes(file, bytes);
 		BundlesManager.Instance.Load(SceneData.SceneCategory.AnimalsGame);
 		Assert.True(Player.RunUntil(() => BundlesManager.Instance.IsResourcesBundleReady(SceneData.SceneCategory.AnimalsGame), 10));
+	}
+
+	[Fact]
+	public void ABundleMissingOnTheServerShowsTheGenericDownloadError()
+	{
+		string data = CopyServerData();
+		string world = Path.Combine(data, Bundles, "bravavoWorldClassic_none_normal.unity3d");
+		byte[] bundle = File.ReadAllBytes(world);
+		File.Delete(world);
+		Serve(data);
+		Start.Open();
+		Assert.True(Player.RunUntil(() => LoaderError() == "下载失败。", 30));
+		File.WriteAllBytes(world, bundle);
+		Assert.True(Player.RunUntil(() => Player.LoadedScenes.Contains("WorldSubmarine"), 60));
+	}
+
+	[Fact]
+	public void ALockedTileTapGoesToTheScenarioAndDownloadsNothing()
+	{
+		// An earlier launch ran this scenario's first-open trial; Google's inventory holds no purchase.
+		PlayerPrefs.SetInt("c107v1FirstOpenKey", 1);
+		PlayerPrefs.Save();
+		OpenWorld();
+		StandIn.Android.UnitySendMessage("GoogleIABManager", "queryInventorySucceeded", "{\"purchases\": []}");
+		Player.RunFrames(2);
+		Assert.False(SubscriptionManager.Instance.Subscribed);
+		VideoBoxController owl2 = OpenShelf("owl")[1];
+		Assert.True(owl2._lockIcon.activeSelf);
+
+		Player.Click(owl2.gameObject);
+		Player.RunFrames(2);
+		Assert.Equal("Unlock every video", ((dynamic)Object.FindObjectsOfType<SubscriptionPopup>().Single())._layoutComponents._title.text);
+		Assert.DoesNotContain(StandIn.Android.Calls, c => c.Method == "SVMDownload" || c.Method == "Download");
+		Assert.Equal(VideoManager.VideoState.Empty, VideoManager.Instance.GetVideoStateById("owl", "owl2"));
+	}
+
+	[Fact]
+	public void AVideoOfACharacterIdWithASpaceDownloadsIntoTheFolderWithoutIt()
+	{
+		string data = CopyServerData();
+		Edit(Path.Combine(data, Cn, "data", "bravavo_main_v2.json"), "\"id\":\"owl\"", "\"id\":\"big owl\"");
+		Edit(Path.Combine(data, Cn, "data", "collections", "owl.json.tmpl"), "\"data\":{\"id\":\"owl\"", "\"data\":{\"id\":\"big owl\"");
+		OpenWorld(data);
+		VideoBoxController owl1 = OpenShelf("big owl")[0];
+		Player.Click(owl1.gameObject);
+
+		Assert.True(Player.RunUntil(() => owl1._playIcon.activeSelf, 30));
+		Assert.True(File.Exists(VideoFile("bigowl", "owl1.mp4")));
+		Assert.False(Directory.Exists(Path.Combine(Settings.DataPath, "Videos", "big owl")));
+	}
+
+	[Fact]
+	public void DownloadsAreRefusedOnMobileDataWhenOffOnLowMemoryAndPastThreeAtOnce()
+	{
+		string data = CopyServerData();
+		// owl gains a fourth free video.
+		Edit(Path.Combine(data, Cn, "data", "collections", "owl.json.tmpl"), "]}}", ",{\"id\":\"owl4\",\"name\":\"Owl 4\",\"accountType\":\"free\",\"publishDate\":\"@days:30\",\"duration\":60,"
+			+ "\"videoDownloadUrl\":\"http://content.example/" + Cn + "/videos/owl/owl3.mp4\",\"videoHQDownloadUrl\":\"http://content.example/" + Cn + "/videos/owl/owl3.mp4\",\"hasSubtitle\":false}]}}");
+		OpenWorld(data);
+		VideoBoxController[] boxes = OpenShelf("owl");
+		Settings.InternetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+		Player.Click(boxes[0].gameObject);
+		Player.RunFrames(2);
+		Assert.Equal(Ui.Text("NoDataProviderEnabledText"), Ui.Open<InformationPopup>()._message.text);
+		Assert.Equal(VideoManager.VideoState.Empty, VideoManager.Instance.GetVideoStateById("owl", "owl1"));
+
+		Settings.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Player.RunFor(2f);
+		StandIn.Android.FreeSpace = 0;
+		Player.Click(boxes[0].gameObject);
+		Player.RunFrames(2);
+		Assert.Equal(Ui.Text("LowMemoryMessageKey"), Ui.Open<InformationPopup>()._message.text);
+		Assert.Equal(VideoManager.VideoState.Empty, VideoManager.Instance.GetVideoStateById("owl", "owl1"));
+		StandIn.Android.FreeSpace = null;
+		Player.RunFor(11f);
+		foreach (VideoBoxController box in boxes)
+			Player.Click(box.gameObject);
+		Assert.True(Player.RunUntil(() => boxes.Take(3).All(b => b._playIcon.activeSelf), 30));
+		Assert.Equal(VideoManager.VideoState.Empty, VideoManager.Instance.GetVideoStateById("owl", "owl4"));
+		Assert.DoesNotContain(StandIn.Android.Calls, c => c.Args.Any(a => a is string s && s.Contains("owl4")));
+	}
+
+	[Fact]
+	public void VideosOfACharacterRemovedFromTheCatalogueAreErasedOnRefresh()
+	{
+		string data = CopyServerData();
+		Place("owl", "owl1.mp4");
+		Place("dino", "dino1.mp4");
+		OpenWorld(data);
+		string catalogue = Path.Combine(data, Cn, "data", "bravavo_main_v2.json");
+		File.WriteAllText(catalogue, Regex.Replace(File.ReadAllText(catalogue), "{\"id\":\"owl\"[^}]*},", ""));
+
+		WindowsManager.Instance.ShowLoadNewDataScreen();
+		Assert.True(Player.RunUntil(() => !File.Exists(VideoFile("owl", "owl1.mp4")), 30));
+		Assert.True(File.Exists(VideoFile("dino", "dino1.mp4")));
 	}
 
 	// A new app process: the badges it held in memory are gone.

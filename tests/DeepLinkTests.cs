@@ -1,6 +1,7 @@
 using System;
 using BravaVo.Host;
 using StandIn;
+using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -52,5 +53,21 @@ public class DeepLinkTests : IDisposable
 		Player.RunFrames(30);
 		Assert.DoesNotContain(scene, Player.LoadedScenes);
 		Assert.Equal(SubscriptionManager.SubscriptionType.FreeDays, SubscriptionManager.Instance.CurrentSubscriptionType);
+	}
+
+	[Fact]
+	public void LaunchLinkRunsOnceTheWorldIsUpWhenNoOpenOfferWaits()
+	{
+		// An earlier launch ran this scenario's (CN's) first-open offer, and an open a moment ago.
+		PlayerPrefs.SetInt("c107v1FirstOpenKey", 1);
+		PlayerPrefs.SetString("LastOpenKey", DateTime.Now.ToString());
+		Assert.True(Player.RunUntil(() => ScenarioManager.Instance != null, 1));
+		Player.Frame();
+		string lullaby = SkinManager.Instance.GetSceneName(SceneData.SceneCategory.Lullaby);
+		Player.RegisterScene(lullaby, Player.NewPrefab(lullaby));
+		Android.UnitySendMessage("ScenarioManager", "OpenUrl", "bravavo://lullaby");
+		Assert.True(Start.RunToWorld());
+		Assert.True(Player.RunUntil(() => Player.LoadedScenes.Contains(lullaby), 5));
+		Assert.InRange(Player.LoadedScenes.IndexOf(SkinManager.Instance.GetSceneName(SceneData.SceneCategory.World)), 0, Player.LoadedScenes.IndexOf(lullaby) - 1);
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using BravaVo.Host;
 using StandIn;
 using Syvelix.BravaVo;
@@ -82,6 +83,29 @@ public class StartTests : IDisposable
 		OpenBlankSkinChange();
 		SceneManager.Instance.LoadScene(SceneData.SceneCategory.World, true);
 		Assert.True(Player.RunUntil(() => Object.FindObjectOfType<LoadNewDataScreen>() != null, 10f));
+	}
+
+	[Fact]
+	public void TheLoadersPreloadWaitsForTheWorldBundleAndTheWorldIsThenReused()
+	{
+		// A new process (no world bundle yet) in the Classic skin, whose world bundle comes in first.
+		typeof(BundlesManager).GetField("_worldBundleReady", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		Start.Open();
+		PlayerPrefs.SetString("forcedSkin", Application.version);
+		PlayerPrefs.SetString("selectedSkin", "Classic");
+		Assert.True(Player.RunUntil(() => Object.FindObjectOfType<LoaderManager>() != null));
+		// The loader scene preloads the world (read in its Start, as from the scene file).
+		SceneManager.FindSceneController(Object.FindObjectOfType<LoaderManager>().gameObject).PreLoadScenes = new[] { SceneData.SceneCategory.World };
+		string preloaded = null;
+		Action watch = () => preloaded ??= Player.LoadedScenes.Contains("WorldClassic") ? SceneManager.Instance.CurrentSceneName + " " + BundlesManager.WorldBundleReady : null;
+		Player.EndOfFrame += watch;
+		try { Assert.True(Start.RunToWorld()); } finally { Player.EndOfFrame -= watch; }
+
+		// Loaded behind the loader once the world bundle was in, then shown without a second load.
+		Assert.Equal("Loader True", preloaded);
+		Assert.Single(Player.LoadedScenes, "WorldClassic");
+		Assert.Equal("WorldClassic", SceneManager.Instance.CurrentSceneName);
+		Assert.Equal(WagonCharacterDataProvider.Instance.CharacterResponse.data.characters.Select(c => c.id), Start.Train().Where(id => !id.EndsWith("(Clone)")));
 	}
 
 	// A blank scene in the SkinChange slot, so the world is left for another scene.

@@ -85,6 +85,26 @@ public class SubscriptionFlowTests : IDisposable
 		Assert.True((bool)check.Invoke(Build("BR"), null));
 	}
 
+	[Fact]
+	public void ShopCartShowsWhenLockedAndItsTapReachesItsOwnOffer()
+	{
+		// The host's start in GLOBAL (its scenario has a shop cart offer); an earlier launch ran the
+		// first-open trial. Google's plugin finds no purchase before the world opens.
+		Ui.Open("GLOBAL", false, () => PlayerPrefs.SetInt("c100v1FirstOpenKey", 1));
+		Assert.True(Player.RunUntil(() => Android.Calls.Exists(c => c.Method == "checkSubscriptions"), 10));
+		Android.UnitySendMessage("GoogleIABManager", "queryInventorySucceeded", "{\"purchases\": []}");
+		Assert.True(Start.RunToWorld());
+		Assert.False(SubscriptionManager.Instance.Subscribed);
+		Ui.Tap(Ui.Open<ParentalGateOrangePopup>()._closeButton);
+		Assert.True(Player.RunUntil(() => Ui.Open<ParentalGateOrangePopup>() == null, 3));
+
+		Assert.True(ShopCartButton.Instance.gameObject.activeSelf);
+		Ui.Tap(ShopCartButton.Instance);
+		Assert.Equal("Unlock every video", Ui.Open<SubscriptionPopupOrange>()._layoutComponents._title.text);
+		Assert.Equal(SubscriptionUtils.OriginType.ShopCart, SubscriptionUtils.Origin);
+		Assert.Contains(File.ReadAllLines(Android.AnalyticsLogPath), l => l.Contains("scenario_event/click_shop_cart"));
+	}
+
 	// ---- popups and parental gate
 
 	[Fact]
@@ -183,6 +203,37 @@ public class SubscriptionFlowTests : IDisposable
 		Assert.True(SubmitPin());
 		Assert.Equal(SubscriptionManager.SubscriptionType.Carrier, SubscriptionManager.Instance.CurrentSubscriptionType);
 		Assert.Equal("Subscribed", Ui.Open<CarrierBillingSuccessPopup>()._title.text);
+	}
+
+	[Fact]
+	public void PinNotReceivedResendsToTheSameNumberOrGoesBackToThePhone()
+	{
+		Android.Billing.PinCaptureSeconds = 1f;
+		Android.Billing.CarrierId = "7";
+		Build("BR", carrierBilling: true);
+		StartCarrierSubscription();
+		CarrierBillingPhoneInputOrangePopup phone = Ui.Open<CarrierBillingPhoneInputOrangePopup>();
+		phone._ddd.text = "11";
+		phone._phone.text = "987654321";
+		Ui.Tap(phone._submitButton);
+		Assert.True(Player.RunUntil(() => Ui.Open<CarrierBillingPinInputOrangePopup>() != null, 3));
+		string sent = (string)Call("subscribe").Args[0];
+
+		// Resend: the same number is submitted to the carrier again, which asks for the PIN again.
+		Ui.Tap(Ui.Open<CarrierBillingPinInputOrangePopup>()._pinCodeNotReceivedButton);
+		Ui.Tap(Ui.Open<CarrierBillingPinNotReceivedOrangePopup>()._resendPinCode);
+		Assert.Equal(new[] { sent, sent }, Android.Calls.Where(c => c.Method == "subscribe").Select(c => (string)c.Args[0]));
+		Assert.True(Player.RunUntil(() => Ui.Open<CarrierBillingPinInputOrangePopup>() != null && Ui.Open<CarrierBillingPinNotReceivedOrangePopup>() == null && Ui.Open<CarrierBillingPhoneInputOrangePopup>() == null, 3));
+
+		// Correct phone: the phone popup again, holding the number, nothing sent.
+		Ui.Tap(Ui.Open<CarrierBillingPinInputOrangePopup>()._pinCodeNotReceivedButton);
+		Ui.Tap(Ui.Open<CarrierBillingPinNotReceivedOrangePopup>()._correctPhone);
+		Assert.True(Player.RunUntil(() => Ui.Open<CarrierBillingPinInputOrangePopup>() == null && Ui.Open<CarrierBillingPinNotReceivedOrangePopup>() == null, 3));
+		phone = Ui.Open<CarrierBillingPhoneInputOrangePopup>();
+		Assert.Equal("11", phone._ddd.text);
+		Assert.Equal("987654321", phone._phone.text);
+		Assert.Equal(2, Android.Calls.Count(c => c.Method == "subscribe"));
+		Assert.False(SubscriptionManager.Instance.Subscribed);
 	}
 
 	[Fact]

@@ -258,30 +258,39 @@ public class WorldTests : IDisposable
 		return widget.gameObject;
 	}
 
-	/// <summary>The video shelf scene: the shelf, its scroll view and backgrounds, a video box prefab and the drag strip.</summary>
+	/// <summary>A shelf scene: the shelf, its scroll view and backgrounds, back button and drag strip.</summary>
+	static T ShelfScene<T>(SceneData.SceneCategory category) where T : MonoBehaviour
+	{
+		GameObject root = Scene(category, "Back");
+		T shelf = Child<T>(root, "Shelf");
+		Camera camera = Child<Camera>(root, "Camera");
+		Transform ui = Child<UIRoot>(root, "UIRoot").transform;
+		ui.localScale = Vector3.one * (2f / 1536f);
+		UIScrollView scrollView = Child<UIScrollView>(ui.gameObject, "ScrollView");
+		scrollView.gameObject.AddComponent<UIPanel>();
+		GameObject strip = scrollView.gameObject;
+		GameObject left = Widget<UISprite>(strip, "Left"), center = Widget<UISprite>(strip, "Center", 512), right = Widget<UISprite>(strip, "Right");
+		WagonDragBehaviour drag = Child<WagonDragBehaviour>(root, "Drag");
+		drag._root = ui;
+		drag._offset = strip.transform;
+		drag._lastTile = right.transform;
+		drag._camera = camera;
+		foreach (var (field, value) in new (string, object)[]
+		{
+			("_camera", camera), ("_root", ui), ("_scrollView", scrollView), ("_hierarchy", strip.transform), ("_leftBackground", left.GetComponent<UISprite>()),
+			("_centerBackgroundSprite", center.GetComponent<UISprite>()), ("_rightBackground", right.GetComponent<UISprite>()), ("_shelfFirstPositionUp", Child(strip, "Up").transform),
+			("_shelfFirstPositionDown", Child(strip, "Down").transform), ("_backButton", Child<BackButton>(root, "Back")), ("_dragBehaviour", drag),
+		})
+			Wire(shelf, field, value);
+		return shelf;
+	}
+
+	/// <summary>The video shelf scene, with a video box prefab.</summary>
 	internal static WagonManager VideoShelf()
 	{
-		GameObject root = Scene(SceneData.SceneCategory.VideoWagon, "Back");
-		WagonManager shelf = Child<WagonManager>(root, "Shelf");
-		shelf._camera = Child<Camera>(root, "Camera");
-		shelf._root = Child<UIRoot>(root, "UIRoot").transform;
-		shelf._root.localScale = Vector3.one * (2f / 1536f);
-		shelf._scrollView = Child<UIScrollView>(shelf._root.gameObject, "ScrollView");
-		shelf._scrollView.gameObject.AddComponent<UIPanel>();
-		shelf._hierarchy = shelf._scrollView.transform;
-		shelf._leftBackground = Widget<UISprite>(shelf._hierarchy.gameObject, "Left").GetComponent<UISprite>();
-		shelf._centerBackgroundSprite = Widget<UISprite>(shelf._hierarchy.gameObject, "Center", 512).GetComponent<UISprite>();
-		shelf._rightBackground = Widget<UISprite>(shelf._hierarchy.gameObject, "Right").GetComponent<UISprite>();
+		WagonManager shelf = ShelfScene<WagonManager>(SceneData.SceneCategory.VideoWagon);
 		shelf._bannerLocation = Child<UITexture>(shelf._hierarchy.gameObject, "Banner");
-		shelf._shelfFirstPositionUp = Child(shelf._hierarchy.gameObject, "Up").transform;
-		shelf._shelfFirstPositionDown = Child(shelf._hierarchy.gameObject, "Down").transform;
-		shelf._backButton = Child<BackButton>(root, "Back");
 		shelf._shaderTumb = Shader.Find("Thumb");
-		shelf._dragBehaviour = Child<WagonDragBehaviour>(root, "Drag");
-		shelf._dragBehaviour._root = shelf._root;
-		shelf._dragBehaviour._offset = shelf._hierarchy;
-		shelf._dragBehaviour._lastTile = shelf._rightBackground.transform;
-		shelf._dragBehaviour._camera = shelf._camera;
 
 		GameObject box = Player.NewPrefab("VideoBox");
 		VideoBoxController controller = shelf._videoBoxPrefab = box.AddComponent<VideoBoxController>();
@@ -297,6 +306,25 @@ public class WorldTests : IDisposable
 		BadgeController badges = controller._badgeController = Child<BadgeController>(box, "Badges");
 		badges._badgeNew = Child(badges.gameObject, "New");
 		badges._badgeReady = Child(badges.gameObject, "Ready");
+		badges._badgeLabel = Child<UILabel>(badges.gameObject, "Label");
+		return shelf;
+	}
+
+	/// <summary>The group shelf scene, with a group box prefab.</summary>
+	internal static WagonGroupManager GroupShelf()
+	{
+		WagonGroupManager shelf = ShelfScene<WagonGroupManager>(SceneData.SceneCategory.VideoGroupWagon);
+		shelf._lastGroupPosition = Child(shelf._hierarchy.gameObject, "LastGroup");
+		shelf._lastGroupSupport = Child(shelf._hierarchy.gameObject, "LastGroupSupport");
+		GameObject box = Player.NewPrefab("GroupBox");
+		VideoGroupBoxController controller = shelf._videoGroupBoxPrefab = box.AddComponent<VideoGroupBoxController>();
+		controller._thumb = Widget<UISprite>(box, "Thumb");
+		controller._preview = Child<UITexture>(box, "Preview");
+		controller._bannerParent = Child(box, "Banner");
+		controller._offsetPivot = Child(box, "Offset");
+		GroupBadgeController badges = controller._badgeController = Child<GroupBadgeController>(box, "Badges");
+		foreach (string field in new[] { "_badgeNew", "_badgeReady", "_badgeReadyAndNew", "_badgeAllNew" })
+			Wire(badges, field, Child(badges.gameObject, field));
 		badges._badgeLabel = Child<UILabel>(badges.gameObject, "Label");
 		return shelf;
 	}
@@ -542,19 +570,21 @@ public class WorldTests : IDisposable
 
 	// ---- rules the jobs rest on ----
 
-	[Fact]
-	public void TheVideoShelfDragsBetweenItsEndsAndItsBackButtonGoesBackOnce()
+	[Theory]
+	[InlineData("owl", SceneData.SceneCategory.VideoWagon)]
+	[InlineData("dino", SceneData.SceneCategory.VideoGroupWagon)]
+	public void TheShelvesDragBetweenTheirEndsAndTheirBackButtonsGoBackOnce(string character, SceneData.SceneCategory category)
 	{
 		OpenWorld();
-		WagonManager prefab = VideoShelf();
-		prefab._rightBackground.transform.localPosition = new Vector3(5000f, 0f, 0f);
-		SkinnableVideoWagonController owl = Object.FindObjectsOfType<SkinnableVideoWagonController>().Single(w => w.WagonId == "owl");
-		Assert.True(Player.RunUntil(() => owl._imageObject.activeSelf, 5f));
-		Tap(owl.gameObject);
-		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.VideoWagon), 10f));
+		WagonDragBehaviour prefab = category == SceneData.SceneCategory.VideoWagon ? VideoShelf()._dragBehaviour : GroupShelf()._dragBehaviour;
+		prefab._lastTile.localPosition = new Vector3(5000f, 0f, 0f);
+		SkinnableVideoWagonController wagon = Object.FindObjectsOfType<SkinnableVideoWagonController>().Single(w => w.WagonId == character);
+		Assert.True(Player.RunUntil(() => wagon._spinObject == null, 10f));
+		Tap(wagon.gameObject);
+		Assert.True(Player.RunUntil(() => Current(category), 10f));
 		Player.RunFrames(3);
-		WagonManager shelf = Object.FindObjectOfType<WagonManager>();
-		Transform strip = shelf._hierarchy;
+		WagonDragBehaviour drag = Object.FindObjectOfType<WagonDragBehaviour>();
+		Transform strip = drag._offset;
 
 		// A flick to the left scrolls the shelf and it glides on after release...
 		Swipe(640f, 560f, 4);
@@ -568,16 +598,17 @@ public class WorldTests : IDisposable
 		Assert.Equal(0f, strip.localPosition.x);
 		Swipe(1200f, 100f, 10);
 		Player.RunFor(1f);
-		Assert.Equal(-(5000f + 1f - 2f * shelf._camera.aspect / shelf._root.localScale.x), strip.localPosition.x, 1);
+		Assert.Equal(-(5000f + 1f - 2f * drag._camera.aspect / drag._root.localScale.x), strip.localPosition.x, 1);
 
 		// Back to the world and in again: one press of back plays one "Back" and goes back once.
-		Player.Click(shelf._backButton.gameObject);
+		GameObject back = Object.FindObjectOfType<BackButton>().gameObject;
+		Player.Click(back);
 		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.World), 10f));
 		Player.RunFor(3f);
-		Tap(owl.gameObject);
-		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.VideoWagon), 10f));
+		Tap(wagon.gameObject);
+		Assert.True(Player.RunUntil(() => Current(category), 10f));
 		Player.RunFor(2f);
-		Player.Click(shelf._backButton.gameObject);
+		Player.Click(back);
 		Assert.Equal(1, AudioManager.Instance.GetComponentsInChildren<AudioSource>().Count(s => s.isPlaying && s.clip != null && s.clip.name == "Back"));
 		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.World), 10f));
 	}

@@ -40,6 +40,8 @@ namespace StandIn
 		public static int VersionCode;
 		/// <summary>The SIM's number; empty (default): no SIM.</summary>
 		public static string Msisdn;
+		/// <summary>Free bytes the device reports; null: the data folder's drive.</summary>
+		public static long? FreeSpace;
 		/// <summary>What the last playVideo was given to play (the path, or the URL when streamed).</summary>
 		public static readonly List<string> PlayedVideos = new List<string>();
 		internal static readonly List<string> Playlist = new List<string>();
@@ -122,6 +124,7 @@ namespace StandIn
 			PlayedVideos.Clear();
 			VersionCode = 1;
 			Msisdn = "";
+			FreeSpace = null;
 			Billing.CarrierId = null;
 			Billing.ApproveCarrierPin = Billing.CarrierSubscribed = Billing.ApproveBoku = false;
 			Billing.PinCaptureSeconds = 45f;
@@ -133,6 +136,8 @@ namespace StandIn
 		/// <summary>What the billing services answer; the defaults (set by Reset) are unpaid.</summary>
 		public static class Billing
 		{
+			// Android's first use resets these answers: it comes before a test sets them.
+			static Billing() { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Android).TypeHandle); }
 			/// <summary>The carrier found for any phone number; null: the lookup fails.</summary>
 			public static string CarrierId;
 			/// <summary>A PIN typed for a carrier subscribe or restore is accepted.</summary>

@@ -17,7 +17,7 @@ namespace StandIn.Java.com.unity3d.player
 		public bool isConnected() { return Settings.InternetReachability != NetworkReachability.NotReachable; }
 		public bool isConnectedViaWifi() { return Settings.InternetReachability == NetworkReachability.ReachableViaLocalAreaNetwork; }
 		public bool isConnectedVia3G() { return Settings.InternetReachability == NetworkReachability.ReachableViaCarrierDataNetwork; }
-		public long getFreeSpace() { return new DriveInfo(Settings.DataPath).AvailableFreeSpace; }
+		public long getFreeSpace() { return Android.FreeSpace ?? new DriveInfo(Settings.DataPath).AvailableFreeSpace; }
 		public int getVersionCode() { return Android.VersionCode; }
 		public string getMsisdn() { return Android.Msisdn; }
 		public bool hasSimcard() { return !string.IsNullOrEmpty(Android.Msisdn); }
