@@ -185,11 +185,7 @@ public class SubscriptionFlowTests : IDisposable
 	{
 		Android.Billing.PinCaptureSeconds = 1f;
 		Build("BR", carrierBilling: true);
-		StartCarrierSubscription();
-		CarrierBillingPhoneInputOrangePopup phone = Ui.Open<CarrierBillingPhoneInputOrangePopup>();
-		phone._ddd.text = "11";
-		phone._phone.text = "87654321";
-		Ui.Tap(phone._submitButton);
+		CarrierBillingPhoneInputOrangePopup phone = StartCarrierSubscription("11", "87654321");
 		Assert.Equal("Check the number", phone._errorMessage.text);
 
 		Android.Billing.CarrierId = "7";
@@ -211,11 +207,7 @@ public class SubscriptionFlowTests : IDisposable
 		Android.Billing.PinCaptureSeconds = 1f;
 		Android.Billing.CarrierId = "7";
 		Build("BR", carrierBilling: true);
-		StartCarrierSubscription();
-		CarrierBillingPhoneInputOrangePopup phone = Ui.Open<CarrierBillingPhoneInputOrangePopup>();
-		phone._ddd.text = "11";
-		phone._phone.text = "987654321";
-		Ui.Tap(phone._submitButton);
+		CarrierBillingPhoneInputOrangePopup phone = StartCarrierSubscription("11", "987654321");
 		Assert.True(Player.RunUntil(() => Ui.Open<CarrierBillingPinInputOrangePopup>() != null, 3));
 		string sent = (string)Call("subscribe").Args[0];
 
@@ -460,6 +452,17 @@ public class SubscriptionFlowTests : IDisposable
 		Ui.Tap(Ui.Open<SubscriptionPopupOrange>()._singleButton);
 		Assert.True(Ui.PassGate());
 		Ui.Tap(Ui.Open<SubscriptionConfirmationPopup>()._confirmButton);
+	}
+
+	// Goes on to the phone popup and submits the number typed into it.
+	static CarrierBillingPhoneInputOrangePopup StartCarrierSubscription(string ddd, string number)
+	{
+		StartCarrierSubscription();
+		CarrierBillingPhoneInputOrangePopup phone = Ui.Open<CarrierBillingPhoneInputOrangePopup>();
+		phone._ddd.text = ddd;
+		phone._phone.text = number;
+		Ui.Tap(phone._submitButton);
+		return phone;
 	}
 
 	// Types a PIN into the open PIN popup; true when it then closes.
