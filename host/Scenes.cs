@@ -1,7 +1,9 @@
 // The scenes as Unity would read them from the scene files: the entry scene's managers, the
 // Loader and World scenes and the scenes the loader pulls in (localized audio, content), built as
 // prefab roots with blank art and registered with the stand-in player.
+using System;
 using System.Linq;
+using System.Reflection;
 using LanleNia.Data;
 using StandIn;
 using Syvelix.BravaVo;
@@ -225,6 +227,37 @@ namespace BravaVo.Host
 			GameObject g = new GameObject(name);
 			g.transform.SetParent(parent.transform, false);
 			return g;
+		}
+
+		public static T Child<T>(GameObject parent, string name) where T : Component
+		{
+			return Child(parent, name).AddComponent<T>();
+		}
+
+		/// <summary>A widget of that size (pixels) on its own child.</summary>
+		public static GameObject Widget<T>(GameObject parent, string name, int size = 200) where T : UIWidget
+		{
+			T widget = Child<T>(parent, name);
+			widget.width = widget.height = size;
+			return widget.gameObject;
+		}
+
+		/// <summary>Sets a serialised field, private ones too, as a scene file does.</summary>
+		public static void Wire(object target, string field, object value)
+		{
+			const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			Type type = target.GetType();
+			while (type.GetField(field, all) == null)
+				type = type.BaseType;
+			type.GetField(field, all).SetValue(target, value);
+		}
+
+		/// <summary>The sounds a scene holds (its AudioDataCollection, on the owner): blank clips of a second under the ids its code plays.</summary>
+		public static AudioDataCollection Sounds(GameObject owner, params string[] ids)
+		{
+			AudioDataCollection sounds = owner.AddComponent<AudioDataCollection>();
+			sounds.Sounds = ids.Select(id => new AudioData { Id = id, Audio = Clip(id, 1f) }).ToArray();
+			return sounds;
 		}
 
 		static AudioClip Clip(string name, float seconds)

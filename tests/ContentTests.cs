@@ -527,10 +527,4 @@ public class ContentTests : IDisposable
 		Wire(badge, "_badgeLabel", Child(badge.gameObject, "Label").AddComponent<UILabel>());
 		return badge;
 	}
-
-	// Sets a serialised field, as the scene file does.
-	static void Wire(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-	}
 }

@@ -9,6 +9,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 using static WorldTests;
+using static BravaVo.Host.Scenes;
 
 public class MiniGameTests : IDisposable
 {

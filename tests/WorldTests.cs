@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using BravaVo.Host;
+using static BravaVo.Host.Scenes;
 using StandIn;
 using Syvelix.BravaVo;
 using UnityEngine;
@@ -41,16 +42,9 @@ public class WorldTests : IDisposable
 		Assert.True(Player.RunUntil(() => Object.FindObjectOfType<SkinnableLocomotiveController>() != null));
 		SkinnableLocomotiveController train = Object.FindObjectOfType<SkinnableLocomotiveController>();
 		train._motorSound = "Motor";
-		SceneManager.FindSceneController(train.gameObject)._audioDataCollection = Object.Instantiate(Sounds("Motor", "EnterWagon", "TrainLightOn", "TrainLightOff"));
+		SceneManager.FindSceneController(train.gameObject)._audioDataCollection = Object.Instantiate(Sounds(Player.NewPrefab("Sounds"), "Motor", "EnterWagon", "TrainLightOn", "TrainLightOff"));
 		Assert.True(Start.RunToWorld());
 		return train;
-	}
-
-	internal static AudioDataCollection Sounds(params string[] ids)
-	{
-		AudioDataCollection sounds = Player.NewPrefab("Sounds").AddComponent<AudioDataCollection>();
-		sounds.Sounds = ids.Select(id => new AudioData { Id = id, Audio = AudioClip.Create(id, 8000, 1, 8000, false) }).ToArray();
-		return sounds;
 	}
 
 	/// <summary>A scene of the current skin for that category: its root, with the scene's sounds.</summary>
@@ -61,32 +55,9 @@ public class WorldTests : IDisposable
 		SceneController scene = root.AddComponent<SceneController>();
 		scene.Name = name;
 		scene.PreLoadScenes = new SceneData.SceneCategory[0];
-		scene._audioDataCollection = root.AddComponent<AudioDataCollection>();
-		scene._audioDataCollection.Sounds = Sounds(sounds).Sounds;
+		scene._audioDataCollection = Sounds(root, sounds);
 		Player.RegisterScene(name, root);
 		return root;
-	}
-
-	internal static GameObject Child(GameObject parent, string name)
-	{
-		GameObject g = new GameObject(name);
-		g.transform.SetParent(parent.transform, false);
-		return g;
-	}
-
-	/// <summary>Sets a serialised field, private ones too, as a scene file does.</summary>
-	internal static void Wire(object target, string field, object value)
-	{
-		const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-		Type type = target.GetType();
-		while (type.GetField(field, all) == null)
-			type = type.BaseType;
-		type.GetField(field, all).SetValue(target, value);
-	}
-
-	internal static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		return Child(parent, name).AddComponent<T>();
 	}
 
 	/// <summary>True once that scene is shown and activated (its sounds are the current ones).</summary>
@@ -250,13 +221,6 @@ public class WorldTests : IDisposable
 	}
 
 	// ---- J9 ----
-
-	internal static GameObject Widget<T>(GameObject parent, string name, int size = 200) where T : UIWidget
-	{
-		T widget = Child<T>(parent, name);
-		widget.width = widget.height = size;
-		return widget.gameObject;
-	}
 
 	/// <summary>A shelf scene: the shelf, its scroll view and backgrounds, back button and drag strip.</summary>
 	static T ShelfScene<T>(SceneData.SceneCategory category) where T : MonoBehaviour
