@@ -163,7 +163,8 @@ namespace BravaVo.Host
 		static GameObject LocalizedAudio(string language)
 		{
 			GameObject root = Player.NewPrefab("LocalizedAudio_" + language);
-			root.AddComponent<LocalizedAudioDataCollection>().Sounds = new AudioData[0];
+			// The mascot's voice lines, played from every scene.
+			Sounds<LocalizedAudioDataCollection>(root, Enumerable.Range(1, 9).Select(n => "LupiSpeak0" + n).ToArray());
 			return root;
 		}
 
@@ -255,7 +256,12 @@ namespace BravaVo.Host
 		/// <summary>The sounds a scene holds (its AudioDataCollection, on the owner): blank clips of a second under the ids its code plays.</summary>
 		public static AudioDataCollection Sounds(GameObject owner, params string[] ids)
 		{
-			AudioDataCollection sounds = owner.AddComponent<AudioDataCollection>();
+			return Sounds<AudioDataCollection>(owner, ids);
+		}
+
+		public static T Sounds<T>(GameObject owner, params string[] ids) where T : AudioDataCollection
+		{
+			T sounds = owner.AddComponent<T>();
 			sounds.Sounds = ids.Select(id => new AudioData { Id = id, Audio = Clip(id, 1f) }).ToArray();
 			return sounds;
 		}
