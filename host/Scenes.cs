@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace BravaVo.Host
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		public const string EntryScene = "EntryPoint";
 
