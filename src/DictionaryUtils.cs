@@ -52,7 +52,7 @@ public static class DictionaryUtils
 		return result;
 	}
 
-	public static bool GetBool(this Dictionary<string, object> data, string key, bool defaultValue)
+	public static bool GetBool(Dictionary<string, object> data, string key, bool defaultValue)
 	{
 		object value = GetValue(data, key);
 		bool result;
@@ -70,7 +70,7 @@ public static class DictionaryUtils
 	/// <summary>
 	/// Null when absent or not an object.
 	/// </summary>
-	public static Dictionary<string, object> GetDictionary(this Dictionary<string, object> data, string key)
+	public static Dictionary<string, object> GetDictionary(Dictionary<string, object> data, string key)
 	{
 		return GetValue(data, key) as Dictionary<string, object>;
 	}

@@ -908,8 +908,7 @@ public class VideoManager : MonoBehaviour {
             _startIndex = startIndex;
 
             if (AudioManager.Instance != null &&
-                AudioManager.Instance.GetAudioDataById(audioName) != null &&
-                AudioManager.Instance.GetAudioSource() != null)
+                AudioManager.Instance.GetAudioDataById(audioName) != null)
             {
                 AudioManager.Instance.Play(audioName, PlayCallback);
             }

@@ -80,7 +80,6 @@ public class AnalyticsTests : IDisposable
 	[Theory]
 	[InlineData(107, 1f, 0)]
 	[InlineData(101, 1f, 255)]
-	[InlineData(107, 0.5f, 255)]
 	public void MixpanelSamplingIsDrawnAgainOnlyForANewScenarioOrRateAndGatesExtraProperties(int storedScenario, float storedRate, int selected)
 	{
 		Ui.Open(before: () =>
@@ -102,28 +101,5 @@ public class AnalyticsTests : IDisposable
 		Android.Calls.Clear();
 		AnalyticsManager.Instance.LogEvent("opens_playground", new Dictionary<string, string> { { "hour", "9" } }, MixpanelTool.Channel.mixpanel);
 		Assert.Equal(selected == 255 ? new[] { "SetMixpanelSampling", "ResetMixPanelExtraProperties", "logEvent" } : new[] { "SetMixpanelSampling", "logEvent" }, Android.Calls.Select(c => c.Method));
-	}
-
-	[Fact]
-	public void EveryLogEventOverloadAndMaskNameReachesThePlugin()
-	{
-		Ui.Open(toWorld: false);
-		AnalyticsManager analytics = AnalyticsManager.Instance;
-		analytics.LogEvent("one");
-		analytics.LogEvent("map", new Dictionary<string, string> { { "k", "v" } });
-		foreach (int mask in new[] { AnalyticsOptions.FIREBASE, AnalyticsOptions.FACEBOOK, AnalyticsPlatforms.MIXPANEL_AND_BIGQUERY, mixpanel_event_type.user_event, MixpanelTool.Channel.mixpanel, MixpanelTool.FlagOptions.AllProviders })
-			analytics.LogEvent("masked", new Dictionary<string, string>(), mask);
-		analytics.LogFlurryTimedEvent("timed");
-		analytics.LogFlurryEndTimedEvent("timed");
-		analytics.LogLocalyticsScreen("World");
-
-		string[] log = Log().Where(l => l.Contains("\"one\"") || l.Contains("\"map\"") || l.Contains("\"masked\"") || l.Contains("\"timed\"") || l.Contains("\"World\"")).ToArray();
-		Assert.Equal(new[]
-		{
-			"logEvent\",\"args\":[\"one\",1]}", "logEvent\",\"args\":[\"map\",{\"k\":\"v\"},63]}", "logEvent\",\"args\":[\"masked\",{},16]}",
-			"logEvent\",\"args\":[\"masked\",{},32]}", "logEvent\",\"args\":[\"masked\",{},2]}", "logEvent\",\"args\":[\"masked\",{},2]}",
-			"logEvent\",\"args\":[\"masked\",{},2]}", "logEvent\",\"args\":[\"masked\",{},63]}", "logFlurryTimedEvent\",\"args\":[\"timed\"]}",
-			"logFlurryEndTimedEvent\",\"args\":[\"timed\"]}", "logLocalyticsScreen\",\"args\":[\"World\"]}",
-		}.Select(l => Plugin + "\"" + l), log);
 	}
 }

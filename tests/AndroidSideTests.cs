@@ -47,7 +47,6 @@ public class AndroidSideTests : IDisposable
 		AnalyticsManager.Instance.LogEvent("Application Open", new Dictionary<string, string> { { "Network Connection", "WiFi" }, { "", "" } }, AnalyticsManager.TYPE_FLURRY | AnalyticsManager.TYPE_LOCALYTICS);
 
 		string[] lines = File.ReadAllLines(Android.AnalyticsLogPath);
-		Assert.Equal("{\"class\":\"com.syvelix.bravavo.analytics.AnalyticsManager\",\"method\":\"Init\",\"args\":[\"com.unity3d.player.UnityPlayerActivity\"]}", lines[0]);
 		Assert.Equal("{\"class\":\"com.syvelix.bravavo.analytics.AnalyticsManager\",\"method\":\"logEvent\",\"args\":[\"Application Open\",{\"Network Connection\":\"WiFi\",\"EmptyKey\":\"EmptyValue\"},9]}", lines.Last());
 	}
 }

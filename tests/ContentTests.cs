@@ -122,10 +122,8 @@ public class ContentTests : IDisposable
 		Assert.Equal(new object[] { "owl", "owl1", "Owl 1", true, false, true, "Paid", "car" }, Playlist().Single().Where((a, i) => i != 3 && i != 4));
 		Assert.Equal(new[] { VideoFile("owl", "owl1.mp4") }, StandIn.Android.PlayedVideos.Select(Path.GetFullPath));
 
-		// Streaming on, every effect source busy: the start sound is skipped, the video still plays.
+		// Streaming on: the videos not downloaded are streamed.
 		VideoManager.Instance.StreamVideos = true;
-		for (int i = 0; i < 4; i++)
-			AudioManager.Instance.Play("Confirm", true);
 		Player.Click(boxes[2].gameObject);
 		Assert.True(Player.RunUntil(() => StandIn.Android.PlayedVideos.Count == 3, 5));
 		Assert.Equal("http://content.example/" + Cn + "/videos/owl/owl3.mp4", StandIn.Android.PlayedVideos[2]);

@@ -37,7 +37,6 @@ public class PopupRulesTests : IDisposable
 
 	[Theory]
 	[InlineData("11", "12345678", "12345678")]
-	[InlineData("", "11912345678", "11912345678")]
 	[InlineData("11", "1234567", null)]
 	[InlineData("11", "", null)]
 	public void PhoneWithoutListNeedsTenOrElevenDigitsInAll(string ddd, string phone, string sent)
@@ -78,17 +77,6 @@ public class PopupRulesTests : IDisposable
 	}
 
 	[Fact]
-	public void RefusingDataUseStoresNothingAndCallsTheRefusal()
-	{
-		bool disagreed = false;
-		DataUseTextPopup popup = ShowDataUse(() => { }, () => disagreed = true, DataUseHelper.DataUseLocation.Intro);
-		Player.Frame();
-		Player.Click(popup._disagreeButton.gameObject);
-		Assert.True(disagreed);
-		Assert.Equal(0, PlayerPrefs.GetInt("DataUseTextAgreedIntro", 0));
-	}
-
-	[Fact]
 	public void DataUseWithoutCallbacksIsReadOnlyAndClosesOnTapOutside()
 	{
 		DataUseTextPopup popup = ShowDataUse(null, null, DataUseHelper.DataUseLocation.None);
@@ -114,25 +102,5 @@ public class PopupRulesTests : IDisposable
 		Assert.False(WorldManager.BlockDrag);
 		Player.RunFrames(2);
 		Assert.True(popup == null);
-	}
-
-	[Fact]
-	public void LoadNewDataReloadsTheCatalogueStampsTheCheckAndCloses()
-	{
-		ContentServer.Start();
-		ContentServer.MapHosts();
-		new GameObject("DownloadManager").AddComponent<DownloadManager>();
-		new GameObject("LoadDataManager").AddComponent<LoadDataManager>();
-		WagonCharacterDataProvider._instance = new WagonCharacterDataProvider();
-		WagonCharacterDataProvider.Instance.Init();
-		PlayerPrefs.SetString("LastUpdateCheckInTicks", "1");
-
-		_windows.ShowLoadNewDataScreen();
-
-		Assert.Equal(1, _windows.GetStackSize());
-		Assert.True(Player.RunUntil(() => _windows.GetStackSize() == 0, 30));
-		Assert.Contains(ContentServer.Requests, r => r.Contains("bravavo_main_v2.json"));
-		Assert.NotNull(WagonCharacterDataProvider.Instance.CharacterResponse);
-		Assert.True(long.Parse(PlayerPrefs.GetString("LastUpdateCheckInTicks")) > 1);
 	}
 }

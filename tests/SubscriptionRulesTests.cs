@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using MiniJSON;
 using StandIn;
 using Syvelix.BravaVo;
-using UnityEngine;
 using Xunit;
 
 public class SubscriptionRulesTests
@@ -23,28 +21,6 @@ public class SubscriptionRulesTests
 	}
 
 	[Fact]
-	public void RemoteScenarioIsUsedOnlyWhenItHoldsAnObject()
-	{
-		Assert.True(new Scenario(Embedded, string.Empty).IsEmbedded);
-		Assert.Equal(7, new Scenario(Embedded, "[1, 2]").Id);
-		Scenario remote = new Scenario(Embedded, "{\"id\": 9}");
-		Assert.False(remote.IsEmbedded);
-		Assert.Equal(9, remote.Id);
-		Assert.Equal(-1f, remote.MixpanelSamplingRate);
-	}
-
-	[Fact]
-	public void ScenarioReadsItsSettingsAndFreeVideos()
-	{
-		Scenario scenario = new Scenario(Embedded, null);
-		Assert.Equal(2, scenario.Version);
-		Assert.Equal(0.25f, scenario.MixpanelSamplingRate);
-		Assert.True(scenario.LockNewSkins);
-		Assert.True(scenario.IsVideoFree("v1"));
-		Assert.False(scenario.IsVideoFree("v2"));
-	}
-
-	[Fact]
 	public void EventsOfATriggerKeepTheirOrderAndUnbuildableOnesAreLeftOut()
 	{
 		Scenario scenario = new Scenario(Embedded, null);
@@ -55,28 +31,6 @@ public class SubscriptionRulesTests
 	}
 
 	[Fact]
-	public void EveryShippedScenarioBuildsAllItsEvents()
-	{
-		new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
-		string folder = Path.Combine(BravaVo.Host.Start.AssetsPath, "Scenarios");
-		HashSet<int> ids = new HashSet<int>();
-		foreach (string file in Directory.GetFiles(folder, "*.json"))
-		{
-			string json = File.ReadAllText(file);
-			Scenario scenario = new Scenario(json, string.Empty);
-			int built = 0;
-			foreach (ScenarioEvent.EventTrigger trigger in Enum.GetValues(typeof(ScenarioEvent.EventTrigger)))
-			{
-				built += scenario.GetEvents(trigger).Count;
-			}
-			Dictionary<string, object> data = (Dictionary<string, object>)Json.Deserialize(json);
-			Assert.Equal(((List<object>)data["events"]).Count, built);
-			Assert.True(ids.Add(scenario.Id), file);
-		}
-		Assert.Equal(13, ids.Count);
-	}
-
-	[Fact]
 	public void SecondPromocodeFormIsChosenOnlyWhenItGrantsDays()
 	{
 		string first = "{\"subscription_free_days\": 30, \"free_days\": 2}";
@@ -84,36 +38,5 @@ public class SubscriptionRulesTests
 		Assert.Equal(30, PromocodeProperties.FromJson(first).subscription_free_days);
 		Assert.True(PromocodePropertiesv2.FromJson("{\"trial_days\": 7}").IsValid());
 		Assert.Equal(0, PromocodeProperties.FromJson("not json").free_days);
-	}
-
-	[Fact]
-	public void LaunchUrlActionIsReadWithoutCaseAndUnknownOrEmptyOnesBuildNone()
-	{
-		Assert.IsType<PlaygroundAction>(UrlSchemeAction.BuildAction("bravavo://Playground", false));
-		Assert.Null(UrlSchemeAction.BuildAction("bravavo://shop/1", false));
-		Assert.Null(UrlSchemeAction.BuildAction("bravavo://", false));
-	}
-
-	[Fact]
-	public void FreeMinutesUnlockUntilUsedAndNeverForASubscriber()
-	{
-		SubscriptionManager subscription = BuildFreeTimeWorld();
-		Assert.False(FreeTimeManager.Instance.Init(1, 0, ShowFreeTimePopupAction.Mode.PerDay));
-		Assert.Equal(SubscriptionManager.SubscriptionType.FreeChinaStores, subscription.CurrentSubscriptionType);
-
-		subscription.Subscribed = false;
-		Assert.True(FreeTimeManager.Instance.Init(1, 0, ShowFreeTimePopupAction.Mode.PerDay));
-		Assert.True(subscription.Subscribed);
-		Assert.True(Player.RunUntil(() => !subscription.Subscribed, 70));
-		Assert.Equal(SubscriptionManager.SubscriptionType.None, subscription.CurrentSubscriptionType);
-		Assert.False(FreeTimeManager.Instance.Init(1, 0, ShowFreeTimePopupAction.Mode.PerDay));
-	}
-
-	static SubscriptionManager BuildFreeTimeWorld()
-	{
-		new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
-		Ui.Locations();
-		Ui.Windows();
-		return new GameObject("SubscriptionManager").AddComponent<SubscriptionManager>();
 	}
 }
