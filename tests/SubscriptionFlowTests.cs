@@ -186,19 +186,19 @@ public class SubscriptionFlowTests : IDisposable
 		Android.Billing.PinCaptureSeconds = 1f;
 		Build("BR", carrierBilling: true);
 		CarrierBillingPhoneInputOrangePopup phone = StartCarrierSubscription("11", "87654321");
-		Assert.Equal("Check the number", phone._errorMessage.text);
+		Assert.Equal(Ui.Text("TelephoneMinLength"), phone._errorMessage.text);
 
 		Android.Billing.CarrierId = "7";
 		Ui.Tap(phone._submitButton);
 		Assert.True(Player.RunUntil(() => Ui.Open<CarrierBillingPinInputOrangePopup>() != null, 3));
 		Assert.Contains("\"number\":\"987654321\"", (string)Call("subscribe").Args[0]);
 		Assert.False(SubmitPin());
-		Assert.Equal("Not subscribed", Ui.Open<CarrierBillingPinInputOrangePopup>()._errorMessage.text);
+		Assert.Equal(Ui.Text("CarrierSubscriptionFailed"), Ui.Open<CarrierBillingPinInputOrangePopup>()._errorMessage.text);
 
 		Android.Billing.ApproveCarrierPin = true;
 		Assert.True(SubmitPin());
 		Assert.Equal(SubscriptionManager.SubscriptionType.Carrier, SubscriptionManager.Instance.CurrentSubscriptionType);
-		Assert.Equal("Subscribed", Ui.Open<CarrierBillingSuccessPopup>()._title.text);
+		Assert.Equal(Ui.Text("CarrierBillingSuccessTitle"), Ui.Open<CarrierBillingSuccessPopup>()._title.text);
 	}
 
 	[Fact]
@@ -237,7 +237,7 @@ public class SubscriptionFlowTests : IDisposable
 		Ui.Tap(Ui.Open<SubscriptionPopupOrange>()._singleButton);
 		Assert.True(Ui.PassGate());
 		Ui.Tap(Ui.Open<SubscriptionConfirmationPopup>()._confirmButton);
-		Assert.Equal("Subscription failed", Ui.Open<MessagePopup>()._title.text);
+		Assert.Equal(Ui.Text("KiwiSubscriptionFailedTitle"), Ui.Open<MessagePopup>()._title.text);
 		Assert.False(SubscriptionManager.Instance.Subscribed);
 	}
 
@@ -300,7 +300,7 @@ public class SubscriptionFlowTests : IDisposable
 			Player.RunFrames(2);
 			Assert.Equal(approved == 1, SubscriptionManager.Instance.Subscribed);
 		}
-		Assert.Equal("Nothing to restore", Ui.Open<MessagePopup>()._title.text);
+		Assert.Equal(Ui.Text("KiwiRestoreInvalidTitle"), Ui.Open<MessagePopup>()._title.text);
 		Assert.NotNull(Ui.Open<CarrierBillingSuccessPopup>());
 		Assert.Equal(4, Android.Calls.Count(c => c.Method == "restoreSubscription"));
 	}
@@ -340,7 +340,7 @@ public class SubscriptionFlowTests : IDisposable
 			Android.Billing.CarrierSubscribed = approved == 1;
 			Ui.Tap(row._button);
 			Ui.Tap(Ui.Open<AlertPopup>()._rightButton);
-			Assert.Equal(approved == 0 ? "Not cancelled" : "Cancelled", Ui.Open<AlertPopupOneButton>()._title.text);
+			Assert.Equal(Ui.Text(approved == 0 ? "AlertPopupOneButtonSubscriptionErrorTitle" : "AlertPopupOneButtonSubscriptionCancelledTitle"), Ui.Open<AlertPopupOneButton>()._title.text);
 			Ui.Tap(Ui.Open<AlertPopupOneButton>()._button);
 			Assert.Equal(approved == 0, SubscriptionManager.Instance.Subscribed);
 		}
@@ -362,7 +362,7 @@ public class SubscriptionFlowTests : IDisposable
 			input.value = code;
 			input.Submit();
 			Ui.Tap(screen._redeemCodeItem._button);
-			Assert.Equal("Invalid code", Ui.Open<AlertPopupOneButton>()._title.text);
+			Assert.Equal(Ui.Text("PromocodeInvalidCodeTitle"), Ui.Open<AlertPopupOneButton>()._title.text);
 			Ui.Tap(Ui.Open<AlertPopupOneButton>()._button);
 		}
 		Assert.Equal("ABC-DEF-GHI", input.value);
@@ -371,7 +371,7 @@ public class SubscriptionFlowTests : IDisposable
 		Android.Billing.Promocodes["ABC-DEF-GHI"] = "{\"trial_days\": 30}";
 		Ui.Tap(screen._redeemCodeItem._button);
 		Assert.Equal(30, SubscriptionManager.FreeDaysLeft());
-		Assert.Equal("You won 30 free days", Ui.Open<InformationPopup>()._message.text);
+		Assert.Equal(string.Format(Ui.Text("won_free_days_msg"), 30), Ui.Open<InformationPopup>()._message.text);
 		Assert.True(Player.RunUntil(() => Ui.Open<PromocodeScreen>() == null && Ui.Open<LoadingPopup>() == null, 3));
 	}
 
@@ -386,7 +386,7 @@ public class SubscriptionFlowTests : IDisposable
 		Android.Billing.FreeDays = 5;
 		Player.Pause(false);
 		Player.RunFrames(2);
-		Assert.Equal("You won 5 free days", Ui.Open<InformationPopup>()._message.text);
+		Assert.Equal(string.Format(Ui.Text("won_free_days_msg"), 5), Ui.Open<InformationPopup>()._message.text);
 		Assert.Equal(5, SubscriptionManager.FreeDaysLeft());
 
 		scenario.HandleOnOpen();

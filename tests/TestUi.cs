@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BravaVo.Host;
@@ -9,35 +8,10 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // The player's part in the window and subscription jobs (taps, the parental gate's digits) and the
-// strings the tests read, on the host's start or on the entry scene's LocationProvider and
+// strings the tests read from the project's localisation data, on the host's start or on the entry scene's LocationProvider and
 // WindowsManager alone (the host wires the popup prefabs).
 static class Ui
 {
-	// As the localisation data holds them: "~key" where a test reads the text by its key.
-	static readonly string[] Keys =
-	{
-		"OK", "Yes", "No", "Subscribe", "Agree", "Disagree", "TermsAndConditionsText", "OpinionButton", "OpinionDescription",
-		"SettingsMenuItemMenuTitle", "SettingsMenuItemAutoRepeat", "SettingsMenuItemSupport", "SettingsMenuItemTermsAndConditions", "SettingsMenuItemSubscribe",
-		"SettingsMenuItemCancelSubscription", "SettingsMenuItemIsNotSubscribed", "SettingsMenuItemIsSubscribedCarrier", "SettingsMenuItemIsSubscribed",
-		"AlertPopupEraseAllVideosMsg", "AlertPopupCancelSubscription", "GooglePlayNotSupportedTitleKey",
-	};
-
-	static readonly Dictionary<string, string> Strings = new Dictionary<string, string>
-	{
-		{ "NumbersParentalGateStringSecret", "{0}{1}{2}" }, { "FreeMinutesPopupMsg", "{0} free minutes" }, { "FreeMinutesOverPopupMsg", "{0} minutes over, {1} days won" },
-		{ "won_free_days_msg", "You won {0} free days" }, { "SettingsMenuItemIsSubscribedWithFreeDays", "{0} free days left" },
-		{ "PromocodeCode", "Code" }, { "PromocodeInvalidCodeTitle", "Invalid code" }, { "TelephoneMinLength", "Check the number" },
-		{ "KiwiSubscriptionFailedTitle", "Subscription failed" }, { "KiwiRestoreInvalidTitle", "Nothing to restore" },
-		{ "CarrierSubscriptionFailed", "Not subscribed" }, { "CarrierBillingSuccessTitle", "Subscribed" },
-		{ "AlertPopupOneButtonSubscriptionErrorTitle", "Not cancelled" }, { "AlertPopupOneButtonSubscriptionCancelledTitle", "Cancelled" },
-	};
-
-	static void AddStrings(LocalizationData data)
-	{
-		foreach (KeyValuePair<string, string> text in Keys.ToDictionary(key => key, key => "~" + key).Concat(Strings).Concat(Enumerable.Range(1, 9).ToDictionary(n => "NumbersParentalGateValue" + n, n => "" + n)))
-			data.AddEntry(text.Key, data.SupportedLanguages.Select(language => text.Value).ToList());
-	}
-
 	/// <summary>A fresh data folder and the host's start (its prefs set by before), run up to the world.</summary>
 	public static WindowsManager Open(string country = null, bool toWorld = true, Action before = null)
 	{
@@ -49,7 +23,6 @@ static class Ui
 			PlayerPrefs.SetString("CountryCodeKey", country);
 		before?.Invoke();
 		Player.Frame();
-		AddStrings(LocationProvider.Instance._localizationData);
 		if (toWorld)
 			Assert.True(Start.RunToWorld());
 		return WindowsManager.Instance;
@@ -71,9 +44,7 @@ static class Ui
 		{
 			_locationCode = code, _locationLanguage = "en-us", _embeddedScenario = new TextAsset(code == location && scenario != null ? scenario : Scenario(code)),
 		}).ToArray();
-		provider._localizationData = ScriptableObject.CreateInstance<LocalizationData>();
-		provider._localizationData.AddLanguages(new List<string> { "en-us" });
-		AddStrings(provider._localizationData);
+		provider._localizationData = Start.Asset<LocalizationData>("Localization.json");
 		provider.gameObject.SetActive(true);
 		return provider;
 	}
