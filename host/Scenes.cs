@@ -1,6 +1,7 @@
 // The scenes as Unity would read them from the scene files: the entry scene's managers, the
 // Loader and World scenes and the scenes the loader pulls in (localized audio, content), built as
-// prefab roots with blank art and registered with the stand-in player.
+// prefab roots with blank art and registered with the stand-in player, with every other scene of
+// the scenes list (Wagons.cs, MiniGames.cs).
 using System;
 using System.Linq;
 using System.Reflection;
@@ -28,13 +29,21 @@ namespace BravaVo.Host
 				Player.RegisterScene(content, Content(content));
 			}
 			Player.RegisterScene(EntryScene, Entry(scenesList, locations, Start.Asset<LocalizationData>("Localization.json")));
-			foreach (SceneData scene in scenesList.SceneData)
-			{
-				if (scene.Category == SceneData.SceneCategory.Loader)
-					Player.RegisterScene(scene.Name, Loader(scene.Name));
-				else if (scene.Category == SceneData.SceneCategory.World)
-					Player.RegisterScene(scene.Name, World(scene.Name));
-			}
+			foreach (SceneData scene in scenesList.SceneData.Where(s => s.Category != SceneData.SceneCategory.EntryPoint))
+				Player.RegisterScene(scene.Name, scene.Category switch
+				{
+					SceneData.SceneCategory.Loader => Loader(scene.Name),
+					SceneData.SceneCategory.World => World(scene.Name),
+					SceneData.SceneCategory.VideoWagon or SceneData.SceneCategory.VideoChest => VideoShelf(scene.Name),
+					SceneData.SceneCategory.VideoGroupWagon => GroupShelf(scene.Name),
+					SceneData.SceneCategory.Playground => Playground(scene.Name, scenesList),
+					SceneData.SceneCategory.Lullaby => Lullaby(scene.Name),
+					SceneData.SceneCategory.SkinChange => SkinChange(scene.Name, scenesList),
+					SceneData.SceneCategory.MagicPianoGame => MagicPiano(scene.Name),
+					SceneData.SceneCategory.AnimalsGame => Animals(scene.Name),
+					SceneData.SceneCategory.LearnToDrawGame => LearnToDraw(scene.Name),
+					_ => Game(scene.Name),
+				});
 		}
 
 		static GameObject[] Entry(ScenesList scenesList, SupportedLocations locations, LocalizationData localization)

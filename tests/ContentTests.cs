@@ -5,15 +5,15 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using BravaVo.Host;
-using static BravaVo.Host.Scenes;
+using static WorldTests;
 using StandIn;
 using Syvelix.BravaVo;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// J2, J13-J20, J42, J43: the content jobs from the host's start, each test with its own data folder
-// and content server. The test plays Unity's part for the shelf scenes (blank art).
+// J2, J13-J20, J42, J43: the content jobs from the host's start (its shelf scenes), each test with
+// its own data folder and content server.
 public class ContentTests : IDisposable
 {
 	const string Bundles = "bravavo_unity/bundles/android/2.2.5.unity5.0China";
@@ -247,7 +247,7 @@ public class ContentTests : IDisposable
 		audio.SetMute(true);
 		Assert.True(music.mute && audio.GetAudioSource().mute);
 		// The train's motor sound loops through its end notification without an error.
-		Assert.Empty(WorldTests.Logged("Exception"));
+		Assert.Empty(Logged("Exception"));
 	}
 
 	[Fact]
@@ -376,20 +376,12 @@ public class ContentTests : IDisposable
 		ContentServer.MapHosts();
 	}
 
-	static void OpenWorld(string data = null)
-	{
-		WorldTests.OpenWorld(data);
-		Player.RegisterScene("VideoWagonSubmarine", Shelf("VideoWagonSubmarine"));
-		Player.RegisterScene("VideoChest", Shelf("VideoChest"));
-		Player.RegisterScene("VideoGroupWagonSubmarine", GroupShelf("VideoGroupWagonSubmarine"));
-	}
-
 	// Taps a wagon once its pictures, videos and scene bundles are in, and waits for the scene it opens.
 	static void OpenWagon(string id)
 	{
 		SkinnableVideoWagonController wagon = Object.FindObjectsOfType<SkinnableVideoWagonController>().Single(w => w.WagonId == id);
 		Assert.True(Player.RunUntil(() => wagon._spinObject == null, 30));
-		WorldTests.Tap(wagon.gameObject);
+		Tap(wagon.gameObject);
 		Assert.True(Player.RunUntil(() => SceneManager.Instance.CurrentSceneName != "WorldSubmarine" && !SceneManager.IsLoading, 30));
 	}
 
@@ -433,7 +425,8 @@ public class ContentTests : IDisposable
 		File.WriteAllText(file, File.ReadAllText(file).Replace(from, to));
 	}
 
-	static string CopyServerData()
+	/// <summary>A copy of the content server's data that a test may change.</summary>
+	internal static string CopyServerData()
 	{
 		string from = Path.Combine(AppContext.BaseDirectory, "ContentServer", "data");
 		string to = Settings.DataPath + "-server";
@@ -444,87 +437,5 @@ public class ContentTests : IDisposable
 			File.Copy(file, copy);
 		}
 		return to;
-	}
-
-	// The scene files of the shelves (WagonManager) and the group shelf (WagonGroupManager).
-	static GameObject ShelfScene<T>(string name, out T shelf) where T : Component
-	{
-		GameObject root = Player.NewPrefab(name);
-		root.AddComponent<UIRoot>();
-		SceneController scene = root.AddComponent<SceneController>();
-		scene.Name = name;
-		scene.DeleteOnChangeScene = true;
-		scene.PreLoadScenes = new SceneData.SceneCategory[0];
-		scene._audioDataCollection = root.AddComponent<AudioDataCollection>();
-		scene._audioDataCollection.Sounds = new[] { new AudioData { Id = "Confirm", Audio = AudioClip.Create("Confirm", 8000, 1, 8000, false) } };
-		GameObject hierarchy = Child(root, "Hierarchy");
-		hierarchy.AddComponent<UIPanel>();
-		WagonDragBehaviour drag = Child(root, "Drag").AddComponent<WagonDragBehaviour>();
-		drag._root = root.transform;
-		drag._offset = hierarchy.transform;
-		drag._lastTile = Child(hierarchy, "LastTile").transform;
-		drag._camera = Child(root, "Camera").AddComponent<Camera>();
-		shelf = Child(root, "Shelf").AddComponent<T>();
-		Wire(shelf, "_camera", drag._camera);
-		Wire(shelf, "_root", root.transform);
-		Wire(shelf, "_hierarchy", hierarchy.transform);
-		Wire(shelf, "_scrollView", hierarchy.AddComponent<UIScrollView>());
-		Wire(shelf, "_dragBehaviour", drag);
-		Wire(shelf, "_backButton", Child(root, "Back").AddComponent<BackButton>());
-		foreach (string field in new[] { "_leftBackground", "_centerBackgroundSprite", "_rightBackground" })
-			Wire(shelf, field, Child(root, field).AddComponent<UISprite>());
-		foreach (string field in new[] { "_shelfFirstPositionUp", "_shelfFirstPositionDown" })
-			Wire(shelf, field, Child(hierarchy, field).transform);
-		return root;
-	}
-
-	static GameObject Shelf(string name)
-	{
-		GameObject root = ShelfScene(name, out WagonManager shelf);
-		shelf._bannerLocation = Child(root, "Banner").AddComponent<UITexture>();
-		VideoBoxController box = shelf._videoBoxPrefab = Box<VideoBoxController>("VideoBox", out GameObject prefab);
-		box._playIcon = Child(prefab, "Play");
-		box._playIcon.AddComponent<UISprite>();
-		box._addIcon = Child(prefab, "Add");
-		box._downloadingIcon = Child(prefab, "Downloading");
-		box._lockIcon = Child(prefab, "Lock");
-		box._badgeController = Badge<BadgeController>(prefab, "_badgeNew", "_badgeReady");
-		box._downloadProgressBar = Child(prefab, "Progress").AddComponent<UISlider>();
-		box._unavailable = Child(prefab, "Unavailable").AddComponent<VideoUnavailableController>();
-		box._unavailable._frame = box._unavailable.gameObject.AddComponent<UISprite>();
-		return root;
-	}
-
-	static GameObject GroupShelf(string name)
-	{
-		GameObject root = ShelfScene(name, out WagonGroupManager shelf);
-		shelf._lastGroupPosition = Child(root, "LastGroup");
-		shelf._lastGroupSupport = Child(root, "LastGroupSupport");
-		VideoGroupBoxController box = shelf._videoGroupBoxPrefab = Box<VideoGroupBoxController>("GroupBox", out GameObject prefab);
-		box._badgeController = Badge<GroupBadgeController>(prefab, "_badgeNew", "_badgeReady", "_badgeReadyAndNew", "_badgeAllNew");
-		box._bannerParent = Child(prefab, "Banner");
-		box._offsetPivot = Child(prefab, "Offset");
-		return root;
-	}
-
-	// A tile prefab with its thumbnail frame and preview.
-	static T Box<T>(string name, out GameObject prefab) where T : Component
-	{
-		prefab = Player.NewPrefab(name);
-		T box = prefab.AddComponent<T>();
-		GameObject thumb = Child(prefab, "Thumb");
-		thumb.AddComponent<UISprite>();
-		Wire(box, "_thumb", thumb);
-		Wire(box, "_preview", Child(prefab, "Preview").AddComponent<UITexture>());
-		return box;
-	}
-
-	static T Badge<T>(GameObject box, params string[] badges) where T : Component
-	{
-		T badge = Child(box, "Badge").AddComponent<T>();
-		foreach (string field in badges)
-			Wire(badge, field, Child(badge.gameObject, field));
-		Wire(badge, "_badgeLabel", Child(badge.gameObject, "Label").AddComponent<UILabel>());
-		return badge;
 	}
 }

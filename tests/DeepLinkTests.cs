@@ -6,7 +6,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // The URL the Android side hands to Unity (UnitySendMessage to ScenarioManager.OpenUrl), on the app
-// the host starts: each deep link action reaches its scene or screen.
+// the host starts: each deep link action reaches its scene (the host's) or screen.
 public class DeepLinkTests : IDisposable
 {
 	public DeepLinkTests()
@@ -28,7 +28,6 @@ public class DeepLinkTests : IDisposable
 	{
 		Assert.True(Start.RunToWorld());
 		string scene = SkinManager.Instance.GetSceneName(category);
-		Player.RegisterScene(scene, Player.NewPrefab(scene));
 		Android.UnitySendMessage("ScenarioManager", "OpenUrl", url);
 		Assert.True(Player.RunUntil(() => Player.LoadedScenes.Contains(scene), 5));
 	}
@@ -47,7 +46,6 @@ public class DeepLinkTests : IDisposable
 		Assert.True(Player.RunUntil(() => ScenarioManager.Instance != null, 1));
 		Player.Frame();
 		string scene = SkinManager.Instance.GetSceneName(SceneData.SceneCategory.Playground);
-		Player.RegisterScene(scene, Player.NewPrefab(scene));
 		Android.UnitySendMessage("ScenarioManager", "OpenUrl", "bravavo://playground");
 		Assert.True(Start.RunToWorld());
 		Player.RunFrames(30);
@@ -64,7 +62,6 @@ public class DeepLinkTests : IDisposable
 		Assert.True(Player.RunUntil(() => ScenarioManager.Instance != null, 1));
 		Player.Frame();
 		string lullaby = SkinManager.Instance.GetSceneName(SceneData.SceneCategory.Lullaby);
-		Player.RegisterScene(lullaby, Player.NewPrefab(lullaby));
 		Android.UnitySendMessage("ScenarioManager", "OpenUrl", "bravavo://lullaby");
 		Assert.True(Start.RunToWorld());
 		Assert.True(Player.RunUntil(() => Player.LoadedScenes.Contains(lullaby), 5));

@@ -1,5 +1,5 @@
 // The mini-games (J44-J46), each opened from the world through its playground button and left
-// through its back button; their scenes are built here as Unity reads them.
+// through its back button, in the scenes the host registers.
 using System;
 using System.IO;
 using System.Linq;
@@ -9,7 +9,6 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 using static WorldTests;
-using static BravaVo.Host.Scenes;
 
 public class MiniGameTests : IDisposable
 {
@@ -23,57 +22,6 @@ public class MiniGameTests : IDisposable
 	public void Dispose()
 	{
 		ContentServer.Stop();
-	}
-
-	static readonly MagicPianoGameController.MagicPianoMode[] Modes = (MagicPianoGameController.MagicPianoMode[])Enum.GetValues(typeof(MagicPianoGameController.MagicPianoMode));
-
-	/// <summary>The magic piano: a wheel at the centre of the view with a button per mode, and a board
-	/// per mode with one key (the piano two) at world (3, 3) and on, tagged so that the scene manager does
-	/// not take the keys of the hidden boards for hidden objects.</summary>
-	static void MagicPiano()
-	{
-		GameObject root = Scene(SceneData.SceneCategory.MagicPianoGame, new[] { "Back", "CarouselSelect", "C", "D" }.Concat(Modes.Select(m => m.ToString())).ToArray());
-		Camera camera = Child<Camera>(root, "Camera");
-		camera.transform.localPosition = new Vector3(0f, 0f, -10f);
-		MagicPianoGameController game = Child<MagicPianoGameController>(root, "Game");
-		game._camera = camera;
-		game._backButton = Child<BackButton>(root, "Back");
-		CarouselController wheel = game._carouselController = Child<CarouselController>(root, "Wheel");
-		wheel._camera = camera;
-		wheel._carouselAnimationSpeedCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(10f, 1f));
-		wheel._carouselButtons = Modes.Select(mode =>
-		{
-			CarouselButton button = Child<CarouselButton>(wheel.gameObject, "Mode" + mode);
-			button._camera = camera;
-			button._carouselController = wheel;
-			button._mode = mode;
-			return button.gameObject;
-		}).ToArray();
-		foreach (MagicPianoGameController.MagicPianoMode mode in Modes)
-		{
-			MagicPianoGameModeController board = Child<MagicPianoGameModeController>(root, mode + "Board");
-			board._camera = camera;
-			board._root = root;
-			board._buttons = (mode == MagicPianoGameController.MagicPianoMode.PIANO ? new[] { "C", "D" } : new[] { mode.ToString() }).Select((note, i) =>
-			{
-				GameObject key = Widget<UISprite>(board.gameObject, note, 1);
-				key.transform.position = new Vector3(3f + 2f * i, 3f, 0f);
-				key.tag = SceneManager.NotDisableTag;
-				key.AddComponent<BoxCollider>();
-				MagicPianoButton piano = key.AddComponent<MagicPianoButton>();
-				piano._camera = camera;
-				piano._carouselController = wheel;
-				piano._soundName = note;
-				piano._spriteOn = "on";
-				piano._spriteOff = "off";
-				return key;
-			}).ToArray();
-			typeof(MagicPianoGameController).GetField("_" + mode.ToString().ToLower() + "Game").SetValue(game, board);
-			if (mode == MagicPianoGameController.MagicPianoMode.PIANO)
-				board.gameObject.AddComponent<PianoHeroMusicController>()._tune = new[] { "C", "D" };
-			else
-				board.gameObject.SetActive(false);
-		}
 	}
 
 	static void Touch(Vector2 at, TouchPhase phase)
@@ -108,8 +56,6 @@ public class MiniGameTests : IDisposable
 	public void TheMagicPianoWheelPicksEachModeByItsAngleAndKeysPlayAndCount()
 	{
 		OpenWorld();
-		Playground(SceneData.SceneCategory.MagicPianoGame);
-		MagicPiano();
 		EnterPlayground();
 		OpenGame(SceneData.SceneCategory.MagicPianoGame);
 		CarouselController wheel = Object.FindObjectOfType<CarouselController>();
@@ -161,36 +107,13 @@ public class MiniGameTests : IDisposable
 
 	// ---- J45 ----
 
-	/// <summary>The animals game: one thumbnail with two photos and sounds, and the big card.</summary>
-	static void Animals()
-	{
-		GameObject root = Scene(SceneData.SceneCategory.AnimalsGame, "Back", "Select", "Lion", "Roar");
-		AnimalsGameController game = Child<AnimalsGameController>(root, "Game");
-		game._backButton = Child<BackButton>(root, "Back");
-		game._title = Child<UILabel>(root, "Title");
-		game._fade = Child<UIPanel>(root, "Fade").gameObject;
-		game._listParent = Child<UIScrollView>(root, "List").gameObject;
-		game._listParent.AddComponent<UIPanel>();
-		AnimalCard lion = Child<AnimalCard>(game._listParent, "Lion");
-		lion._assetList = new[] { new AnimalCard.AnimalAssets { audioName = "Lion", imageName = "lion_1", nameKey = "AnimalsTitleKey" }, new AnimalCard.AnimalAssets { audioName = "Roar", imageName = "lion_2", nameKey = "" } };
-		game._cardList = new[] { lion };
-		GameObject card = Player.NewPrefab("RealCard");
-		RealAnimalCard real = game._prefabRealCard = card.AddComponent<RealAnimalCard>();
-		real._imageTexture = Child<UITexture>(card, "Image");
-		real._label = Child<UILabel>(card, "Name");
-		real._showingTime = real._hidingTime = 0.5f;
-		real._showingCurve = real._hidingCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
-	}
-
 	[Fact]
 	public void AnAnimalThumbnailShowsItsBigCardWithItsSoundAndTapsCycleThePhotos()
 	{
 		OpenWorld();
-		Playground(SceneData.SceneCategory.AnimalsGame);
-		Animals();
 		EnterPlayground();
 		OpenGame(SceneData.SceneCategory.AnimalsGame);
-		GameObject lion = Object.FindObjectOfType<AnimalCard>().gameObject;
+		AnimalCard lion = Object.FindObjectOfType<AnimalCard>();
 		RealAnimalCard card = Object.FindObjectOfType<RealAnimalCard>();
 		UIPanel fade = Object.FindObjectOfType<AnimalsGameController>()._fade.GetComponent<UIPanel>();
 		float below = -ScreenUtils.Instance.BaseHeight * ScreenUtils.MINIGAME_SCALE;
@@ -198,12 +121,12 @@ public class MiniGameTests : IDisposable
 
 		// A tap: the big card slides up with the photo from the resource bundle and its name, the
 		// screen dims, the sound plays; when the sound ends the card slides back down.
-		Player.Click(lion);
+		Player.Click(lion.gameObject);
 		Player.RunFor(0.6f);
 		Assert.Equal(Vector3.zero, card.transform.position);
 		Assert.Equal("lion_1", card._imageTexture.mainTexture.name);
 		Assert.Same(BundlesManager.Instance.AnimalsResource.Bundle.LoadAsset("lion_1", typeof(Texture2D)), card._imageTexture.mainTexture);
-		Assert.Equal(LocationProvider.Instance.GetString("AnimalsTitleKey"), card._label.text);
+		Assert.Equal(LocationProvider.Instance.GetString(lion.AssetList[0].nameKey), card._label.text);
 		Assert.Equal(0.4f, fade.alpha, 3);
 		Assert.True(AudioManager.Instance.SoundPlaying("Lion"));
 		Assert.True(Player.RunUntil(() => !AudioManager.Instance.SoundPlaying("Lion") && card.transform.position.y == below, 3f));
@@ -211,7 +134,7 @@ public class MiniGameTests : IDisposable
 		Player.Frame();
 
 		// The next tap shows the next photo (no name); a press on the big card sends it back early.
-		Player.Click(lion);
+		Player.Click(lion.gameObject);
 		Player.RunFor(0.6f);
 		Assert.Equal("lion_2", card._imageTexture.mainTexture.name);
 		Assert.False(card._label.gameObject.activeSelf);
@@ -223,7 +146,7 @@ public class MiniGameTests : IDisposable
 		Assert.False(AudioManager.Instance.SoundPlaying("Roar"));
 
 		// The photos cycle; every tap counts.
-		Player.Click(lion);
+		Player.Click(lion.gameObject);
 		Player.RunFor(0.6f);
 		Assert.Equal("lion_1", card._imageTexture.mainTexture.name);
 		Assert.Equal(1, Logged("Mini Game Level Changed", "AnimalsGame", "3"));
@@ -231,23 +154,10 @@ public class MiniGameTests : IDisposable
 
 	// ---- J46 ----
 
-	static void LearnToDraw()
-	{
-		GameObject root = Scene(SceneData.SceneCategory.LearnToDrawGame, "Back", "Select");
-		LearnToDrawGameController game = Child<LearnToDrawGameController>(root, "Game");
-		game._backButton = Child<BackButton>(root, "Back");
-		game._title = Child<UILabel>(root, "Title");
-		game._listParent = Child<UIScrollView>(root, "List").gameObject;
-		game._listParent.AddComponent<UIPanel>();
-		game._learnToDrawButtonArray = new[] { Child<LearnToDrawButton>(game._listParent, "Lesson") };
-	}
-
 	[Fact]
 	public void ALearnToDrawLessonStartsTheNativeLessonWithItsJson()
 	{
 		OpenWorld();
-		Playground(SceneData.SceneCategory.LearnToDrawGame);
-		LearnToDraw();
 		EnterPlayground();
 		OpenGame(SceneData.SceneCategory.LearnToDrawGame);
 		string folder = Application.persistentDataPath + "/MiniGames/LearnToDraw/";
@@ -284,10 +194,6 @@ public class MiniGameTests : IDisposable
 	{
 		OpenWorld();
 		SceneData.SceneCategory[] games = { SceneData.SceneCategory.MagicPianoGame, SceneData.SceneCategory.AnimalsGame, SceneData.SceneCategory.LearnToDrawGame };
-		Playground(games);
-		MagicPiano();
-		Animals();
-		LearnToDraw();
 		EnterPlayground();
 		foreach (SceneData.SceneCategory game in games)
 		{

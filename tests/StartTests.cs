@@ -55,7 +55,7 @@ public class StartTests : IDisposable
 	{
 		Start.Open();
 		Assert.True(Start.RunToWorld());
-		OpenBlankSkinChange();
+		OpenSkinChange();
 		Player.Pause(true);
 		Player.Pause(false);
 		Assert.True(Player.RunUntil(() => GameObject.Find(World) != null && !SceneManager.IsLoading, 10f));
@@ -80,7 +80,7 @@ public class StartTests : IDisposable
 		Start.Open();
 		Assert.True(Start.RunToWorld());
 		PlayerPrefs.SetString("LastUpdateCheckInTicks", DateTime.Now.AddMinutes(-31).Ticks.ToString());
-		OpenBlankSkinChange();
+		OpenSkinChange();
 		SceneManager.Instance.LoadScene(SceneData.SceneCategory.World, true);
 		Assert.True(Player.RunUntil(() => Object.FindObjectOfType<LoadNewDataScreen>() != null, 10f));
 	}
@@ -108,16 +108,10 @@ public class StartTests : IDisposable
 		Assert.Equal(WagonCharacterDataProvider.Instance.CharacterResponse.data.characters.Select(c => c.id), Start.Train().Where(id => !id.EndsWith("(Clone)")));
 	}
 
-	// A blank scene in the SkinChange slot, so the world is left for another scene.
-	static void OpenBlankSkinChange()
+	// The skin selector opened with the world's skin button, so the world is left for another scene.
+	static void OpenSkinChange()
 	{
-		GameObject root = Player.NewPrefab(SceneManager.SkinChangeWagonName);
-		SceneController scene = root.AddComponent<SceneController>();
-		scene.Name = root.name;
-		scene.DeleteOnChangeScene = true;
-		scene.PreLoadScenes = new SceneData.SceneCategory[0];
-		Player.RegisterScene(root.name, root);
-		SceneManager.Instance.LoadScene(SceneData.SceneCategory.SkinChange, true);
-		Assert.True(Player.RunUntil(() => GameObject.Find(root.name) != null && GameObject.Find(World) == null && !SceneManager.IsLoading, 10f));
+		Player.Click(SwitchSkinButton.Instance.gameObject);
+		Assert.True(Player.RunUntil(() => GameObject.Find(SceneManager.SkinChangeWagonName) != null && GameObject.Find(World) == null && !SceneManager.IsLoading, 10f));
 	}
 }

@@ -1,5 +1,5 @@
 // World, train, wagons, lullaby room, playground and skins (J6-J12), each run from the start the host
-// plays (entry scene, loader, world); the other scenes are built here as Unity reads them.
+// plays (entry scene, loader, world) through the scenes the host registers.
 using System;
 using System.IO;
 using System.Linq;
@@ -45,19 +45,6 @@ public class WorldTests : IDisposable
 		SceneManager.FindSceneController(train.gameObject)._audioDataCollection = Object.Instantiate(Sounds(Player.NewPrefab("Sounds"), "Motor", "EnterWagon", "TrainLightOn", "TrainLightOff"));
 		Assert.True(Start.RunToWorld());
 		return train;
-	}
-
-	/// <summary>A scene of the current skin for that category: its root, with the scene's sounds.</summary>
-	internal static GameObject Scene(SceneData.SceneCategory category, params string[] sounds)
-	{
-		string name = SkinManager.Instance.GetSceneName(category);
-		GameObject root = Player.NewPrefab(name);
-		SceneController scene = root.AddComponent<SceneController>();
-		scene.Name = name;
-		scene.PreLoadScenes = new SceneData.SceneCategory[0];
-		scene._audioDataCollection = Sounds(root, sounds);
-		Player.RegisterScene(name, root);
-		return root;
 	}
 
 	/// <summary>True once that scene is shown and activated (its sounds are the current ones).</summary>
@@ -222,94 +209,10 @@ public class WorldTests : IDisposable
 
 	// ---- J9 ----
 
-	/// <summary>A shelf scene: the shelf, its scroll view and backgrounds, back button and drag strip.</summary>
-	static T ShelfScene<T>(SceneData.SceneCategory category) where T : MonoBehaviour
-	{
-		GameObject root = Scene(category, "Back");
-		T shelf = Child<T>(root, "Shelf");
-		Camera camera = Child<Camera>(root, "Camera");
-		Transform ui = Child<UIRoot>(root, "UIRoot").transform;
-		ui.localScale = Vector3.one * (2f / 1536f);
-		UIScrollView scrollView = Child<UIScrollView>(ui.gameObject, "ScrollView");
-		scrollView.gameObject.AddComponent<UIPanel>();
-		GameObject strip = scrollView.gameObject;
-		GameObject left = Widget<UISprite>(strip, "Left"), center = Widget<UISprite>(strip, "Center", 512), right = Widget<UISprite>(strip, "Right");
-		WagonDragBehaviour drag = Child<WagonDragBehaviour>(root, "Drag");
-		drag._root = ui;
-		drag._offset = strip.transform;
-		drag._lastTile = right.transform;
-		drag._camera = camera;
-		foreach (var (field, value) in new (string, object)[]
-		{
-			("_camera", camera), ("_root", ui), ("_scrollView", scrollView), ("_hierarchy", strip.transform), ("_leftBackground", left.GetComponent<UISprite>()),
-			("_centerBackgroundSprite", center.GetComponent<UISprite>()), ("_rightBackground", right.GetComponent<UISprite>()), ("_shelfFirstPositionUp", Child(strip, "Up").transform),
-			("_shelfFirstPositionDown", Child(strip, "Down").transform), ("_backButton", Child<BackButton>(root, "Back")), ("_dragBehaviour", drag),
-		})
-			Wire(shelf, field, value);
-		return shelf;
-	}
-
-	/// <summary>The video shelf scene, with a video box prefab.</summary>
-	internal static WagonManager VideoShelf()
-	{
-		WagonManager shelf = ShelfScene<WagonManager>(SceneData.SceneCategory.VideoWagon);
-		shelf._bannerLocation = Child<UITexture>(shelf._hierarchy.gameObject, "Banner");
-		shelf._shaderTumb = Shader.Find("Thumb");
-
-		GameObject box = Player.NewPrefab("VideoBox");
-		VideoBoxController controller = shelf._videoBoxPrefab = box.AddComponent<VideoBoxController>();
-		controller._playIcon = Widget<UISprite>(box, "Play");
-		controller._addIcon = Child(box, "Add");
-		controller._downloadingIcon = Child(box, "Downloading");
-		controller._lockIcon = Child(box, "Lock");
-		controller._thumb = Widget<UISprite>(box, "Thumb");
-		controller._preview = Child<UITexture>(box, "Preview");
-		controller._downloadProgressBar = Child<UISlider>(box, "Progress");
-		controller._unavailable = Child<VideoUnavailableController>(box, "Unavailable");
-		controller._unavailable._frame = Child<UISprite>(controller._unavailable.gameObject, "Frame");
-		BadgeController badges = controller._badgeController = Child<BadgeController>(box, "Badges");
-		badges._badgeNew = Child(badges.gameObject, "New");
-		badges._badgeReady = Child(badges.gameObject, "Ready");
-		badges._badgeLabel = Child<UILabel>(badges.gameObject, "Label");
-		return shelf;
-	}
-
-	/// <summary>The group shelf scene, with a group box prefab.</summary>
-	internal static WagonGroupManager GroupShelf()
-	{
-		WagonGroupManager shelf = ShelfScene<WagonGroupManager>(SceneData.SceneCategory.VideoGroupWagon);
-		shelf._lastGroupPosition = Child(shelf._hierarchy.gameObject, "LastGroup");
-		shelf._lastGroupSupport = Child(shelf._hierarchy.gameObject, "LastGroupSupport");
-		GameObject box = Player.NewPrefab("GroupBox");
-		VideoGroupBoxController controller = shelf._videoGroupBoxPrefab = box.AddComponent<VideoGroupBoxController>();
-		controller._thumb = Widget<UISprite>(box, "Thumb");
-		controller._preview = Child<UITexture>(box, "Preview");
-		controller._bannerParent = Child(box, "Banner");
-		controller._offsetPivot = Child(box, "Offset");
-		GroupBadgeController badges = controller._badgeController = Child<GroupBadgeController>(box, "Badges");
-		foreach (string field in new[] { "_badgeNew", "_badgeReady", "_badgeReadyAndNew", "_badgeAllNew" })
-			Wire(badges, field, Child(badges.gameObject, field));
-		badges._badgeLabel = Child<UILabel>(badges.gameObject, "Label");
-		return shelf;
-	}
-
-	static string CopyOfContent()
-	{
-		string data = Path.Combine(Settings.DataPath, "server");
-		string from = Path.Combine(AppContext.BaseDirectory, "ContentServer", "data");
-		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(data, Path.GetRelativePath(from, file));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(file, to);
-		}
-		return data;
-	}
-
 	[Fact]
 	public void AVideoWagonGoesFromErrorThroughRetryToReadyAndOpensItsShelf()
 	{
-		string data = CopyOfContent();
+		string data = ContentTests.CopyServerData();
 		string picture = Path.Combine(data, "bravavo_android/cn/images/wagons/owl.jpg");
 		File.Move(picture, picture + ".away");
 		Func<SkinnableVideoWagonController> find = () => Object.FindObjectsOfType<SkinnableVideoWagonController>().SingleOrDefault(w => w.WagonId == "owl");
@@ -317,7 +220,6 @@ public class WorldTests : IDisposable
 		Action watch = () => loading |= find() != null && find()._spinObject.activeSelf;
 		Player.EndOfFrame += watch;
 		try { OpenWorld(data); } finally { Player.EndOfFrame -= watch; }
-		VideoShelf();
 		SkinnableVideoWagonController owl = find();
 
 		// Loading first; the picture is missing, so the wagon shows the retry button.
@@ -343,23 +245,6 @@ public class WorldTests : IDisposable
 	}
 
 	// ---- J10 ----
-
-	/// <summary>The playground scene with a button for each game.</summary>
-	internal static void Playground(params SceneData.SceneCategory[] games)
-	{
-		GameObject root = Scene(SceneData.SceneCategory.Playground, "Select", "LupiSpeak05", "LupiSpeak07");
-		foreach (SceneData.SceneCategory game in games)
-		{
-			GameObject g = Child(root, game.ToString());
-			g.AddComponent<SkeletonAnimation>();
-			g.AddComponent<MeshRenderer>();
-			SkinnablePlaygroundGameButton button = g.AddComponent<SkinnablePlaygroundGameButton>();
-			button._minigameScene = game;
-			button._progressSlider = Child<UISprite>(g, "Progress");
-			button._spinner = Child(g, "Spinner");
-			button._downloadIcon = Child(g, "Download");
-		}
-	}
 
 	/// <summary>A tap on the playground wagon once its bundle is in: the wagon turns up and the playground opens.</summary>
 	internal static void EnterPlayground()
@@ -390,8 +275,6 @@ public class WorldTests : IDisposable
 	public void APlaygroundGameIsDownloadedOnATapAndOpenedOnTheNext()
 	{
 		OpenWorld();
-		Playground(SceneData.SceneCategory.AnimalsGame);
-		Scene(SceneData.SceneCategory.AnimalsGame);
 		EnterPlayground();
 		SkinnablePlaygroundGameButton button = GameButton(SceneData.SceneCategory.AnimalsGame);
 
@@ -433,23 +316,6 @@ public class WorldTests : IDisposable
 	public void TheLullabyRoomPlaysItsPlaylistAndTheLampTogglesIt()
 	{
 		OpenWorld();
-		GameObject root = Scene(SceneData.SceneCategory.Lullaby, "Back", "Lamp", "Song1", "Song2");
-		GameObject lamp = Player.NewPrefab("LampLullaby");
-		lamp.AddComponent<SkeletonAnimation>();
-		lamp.AddComponent<BoxCollider>().size = new Vector3(1e6f, 1e6f, 1f);
-		SkinnableLullabyPlayer player = lamp.AddComponent<SkinnableLullabyPlayer>();
-		foreach (var (field, value) in new (string, object)[] { ("_songs", new[] { "Song1", "Song2" }), ("_lampOnAnimation", "on"), ("_lampOffAnimation", "off"), ("_lampSound", "Lamp"), ("_lightFxPrefab", Player.NewPrefab("LightFx")) })
-			Wire(player, field, value);
-		GameObject roomObject = Child(root, "Room");
-		SkinnableLullabyController room = roomObject.AddComponent<SkinnableLullabyController>();
-		SkinnableLullabyController.LullabyObject lampSlot = new SkinnableLullabyController.LullabyObject();
-		Wire(lampSlot, "_slotName", "lamp");
-		Wire(lampSlot, "_prefab", lamp);
-		Camera camera = Child<Camera>(root, "Camera");
-		camera.transform.localPosition = new Vector3(0f, 0f, -10f);
-		foreach (var (field, value) in new (string, object)[] { ("_lullabyObjects", new[] { lampSlot }), ("_backButton", Child<BackButton>(root, "Back")), ("_background", Child<SkeletonAnimation>(roomObject, "Background")), ("_backgroundAspectRatio", 16f / 9f), ("_camera", camera), ("_lampSlot", "lamp") })
-			Wire(room, field, value);
-
 		EnterWagon<SkinnableLullabyWagonController>(() => BundlesManager.Instance.IsLullabyBundleReady(), SceneData.SceneCategory.Lullaby);
 		Func<string> song = () => new[] { "Song1", "Song2" }.SingleOrDefault(AudioManager.Instance.SoundPlaying);
 		SkeletonAnimation lampBody = Object.FindObjectOfType<SkinnableLullabyPlayer>().GetComponent<SkeletonAnimation>();
@@ -481,25 +347,6 @@ public class WorldTests : IDisposable
 	public void TheSkinSelectorCentresTheSkinSendsLockedOnesToTheScenarioAndSwitchesTheWorld()
 	{
 		OpenWorld();
-		GameObject root = Scene(SceneData.SceneCategory.SkinChange, "Back", "EnterWagon");
-		SkinWagonController selector = Child<SkinWagonController>(root, "Selector");
-		selector._titleLabel = Child<UILabel>(root, "Title");
-		selector._backButton = Child<BackButton>(root, "Back");
-		selector._scrollView = Child<UIScrollView>(root, "Cards");
-		selector._scrollView.gameObject.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 1280f, 720f);
-		SceneData.SkinType[] skins = { SceneData.SkinType.Classic, SceneData.SkinType.Submarine, SceneData.SkinType.Farm };
-		selector._skinCards = skins.Select((skin, i) =>
-		{
-			SkinCardController card = Child(selector._scrollView.gameObject, skin.ToString()).AddComponent<SkinCardController>();
-			card.gameObject.AddComponent<SkeletonAnimation>();
-			card.transform.localPosition = new Vector3(600f * i, 0f, 0f);
-			card._skin = skin;
-			card._wagonController = selector;
-			card._spineSkinName = "open";
-			card._spineSkinLockedName = "locked";
-			return card;
-		}).ToArray();
-
 		Player.Click(SwitchSkinButton.Instance.gameObject);
 		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.SkinChange), 10f));
 		Player.RunFrames(2);
@@ -540,15 +387,23 @@ public class WorldTests : IDisposable
 	public void TheShelvesDragBetweenTheirEndsAndTheirBackButtonsGoBackOnce(string character, SceneData.SceneCategory category)
 	{
 		OpenWorld();
-		WagonDragBehaviour prefab = category == SceneData.SceneCategory.VideoWagon ? VideoShelf()._dragBehaviour : GroupShelf()._dragBehaviour;
-		prefab._lastTile.localPosition = new Vector3(5000f, 0f, 0f);
 		SkinnableVideoWagonController wagon = Object.FindObjectsOfType<SkinnableVideoWagonController>().Single(w => w.WagonId == character);
 		Assert.True(Player.RunUntil(() => wagon._spinObject == null, 10f));
 		Tap(wagon.gameObject);
 		Assert.True(Player.RunUntil(() => Current(category), 10f));
-		Player.RunFrames(3);
 		WagonDragBehaviour drag = Object.FindObjectOfType<WagonDragBehaviour>();
 		Transform strip = drag._offset;
+		GameObject back = Object.FindObjectOfType<BackButton>().gameObject;
+
+		// A shelf longer than the screen (its last tile 5000 units on), entered again: back to the
+		// world and in, the shelf's back button handled once.
+		drag._lastTile.localPosition = new Vector3(5000f, 0f, 0f);
+		Player.Click(back);
+		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.World), 10f));
+		Player.RunFor(3f);
+		Tap(wagon.gameObject);
+		Assert.True(Player.RunUntil(() => Current(category), 10f));
+		Player.RunFrames(3);
 
 		// A flick to the left scrolls the shelf and it glides on after release...
 		Swipe(640f, 560f, 4);
@@ -564,14 +419,7 @@ public class WorldTests : IDisposable
 		Player.RunFor(1f);
 		Assert.Equal(-(5000f + 1f - 2f * drag._camera.aspect / drag._root.localScale.x), strip.localPosition.x, 1);
 
-		// Back to the world and in again: one press of back plays one "Back" and goes back once.
-		GameObject back = Object.FindObjectOfType<BackButton>().gameObject;
-		Player.Click(back);
-		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.World), 10f));
-		Player.RunFor(3f);
-		Tap(wagon.gameObject);
-		Assert.True(Player.RunUntil(() => Current(category), 10f));
-		Player.RunFor(2f);
+		// One press of back plays one "Back" and goes back once.
 		Player.Click(back);
 		Assert.Equal(1, AudioManager.Instance.GetComponentsInChildren<AudioSource>().Count(s => s.isPlaying && s.clip != null && s.clip.name == "Back"));
 		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.World), 10f));
