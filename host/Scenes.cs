@@ -104,62 +104,6 @@ namespace BravaVo.Host
 			return root;
 		}
 
-		static GameObject World(string name)
-		{
-			GameObject root = SceneRoot(name, false);
-			GameObject camera = Child(root, "Main Camera");
-			camera.tag = "MainCamera";
-			camera.transform.localPosition = new Vector3(0f, 2f, -10f);
-			camera.AddComponent<Camera>();
-			camera.AddComponent<Animation>();
-			WorldCameraController cameraController = camera.AddComponent<WorldCameraController>();
-			cameraController._zoomIn = new AnimationClip { name = "ZoomIn", length = 1f };
-			cameraController._zoomOut = new AnimationClip { name = "ZoomOut", length = 1f };
-			Child(root, "WorldLayersPivot");
-			Child(root, "WorldManager").AddComponent<WorldManager>()._randomWorldSounds = new string[0];
-
-			SkinnableLocomotiveController train = Child(root, "Train").AddComponent<SkinnableLocomotiveController>();
-			train._locomotivePrefab = Car<WagonController>("Locomotive", out _);
-			train._wagonPrefab = Car<SkinnableVideoWagonController>("VideoWagon", out SkinnableVideoWagonController video, "flag_position", "blue_stripe", "banner_position");
-			video._flagObject = Child(video.gameObject, "Flag");
-			video._flagObject.AddComponent<SkeletonAnimation>();
-			video._spinObject = Child(video.gameObject, "Spinner");
-			video._retryButton = Child(video.gameObject, "Retry");
-			video._imagePivot = Child(video.gameObject, "ImagePivot");
-			video._imageObject = Child(video._imagePivot, "Image");
-			video._imageObject.AddComponent<MeshFilter>();
-			video._imageObject.AddComponent<MeshRenderer>();
-			video._blueStripeWithText = Child(video.gameObject, "BlueStripe");
-			video._badgeLabel = video._blueStripeWithText.AddComponent<TextMesh>();
-			video._whiteBackground = Child(video.gameObject, "WhiteBackground");
-			video._loadingCartState = new DoubleStateAttachments { SlotName = "", State1 = "loaded", State2 = "loading" };
-			video._doubleStateElements = new DoubleStateAttachments[0];
-			train._playgroundPrefab = Car<SkinnablePlaygroundWagonController>("Playground", out SkinnablePlaygroundWagonController playground, "text_position_01", "text_position_02");
-			playground._spinObject = Spinner(playground.gameObject);
-			playground._title1 = Child(playground.gameObject, "Title1").AddComponent<TextMesh>();
-			playground._title2 = Child(playground.gameObject, "Title2").AddComponent<TextMesh>();
-			playground._attachObjects = new ObjectSlotPair[0];
-			train._lullabyPrefab = Car<SkinnableLullabyWagonController>("Lullaby", out SkinnableLullabyWagonController lullaby);
-			lullaby._spinObject = Spinner(lullaby.gameObject);
-			lullaby._attachObjects = new ObjectSlotPair[0];
-			train._rearPrefab = Car<CircleController>("Rear", out _);
-
-			ParachuteController intro = Child(root, "Intro").AddComponent<ParachuteController>();
-			intro._lupi = Child(intro.gameObject, "Lupi");
-			intro._lupi.AddComponent<SpriteRenderer>();
-			intro._background = Child(intro.gameObject, "Gradient");
-			intro._background.AddComponent<MeshRenderer>();
-
-			GameObject tvAnchor = Child(root, "TvAnchor");
-			Child(tvAnchor, "RandomTvButton").AddComponent<RandomTvButton>()._anchor = tvAnchor.AddComponent<UIAnchor>();
-			GameObject parentMenu = Child(Child(root, "ParentMenuPivot"), "ParentMenu");
-			parentMenu.tag = SceneManager.NotDisableTag;
-			parentMenu.AddComponent<ParentMenu>();
-			Child(root, "SwitchSkinButton").AddComponent<SwitchSkinButton>()._skinAnchor = Child(root, "SkinAnchor").AddComponent<UIAnchor>();
-			Child(root, "ShopCartButton").AddComponent<ShopCartButton>()._skinAnchor = Child(root, "ShopAnchor").AddComponent<UIAnchor>();
-			return root;
-		}
-
 		static GameObject LocalizedAudio(string language)
 		{
 			GameObject root = Player.NewPrefab("LocalizedAudio_" + language);
@@ -193,34 +137,6 @@ namespace BravaVo.Host
 			controller.DeleteOnChangeScene = deleteOnChange;
 			controller.PreLoadScenes = new SceneData.SceneCategory[0];
 			return root;
-		}
-
-		// A train car: on its circle (placed by the train); a wagon has a Spine body 390 units long
-		// between its connection bones, so it takes 10 degrees of the circle.
-		static GameObject Car<T>(string name, out T component, params string[] slots) where T : Component
-		{
-			GameObject car = Player.NewPrefab(name);
-			car.AddComponent<CircleController>()._autoInitialize = false;
-			component = car.GetComponent<T>() ?? car.AddComponent<T>();
-			if (component is SkinnableWagonController wagon)
-			{
-				SkeletonAnimation body = wagon._skeletonAnimation = car.AddComponent<SkeletonAnimation>();
-				body.skeletonData = new Spine.SkeletonData
-				{
-					Bones = new[] { new Spine.BoneData { Name = "front", X = 0f }, new Spine.BoneData { Name = "rear", X = 390f } },
-					Slots = new[] { new Spine.SlotData { Name = "front_connection", Bone = "front" }, new Spine.SlotData { Name = "rear_connection", Bone = "rear" } }
-						.Concat(slots.Select(slot => new Spine.SlotData { Name = slot, Bone = "front" })).ToArray()
-				};
-			}
-			return car;
-		}
-
-		static GameObject Spinner(GameObject parent)
-		{
-			GameObject spinner = Child(parent, "Spinner");
-			spinner.AddComponent<Animation>().clip = new AnimationClip { name = "Spin", length = 1f };
-			spinner.AddComponent<MeshRenderer>();
-			return spinner;
 		}
 
 		public static GameObject Child(GameObject parent, string name)

@@ -57,7 +57,7 @@ public class SettingsTests : IDisposable
 	public void SettingsButtonOpensSettingsBehindTheParentalGateAndBackClosesThem()
 	{
 		Open();
-		Ui.Tap(Popups.Add<SettingsButton>(new GameObject("Settings")));
+		Ui.Tap(UnityEngine.Object.FindObjectOfType<SettingsButton>());
 		Assert.Null(Ui.Open<SettingsScreen>());
 		Assert.True(Ui.PassGate());
 		SettingsScreen screen = Ui.Open<SettingsScreen>();

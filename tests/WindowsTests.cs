@@ -189,9 +189,6 @@ public class WindowsTests : IDisposable
 	public void ParentMenuFollowsTheDragAndSettlesOnTheSideItIsReleasedOn()
 	{
 		ParentMenu menu = ParentMenu.Instance;
-		menu.leftX = -2f;
-		menu.rightX = 2f;
-		menu.speed = 8f;
 		menu.Disable();
 		Assert.False(menu.transform.parent.gameObject.activeSelf);
 		menu.Enable();
@@ -219,7 +216,7 @@ public class WindowsTests : IDisposable
 	[Fact]
 	public void FeedbackButtonOpensTheChooserBehindTheGateForHelpLinkAndOpinionScreen()
 	{
-		FeedbackButton feedback = Popups.Add<FeedbackButton>(new GameObject("Feedback"));
+		FeedbackButton feedback = Object.FindObjectOfType<FeedbackButton>();
 		Ui.Tap(feedback);
 		Assert.Null(Ui.Open<OpinionHelpSupportPopup>());
 		Assert.True(Ui.PassGate());
@@ -306,7 +303,7 @@ public class WindowsTests : IDisposable
 	[Fact]
 	public void VolumeButtonMutesAndUnmutesMusicAndEffects()
 	{
-		VolumeButton volume = Popups.Add<VolumeButton>(new GameObject("Volume"));
+		VolumeButton volume = Object.FindObjectOfType<VolumeButton>();
 		AudioSource[] sources = AudioManager.Instance.GetComponentsInChildren<AudioSource>();
 		Assert.NotEmpty(sources);
 		Ui.Tap(volume);

@@ -39,12 +39,8 @@ public class WorldTests : IDisposable
 		ContentServer.Start(dataDir);
 		ContentServer.MapHosts();
 		Start.Open();
-		Assert.True(Player.RunUntil(() => Object.FindObjectOfType<SkinnableLocomotiveController>() != null));
-		SkinnableLocomotiveController train = Object.FindObjectOfType<SkinnableLocomotiveController>();
-		train._motorSound = "Motor";
-		SceneManager.FindSceneController(train.gameObject)._audioDataCollection = Object.Instantiate(Sounds(Player.NewPrefab("Sounds"), "Motor", "EnterWagon", "TrainLightOn", "TrainLightOff"));
 		Assert.True(Start.RunToWorld());
-		return train;
+		return Object.FindObjectOfType<SkinnableLocomotiveController>();
 	}
 
 	/// <summary>A scene of the current skin for that category: its root, with the scene's sounds.</summary>
@@ -174,7 +170,9 @@ public class WorldTests : IDisposable
 	{
 		OpenWorld();
 		SkinnableVideoWagonController wagon = Object.FindObjectOfType<SkinnableVideoWagonController>();
-		wagon._doubleStateElements = new[] { new DoubleStateAttachments { SlotName = "", State1 = "lights_on", State2 = "lights_off" } };
+		DoubleStateAttachments lights = wagon._doubleStateElements.Single();
+		UITexture trainLight = Object.FindObjectOfType<LightController>().GetComponent<UITexture>();
+		LayerManager layers = Object.FindObjectOfType<LayerManager>();
 		Func<string> music = () => AudioManager.Instance.GetComponent<AudioSource>().clip.name;
 		// The intro's music has faded in before the clock moves.
 		Player.RunFor(4f);
@@ -186,7 +184,11 @@ public class WorldTests : IDisposable
 				Player.RunFor(8f);
 				Assert.Equal(night, DayCycleManager.CachedIsNight);
 				Assert.Equal(night ? "Night" : "Day", music());
-				Assert.Equal(night ? "lights_on" : "lights_off", wagon.SkeletonAnimation.skeleton.Skin);
+				Assert.Equal(night ? lights.State1 : lights.State2, wagon.SkeletonAnimation.skeleton.FindSlot(lights.SlotName).Attachment.Name);
+				Assert.Equal(night, trainLight.enabled);
+				// The skies cross-fade: the one going out is hidden once the other fades in.
+				Assert.Equal(night, layers._nightLayers.Single().gameObject.activeSelf);
+				Assert.Equal(!night, layers._dayLayers.Single().gameObject.activeSelf);
 			}
 		}
 		finally
@@ -201,16 +203,15 @@ public class WorldTests : IDisposable
 	[Fact]
 	public void ATapOnTheMascotWhistlesAndIsLoggedAsAnInteraction()
 	{
-		GameObject world = SceneManager.FindSceneController(OpenWorld().gameObject).gameObject;
-		GameObject lupi = Child(world, "Lupi");
-		SkeletonAnimation body = lupi.AddComponent<SkeletonAnimation>();
-		lupi.AddComponent<LupiSkinnableController>()._randomAnimations = new[] { "wave" };
-		UITexture light = Child<UITexture>(world, "TrainLight");
-		light.gameObject.AddComponent<LightController>();
+		OpenWorld();
+		LupiSkinnableController lupi = Object.FindObjectOfType<LupiSkinnableController>();
+		SkeletonAnimation body = lupi.GetComponent<SkeletonAnimation>();
+		UITexture light = Object.FindObjectOfType<LightController>().GetComponent<UITexture>();
 		bool lit = light.enabled;
 
-		Player.Click(lupi);
+		Player.Click(lupi.gameObject);
 		Assert.Equal("whistling", body.state.GetCurrent(0).Animation.Name);
+		Assert.True(AudioManager.Instance.SoundPlaying("LupiWhistle"));
 		Assert.Contains(Logged("App Interaction"), l => l.Contains("\"Name\":\"Lupi\"") && l.Contains("\"View Name\":\"World\""));
 		Player.RunFor(1.1f);
 		Assert.Equal("idle", body.state.GetCurrent(0).Animation.Name);
@@ -218,6 +219,32 @@ public class WorldTests : IDisposable
 		Player.Click(light.gameObject);
 		Assert.Equal(!lit, light.enabled);
 		Assert.True(AudioManager.Instance.SoundPlaying(lit ? "TrainLightOff" : "TrainLightOn"));
+	}
+
+	[Fact]
+	public void ATapOnTheSkyBurstsAParticleAndAFlowerBouncesEachWithItsClip()
+	{
+		OpenWorld();
+		System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
+		Application.logMessageReceived += (message, trace, type) => log.Add(message);
+		SimpleParticle[] pool = Object.FindObjectOfType<SimpleParticleController>().GetComponentsInChildren<SimpleParticle>(true);
+		Func<int> bursting = () => pool.Count(p => p.gameObject.activeSelf);
+		int before = bursting();
+
+		Player.SetTouches(new Touch { position = new Vector2(640f, 620f), phase = TouchPhase.Began });
+		Player.Frame();
+		Assert.Equal(before + 1, bursting());
+		Assert.Contains(Logged("App Interaction"), l => l.Contains("\"Name\":\"Sky\""));
+		Player.SetTouches(new Touch { position = new Vector2(640f, 620f), phase = TouchPhase.Ended });
+		Player.Frame();
+
+		FlowerController flower = Object.FindObjectOfType<FlowerController>();
+		Player.Click(flower.gameObject);
+		Assert.True(flower.GetComponent<Animation>().isPlaying);
+		Assert.Contains(Logged("App Interaction"), l => l.Contains("\"Name\":\"Flower/Grass\""));
+		// Bursts and world sounds come by themselves too; every clip they play is the world's.
+		Player.RunFor(16f);
+		Assert.DoesNotContain(log, l => l.Contains("Clip not found"));
 	}
 
 	// ---- J9 ----
@@ -581,21 +608,15 @@ public class WorldTests : IDisposable
 	public void TheWorldsBackdropHasABandBetweenEachPairOfStripesAndTheMountainsWrapOverTheirArc()
 	{
 		OpenWorld();
-		WorldBackground backdrop = Player.NewPrefab("Backdrop").AddComponent<WorldBackground>();
-		backdrop._stripes = new[] { 1f, 0.5f, 0f }.Select(h => new WorldBackground.Stripe { _color = Color.white, _height = h }).ToArray();
-		backdrop = Object.Instantiate(backdrop);
+		WorldBackground backdrop = Object.FindObjectOfType<WorldBackground>();
 		int[] triangles = backdrop.GetComponent<MeshFilter>().mesh.triangles;
-		Assert.Equal(12, triangles.Length);
-		Assert.Equal(5, triangles.Max());
+		Assert.Equal((backdrop._stripes.Length - 1) * 6, triangles.Length);
+		Assert.Equal(backdrop._stripes.Length * 2 - 1, triangles.Max());
 
-		GameObject mountain = Player.NewPrefab("Mountain");
-		mountain.AddComponent<CircleController>()._autoInitialize = false;
-		mountain.AddComponent<SpriteRenderer>();
-		MountainsController mountains = Player.NewPrefab("Mountains").AddComponent<MountainsController>();
-		mountains._mountainPrefab = mountain;
-		CircleController[] ring = Object.Instantiate(mountains).GetComponentsInChildren<CircleController>();
+		CircleController[] ring = Object.FindObjectOfType<MountainsController>().GetComponentsInChildren<CircleController>();
+		float[] before = ring.Select(c => c.AngleInDegrees).ToArray();
 		WorldManager.RotateWorld(80f);
-		Assert.Equal(Enumerable.Range(0, 6).Select(i => (22.5f * i + 80f) % 180f), ring.Select(c => c.AngleInDegrees), new FloatNear());
+		Assert.Equal(before.Select(a => (a + 80f) % 180f), ring.Select(c => c.AngleInDegrees), new FloatNear());
 	}
 
 	class FloatNear : System.Collections.Generic.IEqualityComparer<float>
