@@ -9,11 +9,12 @@ namespace BravaVo.Host
 {
 	public static partial class Scenes
 	{
-		/// <summary>A scene's root (kept loaded when another scene opens), its SceneController holding the sounds its code plays.</summary>
+		/// <summary>A scene's root (kept loaded when another scene opens), its SceneController holding the sounds its code plays
+		/// and the train's motor, whose loop goes on under every scene opened from the world.</summary>
 		static GameObject SceneRoot(string name, params string[] sounds)
 		{
 			GameObject root = SceneRoot(name, false);
-			root.GetComponent<SceneController>()._audioDataCollection = Sounds(root, sounds);
+			root.GetComponent<SceneController>()._audioDataCollection = Sounds(root, sounds.Append("Motor").ToArray());
 			return root;
 		}
 
@@ -93,7 +94,7 @@ namespace BravaVo.Host
 			return controller;
 		}
 
-		/// <summary>The playground: a game button (its progress bar, spinner and download icon) for each mini-game of the
+		/// <summary>The playground: a game button (its progress bar, spinner, download icon and idle animations) for each mini-game of the
 		/// scenes list. Its code offers no back button: a resume brings the world back.</summary>
 		static GameObject Playground(string name, ScenesList scenesList)
 		{
@@ -108,6 +109,11 @@ namespace BravaVo.Host
 				button._progressSlider = Child<UISprite>(g, "Progress");
 				button._spinner = Child(g, "Spinner");
 				button._downloadIcon = Child(g, "Download");
+				SkinnableRandomAnimationPlayer idle = g.AddComponent<SkinnableRandomAnimationPlayer>();
+				SkinnableRandomAnimationPlayer.SkinnableAnimation jump = new SkinnableRandomAnimationPlayer.SkinnableAnimation();
+				Wire(jump, "_animation", "jump");
+				Wire(idle, "_idleAnimation", "idle");
+				Wire(idle, "_randomAnimations", new[] { jump });
 			}
 			return root;
 		}
