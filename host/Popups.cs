@@ -2,7 +2,8 @@
 // wrapper and every popup prefab: the popup class on the root with a panel, every field the class
 // leaves empty filled as Unity reads it (a child carrying that type, buttons with a collider; another
 // prefab for "...Prefab"; "", empty arrays and lists, [Serializable] classes), orange variants set
-// to the orange template, the parental gate's nine keys and the clips it plays.
+// to the orange template, the parental gate's nine keys and the clips it plays; each subscription
+// template's own buttons, the keypads, the settings rows and secret sequence, the text popups' keys.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,6 +44,22 @@ namespace BravaVo.Host
 			{ "_freeMinutesOverPopupPrefab", typeof(FreeMinutesOverPopup) }, { "_freeDaysWonPopupPrefab", typeof(FreeDaysWonPopup) },
 		};
 
+		// Each subscription template's own button class.
+		static readonly Dictionary<Type, Type> Buttons = new Dictionary<Type, Type>
+		{
+			{ typeof(SubscriptionPopupWhite), typeof(SubscriptionButtonWhite) }, { typeof(SubscriptionPopupPurple), typeof(SubscriptionButtonPurple) },
+			{ typeof(SubscriptionPopupOrange), typeof(SubscriptionButtonOrange) }, { typeof(SubscriptionPopupOrangePartnerRestore), typeof(SubscriptionButtonOrange) },
+		};
+
+		// The settings list, top to bottom; the FR screen adds its info and cancel rows.
+		static readonly Type[] Rows =
+		{
+			typeof(ListItemAutoRepeat), typeof(ListItemBabyMode), typeof(ListItemInternetStream), typeof(ListItemThreeGDownload),
+			typeof(ListItemVideoQuality), typeof(ListItemFreeSpace), typeof(ListItemDataUsage), typeof(ListItemTermsAndConditions),
+			typeof(ListItemSupport), typeof(ListItemQualification), typeof(ListItemIsSubscribedPanel), typeof(ListItemSubscriptionPanel),
+			typeof(ListItemPromocodeScreen), typeof(ListItemRestoreSms),
+		};
+
 		public static void Wire(WindowsManager windows)
 		{
 			windows._camera = Scenes.Child(windows.gameObject, "WindowsCamera").AddComponent<Camera>();
@@ -60,6 +77,22 @@ namespace BravaVo.Host
 			for (int n = 1; n <= 9; n++)
 				gate._keys.Add(Add<ParentalButton>(Scenes.Child(gate.gameObject, "Key" + n)));
 			gate._keys.ForEach(key => key._input = gate._keys.IndexOf(key) + 1);
+			Keypad(windows._carrierBillingPhoneInputOrangePopupPrefab.GetComponent<CarrierBillingPhoneInputOrangePopup>(), Key.KeyboardMode.Phone);
+			Keypad(windows._carrierBillingPinInputOrangePopupPrefab.GetComponent<CarrierBillingPinInputOrangePopup>(), Key.KeyboardMode.PinCode);
+			CarrierBillingRestorePhoneInputOrangePopup restore = windows._carrierBillingRestorePhoneInputOrangePopupPrefab.GetComponent<CarrierBillingRestorePhoneInputOrangePopup>();
+			(restore._resizer._keys, restore._resizer._hint, restore._resizer._ddd, restore._resizer._phone) = (Keypad(restore, Key.KeyboardMode.Phone), restore._hint, restore._ddd, restore._phone);
+			SettingsList(windows._settingsScreenPrefab, Rows);
+			SettingsList(windows._fortumoFRSettingsScreenPrefab, Rows.Concat(new[] { typeof(ListItemInfoService), typeof(ListItemCancelInfo) }).ToArray());
+			foreach ((GameObject prefab, string title, string text) in new[]
+			{
+				(windows._dataUseTextPopupPrefab, "SettingsMenuItemDataPolicy", "DataUseText"),
+				(windows._fortumoFRInfoServicePrefab, "FortumoSettingsMenuItemInfoService", "FortumoInfoServiceText"),
+				(windows._fortumoFRCancelInfoPrefab, "FortumoSettingsMenuItemCancelInfo", "FortumoCancelInfoText"),
+			})
+			{
+				LegalTextPopup popup = prefab.GetComponent<LegalTextPopup>();
+				(popup._titleKey, popup._textKey) = (title, text);
+			}
 			foreach (string clip in new[] { "LupiMoveIn", "LupiMoveOut", "FadeIn", "FadeOut", "ShakeFast" })
 			{
 				gate._lupiAnimation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
@@ -71,8 +104,46 @@ namespace BravaVo.Host
 		{
 			GameObject prefab = Player.NewPrefab(name);
 			prefab.AddComponent<UIPanel>();
+			Component part = prefab.AddComponent(popup);
+			// A subscription template's buttons, of its own class, each in its group (one, two or three buttons).
+			if (Buttons.TryGetValue(popup, out Type button))
+				foreach (FieldInfo field in typeof(SubscriptionPopup).GetFields().Where(f => f.FieldType == typeof(SubscriptionButton)))
+				{
+					FieldInfo group = typeof(SubscriptionPopup).GetField(field.Name.TrimEnd('0', '1', '2', '3') + "Group");
+					group.SetValue(part, group.GetValue(part) ?? Scenes.Child(prefab, group.Name));
+					field.SetValue(part, Add(Scenes.Child((GameObject)group.GetValue(part), field.Name), button));
+				}
 			Add(prefab, popup, 3);
 			return prefab;
+		}
+
+		/// <summary>The popup's on-screen keypad (its _keyboard): digits and backspace (an empty input), typing into the popup's labels.</summary>
+		static Key[] Keypad(Component popup, Key.KeyboardMode mode)
+		{
+			GameObject keyboard = (GameObject)popup.GetType().GetField("_keyboard").GetValue(popup);
+			return "1234567890".Select(digit => digit.ToString()).Append("").Select(input =>
+			{
+				Key key = Scenes.Child<Key>(keyboard, input == "" ? "Delete" : "Key" + input);
+				(key._keyboardMode, key._input, key._panel) = (mode, input, popup.GetComponent<UIPanel>());
+				foreach (string label in new[] { "_hint", "_ddd", "_phone", "_pinCode" })
+					typeof(Key).GetField(label).SetValue(key, popup.GetType().GetField(label)?.GetValue(popup));
+				Add(key.gameObject, typeof(Key));
+				key._buttonLabel.text = input;
+				return key;
+			}).ToArray();
+		}
+
+		/// <summary>A settings screen's rows in its list (those that close settings do it through the screen's back button) and its secret corner sequence.</summary>
+		static void SettingsList(GameObject prefab, Type[] rows)
+		{
+			SettingsScreen screen = prefab.GetComponent<SettingsScreen>();
+			screen._secretScreenController._predefinedPressSequence = new[] { SettingsScreenSecretButtonController.PressPosition.Left, SettingsScreenSecretButtonController.PressPosition.Right, SettingsScreenSecretButtonController.PressPosition.Right };
+			foreach (Type row in rows)
+			{
+				Component item = Scenes.Child(screen._contentController._listDraggablePanel.gameObject, row.Name).AddComponent(row);
+				row.GetField("_settingsBackButton")?.SetValue(item, screen._backButtonController._button);
+				Add(item.gameObject, row);
+			}
 		}
 
 		public static T Add<T>(GameObject owner) where T : Component
@@ -84,7 +155,11 @@ namespace BravaVo.Host
 		public static Component Add(GameObject owner, Type type, int depth = 2)
 		{
 			Component part = owner.GetComponent(type) ?? owner.AddComponent(type);
-			if (new[] { "OnClick", "OnPress" }.Any(tap => type.GetMethod(tap, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null))
+			// Its own tap handlers or a base class's (a buy button's OnClick is its base class's).
+			bool taps = false;
+			for (Type tapped = type; tapped != null && !taps; tapped = tapped.BaseType)
+				taps = new[] { "OnClick", "OnPress" }.Any(tap => tapped.GetMethod(tap, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
+			if (taps)
 				owner.AddComponent<BoxCollider>();
 			Fill(part, owner, depth);
 			return part;

@@ -69,12 +69,16 @@ namespace BravaVo.Host
 			applicationStartup._logoAnimation = Child(startup, "Logo").AddComponent<Animation>();
 			applicationStartup._logoAnimation.clip = new AnimationClip { name = "Logo", length = 2f };
 
+			// Carrier billing on, as the carrier offers of the shipped scenarios (BR, FR, GB) need.
+			GameObject scenarios = Manager<ScenarioManager>(out ScenarioManager scenarioManager);
+			scenarioManager._enableCarrierBilling = true;
+
 			return new[]
 			{
 				Manager<AnalyticsManager>(out _), scene, Manager<SkinManager>(out _), audio, location,
 				Manager<KiwiManager>(out _), Manager<LoadDataManager>(out _), bundles,
 				Manager<DownloadManager>(out _), Manager<VideoManager>(out _), Manager<ZipManager>(out _), windows,
-				Manager<ScenarioManager>(out _), Manager<SubscriptionManager>(out _), Manager<GoogleIABManager>(out _),
+				scenarios, Manager<SubscriptionManager>(out _), Manager<GoogleIABManager>(out _),
 				Manager<InAppBillingEventListener>(out _), Manager<CarrierIABManager>(out _), Manager<BokuManager>(out _),
 				Manager<FortumoManager>(out _), Manager<FlurryManager>(out _), Manager<DayCycleManager>(out _), startup
 			};

@@ -7,18 +7,10 @@ using Syvelix.BravaVo;
 using UnityEngine;
 using Xunit;
 
-// J36: the settings screen and each of its rows, on the host's start with the settings prefab
-// holding every row (the FR prefab too).
+// J36: the settings screen and each of its rows, on the host's start (the settings prefabs hold
+// their rows).
 public class SettingsTests : IDisposable
 {
-	static readonly Type[] Rows =
-	{
-		typeof(ListItemAutoRepeat), typeof(ListItemBabyMode), typeof(ListItemInternetStream), typeof(ListItemThreeGDownload),
-		typeof(ListItemVideoQuality), typeof(ListItemFreeSpace), typeof(ListItemDataUsage), typeof(ListItemTermsAndConditions),
-		typeof(ListItemSupport), typeof(ListItemQualification), typeof(ListItemIsSubscribedPanel), typeof(ListItemSubscriptionPanel),
-		typeof(ListItemPromocodeScreen), typeof(ListItemRestoreSms), typeof(ListItemInfoService), typeof(ListItemCancelInfo),
-	};
-
 	WindowsManager _windows;
 
 	public void Dispose()
@@ -29,16 +21,6 @@ public class SettingsTests : IDisposable
 	void Open(string country = null)
 	{
 		_windows = Ui.Open(country);
-		foreach (GameObject prefab in new[] { _windows._settingsScreenPrefab, _windows._fortumoFRSettingsScreenPrefab })
-		{
-			SettingsScreen screen = prefab.GetComponent<SettingsScreen>();
-			screen._secretScreenController._predefinedPressSequence = new[] { SettingsScreenSecretButtonController.PressPosition.Left, SettingsScreenSecretButtonController.PressPosition.Right, SettingsScreenSecretButtonController.PressPosition.Right };
-			foreach (Type row in Rows)
-			{
-				Component item = Popups.Add(Scenes.Child(prefab, row.Name), row);
-				item.GetType().GetField("_settingsBackButton")?.SetValue(item, screen._backButtonController._button);
-			}
-		}
 	}
 
 	SettingsScreen Show()
@@ -128,6 +110,7 @@ public class SettingsTests : IDisposable
 		Show();
 		TapRow<ListItemDataUsage>();
 		Assert.False(Ui.Open<DataUseTextPopup>()._agreeButton.gameObject.activeSelf);
+		Assert.Equal(Ui.Text("DataUseText"), Ui.Open<DataUseTextPopup>()._text.text);
 		Ui.Tap(Ui.Open<DataUseTextPopup>()._closeButton);
 		TapRow<ListItemTermsAndConditions>();
 		Assert.Equal(Ui.Text("SettingsMenuItemTermsAndConditions"), Ui.Open<LegalTextPopup>()._title.text);
@@ -220,7 +203,9 @@ public class SettingsTests : IDisposable
 			Ui.Tap(Ui.Open<AlertPopupOneButton>()._button);
 			Player.RunFrames(2);
 			Assert.Equal(0, _windows.GetStackSize());
+			Assert.Equal(!cancelled, SubscriptionManager.Instance.Subscribed);
 		}
+		Assert.Contains(Android.Calls, c => c.Method == "synSubscription");
 	}
 
 	[Fact]
@@ -242,9 +227,10 @@ public class SettingsTests : IDisposable
 		Open("FR");
 		Assert.StartsWith("_fortumoFRSettingsScreenPrefab", Show().name);
 		TapRow<ListItemInfoService>();
-		Assert.StartsWith("_fortumoFRInfoServicePrefab", Ui.Open<LegalTextPopup>().name);
+		Assert.Equal(Ui.Text("FortumoInfoServiceText"), Ui.Open<LegalTextPopup>()._text.text);
 		Ui.Tap(Ui.Open<LegalTextPopup>()._closeButton);
 		TapRow<ListItemCancelInfo>();
-		Assert.StartsWith("_fortumoFRCancelInfoPrefab", Ui.Open<LegalTextPopup>().name);
+		Assert.Equal(Ui.Text("FortumoSettingsMenuItemCancelInfo"), Ui.Open<LegalTextPopup>()._title.text);
+		Assert.Equal(Ui.Text("FortumoCancelInfoText"), Ui.Open<LegalTextPopup>()._text.text);
 	}
 }

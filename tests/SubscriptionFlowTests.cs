@@ -12,21 +12,15 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // The subscription jobs through the code as the program joins them, on the unpaid billing stand-ins;
-// each test plays Unity's part: it builds the managers the entry scene holds (the popup prefabs as
-// the host wires them) and taps.
+// each test opens the host's entry scene (its managers and popup prefabs) with a saved location and
+// taps.
 public class SubscriptionFlowTests : IDisposable
 {
 	const string PlayUrl = "https://play.google.com/store/apps/details?id=com.syvelix.bravavo";
 
-	public SubscriptionFlowTests()
-	{
-		Settings.DataPath = Path.Combine(Path.GetTempPath(), "subs-" + Guid.NewGuid().ToString("N"));
-		Player.Reset();
-	}
-
 	public void Dispose()
 	{
-		ContentServer.Stop();
+		Ui.Close();
 	}
 
 	// ---- scenario
@@ -35,8 +29,7 @@ public class SubscriptionFlowTests : IDisposable
 	public void OpenAndLockedTapEventsReachTheirActions()
 	{
 		// An earlier launch showed this scenario's first-open offer; the user is locked now.
-		PlayerPrefs.SetInt("c102v1FirstOpenKey", 1);
-		ScenarioManager scenario = Build("US");
+		ScenarioManager scenario = Build("US", before: () => PlayerPrefs.SetInt("c102v1FirstOpenKey", 1));
 
 		scenario.HandleOnOpen();
 		Player.RunFrames(2);
@@ -81,7 +74,6 @@ public class SubscriptionFlowTests : IDisposable
 	{
 		MethodInfo check = typeof(ScenarioManager).GetMethod("CheckCarrierBillingParameters", BindingFlags.Instance | BindingFlags.NonPublic);
 		Assert.False((bool)check.Invoke(Build("US"), null));
-		Player.Reset();
 		Assert.True((bool)check.Invoke(Build("BR"), null));
 	}
 
@@ -110,8 +102,6 @@ public class SubscriptionFlowTests : IDisposable
 	[Fact]
 	public void EachTemplatesPopupIsSetUpAndItsButtonsReachTheParentalGate()
 	{
-		ContentServer.Start();
-		ContentServer.MapHosts();
 		Build("BR");
 		Dictionary<string, object> context = Context("BR", "click_locked_video");
 		foreach (string template in new[] { "white", "purple", "orange", "orangegoogleplay", "orangefortumo", "orangeboku", "orangegoogleplaypartnerrestore" })
@@ -122,7 +112,11 @@ public class SubscriptionFlowTests : IDisposable
 				Player.RunFrames(2);
 				SubscriptionPopup popup = Object.FindObjectsOfType<SubscriptionPopup>().Single();
 				Assert.Equal(template, ((dynamic)popup)._layoutComponents._title.text);
-				Ui.Tap(button == 0 ? popup._dualButton01 : popup._dualButton02);
+				SubscriptionButton buy = button == 0 ? popup._dualButton01 : popup._dualButton02;
+				string[] labels = buy.GetComponentsInChildren<UILabel>().Select(label => label.text).ToArray();
+				Assert.Contains(labels, text => text.Contains((string)context["popup_button_" + (button + 1) + "_text_a"]));
+				Assert.Contains(labels, text => text.Contains((string)context["popup_button_" + (button + 1) + "_text_b"]));
+				Ui.Tap(buy);
 				Ui.Tap(Ui.Open<ParentalGateOrangePopup>()._closeButton);
 				Assert.True(Player.RunUntil(() => Ui.Open<ParentalGateOrangePopup>() == null && Object.FindObjectOfType<SubscriptionPopup>() == null, 3));
 			}
@@ -171,8 +165,8 @@ public class SubscriptionFlowTests : IDisposable
 	[Fact]
 	public void SimAndSmsRoutesFallThroughToThePhonePopup()
 	{
+		Build("BR");
 		Android.Msisdn = "+55 11 98765-4321";
-		Build("BR", carrierBilling: true);
 		StartCarrierSubscription();
 		Assert.True(Player.RunUntil(() => Ui.Open<CarrierBillingPhoneInputOrangePopup>() != null && Ui.Open<WaitingPopup>() == null, 3));
 		Assert.Equal("11987654321", Call("getAsyncCarrierId").Args[0]);
@@ -183,9 +177,9 @@ public class SubscriptionFlowTests : IDisposable
 	[Fact]
 	public void PhoneAndPinRouteFailsUnpaidAndSubscribesWhenApproved()
 	{
+		Build("BR");
 		Android.Billing.PinCaptureSeconds = 1f;
-		Build("BR", carrierBilling: true);
-		CarrierBillingPhoneInputOrangePopup phone = StartCarrierSubscription("11", "87654321");
+		CarrierBillingPhoneInputOrangePopup phone = StartCarrierSubscription("1187654321");
 		Assert.Equal("Check the number", phone._errorMessage.text);
 
 		Android.Billing.CarrierId = "7";
@@ -204,10 +198,10 @@ public class SubscriptionFlowTests : IDisposable
 	[Fact]
 	public void PinNotReceivedResendsToTheSameNumberOrGoesBackToThePhone()
 	{
+		Build("BR");
 		Android.Billing.PinCaptureSeconds = 1f;
 		Android.Billing.CarrierId = "7";
-		Build("BR", carrierBilling: true);
-		CarrierBillingPhoneInputOrangePopup phone = StartCarrierSubscription("11", "987654321");
+		CarrierBillingPhoneInputOrangePopup phone = StartCarrierSubscription("11987654321");
 		Assert.True(Player.RunUntil(() => Ui.Open<CarrierBillingPinInputOrangePopup>() != null, 3));
 		string sent = (string)Call("subscribe").Args[0];
 
@@ -231,7 +225,7 @@ public class SubscriptionFlowTests : IDisposable
 	[Fact]
 	public void FortumoReportsItselfUnsupported()
 	{
-		ScenarioManager scenario = Build("FR", carrierBilling: true);
+		ScenarioManager scenario = Build("FR");
 		scenario.HandleOnClickLockedVideo("dino");
 		Player.RunFrames(2);
 		Ui.Tap(Ui.Open<SubscriptionPopupOrange>()._singleButton);
@@ -244,17 +238,14 @@ public class SubscriptionFlowTests : IDisposable
 	[Fact]
 	public void BokuFailsUnpaidAndSubscribesWhenApproved()
 	{
-		// No shipped scenario offers Boku (and GB is no supported location): the carrier offer of
-		// the BR one, with Boku's SKU and without its opt-in, for a GB location.
-		Build("GB", carrierBilling: true);
-		Dictionary<string, object> context = Context("BR", "open_expired", "native_subscription");
-		context["product_carrier_sku"] = BokuManager.SKU1;
-		context.Remove("optin_title");
+		// GB's offer on a locked video: its popup's buy button, the gate, then Boku.
+		ScenarioManager scenario = Build("GB");
 		for (int approved = 0; approved < 2; approved++)
 		{
 			Android.Billing.ApproveBoku = approved == 1;
-			Assert.True(ScenarioAction.BuildAction("native_subscription", context).Execute());
+			scenario.HandleOnClickLockedVideo("dino");
 			Player.RunFrames(2);
+			Ui.Tap(Ui.Open<SubscriptionPopupOrange>()._singleButton);
 			Assert.True(Ui.PassGate());
 			Player.RunFrames(2);
 			Assert.Null(Ui.Open<WaitingPopup>());
@@ -264,20 +255,19 @@ public class SubscriptionFlowTests : IDisposable
 		Assert.Equal(0, PlayerPrefs.GetInt("BokuPendingSubscriptionKey"));
 	}
 
-	// ---- restore and cancel
+	// ---- restore
 
 	[Fact]
 	public void CarrierRestoreAsksThePinAndRestoresWhenApproved()
 	{
+		Build("BR");
 		Android.Billing.PinCaptureSeconds = 1f;
 		Android.Billing.CarrierId = "7";
-		Build("BR", carrierBilling: true);
 		Assert.True(ScenarioAction.BuildAction("show_subscription_popup", Context("BR", "open")).Execute());
 		Player.RunFrames(2);
 		Ui.Tap(Ui.Open<SubscriptionPopupOrange>()._clickHere);
 		CarrierBillingPhoneInputOrangePopup phone = Ui.Open<CarrierBillingPhoneInputOrangePopup>();
-		phone._ddd.text = "11";
-		phone._phone.text = "987654321";
+		Ui.Type(phone._keyboard, "11987654321");
 		Ui.Tap(phone._submitButton);
 		Assert.True(Player.RunUntil(() => Ui.Open<CarrierBillingPinInputOrangePopup>() != null, 3));
 		Assert.NotNull(Call("restoreSubscription"));
@@ -290,7 +280,7 @@ public class SubscriptionFlowTests : IDisposable
 	[Fact]
 	public void KiwiRestoreTriesEachSkuAndRestoresWhenKiwiHoldsOne()
 	{
-		ScenarioManager scenario = Build("FR", carrierBilling: true);
+		ScenarioManager scenario = Build("FR");
 		for (int approved = 0; approved < 2; approved++)
 		{
 			Android.Billing.KiwiSku = approved == 1 ? FortumoManager.SKU2 : null;
@@ -308,43 +298,20 @@ public class SubscriptionFlowTests : IDisposable
 	[Fact]
 	public void PartnerRestoreSendsTheCarrierAndRestoresWhenApproved()
 	{
-		Android.Billing.PinCaptureSeconds = 1f;
-		ContentServer.Start();
-		ContentServer.MapHosts();
 		ScenarioManager scenario = Build("BR");
+		Android.Billing.PinCaptureSeconds = 1f;
 		scenario.HandleOnClickLockedVideo("dino");
 		Player.RunFrames(2);
 		Ui.Tap(Object.FindObjectOfType<RestoreItemController>());
 		CarrierBillingRestorePhoneInputOrangePopup phone = Ui.Open<CarrierBillingRestorePhoneInputOrangePopup>();
 		Assert.Null(Ui.Open<SubscriptionPopupOrangePartnerRestore>());
-		phone._ddd.text = "11";
-		phone._phone.text = "987654321";
+		Ui.Type(phone._keyboard, "11987654321");
 		Ui.Tap(phone._submitButton);
 		Assert.True(Player.RunUntil(() => Ui.Open<CarrierBillingPinInputOrangePopup>() != null, 3));
 		Assert.Equal("{\"countryCode\":\"55\",\"ddd\":\"11\",\"number\":\"987654321\",\"carrierId\":\"1\"}", Call("partnerRestoreSubscription").Args[0]);
 		Assert.False(SubmitPin());
 		Android.Billing.ApproveCarrierPin = true;
 		Assert.True(SubmitPin());
-	}
-
-	[Fact]
-	public void CancelIsRefusedUnpaidAndUnsubscribesWhenTheCarrierHoldsOne()
-	{
-		Build("BR", unpaid: false);
-		ListItemSubscriptionPanel row = Ui.Inactive<ListItemSubscriptionPanel>();
-		Popups.Add(row.gameObject, typeof(ListItemSubscriptionPanel));
-		row._settingsBackButton.TouchNotification = () => { };
-		row.gameObject.SetActive(true);
-		for (int approved = 0; approved < 2; approved++)
-		{
-			Android.Billing.CarrierSubscribed = approved == 1;
-			Ui.Tap(row._button);
-			Ui.Tap(Ui.Open<AlertPopup>()._rightButton);
-			Assert.Equal(approved == 0 ? "Not cancelled" : "Cancelled", Ui.Open<AlertPopupOneButton>()._title.text);
-			Ui.Tap(Ui.Open<AlertPopupOneButton>()._button);
-			Assert.Equal(approved == 0, SubscriptionManager.Instance.Subscribed);
-		}
-		Assert.NotNull(Call("synSubscription"));
 	}
 
 	// ---- promocode, free days, start checks
@@ -406,25 +373,23 @@ public class SubscriptionFlowTests : IDisposable
 		Assert.False(SubscriptionManager.Instance.Subscribed);
 		Assert.Equal(SubscriptionManager.SubscriptionType.None, SubscriptionManager.Instance.CurrentSubscriptionType);
 
-		Player.Reset();
-		Android.Billing.KiwiSku = FortumoManager.SKU1;
-		Build("US", unpaid: false);
+		Build("US", unpaid: false, before: () => Android.Billing.KiwiSku = FortumoManager.SKU1);
 		Assert.Equal(SubscriptionManager.SubscriptionType.Carrier, SubscriptionManager.Instance.CurrentSubscriptionType);
 	}
 
 	// ---- builder
 
-	ScenarioManager Build(string location, string scenario = null, bool carrierBilling = false, bool unpaid = true)
+	// The host's entry scene with the location saved and its start held back (no loader, no world): the
+	// saved location resolved as the loader does, with its shipped scenario or the one given.
+	ScenarioManager Build(string location, string scenario = null, bool unpaid = true, Action before = null)
 	{
-		PlayerPrefs.SetString("CountryCodeKey", location);
-		new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
-		LocationProvider provider = Ui.Locations(location, scenario);
+		Ui.Open(location, false, before);
+		Object.FindObjectOfType<ApplicationStartup>().gameObject.SetActive(false);
+		LocationProvider provider = LocationProvider.Instance;
+		if (scenario != null)
+			provider.GetContentCountryFromPlayerPrefs()._embeddedScenario = new TextAsset(scenario);
 		provider.StartCoroutine(provider.ResolveContentLocation(null, null));
-		Ui.Windows();
-		foreach (Type type in new[] { typeof(SubscriptionManager), typeof(KiwiManager), typeof(CarrierIABManager), typeof(GoogleIABManager), typeof(InAppBillingEventListener), typeof(BokuManager), typeof(FortumoManager), typeof(DownloadManager) })
-			new GameObject(type.Name).AddComponent(type);
-		ScenarioManager scenarioManager = new GameObject("ScenarioManager").AddComponent<ScenarioManager>();
-		scenarioManager._enableCarrierBilling = carrierBilling;
+		ScenarioManager scenarioManager = ScenarioManager.Instance;
 		Assert.True(Player.RunUntil(() => scenarioManager.ScenarioProcessed && Android.Calls.Exists(c => c.Method == "checkSubscriptions"), 5));
 		Player.RunFrames(2);
 		if (unpaid)
@@ -454,13 +419,12 @@ public class SubscriptionFlowTests : IDisposable
 		Ui.Tap(Ui.Open<SubscriptionConfirmationPopup>()._confirmButton);
 	}
 
-	// Goes on to the phone popup and submits the number typed into it.
-	static CarrierBillingPhoneInputOrangePopup StartCarrierSubscription(string ddd, string number)
+	// Goes on to the phone popup and submits the number (area code first) typed on its keypad.
+	static CarrierBillingPhoneInputOrangePopup StartCarrierSubscription(string number)
 	{
 		StartCarrierSubscription();
 		CarrierBillingPhoneInputOrangePopup phone = Ui.Open<CarrierBillingPhoneInputOrangePopup>();
-		phone._ddd.text = ddd;
-		phone._phone.text = number;
+		Ui.Type(phone._keyboard, number);
 		Ui.Tap(phone._submitButton);
 		return phone;
 	}
@@ -469,7 +433,7 @@ public class SubscriptionFlowTests : IDisposable
 	static bool SubmitPin()
 	{
 		CarrierBillingPinInputOrangePopup pin = Ui.Open<CarrierBillingPinInputOrangePopup>();
-		pin._pinCode.text = "1234";
+		Ui.Type(pin._keyboard, "1234");
 		Ui.Tap(pin._submitButton);
 		Player.RunFrames(2);
 		return Ui.Open<CarrierBillingPinInputOrangePopup>() == null && SubscriptionManager.Instance.Subscribed;

@@ -73,7 +73,7 @@ public class SubscriptionRulesTests
 			Assert.Equal(((List<object>)data["events"]).Count, built);
 			Assert.True(ids.Add(scenario.Id), file);
 		}
-		Assert.Equal(13, ids.Count);
+		Assert.Equal(14, ids.Count);
 	}
 
 	[Fact]

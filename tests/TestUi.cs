@@ -130,4 +130,17 @@ static class Ui
 			Press(gate, digit);
 		return Player.RunUntil(() => Open<ParentalGateOrangePopup>() == null, 3f);
 	}
+
+	/// <summary>The key of a popup's on-screen keypad that types this digit ("" for backspace).</summary>
+	public static Key KeyOf(GameObject keyboard, string input)
+	{
+		return keyboard.GetComponentsInChildren<Key>().Single(key => key._input == input);
+	}
+
+	/// <summary>Taps the digits on a popup's on-screen keypad.</summary>
+	public static void Type(GameObject keyboard, string digits)
+	{
+		foreach (char digit in digits)
+			Tap(KeyOf(keyboard, digit.ToString()));
+	}
 }

@@ -244,63 +244,38 @@ public class WindowsTests : IDisposable
 	[Fact]
 	public void KeypadFillsAreaCodeThenPhoneAndPinWithBackspaceRepeatingWhileHeld()
 	{
-		Dictionary<string, Key> keys = Keypad(Key.KeyboardMode.Phone);
-		Key back = keys[""];
-		foreach (char digit in "11987")
-			Ui.Tap(keys[digit.ToString()]);
-		Assert.Equal("11", back._ddd.text);
-		Assert.Equal("987", back._phone.text);
-		Assert.False(back._hint.gameObject.activeSelf);
+		CarrierBillingPhoneInputOrangePopup phone = (CarrierBillingPhoneInputOrangePopup)_windows.CreateCarrierBillingPhoneInputPopup("", "", null, false, null, null, SubscriptionAction.SubscriptionPopupFlowTemplate.Orange);
+		Key back = Ui.KeyOf(phone._keyboard, "");
+		Ui.Type(phone._keyboard, "11987");
+		Assert.Equal("11", phone._ddd.text);
+		Assert.Equal("987", phone._phone.text);
+		Assert.False(phone._hint.gameObject.activeSelf);
 		for (int i = 0; i < 4; i++)
 			Ui.Tap(back);
-		Assert.Equal("1", back._ddd.text);
-		Assert.Equal("", back._phone.text);
-		foreach (char digit in "123456789012")
-			Ui.Tap(keys[digit.ToString()]);
-		Assert.Equal("11", back._ddd.text);
-		Assert.Equal("2345678901", back._phone.text);
+		Assert.Equal("1", phone._ddd.text);
+		Assert.Equal("", phone._phone.text);
+		Ui.Type(phone._keyboard, "123456789012");
+		Assert.Equal("11", phone._ddd.text);
+		Assert.Equal("2345678901", phone._phone.text);
 
 		back.SendMessage("OnPress", true);
 		Player.RunFor(0.4f);
-		Assert.Equal("234567890", back._phone.text);
+		Assert.Equal("234567890", phone._phone.text);
 		Player.RunFor(1f);
-		string held = back._phone.text;
+		string held = phone._phone.text;
 		Assert.True(held.Length < 9);
 		back.SendMessage("OnPress", false);
 		Player.RunFor(1f);
-		Assert.Equal(held, back._phone.text);
+		Assert.Equal(held, phone._phone.text);
 
-		keys = Keypad(Key.KeyboardMode.PinCode);
-		foreach (char digit in "98765")
-			Ui.Tap(keys[digit.ToString()]);
-		Assert.Equal("9876", keys[""]._pinCode.text);
-		back = keys[""];
+		CarrierBillingPinInputOrangePopup pin = _windows.CreateCarrierBillingPinInputOrangePopup("11", held, null, null, null);
+		Ui.Type(pin._keyboard, "98765");
+		Assert.Equal("9876", pin._pinCode.text);
+		back = Ui.KeyOf(pin._keyboard, "");
 		back.SendMessage("OnPress", true);
 		Player.RunFor(2f);
-		Assert.Equal("", back._pinCode.text);
-		Assert.True(back._hint.gameObject.activeSelf);
-	}
-
-	// The keys of an on-screen keypad (an empty input is backspace) sharing the fields they type into.
-	static Dictionary<string, Key> Keypad(Key.KeyboardMode mode)
-	{
-		GameObject pad = new GameObject("Keypad");
-		Key shared = null;
-		Dictionary<string, Key> keys = new Dictionary<string, Key>();
-		foreach (string input in "0123456789".Select(c => c.ToString()).Append(""))
-		{
-			GameObject key = new GameObject("Key" + input);
-			key.transform.SetParent(pad.transform);
-			key.SetActive(false);
-			Key part = keys[input] = Popups.Add<Key>(key);
-			part._keyboardMode = mode;
-			part._input = input;
-			if (shared != null)
-				(part._panel, part._hint, part._ddd, part._phone, part._pinCode) = (shared._panel, shared._hint, shared._ddd, shared._phone, shared._pinCode);
-			shared = shared ?? part;
-			key.SetActive(true);
-		}
-		return keys;
+		Assert.Equal("", pin._pinCode.text);
+		Assert.True(pin._hint.gameObject.activeSelf);
 	}
 
 	[Fact]
