@@ -27,7 +27,7 @@ namespace BravaVo.Host
 			root.GetComponent<SceneController>()._audioDataCollection = Sounds(root, new[]
 			{
 				"EnterWagon", "WagonClickedKey", "Motor", "TrainLightOn", "TrainLightOff", "ShowFlower", "HideFlower", "Select", "Back",
-				"LupiWhistle", "LupiHumm", "LupiAham",
+				"LupiWhistle", "LupiHumm", "LupiAham", "ClickTv",
 			}.Concat(RandomWorldSounds).Concat(ParticleSounds).ToArray());
 			GameObject camera = Child(root, "Main Camera");
 			camera.tag = "MainCamera";

@@ -138,7 +138,7 @@ public class ContentTests : IDisposable
 		Place("dino", "dino2.mp4");
 		OpenWorld();
 		Player.Click(RandomTvButton.Instance.gameObject);
-		Player.Frame();
+		Assert.True(Player.RunUntil(() => StandIn.Android.PlayedVideos.Count > 0, 5));
 
 		// owl2 is premium: open during the trial the scenario starts on the first open.
 		object[][] items = Playlist().OrderBy(a => (string)a[1]).ToArray();

@@ -15,6 +15,8 @@ static class Ui
 	/// <summary>A fresh data folder and the host's start (its prefs set by before), run up to the world.</summary>
 	public static WindowsManager Open(string country = null, bool toWorld = true, Action before = null)
 	{
+		// The last test's app is closed first, so what it writes as it closes stays in its own data folder.
+		Player.Reset();
 		Settings.DataPath = Path.Combine(Path.GetTempPath(), "windows-" + Guid.NewGuid().ToString("N"));
 		Settings.Quiet = true;
 		Start.Serve();
