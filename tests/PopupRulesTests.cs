@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using StandIn;
 using Syvelix.BravaVo;
 using UnityEngine;
@@ -12,11 +11,7 @@ public class PopupRulesTests : IDisposable
 
 	public PopupRulesTests()
 	{
-		Settings.DataPath = Path.Combine(Path.GetTempPath(), "gamed-" + Guid.NewGuid().ToString("N"));
-		Player.Reset();
-		new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>().enabled = false;
-		Ui.Locations();
-		_windows = Ui.Windows();
+		_windows = Ui.Open(toWorld: false);
 	}
 
 	public void Dispose()

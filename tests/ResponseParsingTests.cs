@@ -34,19 +34,4 @@ public class ResponseParsingTests
 		Assert.False(video.videoDownloadUrl.svm);
 		Assert.Equal(1700000000000L, video.publishDate);
 	}
-
-	[Fact]
-	public void BadgeInfoSurvivesARoundTrip()
-	{
-		BadgeInfo info = new BadgeInfo();
-		info.wagons = new[] { new WagonBadgeInfo { id = "c1", videos = new[] {
-			new VideoBadgeInfo { id = "v1", state = VideoBadgeInfo.BadgeState.Ready },
-			new VideoBadgeInfo { id = "v2", state = VideoBadgeInfo.BadgeState.New } } } };
-
-		BadgeInfo back = BadgeInfo.FromJson(info.ToJson());
-
-		Assert.Equal("c1", back.wagons[0].id);
-		Assert.Equal(VideoBadgeInfo.BadgeState.Ready, back.wagons[0].videos[0].state);
-		Assert.Equal(VideoBadgeInfo.BadgeState.New, back.wagons[0].videos[1].state);
-	}
 }

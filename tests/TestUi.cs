@@ -7,9 +7,8 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The player's part in the window and subscription jobs (taps, the parental gate's digits) and the
-// strings the tests read from the project's localisation data, on the host's start or on the entry scene's LocationProvider and
-// WindowsManager alone (the host wires the popup prefabs).
+// The player's part in the window and subscription jobs (taps, the parental gate's digits, the keypads)
+// and the strings the tests read from the project's localisation data, on the host's start.
 static class Ui
 {
 	/// <summary>A fresh data folder and the host's start (its prefs set by before), run up to the world.</summary>
@@ -37,40 +36,10 @@ static class Ui
 		Player.Reset();
 	}
 
-	/// <summary>The entry scene's LocationProvider alone: the location, US and GLOBAL, each with its shipped scenario or the one given.</summary>
-	public static LocationProvider Locations(string location = "US", string scenario = null)
-	{
-		LocationProvider provider = Inactive<LocationProvider>();
-		provider._supportedLocations = ScriptableObject.CreateInstance<SupportedLocations>();
-		provider._supportedLocations._locations = new[] { "US", "GLOBAL", location }.Distinct().Select(code => new LocationData
-		{
-			_locationCode = code, _locationLanguage = "en-us", _embeddedScenario = new TextAsset(code == location && scenario != null ? scenario : Scenario(code)),
-		}).ToArray();
-		provider._localizationData = Start.Asset<LocalizationData>("Localization.json");
-		provider.gameObject.SetActive(true);
-		return provider;
-	}
-
-	/// <summary>The entry scene's WindowsManager alone.</summary>
-	public static WindowsManager Windows()
-	{
-		WindowsManager windows = Inactive<WindowsManager>();
-		Popups.Wire(windows);
-		windows.gameObject.SetActive(true);
-		return windows;
-	}
-
 	/// <summary>The shipped scenario of a location (GLOBAL's where it has none).</summary>
 	public static string Scenario(string code)
 	{
 		return Start.ReadAsset(Path.Combine("Scenarios", (File.Exists(Path.Combine(Start.AssetsPath, "Scenarios", code + ".json")) ? code : "GLOBAL") + ".json"));
-	}
-
-	public static T Inactive<T>() where T : Component
-	{
-		GameObject owner = new GameObject(typeof(T).Name);
-		owner.SetActive(false);
-		return owner.AddComponent<T>();
 	}
 
 	public static string Text(string key)
