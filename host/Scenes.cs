@@ -99,6 +99,8 @@ namespace BravaVo.Host
 			AudioDataCollection sounds = root.AddComponent<AudioDataCollection>();
 			sounds.Sounds = new[] { new AudioData { Id = "Vignette", Audio = Clip("Vignette", 2f) } };
 			root.GetComponent<SceneController>()._audioDataCollection = sounds;
+			// The world is loaded behind the loader once its bundle is in.
+			root.GetComponent<SceneController>().PreLoadScenes = new[] { SceneData.SceneCategory.World };
 
 			LoaderManager loader = Child(root, "LoaderManager").AddComponent<LoaderManager>();
 			loader._camera = Child(root, "LoaderCamera").AddComponent<Camera>();

@@ -93,9 +93,7 @@ public class StartTests : IDisposable
 		Start.Open();
 		PlayerPrefs.SetString("forcedSkin", Application.version);
 		PlayerPrefs.SetString("selectedSkin", "Classic");
-		Assert.True(Player.RunUntil(() => Object.FindObjectOfType<LoaderManager>() != null));
-		// The loader scene preloads the world (read in its Start, as from the scene file).
-		SceneManager.FindSceneController(Object.FindObjectOfType<LoaderManager>().gameObject).PreLoadScenes = new[] { SceneData.SceneCategory.World };
+		// The loader scene preloads the world.
 		string preloaded = null;
 		Action watch = () => preloaded ??= Player.LoadedScenes.Contains("WorldClassic") ? SceneManager.Instance.CurrentSceneName + " " + BundlesManager.WorldBundleReady : null;
 		Player.EndOfFrame += watch;
