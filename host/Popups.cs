@@ -72,6 +72,8 @@ namespace BravaVo.Host
 					popup.Value.GetField("_flowTemplate")?.SetValue(prefab.GetComponent(popup.Value), SubscriptionAction.SubscriptionPopupFlowTemplate.Orange);
 				typeof(WindowsManager).GetField(popup.Key).SetValue(windows, prefab);
 			}
+			// The alert's background sprite, whose width follows the popup's size.
+			windows._alertPopupPrefab.GetComponent<AlertPopup>()._backgroundTransform.gameObject.AddComponent<UISprite>();
 			windows._carrierBillingPhoneInputBluePopupPrefab.GetComponent<ProductPrefabLinkTool>()._prefabToLink = Prefab("PhoneInputBlue", typeof(CarrierBillingPhoneInputBluePopup));
 			ParentalGateOrangePopup gate = windows._parentalGateOrangePopupPrefab.GetComponent<ParentalGateOrangePopup>();
 			for (int n = 1; n <= 9; n++)

@@ -54,7 +54,6 @@ public class WindowsTests : IDisposable
 	[Fact]
 	public void AlertsShowTheirLocalizedKeysAndRunTheTappedButtonsActionBeforeFadingOut()
 	{
-		_windows._alertPopupPrefab.GetComponent<AlertPopup>()._backgroundTransform.gameObject.AddComponent<UISprite>();
 		List<string> done = new List<string>();
 		_windows.ShowAlertPopup(AlertPopup.PopupSize.Big, "AlertPopupCancelSubscription", "SettingsMenuItemSupport", "No", "Yes", () => done.Add("no"), () => done.Add("yes"));
 		AlertPopup alert = Ui.Open<AlertPopup>();
@@ -72,7 +71,7 @@ public class WindowsTests : IDisposable
 		Player.PressKey(KeyCode.Escape);
 		Player.RunFrames(3);
 		Assert.Null(Ui.Open<AlertPopupOneButton>());
-		_windows.ShowAlertPopupOneButton("t", "m", "OK", () => done.Add("ok"));
+		_windows.ShowAlertPopupOneButton("AlertPopupCancelSubscription", "SettingsMenuItemSupport", "OK", () => done.Add("ok"));
 		Player.Frame();
 		Ui.Tap(Ui.Open<AlertPopupOneButton>()._button);
 		Assert.Equal(new[] { "yes", "ok" }, done);
