@@ -166,7 +166,7 @@ public class CarrierBillingPhoneInputBluePopup : CarrierBillingPhoneInputPopup
 
     public override string GetDDD()
     {
-        return string.Empty;
+        return _dddInput != null ? _dddInput.value : string.Empty;
     }
 
     public override string GetPhone()

@@ -218,7 +218,13 @@ public class SettingsTests : IDisposable
 		TapRow<ListItemRestoreSms>();
 		Player.RunFrames(2);
 		Assert.Null(Ui.Open<SettingsScreen>());
-		Assert.NotNull(Ui.Open<CarrierBillingPhoneInputBluePopup>());
+		// The area code typed in its own field goes with the number to the carrier.
+		CarrierBillingPhoneInputBluePopup phone = Ui.Open<CarrierBillingPhoneInputBluePopup>();
+		Android.Billing.CarrierId = "7";
+		(phone._dddInput.value, phone._phoneInput.value) = ("11", "987654321");
+		Ui.Tap(phone._submitButton);
+		Assert.True(Player.RunUntil(() => PlayerPrefs.HasKey("carrier.ddd"), 3));
+		Assert.Equal("11", PlayerPrefs.GetString("carrier.ddd"));
 	}
 
 	[Fact]
