@@ -83,6 +83,10 @@ namespace BravaVo.Host
 			Menu(root);
 			Child(root, "SwitchSkinButton").AddComponent<SwitchSkinButton>()._skinAnchor = Child(root, "SkinAnchor").AddComponent<UIAnchor>();
 			Child(root, "ShopCartButton").AddComponent<ShopCartButton>()._skinAnchor = Child(root, "ShopAnchor").AddComponent<UIAnchor>();
+			// The world's buttons hide themselves in Awake and their code shows them: tagged so that
+			// the world, shown again, does not hide them.
+			foreach (string button in new[] { "TvAnchor", "TvAnchor/RandomTvButton", "SwitchSkinButton", "ShopCartButton", "ParentMenuPivot" })
+				root.transform.Find(button).gameObject.tag = SceneManager.NotDisableTag;
 			return root;
 		}
 
@@ -101,8 +105,14 @@ namespace BravaVo.Host
 			mountains._mountainPrefab = Player.NewPrefab("Mountain");
 			mountains._mountainPrefab.AddComponent<CircleController>()._autoInitialize = false;
 			mountains._mountainPrefab.AddComponent<SpriteRenderer>();
-			foreach (string sprite in new[] { "", "Day", "Night" }.SelectMany(time => new[] { 1, 2, 3 }.Select(n => "Mountain0" + n + time)))
-				Wire(mountains, sprite, Art(sprite));
+			// Each day sprite is its base sprite, which night swaps by reference.
+			foreach (string sprite in new[] { 1, 2, 3 }.Select(n => "Mountain0" + n))
+			{
+				Sprite art = Art(sprite);
+				Wire(mountains, sprite, art);
+				Wire(mountains, sprite + "Day", art);
+				Wire(mountains, sprite + "Night", Art(sprite + "Night"));
+			}
 
 			GameObject hills = Player.NewPrefab("Hills");
 			DayCycleColorController tint = Child<DayCycleColorController>(hills, "Hill");

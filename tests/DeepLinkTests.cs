@@ -33,6 +33,19 @@ public class DeepLinkTests : IDisposable
 	}
 
 	[Fact]
+	public void TheWorldLeftThroughALinkShowsItsButtonsWhenItComesBack()
+	{
+		Assert.True(Start.RunToWorld());
+		Android.UnitySendMessage("ScenarioManager", "OpenUrl", "bravavo://character/owl");
+		Assert.True(Player.RunUntil(() => WorldTests.Current(SceneData.SceneCategory.VideoWagon), 10));
+		Player.Click(Object.FindObjectOfType<BackButton>().gameObject);
+		Assert.True(Player.RunUntil(() => WorldTests.Current(SceneData.SceneCategory.World), 10));
+		Player.RunFor(3f);
+		Assert.True(SwitchSkinButton.Instance.gameObject.activeInHierarchy);
+		Assert.True(Object.FindObjectOfType<ParentMenu>() != null);
+	}
+
+	[Fact]
 	public void FeedbackLinkOpensTheFeedbackScreen()
 	{
 		Assert.True(Start.RunToWorld());

@@ -160,12 +160,13 @@ public class WorldTests : IDisposable
 		DoubleStateAttachments lights = wagon._doubleStateElements.Single();
 		UITexture trainLight = Object.FindObjectOfType<LightController>().GetComponent<UITexture>();
 		LayerManager layers = Object.FindObjectOfType<LayerManager>();
+		SpriteRenderer[] mountains = Object.FindObjectOfType<MountainsController>().GetComponentsInChildren<SpriteRenderer>();
 		Func<string> music = () => AudioManager.Instance.GetComponent<AudioSource>().clip.name;
 		// The intro's music has faded in before the clock moves.
 		Player.RunFor(4f);
 		try
 		{
-			foreach (var (hour, night) in new[] { (18, false), (19, true), (5, true), (6, false) })
+			foreach (var (hour, night) in new[] { (18, false), (19, true), (5, true), (6, false), (19, true) })
 			{
 				ClockAt(hour);
 				Player.RunFor(8f);
@@ -173,6 +174,7 @@ public class WorldTests : IDisposable
 				Assert.Equal(night ? "Night" : "Day", music());
 				Assert.Equal(night ? lights.State1 : lights.State2, wagon.SkeletonAnimation.skeleton.FindSlot(lights.SlotName).Attachment.Name);
 				Assert.Equal(night, trainLight.enabled);
+				Assert.All(mountains, mountain => Assert.Equal(night, mountain.sprite.name.EndsWith("Night")));
 				// The skies cross-fade: the one going out is hidden once the other fades in.
 				Assert.Equal(night, layers._nightLayers.Single().gameObject.activeSelf);
 				Assert.Equal(!night, layers._dayLayers.Single().gameObject.activeSelf);
