@@ -18,12 +18,6 @@ namespace BravaVo.Host
 			return category >= SceneData.SceneCategory.AnimalsGame && category <= SceneData.SceneCategory.ShadowsGame;
 		}
 
-		/// <summary>A mini-game whose code is not in src/: its root and SceneController alone.</summary>
-		static GameObject Game(string name)
-		{
-			return SceneRoot(name);
-		}
-
 		/// <summary>The magic piano: a wheel at the centre of the view with a button per mode, and a board
 		/// per mode with its keys (the piano's two keys play its tune) from world (3, 3) on, tagged so that
 		/// the scene manager does not take the keys of the hidden boards for hidden objects.</summary>

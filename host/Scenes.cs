@@ -42,7 +42,8 @@ namespace BravaVo.Host
 					SceneData.SceneCategory.MagicPianoGame => MagicPiano(scene.Name),
 					SceneData.SceneCategory.AnimalsGame => Animals(scene.Name),
 					SceneData.SceneCategory.LearnToDrawGame => LearnToDraw(scene.Name),
-					_ => Game(scene.Name),
+					// A mini-game whose code is not in src/: its root and SceneController alone.
+					_ => SceneRoot(scene.Name),
 				});
 		}
 
