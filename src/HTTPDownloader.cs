@@ -76,6 +76,8 @@ public class HTTPDownloader
 		this._state = State.Downloading;
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
+			// As a request would: never inside the call that starts the download.
+			yield return null;
 			this.Fail(Error.NoInternet, "no connection");
 			yield break;
 		}

@@ -24,6 +24,7 @@ public class WorldTests : IDisposable
 	public void Dispose()
 	{
 		ContentServer.Stop();
+		Settings.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 	}
 
 	// ---- Unity's part, shared by the world and mini-game tests ----
@@ -310,6 +311,13 @@ public class WorldTests : IDisposable
 		// The game's scene came with the other bundles; its resources wait for a tap.
 		Assert.Equal(SkinnablePlaygroundGameButton.PlaygroundButtonState.Unavailable, button.CurrentState);
 		Assert.True(button._downloadIcon.activeSelf);
+		// Offline, the tap's download fails and the button waits for another tap.
+		Settings.InternetReachability = NetworkReachability.NotReachable;
+		Player.Click(button.gameObject);
+		Player.RunFor(1f);
+		Assert.Equal(SkinnablePlaygroundGameButton.PlaygroundButtonState.Unavailable, button.CurrentState);
+		Assert.True(button._downloadIcon.activeSelf);
+		Settings.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Player.Click(button.gameObject);
 		Assert.Equal(SkinnablePlaygroundGameButton.PlaygroundButtonState.Downloading, button.CurrentState);
 		Assert.True(Player.RunUntil(() => button.CurrentState == SkinnablePlaygroundGameButton.PlaygroundButtonState.Available, 10f));
