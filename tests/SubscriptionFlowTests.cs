@@ -174,6 +174,23 @@ public class SubscriptionFlowTests : IDisposable
 		Assert.False(SubscriptionManager.Instance.Subscribed);
 	}
 
+	// With the SIM's charge approved: the PIN request where the carrier is found, else the SMS.
+	[Theory]
+	[InlineData("7", "sendPincode")]
+	[InlineData(null, "sendSMS")]
+	public void SimRouteSubscribesByThePinRequestOrTheSmsWhenApproved(string carrierId, string route)
+	{
+		Build("BR");
+		Android.Msisdn = "+55 11 98765-4321";
+		Android.Billing.CarrierId = carrierId;
+		Android.Billing.ApproveCarrierSim = true;
+		StartCarrierSubscription();
+		Assert.True(Player.RunUntil(() => Ui.Open<SubscriptionAlertPopupOneButton>() != null && Ui.Open<WaitingPopup>() == null, 3));
+		Assert.Equal(new[] { route }, Android.Calls.Select(c => c.Method).Where(m => m == "sendPincode" || m == "sendSMS"));
+		Assert.Equal(SubscriptionManager.SubscriptionType.Carrier, SubscriptionManager.Instance.CurrentSubscriptionType);
+		Assert.Null(Ui.Open<CarrierBillingPhoneInputOrangePopup>());
+	}
+
 	[Fact]
 	public void PhoneAndPinRouteFailsUnpaidAndSubscribesWhenApproved()
 	{

@@ -126,7 +126,7 @@ namespace StandIn
 			Msisdn = "";
 			FreeSpace = null;
 			Billing.CarrierId = null;
-			Billing.ApproveCarrierPin = Billing.CarrierSubscribed = Billing.ApproveBoku = false;
+			Billing.ApproveCarrierPin = Billing.ApproveCarrierSim = Billing.CarrierSubscribed = Billing.ApproveBoku = false;
 			Billing.PinCaptureSeconds = 45f;
 			Billing.KiwiSku = null;
 			Billing.Promocodes.Clear();
@@ -142,7 +142,9 @@ namespace StandIn
 			public static string CarrierId;
 			/// <summary>A PIN typed for a carrier subscribe or restore is accepted.</summary>
 			public static bool ApproveCarrierPin;
-			/// <summary>The carrier holds a subscription (set by an accepted subscribe PIN); only then does cancel succeed.</summary>
+			/// <summary>A subscription charged to the phone's SIM with no PIN typed (PIN request, SMS, one click) is accepted.</summary>
+			public static bool ApproveCarrierSim;
+			/// <summary>The carrier holds a subscription (set by an accepted subscribe PIN, SMS or one click); only then does cancel succeed.</summary>
 			public static bool CarrierSubscribed;
 			/// <summary>How long the carrier plugin waits to intercept the PIN SMS before asking for it (default 45 s).</summary>
 			public static float PinCaptureSeconds;

@@ -67,7 +67,7 @@ namespace StandIn.Java.com.syvelix.bravavo
 	/// <summary>
 	/// Carrier billing. A subscribe or restore waits PinCaptureSeconds for the PIN SMS, then asks
 	/// for the PIN (…PinCodeCaptureTimedOut with the request JSON); the PIN is refused unless
-	/// ApproveCarrierPin. The SIM, SMS and one-click routes fail.
+	/// ApproveCarrierPin. The PIN request, SMS and one-click routes fail unless ApproveCarrierSim.
 	/// </summary>
 	public class CarrierIABPlugin
 	{
@@ -110,9 +110,15 @@ namespace StandIn.Java.com.syvelix.bravavo
 			Android.Billing.CarrierSubscribed = false;
 		}
 
-		public void sendPincode(string json, string sku) { Reply("SendPincodeError", ""); }
-		public void sendSMS(string sku) { Reply("SmsFailedEvent", ""); }
-		public void subscribeInOneClick(string sku) { Reply("SubscribeInOneClickFail", ""); }
+		public void sendPincode(string json, string sku) { Reply(Android.Billing.ApproveCarrierSim ? "SendPincodeSuccess" : "SendPincodeError", ""); }
+		public void sendSMS(string sku) { Reply(ChargeSim() ? "SmsSucceededEvent" : "SmsFailedEvent", ""); }
+		public void subscribeInOneClick(string sku) { Reply(ChargeSim() ? "SubscribeInOneClickSuccess" : "SubscribeInOneClickFail", ""); }
+
+		static bool ChargeSim()
+		{
+			Android.Billing.CarrierSubscribed |= Android.Billing.ApproveCarrierSim;
+			return Android.Billing.ApproveCarrierSim;
+		}
 
 		public void resolvePendingSubscription()
 		{
