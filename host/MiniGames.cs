@@ -11,6 +11,12 @@ namespace BravaVo.Host
 	public static partial class Scenes
 	{
 		static readonly MagicPianoGameController.MagicPianoMode[] PianoModes = (MagicPianoGameController.MagicPianoMode[])Enum.GetValues(typeof(MagicPianoGameController.MagicPianoMode));
+		/// <summary>The modes round the wheel, 60 degrees apart from the piano's 0, as its drag picks them.</summary>
+		static readonly MagicPianoGameController.MagicPianoMode[] Wheel =
+		{
+			MagicPianoGameController.MagicPianoMode.PIANO, MagicPianoGameController.MagicPianoMode.ANIMALS, MagicPianoGameController.MagicPianoMode.NUMBERS,
+			MagicPianoGameController.MagicPianoMode.COLORS, MagicPianoGameController.MagicPianoMode.LEAVES, MagicPianoGameController.MagicPianoMode.STARS,
+		};
 
 		/// <summary>True for the categories of the mini-games, the playground's games.</summary>
 		static bool MiniGame(SceneData.SceneCategory category)
@@ -38,6 +44,9 @@ namespace BravaVo.Host
 				button._camera = camera;
 				button._carouselController = wheel;
 				button._mode = mode;
+				// The wheel stands at a neighbour's angle 60 degrees either side, turned from the left one down to this mode's.
+				button._buttonDegree = 60 * Array.IndexOf(Wheel, mode);
+				(button._leftButtonDegree, button._rightButtonDegree) = ((button._buttonDegree + 60) % 360, (button._buttonDegree + 300) % 360);
 				return button.gameObject;
 			}).ToArray();
 			foreach (MagicPianoGameController.MagicPianoMode mode in PianoModes)

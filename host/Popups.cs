@@ -60,6 +60,9 @@ namespace BravaVo.Host
 			typeof(ListItemPromocodeScreen), typeof(ListItemRestoreSms),
 		};
 
+		/// <summary>The keys' digits, white on their buttons and orange while pressed.</summary>
+		static readonly Color KeyLabel = Color.white, PressedKeyLabel = new Color(0.961f, 0.514f, 0.122f);
+
 		public static void Wire(WindowsManager windows)
 		{
 			windows._camera = Scenes.Child(windows.gameObject, "WindowsCamera").AddComponent<Camera>();
@@ -77,8 +80,11 @@ namespace BravaVo.Host
 			windows._carrierBillingPhoneInputBluePopupPrefab.GetComponent<ProductPrefabLinkTool>()._prefabToLink = Prefab("PhoneInputBlue", typeof(CarrierBillingPhoneInputBluePopup));
 			ParentalGateOrangePopup gate = windows._parentalGateOrangePopupPrefab.GetComponent<ParentalGateOrangePopup>();
 			for (int n = 1; n <= 9; n++)
-				gate._keys.Add(Add<ParentalButton>(Scenes.Child(gate.gameObject, "Key" + n)));
-			gate._keys.ForEach(key => key._input = gate._keys.IndexOf(key) + 1);
+			{
+				ParentalButton key = Add<ParentalButton>(Scenes.Child(gate.gameObject, "Key" + n));
+				(key._input, key._buttonLabel.text, key._normalLabelColor, key._pressedLabelColor) = (n, n.ToString(), KeyLabel, PressedKeyLabel);
+				gate._keys.Add(key);
+			}
 			Keypad(windows._carrierBillingPhoneInputOrangePopupPrefab.GetComponent<CarrierBillingPhoneInputOrangePopup>(), Key.KeyboardMode.Phone);
 			Keypad(windows._carrierBillingPinInputOrangePopupPrefab.GetComponent<CarrierBillingPinInputOrangePopup>(), Key.KeyboardMode.PinCode);
 			CarrierBillingRestorePhoneInputOrangePopup restore = windows._carrierBillingRestorePhoneInputOrangePopupPrefab.GetComponent<CarrierBillingRestorePhoneInputOrangePopup>();
@@ -130,7 +136,7 @@ namespace BravaVo.Host
 				foreach (string label in new[] { "_hint", "_ddd", "_phone", "_pinCode" })
 					typeof(Key).GetField(label).SetValue(key, popup.GetType().GetField(label)?.GetValue(popup));
 				Add(key.gameObject, typeof(Key));
-				key._buttonLabel.text = input;
+				(key._buttonLabel.text, key._normalLabelColor, key._pressedLabelColor) = (input, KeyLabel, PressedKeyLabel);
 				return key;
 			}).ToArray();
 		}

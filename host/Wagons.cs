@@ -52,7 +52,7 @@ namespace BravaVo.Host
 			return root;
 		}
 
-		/// <summary>The shelf (WagonManager or WagonGroupManager) with its camera, UI root, scroll view and strip: the
+		/// <summary>The shelf (WagonManager or WagonGroupManager) with its camera (the sky's colour by day and by night), UI root, scroll view and strip: the
 		/// backgrounds, where the first tiles stand, the drag that moves the strip up to its last tile, the back button.</summary>
 		static T Shelf<T>(GameObject root) where T : MonoBehaviour
 		{
@@ -74,6 +74,7 @@ namespace BravaVo.Host
 				("_camera", camera), ("_root", ui), ("_scrollView", scrollView), ("_hierarchy", strip.transform), ("_leftBackground", left.GetComponent<UISprite>()),
 				("_centerBackgroundSprite", center.GetComponent<UISprite>()), ("_rightBackground", right.GetComponent<UISprite>()), ("_shelfFirstPositionUp", Child(strip, "Up").transform),
 				("_shelfFirstPositionDown", Child(strip, "Down").transform), ("_backButton", Child<BackButton>(root, "Back")), ("_dragBehaviour", drag),
+				("_dayColor", DaySky[0]), ("_nightColor", NightSky[0]),
 			})
 				Wire(shelf, field, value);
 			return shelf;
@@ -119,7 +120,7 @@ namespace BravaVo.Host
 		}
 
 		/// <summary>The lullaby room: its background with the lamp hung on the "lamp" slot (the lamp's collider fills the
-		/// view; two songs, its on/off animations and sound, its light), the camera and the back button.</summary>
+		/// view; two songs, its on/off animations and sound, its light), the camera (the sky's colour by day and by night) and the back button.</summary>
 		static GameObject Lullaby(string name)
 		{
 			GameObject root = SceneRoot(name, "Back", "Lamp", "Song1", "Song2");
@@ -136,7 +137,7 @@ namespace BravaVo.Host
 			Wire(lampSlot, "_prefab", lamp);
 			Camera camera = Child<Camera>(root, "Camera");
 			camera.transform.localPosition = new Vector3(0f, 0f, -10f);
-			foreach (var (field, value) in new (string, object)[] { ("_lullabyObjects", new[] { lampSlot }), ("_backButton", Child<BackButton>(root, "Back")), ("_background", Child<SkeletonAnimation>(roomObject, "Background")), ("_backgroundAspectRatio", 16f / 9f), ("_camera", camera), ("_lampSlot", "lamp") })
+			foreach (var (field, value) in new (string, object)[] { ("_lullabyObjects", new[] { lampSlot }), ("_backButton", Child<BackButton>(root, "Back")), ("_background", Child<SkeletonAnimation>(roomObject, "Background")), ("_backgroundAspectRatio", 16f / 9f), ("_camera", camera), ("_lampSlot", "lamp"), ("_dayColor", DaySky[0]), ("_nightColor", NightSky[0]) })
 				Wire(room, field, value);
 			return root;
 		}

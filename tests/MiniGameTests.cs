@@ -85,9 +85,14 @@ public class MiniGameTests : IDisposable
 		}
 		Assert.True(AudioManager.Instance.GetComponentsInChildren<AudioSource>().Any(s => s.clip != null && s.clip.name == "CarouselSelect"));
 
-		// A tap on a mode's button picks it at once.
-		Player.Click(Object.FindObjectsOfType<CarouselButton>().Single(b => b._mode == MagicPianoGameController.MagicPianoMode.STARS).gameObject);
-		Assert.NotNull(board(MagicPianoGameController.MagicPianoMode.STARS));
+		// A tap on a mode's button picks it at once and turns the wheel to that mode's angle.
+		foreach (var (_, mode, centre) in sectors.Append(sectors[4]))
+		{
+			Player.Click(Object.FindObjectsOfType<CarouselButton>().Single(b => b._mode == mode).gameObject);
+			Assert.NotNull(board(mode));
+			Player.RunFor(1f);
+			Assert.Equal(centre, wheel.transform.eulerAngles.z, 2);
+		}
 
 		// A key plays its note; the first key of a board's visit counts one interaction.
 		PressKey("STARS");

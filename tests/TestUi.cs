@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The player's part in the window and subscription jobs (taps, the parental gate's digits, the keypads)
+// The player's part in the window and subscription jobs (taps, the parental gate's digits as its keys show them, the keypads)
 // and the strings the tests read from the project's localisation data, on the host's start.
 static class Ui
 {
@@ -61,7 +61,7 @@ static class Ui
 
 	public static void Press(ParentalGateOrangePopup gate, char digit)
 	{
-		Player.Click(gate._keys[digit - '1'].gameObject);
+		Player.Click(gate._keys.Single(key => key._buttonLabel.text == digit.ToString()).gameObject);
 	}
 
 	/// <summary>Types the three digits the open gate shows; true when it then closes.</summary>

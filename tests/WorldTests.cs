@@ -25,6 +25,8 @@ public class WorldTests : IDisposable
 	{
 		ContentServer.Stop();
 		Settings.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Environment.SetEnvironmentVariable("TZ", null);
+		TimeZoneInfo.ClearCachedData();
 	}
 
 	// ---- Unity's part, shared by the world and mini-game tests ----
@@ -165,26 +167,18 @@ public class WorldTests : IDisposable
 		Func<string> music = () => AudioManager.Instance.GetComponent<AudioSource>().clip.name;
 		// The intro's music has faded in before the clock moves.
 		Player.RunFor(4f);
-		try
+		foreach (var (hour, night) in new[] { (18, false), (19, true), (5, true), (6, false), (19, true) })
 		{
-			foreach (var (hour, night) in new[] { (18, false), (19, true), (5, true), (6, false), (19, true) })
-			{
-				ClockAt(hour);
-				Player.RunFor(8f);
-				Assert.Equal(night, DayCycleManager.CachedIsNight);
-				Assert.Equal(night ? "Night" : "Day", music());
-				Assert.Equal(night ? lights.State1 : lights.State2, wagon.SkeletonAnimation.skeleton.FindSlot(lights.SlotName).Attachment.Name);
-				Assert.Equal(night, trainLight.enabled);
-				Assert.All(mountains, mountain => Assert.Equal(night, mountain.sprite.name.EndsWith("Night")));
-				// The skies cross-fade: the one going out is hidden once the other fades in.
-				Assert.Equal(night, layers._nightLayers.Single().gameObject.activeSelf);
-				Assert.Equal(!night, layers._dayLayers.Single().gameObject.activeSelf);
-			}
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("TZ", null);
-			TimeZoneInfo.ClearCachedData();
+			ClockAt(hour);
+			Player.RunFor(8f);
+			Assert.Equal(night, DayCycleManager.CachedIsNight);
+			Assert.Equal(night ? "Night" : "Day", music());
+			Assert.Equal(night ? lights.State1 : lights.State2, wagon.SkeletonAnimation.skeleton.FindSlot(lights.SlotName).Attachment.Name);
+			Assert.Equal(night, trainLight.enabled);
+			Assert.All(mountains, mountain => Assert.Equal(night, mountain.sprite.name.EndsWith("Night")));
+			// The skies cross-fade: the one going out is hidden once the other fades in.
+			Assert.Equal(night, layers._nightLayers.Single().gameObject.activeSelf);
+			Assert.Equal(!night, layers._dayLayers.Single().gameObject.activeSelf);
 		}
 	}
 
@@ -370,6 +364,15 @@ public class WorldTests : IDisposable
 		TapScreen();
 		Assert.NotNull(song());
 		Assert.Contains(Logged("App Interaction"), l => l.Contains("\"Name\":\"Lamp\""));
+
+		// The room's sky takes another colour at night.
+		Camera camera = Object.FindObjectOfType<SkinnableLullabyController>().transform.parent.GetComponentsInChildren<Camera>().Single();
+		ClockAt(18);
+		Player.Frame();
+		Color day = camera.backgroundColor;
+		ClockAt(19);
+		Player.Frame();
+		Assert.NotEqual(day, camera.backgroundColor);
 
 		// Back to the world, the playlist stopped.
 		Player.Click(Object.FindObjectOfType<BackButton>().gameObject);
