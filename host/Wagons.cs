@@ -22,7 +22,7 @@ namespace BravaVo.Host
 		static GameObject VideoShelf(string name)
 		{
 			GameObject root = SceneRoot(name, "Back", "Select", "Confirm");
-			WagonManager shelf = Shelf<WagonManager>(root);
+			WagonManager shelf = Shelf<WagonManager>(root, 300f);
 			shelf._bannerLocation = Child<UITexture>(shelf._hierarchy.gameObject, "Banner");
 			shelf._shaderTumb = Shader.Find("Thumb");
 
@@ -42,8 +42,12 @@ namespace BravaVo.Host
 		{
 			GameObject root = SceneRoot(name, "Back");
 			root.GetComponent<SceneController>().PreLoadScenes = new[] { SceneData.SceneCategory.VideoChest };
-			WagonGroupManager shelf = Shelf<WagonGroupManager>(root);
-			shelf._lastGroupPosition = Child(shelf._hierarchy.gameObject, "LastGroup");
+			// The code lays the groups 200 pixels left of where it lays a shelf's videos.
+			WagonGroupManager shelf = Shelf<WagonGroupManager>(root, 500f);
+			// The last group stands in the strip's last 1024 pixels, which the code adds to the centre for it.
+			UIWidget lastGroup = Child<UIWidget>(shelf._hierarchy.gameObject, "LastGroup");
+			(lastGroup.width, lastGroup.leftAnchor.target, lastGroup.leftAnchor.absolute) = (1024, shelf._rightBackground, -1024);
+			shelf._lastGroupPosition = lastGroup.gameObject;
 			shelf._lastGroupSupport = Child(shelf._hierarchy.gameObject, "LastGroupSupport");
 
 			VideoGroupBoxController box = shelf._videoGroupBoxPrefab = Tile<VideoGroupBoxController, GroupBadgeController>("GroupBox", "_badgeNew", "_badgeReady", "_badgeReadyAndNew", "_badgeAllNew");
@@ -52,18 +56,30 @@ namespace BravaVo.Host
 			return root;
 		}
 
-		/// <summary>The shelf (WagonManager or WagonGroupManager) with its camera (the sky's colour by day and by night), UI root, scroll view and strip: the
-		/// backgrounds, where the first tiles stand, the drag that moves the strip up to its last tile, the back button.</summary>
-		static T Shelf<T>(GameObject root) where T : MonoBehaviour
+		/// <summary>The shelf (WagonManager or WagonGroupManager) with its camera (the sky's colour by day and by night), UI root, scroll view and the strip
+		/// in it: the backgrounds, where the first tiles stand, the drag that moves the strip up to the right cap, the back button.</summary>
+		static T Shelf<T>(GameObject root, float tilesAt) where T : MonoBehaviour
 		{
 			T shelf = Child<T>(root, "Shelf");
+			// NGUI's camera: the screen is 2 units high, the UI root's 1536 pixels.
 			Camera camera = Child<Camera>(root, "Camera");
+			camera.orthographicSize = 1f;
 			Transform ui = Child<UIRoot>(root, "UIRoot").transform;
 			ui.localScale = Vector3.one * (2f / 1536f);
+			// The scroll view's panel is clipped to the screen; its origin, where the strip starts, is the screen's left edge.
+			float screen = 1536f * Screen.width / Screen.height;
 			UIScrollView scrollView = Child<UIScrollView>(ui.gameObject, "ScrollView");
-			scrollView.gameObject.AddComponent<UIPanel>();
-			GameObject strip = scrollView.gameObject;
+			scrollView.transform.localPosition = new Vector3(-screen / 2f, 0f, 0f);
+			scrollView.gameObject.AddComponent<UIPanel>().baseClipRegion = new Vector4(screen / 2f, 0f, screen, 1536f);
+			GameObject strip = Child(scrollView.gameObject, "Strip");
 			GameObject left = Widget<UISprite>(strip, "Left"), center = Widget<UISprite>(strip, "Center", 512), right = Widget<UISprite>(strip, "Right");
+			// The left cap at the strip's start, the centre anchored after it and the right cap after the centre, however wide the code makes it.
+			left.transform.localPosition = new Vector3(100f, 0f, 0f);
+			center.GetComponent<UISprite>().leftAnchor.target = left.GetComponent<UISprite>();
+			right.GetComponent<UISprite>().leftAnchor.target = center.GetComponent<UISprite>();
+			// Where the code lays the tiles, placed so that their first column stands right after the left cap.
+			GameObject tiles = Child(strip, "Tiles");
+			tiles.transform.localPosition = new Vector3(tilesAt, 0f, 0f);
 			WagonDragBehaviour drag = Child<WagonDragBehaviour>(root, "Drag");
 			drag._root = ui;
 			drag._offset = strip.transform;
@@ -71,9 +87,9 @@ namespace BravaVo.Host
 			drag._camera = camera;
 			foreach (var (field, value) in new (string, object)[]
 			{
-				("_camera", camera), ("_root", ui), ("_scrollView", scrollView), ("_hierarchy", strip.transform), ("_leftBackground", left.GetComponent<UISprite>()),
-				("_centerBackgroundSprite", center.GetComponent<UISprite>()), ("_rightBackground", right.GetComponent<UISprite>()), ("_shelfFirstPositionUp", Child(strip, "Up").transform),
-				("_shelfFirstPositionDown", Child(strip, "Down").transform), ("_backButton", Child<BackButton>(root, "Back")), ("_dragBehaviour", drag),
+				("_camera", camera), ("_root", ui), ("_scrollView", scrollView), ("_hierarchy", tiles.transform), ("_leftBackground", left.GetComponent<UISprite>()),
+				("_centerBackgroundSprite", center.GetComponent<UISprite>()), ("_rightBackground", right.GetComponent<UISprite>()), ("_shelfFirstPositionUp", Child(tiles, "Up").transform),
+				("_shelfFirstPositionDown", Child(tiles, "Down").transform), ("_backButton", Child<BackButton>(root, "Back")), ("_dragBehaviour", drag),
 				("_dayColor", DaySky[0]), ("_nightColor", NightSky[0]),
 			})
 				Wire(shelf, field, value);

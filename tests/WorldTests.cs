@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using BravaVo.Host;
 using static BravaVo.Host.Scenes;
 using StandIn;
@@ -421,12 +422,35 @@ public class WorldTests : IDisposable
 
 	// ---- rules the jobs rest on ----
 
+	/// <summary>A copy of the server's data where the owl's videos and the dino's groups run far past the screen, each with its own thumbnail "long{i}.jpg".</summary>
+	static string LongShelves()
+	{
+		string data = ContentTests.CopyServerData(), cn = Path.Combine(data, "bravavo_android", "cn");
+		string collection = Path.Combine(cn, "data", "collections", "owl.json.tmpl"), main = Path.Combine(cn, "data", "bravavo_main_v2.json");
+		JsonNode owl = JsonNode.Parse(File.ReadAllText(collection)), catalogue = JsonNode.Parse(File.ReadAllText(main));
+		JsonArray videos = owl["data"]["videos"].AsArray(), groups = catalogue["data"]["groupOfCharacters"][0]["charactersList"].AsArray();
+		JsonNode video = videos[0].DeepClone(), group = groups[0].DeepClone();
+		videos.Clear();
+		groups.Clear();
+		for (int i = 0; i < 40; i++)
+		{
+			JsonNode v = video.DeepClone(), g = group.DeepClone();
+			(v["id"], v["imageUrl"], g["bannerImageUrl"]) = ("owl" + i, "http://content.example/bravavo_android/cn/images/thumbs/long" + i + ".jpg", "http://content.example/bravavo_android/cn/images/groups/long" + i + ".jpg");
+			videos.Add(v);
+			groups.Add(g);
+		}
+		File.WriteAllText(collection, owl.ToJsonString());
+		File.WriteAllText(main, catalogue.ToJsonString());
+		return data;
+	}
+
 	[Theory]
 	[InlineData("owl", SceneData.SceneCategory.VideoWagon)]
 	[InlineData("dino", SceneData.SceneCategory.VideoGroupWagon)]
-	public void TheShelvesDragBetweenTheirEndsAndTheirBackButtonsGoBackOnce(string character, SceneData.SceneCategory category)
+	public void TheShelvesDragBetweenTheirEndsFetchThumbnailsInViewAndTheirBackButtonsGoBackOnce(string character, SceneData.SceneCategory category)
 	{
-		OpenWorld();
+		OpenWorld(LongShelves());
+		Func<int, bool> fetched = i => ContentServer.Requests.Any(r => r.EndsWith("/long" + i + ".jpg"));
 		SkinnableVideoWagonController wagon = Object.FindObjectsOfType<SkinnableVideoWagonController>().Single(w => w.WagonId == character);
 		Assert.True(Player.RunUntil(() => wagon._spinObject == null, 10f));
 		Tap(wagon.gameObject);
@@ -435,15 +459,17 @@ public class WorldTests : IDisposable
 		Transform strip = drag._offset;
 		GameObject back = Object.FindObjectOfType<BackButton>().gameObject;
 
-		// A shelf longer than the screen (its last tile 5000 units on), entered again: back to the
-		// world and in, the shelf's back button handled once.
-		drag._lastTile.localPosition = new Vector3(5000f, 0f, 0f);
+		// Entered again: back to the world and in, the shelf's back button handled once.
 		Player.Click(back);
 		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.World), 10f));
 		Player.RunFor(3f);
 		Tap(wagon.gameObject);
 		Assert.True(Player.RunUntil(() => Current(category), 10f));
-		Player.RunFrames(3);
+		Player.RunFor(2f);
+
+		// Only the thumbnails of the tiles in view are fetched.
+		Assert.True(fetched(0));
+		Assert.False(fetched(39));
 
 		// A flick to the left scrolls the shelf and it glides on after release...
 		Swipe(640f, 560f, 4);
@@ -451,13 +477,15 @@ public class WorldTests : IDisposable
 		Assert.True(released < 0f);
 		Player.RunFrames(5);
 		Assert.True(strip.localPosition.x < released);
-		// ...but never past either end.
+		// ...but never past either end: the start, and the right cap at the screen's right edge.
 		Swipe(100f, 1200f, 10);
 		Player.RunFor(1f);
 		Assert.Equal(0f, strip.localPosition.x);
-		Swipe(1200f, 100f, 10);
-		Player.RunFor(1f);
-		Assert.Equal(-(5000f + 1f - 2f * drag._camera.aspect / drag._root.localScale.x), strip.localPosition.x, 1);
+		for (int i = 0; i < 3; i++)
+			Swipe(1200f, 100f, 10);
+		Player.RunFor(2f);
+		Assert.InRange(drag._camera.WorldToScreenPoint(drag._lastTile.position).x, Screen.width - 1f, Screen.width);
+		Assert.True(fetched(39));
 
 		// One press of back plays one "Back" and goes back once.
 		Player.Click(back);
