@@ -85,7 +85,7 @@ public class MiniGameTests : IDisposable
 		}
 		Assert.True(AudioManager.Instance.GetComponentsInChildren<AudioSource>().Any(s => s.clip != null && s.clip.name == "CarouselSelect"));
 
-		// A tap on a mode's button picks it at once and turns the wheel to that mode's angle.
+		// A tap on a mode's button picks it at once and turns the wheel to that mode's angle (the stars last).
 		foreach (var (_, mode, centre) in sectors.Append(sectors[4]))
 		{
 			Player.Click(Object.FindObjectsOfType<CarouselButton>().Single(b => b._mode == mode).gameObject);
