@@ -105,7 +105,9 @@ public class AlertPopup : AbstractPopup
 
     private void LeftButtonHandler()
     {
-        // The action runs even when the close request is refused, e.g. a press during fade-in.
+        // A press counts only while waiting for input, so a tap during a fade runs no action.
+        if (_state != PopupState.WaitInput)
+            return;
         if(_leftButtonAction != null)
             _leftButtonAction();
 
@@ -114,6 +116,8 @@ public class AlertPopup : AbstractPopup
 
     private void RightButtonHandler()
     {
+        if (_state != PopupState.WaitInput)
+            return;
         if(_rightButtonAction != null)
             _rightButtonAction();
 
@@ -160,6 +164,7 @@ public class AlertPopup : AbstractPopup
         // zero.
         if (_currentTime >= _fadeInTime)
         {
+            _panel.alpha = 1.0f;
             _state = PopupState.WaitInput;
         }
         else

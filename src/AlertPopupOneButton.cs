@@ -82,11 +82,12 @@ public class AlertPopupOneButton : AbstractPopup
 
     private void ButtonHandler()
     {
+        // A press counts only while waiting for input, so a tap during a fade runs no action.
+        if (_state != PopupState.WaitInput)
+            return;
         if(_buttonAction != null)
             _buttonAction();
 
-        // Closing goes through ChangeState, so a press during fade-in runs the action but does not
-        // close.
         CloseHandler();
     }
 
@@ -117,6 +118,7 @@ public class AlertPopupOneButton : AbstractPopup
         // A zero fade time switches state on the first frame, before any division by it.
         if (_currentTime >= _fadeInTime)
         {
+            _panel.alpha = 1.0f;
             _state = PopupState.WaitInput;
         }
         else

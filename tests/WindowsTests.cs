@@ -52,7 +52,7 @@ public class WindowsTests : IDisposable
 	}
 
 	[Fact]
-	public void AlertsShowTheirLocalizedKeysAndRunTheTappedButtonsActionBeforeFadingOut()
+	public void AlertsShowTheirLocalizedKeysAndRunTheTappedButtonsActionOnceBeforeFadingOut()
 	{
 		List<string> done = new List<string>();
 		_windows.ShowAlertPopup(AlertPopup.PopupSize.Big, "AlertPopupCancelSubscription", "SettingsMenuItemSupport", "No", "Yes", () => done.Add("no"), () => done.Add("yes"));
@@ -61,6 +61,9 @@ public class WindowsTests : IDisposable
 		Assert.Equal(Ui.Text("Yes"), alert._rightButtonText.text);
 		Assert.Equal(1030, alert._backgroundTransform.GetComponent<UISprite>().width);
 		Player.Frame();
+		Assert.Equal(1f, alert.GetComponent<UIPanel>().alpha);
+		// A double tap: the second lands while the alert fades out.
+		Player.Click(alert._rightButton.gameObject);
 		Ui.Tap(alert._rightButton);
 		Assert.Equal(new[] { "yes" }, done);
 		Assert.Null(Ui.Open<AlertPopup>());
@@ -73,6 +76,8 @@ public class WindowsTests : IDisposable
 		Assert.Null(Ui.Open<AlertPopupOneButton>());
 		_windows.ShowAlertPopupOneButton("AlertPopupCancelSubscription", "SettingsMenuItemSupport", "OK", () => done.Add("ok"));
 		Player.Frame();
+		Assert.Equal(1f, Ui.Open<AlertPopupOneButton>().GetComponent<UIPanel>().alpha);
+		Player.Click(Ui.Open<AlertPopupOneButton>()._button.gameObject);
 		Ui.Tap(Ui.Open<AlertPopupOneButton>()._button);
 		Assert.Equal(new[] { "yes", "ok" }, done);
 		Assert.Equal(0, _windows.GetStackSize());
