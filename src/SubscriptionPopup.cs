@@ -63,7 +63,7 @@ public class SubscriptionPopup : AbstractPopup
         _showSubscriptionPopupAction = action;
         // Only a carrier first action supplies the restore data; otherwise the restore link is
         // hidden.
-        if (_showSubscriptionPopupAction.SubscriptionAction01.IsCarrier())
+        if (_showSubscriptionPopupAction.SubscriptionAction01 != null && _showSubscriptionPopupAction.SubscriptionAction01.IsCarrier())
         {
             _carrierSku = _showSubscriptionPopupAction.SubscriptionAction01.CarrierSku;
             _dddNineDigits = _showSubscriptionPopupAction.SubscriptionAction01.DddNineDigits;
@@ -101,8 +101,8 @@ public class SubscriptionPopup : AbstractPopup
     
     /// <summary>
     /// Button count is chosen by which of Button1..Button3 are non-null; any other pattern falls to
-    /// three buttons, and each shown slot i reads buttonList[i], so a null Button3 there ends in a
-    /// null reference.
+    /// three buttons, where a slot whose button is absent keeps its prefab texts and its tap only
+    /// closes.
     /// </summary>
     protected void SetupButtons()
     {
@@ -142,7 +142,8 @@ public class SubscriptionPopup : AbstractPopup
        
         for (int i = 0; i < subscriptionButtonList.Length; i++)
         {
-            subscriptionButtonList[i].SetButton(buttonList[i].Text, buttonList[i].Price, buttonList[i].SlashedPrice);
+            if (buttonList[i] != null)
+                subscriptionButtonList[i].SetButton(buttonList[i].Text, buttonList[i].Price, buttonList[i].SlashedPrice);
             subscriptionButtonList[i].MethodToCallOnClick = actionList[i];
         }
         
@@ -278,6 +279,9 @@ public class SubscriptionPopup : AbstractPopup
 
     protected void ClosePopupHandler()
     {
+        // A close during a slide is refused, so it resets no origin and logs no close.
+        if (_state != ScreenState.WaitInput)
+            return;
         // Origin is reset only on a user close, not after a purchase or restore click.
         SubscriptionUtils.ResetOrigin();
         
@@ -315,6 +319,7 @@ public class SubscriptionPopup : AbstractPopup
     {
         if (_currentTime >= _animationInTime)
         {
+            _panel.alpha = 1;
             _state = ScreenState.WaitInput;
         }
         else

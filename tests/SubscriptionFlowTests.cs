@@ -70,6 +70,19 @@ public class SubscriptionFlowTests : IDisposable
 	}
 
 	[Fact]
+	public void PopupWithoutItsFirstButtonShowsTheOthers()
+	{
+		Build("US");
+		Dictionary<string, object> context = Context("US", "open");
+		context.Remove("popup_button_1_sku");
+		Assert.True(ScenarioAction.BuildAction("show_subscription_popup", context).Execute());
+		Player.RunFrames(2);
+		SubscriptionPopupWhite popup = Ui.Open<SubscriptionPopupWhite>();
+		Assert.Equal(1f, popup._panel.alpha);
+		Assert.Contains(popup._tripleButton02.GetComponentsInChildren<UILabel>(), label => label.text.Contains("Yearly"));
+	}
+
+	[Fact]
 	public void CarrierRetryCheckReadsTheSettingsACarrierOfferStored()
 	{
 		MethodInfo check = typeof(ScenarioManager).GetMethod("CheckCarrierBillingParameters", BindingFlags.Instance | BindingFlags.NonPublic);
