@@ -44,7 +44,7 @@ public class AutoResizeButton : MonoBehaviour
     {
         // Calculating new width
         float textWidth = _text.width * _text.transform.localScale.x + _marginSize;
-        float centerWidth = _center.width * _center.transform.localScale.x;
+        float centerWidth = (int)textWidth * _center.transform.localScale.x;
         float colliderHeight = _center.height * _center.transform.localScale.y;
 
         // New widht was defined
