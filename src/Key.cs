@@ -190,8 +190,8 @@ public class Key : MonoBehaviour
 		{
 			string text = _ddd.text;
 			string text2 = _phone.text;
-			// With an empty prefix nothing repeats, even if phone digits remain.
-			if (text.Length > 0)
+			// Repeats while either field holds a digit (the prefix is empty when its length is zero).
+			if (text.Length > 0 || text2.Length > 0)
 			{
 				if (_time >= _startTime && _speedCounter >= _speed)
 				{
@@ -204,7 +204,8 @@ public class Key : MonoBehaviour
 					{
 						_ddd.text = _ddd.text.Substring(0, _ddd.text.Length - 1);
 					}
-					text = _ddd.text;
+					// The hint returns once the first field in use is empty.
+					text = _dddLength > 0 ? _ddd.text : _phone.text;
 					if (text.Length == 0)
 					{
 						_hint.gameObject.SetActive(true);

@@ -37,7 +37,7 @@ public class KiwiSubscription
 	
 	public override string ToString ()
 	{
-		return string.Format ("id: {0}, sku: {1}, externalTransactionId: {2}, price: {3}, currencyCode: {4}, createdAsTrial: {5}, trialDurationInDays: {6}, activatedAt: {7}expiresAt: {8}",
+		return string.Format ("id: {0}, sku: {1}, externalTransactionId: {2}, price: {3}, currencyCode: {4}, createdAsTrial: {5}, trialDurationInDays: {6}, activatedAt: {7}, expiresAt: {8}",
 		                      id, sku, externalTransactionId, price, currencyCode, createdAsTrial, trialDurationInDays, activatedAt, expiresAt);
 	}
 }

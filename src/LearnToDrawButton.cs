@@ -24,7 +24,7 @@ public class LearnToDrawButton : MonoBehaviour
 		{
 			using (AndroidJavaClass UnityCommon =  new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 			{
-				AndroidJavaObject currentActivity = UnityCommon.GetStatic<AndroidJavaObject>("currentActivity");
+				using AndroidJavaObject currentActivity = UnityCommon.GetStatic<AndroidJavaObject>("currentActivity");
 				// Set before the native activity starts so the scene manager keeps this scene when
 				// the app comes back.
 				SceneManager.Instance.DontReturnToWorld = true;

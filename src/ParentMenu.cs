@@ -79,11 +79,14 @@ public class ParentMenu : FeatureBase
 		    
 			yield return new WaitForSeconds(secondsBeforeShow);
 		
-			_state = States.goingLeft;
+			// A menu held by the user's finger is left where the drag puts it.
+			if (_state != States.dragging)
+				_state = States.goingLeft;
 		
 			yield return new WaitForSeconds(secondsBeforeHide);
 		
-			_state = States.goingRight;
+			if (_state != States.dragging)
+				_state = States.goingRight;
 			
 			yield return null;
 		
@@ -102,7 +105,7 @@ public class ParentMenu : FeatureBase
 				_state = States.idle;
 			}
         } else if (_state == States.goingLeft) {
-			if (leftX < transform.localPosition.x + epsilon) {
+			if (leftX < transform.localPosition.x - epsilon) {
 		        transform.Translate(-speed * Time.deltaTime, 0, 0);
 			}else {
 				// Snaps exactly onto leftX so later threshold checks start from a known position.

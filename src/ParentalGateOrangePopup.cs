@@ -89,8 +89,8 @@ public class ParentalGateOrangePopup : AbstractPopup
 	{
 		_inactivityTime += Time.deltaTime;
 		
-		// Key presses never reset _inactivityTime, so the popup closes 30 seconds after it opens,
-		// whatever the input.
+		// Each key press resets _inactivityTime in HandleInput, so the popup closes after 30
+		// seconds without input.
 		if (_inactivityTime > _maxInactivityTime)
 			StartCoroutine(PopupOut());
 	}
@@ -118,6 +118,7 @@ public class ParentalGateOrangePopup : AbstractPopup
 
 	private void			HandleInput(int keyPressed)
 	{
+		_inactivityTime = 0;
 		// Once all three digits have matched, further presses are ignored while the popup fades
 		// out.
 		if (_currentNumberIndex < _numbersToMatch)

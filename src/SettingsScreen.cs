@@ -84,7 +84,7 @@ public class SettingsScreen : AbstractPopup {
             string currentSubscriptionStatus = SubscriptionManager.Instance.CurrentSubscriptionType.ToString();
             string assetBundleFolder = ScenarioManager.Instance.GetCurrentScenarioFilePath();
             string freemiumExpirationDate = SubscriptionManager.GetFreeDaysExpirationDate().ToString();
-            AndroidJavaObject currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
+            using AndroidJavaObject currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
         
             // This flag is set before the native screen opens so that coming back does not return
             // to the world.

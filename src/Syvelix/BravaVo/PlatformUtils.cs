@@ -23,7 +23,7 @@ namespace Syvelix.BravaVo
             // between calls.
             using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
                 return currentActivityObject.Call<bool>("isConnected");
             }
         }
@@ -32,7 +32,7 @@ namespace Syvelix.BravaVo
         {
             using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
                 return currentActivityObject.Call<bool>("isConnectedViaWifi");
             }
         }
@@ -41,7 +41,7 @@ namespace Syvelix.BravaVo
         {
             using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
                 return currentActivityObject.Call<bool>("isConnectedVia3G");
             }
         }
@@ -50,7 +50,7 @@ namespace Syvelix.BravaVo
         {
             using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
                 // Both limits pass through as Java ints; how they combine is decided on the Java
                 // side.
                 return currentActivityObject.Call<bool>("hasSufficientMemory", percent, megabytes);
@@ -61,7 +61,7 @@ namespace Syvelix.BravaVo
         {
             using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
                 // The returned value is treated as bytes.
                 long freeSpace = currentActivityObject.Call<long>("getFreeSpace");
                 const float kilo = 1024;
@@ -76,7 +76,7 @@ namespace Syvelix.BravaVo
         {
             using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
                 return currentActivityObject.Call<string>("getMsisdn");
             }
         }
@@ -90,7 +90,7 @@ namespace Syvelix.BravaVo
         {
             using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
                 return currentActivityObject.Call<bool>("hasSimcard");
             }
         }
@@ -99,7 +99,7 @@ namespace Syvelix.BravaVo
         {
             using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
                 return currentActivityObject.Call<int>("getVersionCode");
             }
         }
@@ -108,7 +108,7 @@ namespace Syvelix.BravaVo
         {
             using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
                 return currentActivityObject.Call<bool>("hasSNISupport");
             }
         }
