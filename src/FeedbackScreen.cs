@@ -98,6 +98,7 @@ public class FeedbackScreen : AbstractPopup
 	{
 		if (_currentTime >= time)
 		{
+			_panel.alpha = to;
 			_state = next;
 			if (next == ScreenState.None)
 			{

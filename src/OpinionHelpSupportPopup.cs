@@ -103,6 +103,7 @@ public class OpinionHelpSupportPopup : AbstractPopup
 	{
 		if (_currentTime >= _fadeInTime)
 		{
+			_panel.alpha = 1f;
 			_state = global::OpinionHelpSupportPopup.ScreenState.WaitInput;
 			return;
 		}

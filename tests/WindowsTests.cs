@@ -227,6 +227,7 @@ public class WindowsTests : IDisposable
 		OpinionHelpSupportPopup chooser = Ui.Open<OpinionHelpSupportPopup>();
 		Assert.Equal(Ui.Text("OpinionDescription"), chooser._opinionDescriptionText.text);
 		Player.Frame();
+		Assert.Equal(1f, chooser._panel.alpha);
 		Ui.Tap(chooser._helpSupportButton);
 		Assert.Equal("http://support.vendor.example/hc/", Player.OpenedUrls.Last());
 		Assert.NotNull(Ui.Open<OpinionHelpSupportPopup>());
@@ -236,6 +237,7 @@ public class WindowsTests : IDisposable
 		FeedbackScreen opinion = Ui.Open<FeedbackScreen>();
 		Assert.Equal(Ui.Text("OpinionButton"), opinion._title.text);
 		Player.Frame();
+		Assert.Equal(1f, opinion._panel.alpha);
 		Ui.Tap(opinion._rateButton);
 		Assert.Contains(Android.Calls, c => c.Method == "rateApp");
 		Assert.Null(Ui.Open<FeedbackScreen>());
