@@ -160,14 +160,14 @@ public class AudioManager : MonoBehaviour
 
     public void StopBackgroundWithFade()
     {
+        // Cancels any fade or track change in progress, including other coroutines on this
+        // component.
+        StopAllCoroutines();
         StartCoroutine(StopBackgroundWithFade(0f));
     }
 
     private System.Collections.IEnumerator StopBackgroundWithFade(float finalVolume)
     {
-        // Cancels any fade or track change in progress, including other coroutines on this
-        // component.
-        StopAllCoroutines();
         yield return StartCoroutine(VolumeFadeOut(finalVolume));
         StopBackground();
     }

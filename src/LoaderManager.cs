@@ -100,7 +100,7 @@ public class LoaderManager : MonoBehaviour
 
             if (totalBytes > 0)
             {
-                _errorLabel.gameObject.SetActive(true);
+                _progressBar.SetActive(true);
             }
         }
     }
@@ -246,6 +246,8 @@ public class LoaderManager : MonoBehaviour
         stopWatch.Stop();
 
         Debug.Log("[LoaderManager] SetupZip: " + stopWatch.ElapsedMilliseconds + " ms");
+
+        AnalyticsManager.Instance.LogFlurryEndTimedEvent("Loader - Step 4 (AudioLanguage)");
 
         stopWatchTotal.Stop();
 

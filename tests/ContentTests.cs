@@ -58,6 +58,31 @@ public class ContentTests : IDisposable
 	}
 
 	[Fact]
+	public void TheLoaderShowsNoErrorWhileTheBundlesComeIn()
+	{
+		Serve(null);
+		Start.Open();
+		bool shown = false;
+		Action watch = () => shown |= LoaderError() != null;
+		Player.EndOfFrame += watch;
+		try { Assert.True(Start.RunToWorld()); } finally { Player.EndOfFrame -= watch; }
+		Assert.False(shown);
+	}
+
+	[Fact]
+	public void ABundleUpdatedOnTheServerIsFetchedAgainOnTheNextStart()
+	{
+		string data = CopyServerData();
+		OpenWorld(data);
+		string world = Path.Combine(Bundles, "bravavoWorldSubmarine_none_normal.unity3d");
+		File.AppendAllText(Path.Combine(data, world), " 2");
+
+		NewProcess();
+		OpenWorld(data);
+		Assert.Contains("/" + world, ContentServer.Requests);
+	}
+
+	[Fact]
 	public void VideoShelfShowsTheCollectionWithItsStatesBadgesAndThumbnails()
 	{
 		Place("owl", "owl1.mp4");
@@ -244,6 +269,8 @@ public class ContentTests : IDisposable
 		Assert.Same(audio, AudioManager.Instance);
 		audio.SetMute(true);
 		Assert.True(music.mute && audio.GetAudioSource().mute);
+		audio.StopBackgroundWithFade();
+		Assert.True(Player.RunUntil(() => !music.isPlaying, 5));
 		// The train's motor sound loops through its end notification without an error.
 		Assert.Empty(Logged("Exception"));
 	}

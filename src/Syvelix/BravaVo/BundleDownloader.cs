@@ -238,9 +238,9 @@ namespace Syvelix.BravaVo
             bool bundleCached = true;
 
             string versionCachedPath = "file://" + filePath;
-            // Version 1 is always used, so this asks whether the temp file URL was ever cached,
-            // not whether fileCrc changed.
-            if (!Caching.IsVersionCached(versionCachedPath, 1))
+            // Version 1 is always used, so a changed fileCrc is fetched again even when the temp
+            // file URL was cached before.
+            if (HasNewVersion() || !Caching.IsVersionCached(versionCachedPath, 1))
             {
                 Debug.Log("Version Not Cached: " + filePath);
 
