@@ -389,8 +389,8 @@ public class SceneManager : MonoBehaviour
 	private	System.Collections.IEnumerator ReuseScene(
 		SceneController requestedSceneController)
 	{	
-		// This needs _currentScene to be non-null; reuse implies some scene was already shown.
-		var	lastSceneName = _currentScene.Name;
+		// _currentScene is null when an overloaded device destroyed it before this load.
+		var	lastSceneName = (_currentScene == null) ? null : _currentScene.Name;
 		
 		_currentScene = requestedSceneController;
 
@@ -428,6 +428,9 @@ public class SceneManager : MonoBehaviour
 				               awakedSceneController.Name+"' - Load: "+
 				               CalcDeviceLoadStatus(true));
 			}
+			// The second instance is dropped and its load counted off.
+			UnityEngine.Object.Destroy(awakedSceneController.gameObject);
+			_loadedScenes--;
 		} else {
 			if(_verboseMode)
 			{

@@ -64,6 +64,19 @@ public class StartTests : IDisposable
 	}
 
 	[Fact]
+	public void ASceneRequestedAgainBeforeItRegistersIsLoadedOnce()
+	{
+		Start.Open();
+		Assert.True(Start.RunToWorld());
+		SceneManager.Instance.LoadScene(SceneData.SceneCategory.SkinChange, false);
+		SceneManager.Instance.LoadScene(SceneData.SceneCategory.SkinChange, false);
+		Assert.True(Player.RunUntil(() => SceneManager.Instance.CurrentScene == SceneData.SceneCategory.SkinChange && GameObject.Find(World) == null, 10f));
+		SceneManager.Instance.LoadScene(SceneData.SceneCategory.World, true);
+		Assert.True(Player.RunUntil(() => GameObject.Find(World) != null && !SceneManager.IsLoading, 10f));
+		Assert.Null(GameObject.Find(SceneManager.SkinChangeWagonName));
+	}
+
+	[Fact]
 	public void OnlyTheFirstLoggedExceptionIsReported()
 	{
 		Start.Open();
