@@ -398,6 +398,7 @@ public class BundlesManager : MonoBehaviour
         // offline. The errors raised are the only sign of trouble.
         while (!properties.IsValid())
         {
+            stopWatch.Reset();
             stopWatch.Start();
             yield return StartCoroutine(DownloadManager.Instance.DownloadBundlesProperties(localBundlesPropertiesFilePath, bundlesPropertiesUrl, properties, InternetError, GenericDownloadError));
             stopWatch.Stop();

@@ -19,10 +19,13 @@ public class ResourceBundleManager : MonoBehaviour {
     public AssetBundle Bundle { get { return _downloader == null ? null : _downloader.Bundle; } }
 
     /// <summary>
-    /// Each call builds a new downloader, so handlers stay attached to the previous one and its
-    /// bundle is not unloaded here.
+    /// Each call builds a new downloader; the previous one's download is stopped and its bundle
+    /// unloaded first.
     /// </summary>
     public void SetupBundle(string bundleURL, string bundleName, BundleInformation bundleInformation) {
+        StopAllCoroutines();
+        Unload();
+        _executingDownloading = false;
         _bundleURL = bundleURL;
 
         _downloader = new Syvelix.BravaVo.BundleDownloader(this, _bundleURL, bundleInformation, false, false, false);

@@ -50,6 +50,11 @@ public class TransitionController : MonoBehaviour
         _texture.height = _baseHeight + 20;
     }
 
+    void OnDestroy()
+    {
+        Destroy(_renderTexture);
+    }
+
     public void StartRecording()
     {
         // Getting main camera
