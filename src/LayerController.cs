@@ -158,7 +158,7 @@ public class LayerController : MonoBehaviour
         foreach (CircleController circleController in _layerCircleControllers)
         {
             // The drag accumulated here feeds the release speed in StopMovement.
-            circleController.DragDistance += offset * circleController.Speed;
+            circleController.DragDistance += offset * circleController._angularSpeed;
             circleController.Rotate(offset);
             
             circleController.PerformInertia();

@@ -80,6 +80,7 @@ public class LayerManager : MonoBehaviour, IDayCycleListener
 
     public void StartMovement()
     {
+        _performingTouch = true;
         foreach (LayerController layer in _worldLayers)
         {
             layer.StartMovement();
@@ -240,6 +241,7 @@ public class LayerManager : MonoBehaviour, IDayCycleListener
     }
     public void StopMovement(float frameCounts)
     {
+        _performingTouch = false;
         foreach (LayerController controller in _worldLayers)
         {
             controller.StopMovement(frameCounts);

@@ -42,7 +42,7 @@ public class WagonController : MonoBehaviour, ISceneLifeCycleListener
     private float _rotateAngle;
     /// <summary>
     /// Static so it survives a scene reload; Start uses it to recentre the wagon the user came back
-    /// from.
+    /// from. A wagon destroyed while its scene is open (_selected) keeps it for that reload.
     /// </summary>
     private static string _lastClickedWagon;
     private Func<SceneData.SceneCategory> _onClickAction;
@@ -84,7 +84,7 @@ public class WagonController : MonoBehaviour, ISceneLifeCycleListener
 
     void OnDestroy()
 	{
-		if(_lastClickedWagon != null && _wagonId != null && _wagonId.Equals(_lastClickedWagon))
+		if(!_selected && _lastClickedWagon != null && _wagonId != null && _wagonId.Equals(_lastClickedWagon))
 		{
         	ResetLastClickedWagon();
 		}
@@ -217,8 +217,7 @@ public class WagonController : MonoBehaviour, ISceneLifeCycleListener
     {
         if (_rotateAngle != 0)
         {
-            // Steps while more than 1.5 degrees remain, then snaps the rest to zero without
-            // rotating it.
+            // Steps while more than 1.5 degrees remain, then turns the rest in one step.
             if (_rotateAngle > VideoRotationMaxAngle || _rotateAngle < -VideoRotationMaxAngle)
             {
                 // Time.time grows with the app's uptime, so after the first seconds the step is
@@ -238,6 +237,7 @@ public class WagonController : MonoBehaviour, ISceneLifeCycleListener
             }
             else
             {
+                WorldManager.RotateWorld(_rotateAngle);
                 _rotateAngle = 0;
             }
         }

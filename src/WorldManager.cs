@@ -165,7 +165,8 @@ public class WorldManager : MonoBehaviour, IDayCycleListener
 
             if (!_blockDrag)
             {
-                if (Input.GetMouseButtonUp(0) || forceStop)
+                // A finger lifted after a forced stop has no touch left to stop.
+                if ((Input.GetMouseButtonUp(0) && _performingTouch) || forceStop)
                 {
                     StopMovement();
                 }
@@ -208,7 +209,7 @@ public class WorldManager : MonoBehaviour, IDayCycleListener
         foreach (CircleController circleController in _circleControllers)
         {
             // Fling speed is the drag distance over half the frame count, e.g. 10 units over 20
-            // frames gives a speed of 1; with zero frames it divides by zero.
+            // frames gives a speed of 1; a touch in progress has counted at least one frame.
             circleController.Speed = circleController.DragDistance / (_frameCounts / InertiaFrameCountToTimeFactor);
             circleController.DragDistance = 0f;
         }

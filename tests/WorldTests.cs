@@ -26,6 +26,7 @@ public class WorldTests : IDisposable
 	{
 		ContentServer.Stop();
 		Settings.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Settings.SystemMemorySize = 2048;
 		Environment.SetEnvironmentVariable("TZ", null);
 		TimeZoneInfo.ClearCachedData();
 	}
@@ -141,6 +142,13 @@ public class WorldTests : IDisposable
 		Assert.True(first.AngleInDegrees < 90f);
 		Player.RunFor(5f);
 		Assert.Equal(100f, first.AngleInDegrees, 2);
+
+		// The layers' own drag gives their circles the drag's speed when it stops.
+		LayerManager layers = Object.FindObjectOfType<LayerManager>();
+		layers.StartMovement();
+		layers.TouchMovement(2f);
+		layers.StopMovement(1f);
+		Assert.All(layers._worldLayers.Single().GetComponentsInChildren<CircleController>(), c => Assert.Equal(2f * c._angularSpeed, c.Speed, 3));
 	}
 
 	// ---- J7 ----
@@ -263,10 +271,32 @@ public class WorldTests : IDisposable
 		// A tap on the ready wagon turns it to the top, zooms in and opens its video shelf.
 		Tap(owl.gameObject);
 		Assert.Contains(Logged("open_video_cart"), l => l.Contains("\"position\":\"2\"") && l.Contains("\"character\":\"owl\""));
+		// A finger put down during the zoom is let go as it starts; lifting it stops nothing twice.
+		Assert.True(Player.RunUntil(() => !WorldManager.DragReleased, 5f));
+		Swipe(640f, 600f, 3);
+		Assert.DoesNotContain(Object.FindObjectsOfType<CircleController>(), c => float.IsNaN(c.Speed));
 		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.VideoWagon), 10f));
 		Assert.InRange(owl.GetComponent<CircleController>().AngleInDegrees, 87f, 93f);
 		Assert.Equal("owl", WagonManager.Character.id);
 		Assert.Equal(WagonVideoDataProvider.Instance.GetVideoResponseById("owl").data.videos.Length, Object.FindObjectsOfType<VideoBoxController>().Length);
+	}
+
+	[Fact]
+	public void OnAPhoneShortOfMemoryTheWorldIsBuiltAgainCentredOnTheWagonLeft()
+	{
+		OpenWorld();
+		Settings.SystemMemorySize = 256;
+		Func<SkinnableVideoWagonController> owl = () => Object.FindObjectsOfType<SkinnableVideoWagonController>().SingleOrDefault(w => w.WagonId == "owl");
+		Assert.True(Player.RunUntil(() => owl()._spinObject == null, 10f));
+		Tap(owl().gameObject);
+		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.VideoWagon), 10f));
+		Assert.Null(owl());
+
+		// Back: a new world, turned so that the owl is on top again.
+		Player.Click(Object.FindObjectOfType<BackButton>().gameObject);
+		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.World) && owl() != null, 10f));
+		Player.RunFor(2f);
+		Assert.InRange(owl().GetComponent<CircleController>().AngleInDegrees, 87f, 93f);
 	}
 
 	// ---- J10 ----

@@ -33,7 +33,9 @@ namespace StandIn
 		public const string Version = "1.0";
 		public static SystemLanguage SystemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public const int ScreenWidth = 1280, ScreenHeight = 720, SystemMemorySize = 2048, GraphicsMemorySize = 512;
+		public const int ScreenWidth = 1280, ScreenHeight = 720, GraphicsMemorySize = 512;
+		// The phone's memory in MB (a test may stand in a smaller phone).
+		public static int SystemMemorySize { get; set; } = 2048;
 		public const string DeviceModel = "StandIn";
 		// Host name -> "127.0.0.1:port" (env BRAVAVO_HOSTS="a.example=127.0.0.1:5000;b.example=127.0.0.1:5001").
 		public static readonly Dictionary<string, string> HostMap = ParseHosts(Environment.GetEnvironmentVariable("BRAVAVO_HOSTS"));
