@@ -105,12 +105,11 @@ namespace BravaVo.Host
 			mountains._mountainPrefab = Player.NewPrefab("Mountain");
 			mountains._mountainPrefab.AddComponent<CircleController>()._autoInitialize = false;
 			mountains._mountainPrefab.AddComponent<SpriteRenderer>();
-			// Each day sprite is its base sprite, which night swaps by reference.
+			// A base, a day and a night sprite for each of the three mountains.
 			foreach (string sprite in new[] { 1, 2, 3 }.Select(n => "Mountain0" + n))
 			{
-				Sprite art = Art(sprite);
-				Wire(mountains, sprite, art);
-				Wire(mountains, sprite + "Day", art);
+				Wire(mountains, sprite, Art(sprite));
+				Wire(mountains, sprite + "Day", Art(sprite + "Day"));
 				Wire(mountains, sprite + "Night", Art(sprite + "Night"));
 			}
 

@@ -85,8 +85,8 @@ public class MountainsController : MonoBehaviour, IDayCycleListener
 	}
 	
 	/// <summary>
-	/// Night only replaces base or day sprites whose base matches by reference, and day only
-	/// replaces night sprites, so a mountain still on a base sprite stays on it when day comes.
+	/// Night replaces base or day sprites, and day only replaces night sprites, so a mountain still
+	/// on a base sprite stays on it when day comes.
 	/// </summary>
 	private void UpdateTimeState(bool isNight)
 	{
@@ -96,11 +96,9 @@ public class MountainsController : MonoBehaviour, IDayCycleListener
 			
 			if (isNight)
 			{
-				// A mountain already showing a day sprite matches none of these and keeps it at
-				// night.
-				if (sr.sprite == Mountain01) sr.sprite = Mountain01Night;
-				else if (sr.sprite == Mountain02) sr.sprite = Mountain02Night;
-				else if (sr.sprite == Mountain03) sr.sprite = Mountain03Night;
+				if (sr.sprite == Mountain01 || sr.sprite == Mountain01Day) sr.sprite = Mountain01Night;
+				else if (sr.sprite == Mountain02 || sr.sprite == Mountain02Day) sr.sprite = Mountain02Night;
+				else if (sr.sprite == Mountain03 || sr.sprite == Mountain03Day) sr.sprite = Mountain03Night;
 			}
 			else
 			{
