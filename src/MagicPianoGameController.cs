@@ -83,9 +83,11 @@ public class MagicPianoGameController : MiniGameBase, ISceneLifeCycleListener
 	public void InitializeGame()
 	{
 		// += appends, so repeated activations add the mode handler again; a repeated change to the
-		// current board does nothing. The back handler is removed before it is added.
+		// current board does nothing. The back handler is removed before it is added. A reused
+		// scene keeps the board it was left on, so that Reset can turn it off.
 		_carouselController.PerformModeChange += PerformModeChange;
-		_currentGame = _pianoGame;
+		if(_currentGame == null)
+			_currentGame = _pianoGame;
 		this.SetupButtons();
 		_androidBackPressed = false;
 	}

@@ -108,6 +108,12 @@ public class MiniGameTests : IDisposable
 		Assert.Equal(0, Logged("Mini Game Level Changed", "MagicPianoGame", "2"));
 		PressKey("D");
 		Assert.Equal(1, Logged("Mini Game Level Changed", "MagicPianoGame", "2"));
+
+		// Left on the stars and opened again, the game shows the piano board alone.
+		Player.Click(Object.FindObjectsOfType<CarouselButton>().Single(b => b._mode == MagicPianoGameController.MagicPianoMode.STARS).gameObject);
+		Back();
+		OpenGame(SceneData.SceneCategory.MagicPianoGame);
+		Assert.Equal("PIANOBoard", Object.FindObjectsOfType<MagicPianoGameModeController>().Single().name);
 	}
 
 	// ---- J45 ----
