@@ -190,7 +190,7 @@ public class CircleController : MonoBehaviour
 
             // Rotates the arc so it is centred on straight up. For example, a 90 degree arc gives
             // an offset of 90 - 45 = 45 degrees, so the arc runs from 45 to 135 degrees.
-            _offsetInRadias = (Mathf.PI / 2) - ((Mathf.PI / 180) * (_arcAngle / 2));
+            _offsetInRadias = (Mathf.PI / 2) - ((Mathf.PI / 180) * (_arcAngle / 2f));
             _offsetInDegrees = (180f / Mathf.PI) * (_offsetInRadias);
           
             

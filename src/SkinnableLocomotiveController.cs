@@ -233,6 +233,7 @@ public class SkinnableLocomotiveController : MonoBehaviour
 		
 		if (_instance != null) {
 			_instance.InitTrain();
+			_instance.SetupWagons();
 		}
 		
 		yield return null;

@@ -106,12 +106,12 @@ public class VideoWagonController : WagonController
 	void OnEnable() {
 		BadgeManager.notifyUpdateWagonFlag += UpdateFlag;
 		// On re-enable, a check that was still loading is restarted, because disabling the object
-		// stopped its coroutines; otherwise the white-background sprite is shown again.
+		// stopped its coroutines; a loaded wagon shows the white-background sprite again.
 		if(_disabled && !string.IsNullOrEmpty(WagonId)) {
 			if (_status == WagonAssetStatus.LOADING)
 	        {
 	            StartCoroutine(CheckAssetsStatus());
-	        }else{
+	        }else if (_status == WagonAssetStatus.SUCCESS){
 				_sprite.gameObject.SetActive(false);
 				SpriteWithWhiteBackground.gameObject.SetActive(true);
 			}

@@ -56,6 +56,7 @@ public class WagonDragBehaviour : MonoBehaviour
         _offset.transform.position = new Vector3(0, _offset.transform.position.y, _offset.transform.position.z);
 
 	    _decayElapsedTime = 0;
+        _velocity = Vector3.zero;
 
         _leftLimit = 0;
 		_rightLimit = -(_lastTile.transform.localPosition.x + _lastTile.transform.localScale.x - (2f * _camera.aspect * _scale.x));
@@ -100,7 +101,7 @@ public class WagonDragBehaviour : MonoBehaviour
 			    {
 					_currentState = DragState.None;
 					Vector3 velDecay = (_currentPoint - _initialPoint)*_scale.x / _elapsedTime;
-                    if (!float.IsNaN(velDecay.x) && !float.IsNaN(velDecay.y) && !float.IsNaN(velDecay.z))
+                    if (_elapsedTime > 0 && !float.IsNaN(velDecay.x) && !float.IsNaN(velDecay.y) && !float.IsNaN(velDecay.z))
 					{
                         _velocity = velDecay;
 					}
@@ -178,7 +179,7 @@ public class WagonDragBehaviour : MonoBehaviour
 		    _decayElapsedTime += Time.deltaTime;
 			velocity = _velocity * Time.deltaTime;
  
-			_velocity.x = Mathf.Lerp(_velocity.x, 0, _elapsedTime/_velocityDecay);
+			_velocity.x = Mathf.Lerp(_velocity.x, 0, _decayElapsedTime/_velocityDecay);
 			
 			_offset.localPosition  += velocity;
 		}

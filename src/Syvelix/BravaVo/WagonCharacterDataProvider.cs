@@ -121,8 +121,7 @@ namespace Syvelix.BravaVo
 
         /// <summary>
         /// With no previous response, nothing is marked updated, and the new response simply
-        /// replaces it. When comparing, the count check is recomputed on every pass, but it gives
-        /// the same result each time.
+        /// replaces it. When comparing, the count check is made once, even for an empty catalogue.
         /// </summary>
         private void ProcessCharacterResponse(CharacterResponse currentCharacterResponse, CharacterResponse newCharacterResponse)
         {
@@ -135,8 +134,8 @@ namespace Syvelix.BravaVo
                     {
                         _charactersUpdated.Add(item.id);
                     }
-                    _jsonsSizeDifferent = newCharacterResponse.data.characters.Count != currentCharacterResponse.data.characters.Count;
                 }
+                _jsonsSizeDifferent = newCharacterResponse.data.characters.Count != currentCharacterResponse.data.characters.Count;
             }
             
             _characterResponse = newCharacterResponse;

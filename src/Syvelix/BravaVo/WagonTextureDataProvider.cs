@@ -64,7 +64,7 @@ namespace Syvelix.BravaVo
             string localFilePath = Application.persistentDataPath + "/" + CacheFolder + "/"  + fileName;
 
             // This is a 1×1 placeholder; the download callback fills it, and it is stored only on
-            // success.
+            // success and destroyed on failure.
             Texture2D texture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
             IEnumerator downloadImage = DownloadManager.Instance.DownloadImage(localFilePath, character.imageUrl, texture, () =>
             {
@@ -74,6 +74,7 @@ namespace Syvelix.BravaVo
                 _status[character.id] = WagonAssetStatus.SUCCESS;
             }, () =>
             {
+                UnityEngine.Object.Destroy(texture);
                 _status[character.id] = WagonAssetStatus.ERROR;
             }, true);
             while (downloadImage.MoveNext())
