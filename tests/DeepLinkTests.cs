@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using BravaVo.Host;
 using StandIn;
+using Syvelix.BravaVo;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -17,6 +19,8 @@ public class DeepLinkTests : IDisposable
 	public void Dispose()
 	{
 		Ui.Close();
+		// The catalogue a test loaded goes with its process.
+		WagonCharacterDataProvider._instance = new WagonCharacterDataProvider();
 	}
 
 	[Theory]
@@ -43,6 +47,30 @@ public class DeepLinkTests : IDisposable
 		Player.RunFor(3f);
 		Assert.True(SwitchSkinButton.Instance.gameObject.activeInHierarchy);
 		Assert.True(Object.FindObjectOfType<ParentMenu>() != null);
+	}
+
+	[Theory]
+	[InlineData("bravavo://character/dino")]
+	[InlineData("bravavo://group/dino")]
+	public void ALinkDoesNothingOnceARefreshLoadsACatalogueWithNoCharacterList(string url)
+	{
+		string data = ContentTests.CopyServerData();
+		ContentServer.Start(data);
+		ContentServer.MapHosts();
+		Assert.True(Start.RunToWorld());
+		// The server answers with no data: the first refresh keeps the catalogue it has but caches that
+		// answer, which the second loads.
+		File.WriteAllText(Path.Combine(data, "bravavo_android", "cn", "data", "bravavo_main_v2.json"), "{\"success\":false,\"message\":\"\"}");
+		for (int i = 0; i < 2; i++)
+		{
+			WindowsManager.Instance.ShowLoadNewDataScreen();
+			Assert.True(Player.RunUntil(() => WindowsManager.Instance.GetStackSize() == 0, 30));
+		}
+		bool thrown = false;
+		Application.logMessageReceived += (message, trace, type) => thrown |= type == LogType.Exception;
+		Android.UnitySendMessage("ScenarioManager", "OpenUrl", url);
+		Player.RunFrames(2);
+		Assert.False(thrown);
 	}
 
 	[Fact]

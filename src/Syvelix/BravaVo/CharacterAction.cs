@@ -13,7 +13,8 @@ namespace Syvelix.BravaVo {
 
 		private bool HasValidCharacterResponse() {
 			return (WagonCharacterDataProvider.Instance.CharacterResponse != null) &&
-					(WagonCharacterDataProvider.Instance.CharacterResponse.data != null);
+					(WagonCharacterDataProvider.Instance.CharacterResponse.data != null) &&
+					(WagonCharacterDataProvider.Instance.CharacterResponse.data.characters != null);
 		}
 
 		private bool HasValidParameters() {

@@ -14,6 +14,7 @@ namespace Syvelix.BravaVo {
 		private bool HasValidCharacterResponse() {
 			return (WagonCharacterDataProvider.Instance.CharacterResponse != null) &&
 					(WagonCharacterDataProvider.Instance.CharacterResponse.data != null) &&
+					(WagonCharacterDataProvider.Instance.CharacterResponse.data.characters != null) &&
 					(WagonVideoDataProvider.Instance.VideoGroupResponses != null);
 		}
 
