@@ -20,6 +20,14 @@ public class ResponseParsingTests
 	}
 
 	[Fact]
+	public void GeoIpTakesWholeAndFractionalCoordinates()
+	{
+		GeoIpData data = GeoIpData.FromJson("{\"ip\":\"1.2.3.4\",\"latitude\":40,\"longitude\":-3.5,\"status_code\":200,\"country_code\":\"ES\"}");
+		Assert.Equal(new[] { 40d, -3.5d }, new[] { data.latitude, data.longitude });
+		Assert.Equal("ES", data.country_code);
+	}
+
+	[Fact]
 	public void VideoResponseNeedsDataAndVideosToBeReady()
 	{
 		Assert.False(VideoResponse.FromJson("not json").isReady());

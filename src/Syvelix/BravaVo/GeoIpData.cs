@@ -59,13 +59,12 @@ namespace Syvelix.BravaVo
 			if (deserialized.ContainsKey ("ip"))
 				data.ip = deserialized ["ip"] as string;
 
-			// The cast needs a JSON number with a fractional part; an integer is parsed as long
-			// and the cast throws.
+			// A whole number is parsed as long and any other number as double; both convert.
 			if (deserialized.ContainsKey ("latitude"))
-				data.latitude = (double)deserialized ["latitude"];
+				data.latitude = System.Convert.ToDouble (deserialized ["latitude"]);
 
 			if (deserialized.ContainsKey ("longitude"))
-				data.longitude = (double)deserialized ["longitude"];
+				data.longitude = System.Convert.ToDouble (deserialized ["longitude"]);
 
 			if (deserialized.ContainsKey ("status_code"))
 				data.status_code = (int)((long)deserialized ["status_code"]);
