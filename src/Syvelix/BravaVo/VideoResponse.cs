@@ -43,8 +43,8 @@ namespace Syvelix.BravaVo
 			_data = response.data;	
 		}
 		/// <summary>
-		/// DeepCopy copies into the existing data object when the source has data, and drops this
-		/// response's data when the source has none.
+		/// DeepCopy copies into the existing data object (a new one if an earlier copy dropped it)
+		/// when the source has data, and drops this response's data when the source has none.
 		/// </summary>
 		public void DeepCopy(VideoResponse response)
 		{
@@ -53,6 +53,7 @@ namespace Syvelix.BravaVo
 			
 			if(response.data != null)
 			{
+                if(_data == null) _data = new VideoCollection();
                 _data.DeepCopy(response.data);
 			}
 			else
