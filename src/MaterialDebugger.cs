@@ -22,9 +22,7 @@ public class MaterialDebugger
 		}
 
 		Debug.Log("Textures: " + list.Count);
-		// Only every second entry is logged, so entries at odd indexes never appear even though
-		// the count covers all of them.
-		for (var i = 0; i < list.Count; i += 2)
+		for (var i = 0; i < list.Count; i++)
 		{
 			Debug.Log(list[i]);
 		}

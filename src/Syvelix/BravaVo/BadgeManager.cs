@@ -176,7 +176,7 @@ namespace Syvelix.BravaVo
                 newWagon.videos = new VideoBadgeInfo[videoResponse.data.videos.Length];
 
                 // Each video is handled inside its own try, so one bad entry keeps a blank
-                // VideoBadgeInfo and the rest still load.
+                // VideoBadgeInfo with no badge and the rest still load.
                 for (int i = 0; i < videoResponse.data.videos.Length; i++)
                 {
                     newWagon.videos[i] = new VideoBadgeInfo();
@@ -212,6 +212,7 @@ namespace Syvelix.BravaVo
                     }
                     catch (Exception e)
                     {
+                        newWagon.videos[i].state = VideoBadgeInfo.BadgeState.None;
                         Debug.LogWarning("BadgeManager: error " + e.Message);
                     }
                 }
@@ -238,8 +239,8 @@ namespace Syvelix.BravaVo
         }
 
         /// <summary>
-        /// The timestamp is read as milliseconds after the epoch and compared against local time,
-        /// not UTC. TimeSpan.Days truncates, so 6 days and 23 hours gives 6.
+        /// The timestamp is read as milliseconds after the epoch and compared against UTC.
+        /// TimeSpan.Days truncates, so 6 days and 23 hours gives 6.
         /// </summary>
         public static int DaysFromNow(long unixTimeStamp)
         {
@@ -248,7 +249,7 @@ namespace Syvelix.BravaVo
 
             dtDateTime = dtDateTime.AddMilliseconds(unixTimeStamp);
 
-            TimeSpan difTimeSpan = DateTime.Now - dtDateTime;
+            TimeSpan difTimeSpan = DateTime.UtcNow - dtDateTime;
 
             return difTimeSpan.Days;
         }

@@ -12,6 +12,7 @@ public class VideoGroupResponse
         public void Copy(VideoGroupResponse response)
         {
             groups = response.groups;
+            imageUrl = response.imageUrl;
         }
         
         public static VideoGroupResponse FromVideoResponse(VideoResponse videoResponse, CharacterGroupData groupData)
