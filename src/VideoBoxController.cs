@@ -162,7 +162,11 @@ public class VideoBoxController : MonoBehaviour {
 
 	public void SetPreview(Shader shaderThumb, Texture2D previewTexture, Texture2D maskTexture) {
 
-		// A new material is created on every call, so each tile gets its own mask and texture.
+		// A new material is created on every call, so each tile gets its own mask and texture;
+		// the one it replaces is destroyed.
+		if (_preview.material != null) {
+			Destroy(_preview.material);
+		}
 		_preview.material = new Material(shaderThumb);
 		_preview.material.SetTexture("_MainTex", previewTexture);
 		_preview.material.SetTexture("_Mask", maskTexture);
