@@ -49,7 +49,7 @@ public class CarrierBillingRestorePhoneInputOrangePopup : CarrierBillingPhoneInp
 		// Resizing also pushes the lengths to every Key so typing limits match the layout.
 		_resizer.Resize(dddLength, phoneLength);
 		_closeButton.AddMethodToCallOnClick(closeCallback);
-		_submitButton.AddMethodToCallOnClick((Action)Submit);
+		_submitButton.AddMethodToCallOnClick(Submit);
 		OnSubmit = submitCallback;
 		_dddNineDigits = dddNineDigits;
 		_title.text = LocationProvider.Instance.GetString("TypePhoneNumber");
@@ -88,11 +88,11 @@ public class CarrierBillingRestorePhoneInputOrangePopup : CarrierBillingPhoneInp
 
 	protected override void Submit()
 	{
-		string dDD = _ddd.text;
+		string ddd = _ddd.text;
 		string phone = _phone.text;
 		_submitButton.GetComponent<Collider>().enabled = false;
 		// The label is passed so validation can prefix a digit in place.
-		bool isValidMsisdn = IsValidMsisdn(_dddLength, dDD, _phoneLength, phone, _dddNineDigits, _phone);
+		bool isValidMsisdn = IsValidMsisdn(_dddLength, ddd, _phoneLength, phone, _dddNineDigits, _phone);
 		if (isValidMsisdn)
 		{
 			phone = _phone.text;
@@ -100,7 +100,7 @@ public class CarrierBillingRestorePhoneInputOrangePopup : CarrierBillingPhoneInp
 			_closeButton.gameObject.SetActive(false);
 			_keyboard.SetActive(false);
 			_waitingSprite.gameObject.SetActive(true);
-			OnSubmit(dDD, phone);
+			OnSubmit(ddd, phone);
 		}
 		else
 		{
@@ -124,10 +124,10 @@ public class CarrierBillingRestorePhoneInputOrangePopup : CarrierBillingPhoneInp
 		int seconds = maxSeconds;
 		while (seconds >= 0)
 		{
-			float currentTime2 = 0f;
-			while (currentTime2 < 1f)
+			float currentTime = 0f;
+			while (currentTime < 1f)
 			{
-				currentTime2 += UnityEngine.Time.deltaTime;
+				currentTime += Time.deltaTime;
 				yield return null;
 			}
 			_countdown.text = string.Format(LocationProvider.Instance.GetString("WaitingPopupPhoneInput"), seconds.ToString());
@@ -170,7 +170,7 @@ public class CarrierBillingRestorePhoneInputOrangePopup : CarrierBillingPhoneInp
 	/// </summary>
 	private bool IsValidMsisdn(int dddLength, string ddd, int phoneLength, string phone, List<string> dddNineDigits, MonoBehaviour phoneInput)
 	{
-		bool flag = false;
+		bool valid = false;
 		if (dddNineDigits != null && dddNineDigits.Count > 0)
 		{
 			if (!string.IsNullOrEmpty(ddd) && !string.IsNullOrEmpty(phone) && ddd.Length == 2 && (phone.Length == 8 || phone.Length == 9))
@@ -179,36 +179,36 @@ public class CarrierBillingRestorePhoneInputOrangePopup : CarrierBillingPhoneInp
 				// 12345678 becomes 912345678.
 				if (phone.Length == 8 && dddNineDigits.Contains(ddd))
 				{
-					flag = true;
+					valid = true;
 					// Exact type match, so subclasses of UIInput or UILabel are left untouched.
 					if (phoneInput.GetType() == typeof(UIInput))
 					{
-						UIInput uIInput = (UIInput)(object)phoneInput;
-						uIInput.value = "9" + uIInput.value;
+						UIInput input = (UIInput)phoneInput;
+						input.value = "9" + input.value;
 					}
 					else if (phoneInput.GetType() == typeof(UILabel))
 					{
-						UILabel uILabel = (UILabel)(object)phoneInput;
-						uILabel.text = "9" + uILabel.text;
+						UILabel label = (UILabel)phoneInput;
+						label.text = "9" + label.text;
 					}
 				}
 				else if (phone.Length == 8 || (phone.Length == 9 && dddNineDigits.Contains(ddd)))
 				{
-					flag = true;
+					valid = true;
 				}
 			}
 		}
 		else if (ddd.Length == dddLength && phone.Length <= phoneLength)
 		{
-			flag = true;
+			valid = true;
 		}
-		Debug.Log("phone_digits: " + flag);
-		if (!flag)
+		Debug.Log("phone_digits: " + valid);
+		if (!valid)
 		{
 			// Only failures are reported to analytics.
 			AnalyticsManager.Instance.LogEvent("CF2_PHONE_INVALID_MSISDN", 1);
 		}
-		Debug.Log("isValidMsisdn: " + flag);
-		return flag;
+		Debug.Log("isValidMsisdn: " + valid);
+		return valid;
 	}
 }
