@@ -41,7 +41,7 @@ public class CarrierBillingPhoneInputOrangePopup : CarrierBillingPhoneInputPopup
 	public void SetupPopup(string ddd, string phone, List<string> dddNineDigits, bool submitImmediately, Action<string, string> submitCallback, Action closeCallback)
 	{
 		_closeButton.AddMethodToCallOnClick(closeCallback);
-		_submitButton.AddMethodToCallOnClick((Action)Submit);
+		_submitButton.AddMethodToCallOnClick(Submit);
 		OnSubmit = submitCallback;
 		_dddNineDigits = dddNineDigits;
 		_freeDaysLabel.text = LocationProvider.Instance.GetString("CarrierBillingFreeDaysOrange");
@@ -84,10 +84,10 @@ public class CarrierBillingPhoneInputOrangePopup : CarrierBillingPhoneInputPopup
 	/// </summary>
 	protected override void Submit()
 	{
-		string dDD = _ddd.text;
+		string ddd = _ddd.text;
 		string phone = _phone.text;
 		_submitButton.GetComponent<Collider>().enabled = false;
-		bool isValidMsisdn = IsValidMsisdn(dDD, phone, _dddNineDigits, _phone);
+		bool isValidMsisdn = IsValidMsisdn(ddd, phone, _dddNineDigits, _phone);
 		if (isValidMsisdn)
 		{
 			// Re-read because the validator may rewrite _phone, for example prefixing a digit.
@@ -96,7 +96,7 @@ public class CarrierBillingPhoneInputOrangePopup : CarrierBillingPhoneInputPopup
 			_closeButton.gameObject.SetActive(false);
 			_keyboard.SetActive(false);
 			_waitingSprite.gameObject.SetActive(true);
-			OnSubmit(dDD, phone);
+			OnSubmit(ddd, phone);
 		}
 		else
 		{
@@ -124,10 +124,10 @@ public class CarrierBillingPhoneInputOrangePopup : CarrierBillingPhoneInputPopup
 		int seconds = maxSeconds;
 		while (seconds >= 0)
 		{
-			float currentTime2 = 0f;
-			while (currentTime2 < 1f)
+			float currentTime = 0f;
+			while (currentTime < 1f)
 			{
-				currentTime2 += UnityEngine.Time.deltaTime;
+				currentTime += Time.deltaTime;
 				yield return null;
 			}
 			_countdown.text = string.Format(LocationProvider.Instance.GetString("WaitingPopupPhoneInput"), seconds.ToString());
