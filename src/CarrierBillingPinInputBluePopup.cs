@@ -52,9 +52,9 @@ public class CarrierBillingPinInputBluePopup : CarrierBillingPinInputPopup
 		OnResendPin = resendPinCallback;
 		OnCloseCallback = closeCallback;
 		_closeButton.AddMethodToCallOnClick(closeCallback);
-		_submitButton.AddMethodToCallOnClick((Action)Submit);
-		_correctPhoneButton.AddMethodToCallOnClick((Action)CorrectPhone);
-		_resendPinButton.AddMethodToCallOnClick((Action)ResendPin);
+		_submitButton.AddMethodToCallOnClick(Submit);
+		_correctPhoneButton.AddMethodToCallOnClick(CorrectPhone);
+		_resendPinButton.AddMethodToCallOnClick(ResendPin);
 		_title.text = LocationProvider.Instance.GetString("TypePinCode");
 		_phone.text = ddd + phone;
 		_submitButtonLabel.text = LocationProvider.Instance.GetString("Subscribe");

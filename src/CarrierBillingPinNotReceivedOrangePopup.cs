@@ -41,8 +41,8 @@ public class CarrierBillingPinNotReceivedOrangePopup : AbstractPopup
 		OnResendPinCode = resendPinCodeCallback;
 		OnCorrectPhone = correctPhoneCallback;
 		_closeButton.AddMethodToCallOnClick(closeCallback);
-		_resendPinCode.AddMethodToCallOnClick((Action)ResendPinCode);
-		_correctPhone.AddMethodToCallOnClick((Action)CorrectPhone);
+		_resendPinCode.AddMethodToCallOnClick(ResendPinCode);
+		_correctPhone.AddMethodToCallOnClick(CorrectPhone);
 		_freeDaysLabel.text = LocationProvider.Instance.GetString("CarrierBillingFreeDaysOrange");
 		_message.text = LocationProvider.Instance.GetString("PinNotReceivedMessage");
 		_resendPinCodeLabel.text = LocationProvider.Instance.GetString("ResendPinCode").ToUpper();

@@ -46,8 +46,8 @@ public class FeedbackScreen : AbstractPopup
 		_title.text = LocationProvider.Instance.GetString("OpinionButton");
 		_message.text = LocationProvider.Instance.GetString("OpinionDescription");
 		_rateButtonLabel.text = LocationProvider.Instance.GetString("SettingsMenuItemQualification");
-		_rateButton.AddMethodToCallOnClick((Action)RateApp);
-		_closeButton.AddMethodToCallOnClick((Action)CloseFadingOut);
+		_rateButton.AddMethodToCallOnClick(RateApp);
+		_closeButton.AddMethodToCallOnClick(CloseFadingOut);
 	}
 
 	public override IEnumerator Init()
