@@ -52,8 +52,8 @@ public class CarrierBillingPinInputOrangePopup : CarrierBillingPinInputPopup
 		OnSubmit = submitCallback;
 		OnPinCodeNotReceived = pinCodeNotReceivedCallback;
 		_closeButton.AddMethodToCallOnClick(closeCallback);
-		_submitButton.AddMethodToCallOnClick((Action)Submit);
-		_pinCodeNotReceivedButton.AddMethodToCallOnClick((Action)PinCodeNotReceived);
+		_submitButton.AddMethodToCallOnClick(Submit);
+		_pinCodeNotReceivedButton.AddMethodToCallOnClick(PinCodeNotReceived);
 		_freeDaysLabel.text = LocationProvider.Instance.GetString("CarrierBillingFreeDaysOrange");
 		_title.text = LocationProvider.Instance.GetString("TypePinCode");
 		_hint.text = LocationProvider.Instance.GetString("PinKey");
@@ -87,9 +87,9 @@ public class CarrierBillingPinInputOrangePopup : CarrierBillingPinInputPopup
 	protected override void Submit()
 	{
 		_submitButton.GetComponent<Collider>().enabled = false;
-		string text = _pinCode.text;
+		string pinCode = _pinCode.text;
 		// Key limits typing to 4 digits, so only shorter input fails here.
-		if (text.Length != 4)
+		if (pinCode.Length != 4)
 		{
 			InvalidPinCode();
 			return;
@@ -98,7 +98,7 @@ public class CarrierBillingPinInputOrangePopup : CarrierBillingPinInputPopup
 		_errorMessage.gameObject.SetActive(false);
 		_keyboard.SetActive(false);
 		_waitingSprite.gameObject.SetActive(true);
-		OnSubmit(text);
+		OnSubmit(pinCode);
 	}
 
 	protected override void InvalidPinCode()
