@@ -102,8 +102,8 @@ public class DownloadManager : MonoBehaviour
 	/// </summary>
 	public string GetImageURL(string imageUrl)
 	{
-		string newValue = this._currentThumbResolutionSuffix + ".jpg";
-		return imageUrl.Replace(".jpg", newValue);
+		string suffixedExtension = this._currentThumbResolutionSuffix + ".jpg";
+		return imageUrl.Replace(".jpg", suffixedExtension);
 	}
 
 	/// <summary>
@@ -222,11 +222,11 @@ public class DownloadManager : MonoBehaviour
 		try
 		{
 			string[] files = Directory.GetFiles(folderPath);
-			foreach (string text in files)
+			foreach (string file in files)
 			{
-				if (File.Exists(text))
+				if (File.Exists(file))
 				{
-					File.Delete(text);
+					File.Delete(file);
 					result = true;
 				}
 			}
@@ -353,20 +353,20 @@ public class DownloadManager : MonoBehaviour
 	{
 		try
 		{
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			dictionary.Add("FileUrl", url);
-			dictionary.Add("FilePath", filePath);
+			Dictionary<string, string> parameters = new Dictionary<string, string>();
+			parameters.Add("FileUrl", url);
+			parameters.Add("FilePath", filePath);
 			if (!string.IsNullOrEmpty(jsonString))
 			{
-				dictionary.Add("IsFileNull", "No");
-				dictionary.Add("StartingFileContent", jsonString.GetStartingCharacters(100));
-				dictionary.Add("EndingFileContent", jsonString.GetEndingCharacters(100));
+				parameters.Add("IsFileNull", "No");
+				parameters.Add("StartingFileContent", jsonString.GetStartingCharacters(100));
+				parameters.Add("EndingFileContent", jsonString.GetEndingCharacters(100));
 			}
 			else
 			{
-				dictionary.Add("IsFileNull", "Yes");
+				parameters.Add("IsFileNull", "Yes");
 			}
-			AnalyticsManager.Instance.LogEvent("Error-DownloadMainJson", dictionary, 9, true);
+			AnalyticsManager.Instance.LogEvent("Error-DownloadMainJson", parameters, 9, true);
 		}
 		catch
 		{
@@ -789,11 +789,11 @@ public class DownloadManager : MonoBehaviour
 			status.State = VideoManager.VideoState.Downloaded;
 			status.Progress = this.SubtitleAndVideoProgress[stringUrl].GetProgress();
 		}
-		int num = this.SubtitleAndVideoProgress[stringUrl].SizeInBytes;
-		DownloadManager.LogAnalyticsVideoDownload(elapsedMilliseconds, num);
+		int sizeInBytes = this.SubtitleAndVideoProgress[stringUrl].SizeInBytes;
+		DownloadManager.LogAnalyticsVideoDownload(elapsedMilliseconds, sizeInBytes);
 		if (sizeResult != null)
 		{
-			sizeResult(num);
+			sizeResult(sizeInBytes);
 		}
 	}
 
@@ -830,12 +830,12 @@ public class DownloadManager : MonoBehaviour
 		if (totalBytes > 0)
 		{
 			string locationCode = LocationProvider.Instance.CurrentContentLocation.LocationCode;
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
+			Dictionary<string, string> parameters = new Dictionary<string, string>();
 			// The rate is in bytes per millisecond. For example, 5,000,000 bytes in 2,000 ms is
 			// logged as "2500.00". Downloads with no reported size are not logged.
-			float num = (float)totalBytes / (float)elapsedMilliseconds;
-			dictionary["ByteRate"] = num.ToString("0.00");
-			AnalyticsManager.Instance.LogEvent("Video Download - ByteRate " + locationCode, dictionary, 1, true);
+			float byteRate = (float)totalBytes / (float)elapsedMilliseconds;
+			parameters["ByteRate"] = byteRate.ToString("0.00");
+			AnalyticsManager.Instance.LogEvent("Video Download - ByteRate " + locationCode, parameters, 1, true);
 		}
 	}
 
@@ -846,17 +846,17 @@ public class DownloadManager : MonoBehaviour
 	/// </summary>
 	public void DownloadSubtitleAndVideoProgress(string jsonResponse)
 	{
-		Dictionary<string, object> dictionary = Json.Deserialize(jsonResponse) as Dictionary<string, object>;
-		string text = DictionaryUtils.GetString(dictionary, "url");
-		int num = (int)DictionaryUtils.GetLong(dictionary, "progress");
-		int num2 = (int)DictionaryUtils.GetLong(dictionary, "sizeInBytes");
-		if (!this.SubtitleAndVideoProgress.ContainsKey(text))
+		Dictionary<string, object> progressData = Json.Deserialize(jsonResponse) as Dictionary<string, object>;
+		string url = DictionaryUtils.GetString(progressData, "url");
+		int progress = (int)DictionaryUtils.GetLong(progressData, "progress");
+		int sizeInBytes = (int)DictionaryUtils.GetLong(progressData, "sizeInBytes");
+		if (!this.SubtitleAndVideoProgress.ContainsKey(url))
 		{
-			this.SubtitleAndVideoProgress.Add(text, new DownloadManager.DownloadInfo(num, num2));
+			this.SubtitleAndVideoProgress.Add(url, new DownloadManager.DownloadInfo(progress, sizeInBytes));
 		}
 		else
 		{
-			this.SubtitleAndVideoProgress[text].Progress = num;
+			this.SubtitleAndVideoProgress[url].Progress = progress;
 		}
 	}
 	
@@ -865,10 +865,10 @@ public class DownloadManager : MonoBehaviour
 		if (!characterJsonDownloadFirstAtempt)
 		{
 			characterJsonDownloadFirstAtempt = true;
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			dictionary.Add("locationCode", LocationProvider.Instance.CurrentContentLocation.LocationCode);
-			dictionary.Add("url", url);
-			AnalyticsManager.Instance.LogEvent("MainContentJsonAlert", dictionary, 5, true);
+			Dictionary<string, string> parameters = new Dictionary<string, string>();
+			parameters.Add("locationCode", LocationProvider.Instance.CurrentContentLocation.LocationCode);
+			parameters.Add("url", url);
+			AnalyticsManager.Instance.LogEvent("MainContentJsonAlert", parameters, 5, true);
 		}
 	}
 
