@@ -60,7 +60,7 @@ public class DownloadManager : MonoBehaviour
 		}
 	}
 
-	private Dictionary<string, DownloadManager.DownloadInfo> SubtitleAndVideoProgress
+	private Dictionary<string, DownloadInfo> SubtitleAndVideoProgress
 	{
 		get;
 		set;
@@ -76,23 +76,23 @@ public class DownloadManager : MonoBehaviour
 	{
 		get
 		{
-			if (DownloadManager._instance == null)
+			if (_instance == null)
 			{
-				DownloadManager._instance = (DownloadManager)UnityEngine.Object.FindObjectOfType(typeof(DownloadManager));
-				if (DownloadManager._instance == null)
+				_instance = (DownloadManager)FindObjectOfType(typeof(DownloadManager));
+				if (_instance == null)
 				{
 					Debug.LogWarning("[DownloadManager] Something is realy wrong here!");
 				}
 			}
-			return DownloadManager._instance;
+			return _instance;
 		}
 	}
 
 	private void Awake()
 	{
 		// This instance persists across scene loads and becomes the singleton.
-		UnityEngine.Object.DontDestroyOnLoad(this);
-		DownloadManager._instance = this;
+		DontDestroyOnLoad(this);
+		_instance = this;
 		this._currentThumbResolutionSuffix = PortabilityConstraints.GetThumbResolutionSuffix();
 	}
 
@@ -240,7 +240,7 @@ public class DownloadManager : MonoBehaviour
 
 	public void LoadCharactersThumbs()
 	{
-		base.StartCoroutine(this.WaitAndLoadCharactersThumbs());
+		StartCoroutine(this.WaitAndLoadCharactersThumbs());
 	}
 
 	public IEnumerator WaitAndLoadCharactersThumbs()
@@ -250,14 +250,14 @@ public class DownloadManager : MonoBehaviour
 		{
 			yield return null;
 		}
-		yield return base.StartCoroutine(LoadDataManager.Instance.LoadCharactersThumbs());
+		yield return StartCoroutine(LoadDataManager.Instance.LoadCharactersThumbs());
 		yield break;
 	}
 
 	public IEnumerator DownloadGeoIpData(string url, GeoIpData data, Action successHandler, Action connectionErrorHandler, Action jsonErrorHandler)
 	{
 		HTTPDownloader downloader = new HTTPDownloader(url);
-		yield return base.StartCoroutine(downloader.Download(null, 0.5f));
+		yield return StartCoroutine(downloader.Download(null, 0.5f));
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
 		{
 			Debug.LogWarning("[DownloadManager] Download error. Could not download " + url);
@@ -295,7 +295,7 @@ public class DownloadManager : MonoBehaviour
 		if (!localFileExists || forceUpdate)
 		{
 			HTTPDownloader downloader = new HTTPDownloader(url);
-			yield return base.StartCoroutine(downloader.Download(null, 1f));
+			yield return StartCoroutine(downloader.Download(null, 1f));
 			if (downloader.DownloadState == HTTPDownloader.State.Error)
 			{
 				// 403 and 404 are additionally reported to analytics, but only once per manager
@@ -381,7 +381,7 @@ public class DownloadManager : MonoBehaviour
 		if (!localFileExists || forceUpdate)
 		{
 			HTTPDownloader downloader = new HTTPDownloader(url);
-			yield return base.StartCoroutine(downloader.Download(null, 1f));
+			yield return StartCoroutine(downloader.Download(null, 1f));
 			if (downloader.DownloadState == HTTPDownloader.State.Error)
 			{
 				Debug.LogWarning("[DownloadManager] Download error. Could not download " + url);
@@ -431,7 +431,7 @@ public class DownloadManager : MonoBehaviour
 	public IEnumerator DownloadBundlesProperties(string url, AssetBundleProperties outProperties)
 	{
 		HTTPDownloader downloader = new HTTPDownloader(url);
-		yield return base.StartCoroutine(downloader.Download(null, 1f));
+		yield return StartCoroutine(downloader.Download(null, 1f));
 		// On error or a parse failure, outProperties keeps its previous values. Callers have to
 		// check them themselves.
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
@@ -457,7 +457,7 @@ public class DownloadManager : MonoBehaviour
 	public IEnumerator DownloadBundlesProperties(string localFilePath, string url, BundlesProperties outProperties, Action connectionErrorFeedback, Action genericErrorFeedback)
 	{
 		HTTPDownloader downloader = new HTTPDownloader(url);
-		yield return base.StartCoroutine(downloader.Download(null, 1f));
+		yield return StartCoroutine(downloader.Download(null, 1f));
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
 		{
 			if (downloader.DownloadError == HTTPDownloader.Error.NoInternet)
@@ -508,7 +508,7 @@ public class DownloadManager : MonoBehaviour
 	public IEnumerator DownloadZipProperties(string url, AssetZipProperties outProperties)
 	{
 		HTTPDownloader downloader = new HTTPDownloader(url);
-		yield return base.StartCoroutine(downloader.Download(null, 1f));
+		yield return StartCoroutine(downloader.Download(null, 1f));
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
 		{
 			Debug.LogWarning("[DownloadManager] Download error. Could not download " + url);
@@ -531,7 +531,7 @@ public class DownloadManager : MonoBehaviour
 	public IEnumerator DownloadZipsProperties(string localFilePath, string url, ZipProperties outProperties)
 	{
 		HTTPDownloader downloader = new HTTPDownloader(url);
-		yield return base.StartCoroutine(downloader.Download(null, 1f));
+		yield return StartCoroutine(downloader.Download(null, 1f));
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
 		{
 			Debug.LogWarning("[DownloadManager] Download error. Could not download " + url);
@@ -569,7 +569,7 @@ public class DownloadManager : MonoBehaviour
 	private IEnumerator DownloadToFile(string url, string pathToSave, int bufferSize, Action<float, int, int> progressionFeedback)
 	{
 		HTTPDownloader downloader = new HTTPDownloader(url, pathToSave, bufferSize);
-		yield return base.StartCoroutine(downloader.Download(progressionFeedback, 1f));
+		yield return StartCoroutine(downloader.Download(progressionFeedback, 1f));
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
 		{
 			Debug.LogWarning("[DownloadManager] Download error. Could not download " + url);
@@ -583,7 +583,7 @@ public class DownloadManager : MonoBehaviour
 
 	public IEnumerator DownloadGenericFile(string url, string pathToSave, int bufferSize, Action<float, int, int> progressionFeedback)
 	{
-		yield return base.StartCoroutine(this.DownloadToFile(url, pathToSave, bufferSize, progressionFeedback));
+		yield return StartCoroutine(this.DownloadToFile(url, pathToSave, bufferSize, progressionFeedback));
 		yield break;
 	}
 
@@ -592,7 +592,7 @@ public class DownloadManager : MonoBehaviour
 		// The buffer is 256 KiB (262144 bytes). A checksum mismatch deletes the file so a
 		// corrupted bundle is never left on disk.
 		HTTPDownloader downloader = new HTTPDownloader(url, pathToSave, 262144);
-		yield return base.StartCoroutine(downloader.Download(progressionFeedback, 0.75f));
+		yield return StartCoroutine(downloader.Download(progressionFeedback, 0.75f));
 
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
 		{
@@ -623,7 +623,7 @@ public class DownloadManager : MonoBehaviour
 	public IEnumerator DownloadZipToFile(string url, string pathToSave, long crc, Action<float, int, int> progressionFeedback, Action connectionErrorFeedback, Action corruptedFileErrorFeedback)
 	{
 		HTTPDownloader downloader = new HTTPDownloader(url, pathToSave, 262144);
-		yield return base.StartCoroutine(downloader.Download(progressionFeedback, 0.75f));
+		yield return StartCoroutine(downloader.Download(progressionFeedback, 0.75f));
 		// Every download error is reported through connectionErrorFeedback, not only a missing
 		// connection.
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
@@ -648,7 +648,7 @@ public class DownloadManager : MonoBehaviour
 	{
 		if (url.hasSubtitle)
 		{
-			yield return base.StartCoroutine(DownloadContent(url, pathToSave, null, null, ".srt"));
+			yield return StartCoroutine(DownloadContent(url, pathToSave, null, null, ".srt"));
 		}
 		yield break;
 	}
@@ -657,8 +657,8 @@ public class DownloadManager : MonoBehaviour
 	{
 		// Subtitles are fetched first and in sequence. They pass null status and sizeResult, so
 		// only the video affects the reported state.
-		yield return base.StartCoroutine(DownloadSubtitles(url, pathToSave));
-		yield return base.StartCoroutine(DownloadContent(url, pathToSave, status, sizeResult, fileExtension));
+		yield return StartCoroutine(DownloadSubtitles(url, pathToSave));
+		yield return StartCoroutine(DownloadContent(url, pathToSave, status, sizeResult, fileExtension));
 		yield break;
 	}
 
@@ -697,7 +697,7 @@ public class DownloadManager : MonoBehaviour
 		
 		if (this.SubtitleAndVideoProgress == null)
 		{
-			this.SubtitleAndVideoProgress = new Dictionary<string, DownloadManager.DownloadInfo>();
+			this.SubtitleAndVideoProgress = new Dictionary<string, DownloadInfo>();
 		}
 		// A leftover entry from an earlier run of this URL would end the progress wait at once
 		// with its old result.
@@ -790,7 +790,7 @@ public class DownloadManager : MonoBehaviour
 			status.Progress = this.SubtitleAndVideoProgress[stringUrl].GetProgress();
 		}
 		int sizeInBytes = this.SubtitleAndVideoProgress[stringUrl].SizeInBytes;
-		DownloadManager.LogAnalyticsVideoDownload(elapsedMilliseconds, sizeInBytes);
+		LogAnalyticsVideoDownload(elapsedMilliseconds, sizeInBytes);
 		if (sizeResult != null)
 		{
 			sizeResult(sizeInBytes);
@@ -833,7 +833,7 @@ public class DownloadManager : MonoBehaviour
 			Dictionary<string, string> parameters = new Dictionary<string, string>();
 			// The rate is in bytes per millisecond. For example, 5,000,000 bytes in 2,000 ms is
 			// logged as "2500.00". Downloads with no reported size are not logged.
-			float byteRate = (float)totalBytes / (float)elapsedMilliseconds;
+			float byteRate = (float)totalBytes / elapsedMilliseconds;
 			parameters["ByteRate"] = byteRate.ToString("0.00");
 			AnalyticsManager.Instance.LogEvent("Video Download - ByteRate " + locationCode, parameters, 1, true);
 		}
@@ -852,7 +852,7 @@ public class DownloadManager : MonoBehaviour
 		int sizeInBytes = (int)DictionaryUtils.GetLong(progressData, "sizeInBytes");
 		if (!this.SubtitleAndVideoProgress.ContainsKey(url))
 		{
-			this.SubtitleAndVideoProgress.Add(url, new DownloadManager.DownloadInfo(progress, sizeInBytes));
+			this.SubtitleAndVideoProgress.Add(url, new DownloadInfo(progress, sizeInBytes));
 		}
 		else
 		{
