@@ -60,7 +60,7 @@ public abstract class CarrierBillingPhoneInputPopup : AbstractPopup
 		Debug.Log("isValidMsisdn: " + valid);
 		if (!valid)
 		{
-			AnalyticsManager.Instance.LogEvent("CF2_PHONE_INVALID_MSISDN", 1);
+			AnalyticsManager.Instance.LogEvent("CF2_PHONE_INVALID_MSISDN", AnalyticsManager.TYPE_FLURRY);
 		}
 		return valid;
 	}

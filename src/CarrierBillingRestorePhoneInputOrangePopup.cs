@@ -206,7 +206,7 @@ public class CarrierBillingRestorePhoneInputOrangePopup : CarrierBillingPhoneInp
 		if (!valid)
 		{
 			// Only failures are reported to analytics.
-			AnalyticsManager.Instance.LogEvent("CF2_PHONE_INVALID_MSISDN", 1);
+			AnalyticsManager.Instance.LogEvent("CF2_PHONE_INVALID_MSISDN", AnalyticsManager.TYPE_FLURRY);
 		}
 		Debug.Log("isValidMsisdn: " + valid);
 		return valid;

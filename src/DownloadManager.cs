@@ -835,7 +835,7 @@ public class DownloadManager : MonoBehaviour
 			// logged as "2500.00". Downloads with no reported size are not logged.
 			float byteRate = (float)totalBytes / elapsedMilliseconds;
 			parameters["ByteRate"] = byteRate.ToString("0.00");
-			AnalyticsManager.Instance.LogEvent("Video Download - ByteRate " + locationCode, parameters, 1, true);
+			AnalyticsManager.Instance.LogEvent("Video Download - ByteRate " + locationCode, parameters, AnalyticsManager.TYPE_FLURRY, true);
 		}
 	}
 
