@@ -46,14 +46,14 @@ public class BackgroundController : MonoBehaviour, IDayCycleListener
     private void Awake()
     {
         // Create gradients with different colors and add to the scene.
-        _nightGradient = GraphicUtils.CreateGradientObject(GraphicUtils.CreateGradientMesh(_nightTopColor, _nightMiddleColor, _nightBottomColor, _gradientBegin, _gradientEnd), (int)GradientLayer);
+        _nightGradient = GraphicUtils.CreateGradientObject(GraphicUtils.CreateGradientMesh(_nightTopColor, _nightMiddleColor, _nightBottomColor, _gradientBegin, _gradientEnd), GradientLayer);
         _nightGradient.transform.parent = gameObject.transform;
         _nightGradient.transform.localPosition = new Vector3(
                                                     _nightGradient.transform.localPosition.x,
                                                     _nightGradient.transform.localPosition.y,
                                                     0);
         
-        _dayGradient = GraphicUtils.CreateGradientObject(GraphicUtils.CreateGradientMesh(_dayTopColor, _dayMiddleColor, _dayBottomColor, _gradientBegin, _gradientEnd), (int)GradientLayer);
+        _dayGradient = GraphicUtils.CreateGradientObject(GraphicUtils.CreateGradientMesh(_dayTopColor, _dayMiddleColor, _dayBottomColor, _gradientBegin, _gradientEnd), GradientLayer);
         _dayGradient.transform.parent = gameObject.transform;
         _dayGradient.transform.localPosition = new Vector3(
                                                     _dayGradient.transform.localPosition.x,

@@ -91,7 +91,7 @@ public class CircleController : MonoBehaviour
         {
             get
             {
-                return (float)(Mathf.PI * _currentAngle / 180f);
+                return Mathf.PI * _currentAngle / 180f;
             }
         }
         
