@@ -17,11 +17,11 @@ public class FeatureBase : MonoBehaviour
 
 	protected void LogFeatureHit(string name, ContextState context)
 	{
-		var dictionary = new Dictionary<string, string>{
+		var parameters = new Dictionary<string, string>{
 			{"Name",	name},
 			{"Context/State",	context.ToString()}
 		};
 		
-		AnalyticsManager.Instance.LogEvent("Feature Hit", dictionary, AnalyticsOptions.FIREBASE);
+		AnalyticsManager.Instance.LogEvent("Feature Hit", parameters, AnalyticsOptions.FIREBASE);
 	}
 }

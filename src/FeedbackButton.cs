@@ -7,7 +7,7 @@ public class FeedbackButton : GraphicalButton
 	/// </summary>
 	void OnPress(bool isDown)
 	{
-        LogFeatureHit(base.name, FeatureBase.ContextState.ParentMenu);
+        LogFeatureHit(name, FeatureBase.ContextState.ParentMenu);
 
 		base.OnPress(isDown);
 		if (!isDown)

@@ -46,11 +46,11 @@ public class FileHelper
 		{
 			using (FileStream fileStream = new FileStream(filePath, FileMode.Open))
 			{
-				byte[] array = new byte[4096];
-				int ret;
-				while ((ret = fileStream.Read(array, 0, array.Length)) > 0)
+				byte[] buffer = new byte[4096];
+				int bytesRead;
+				while ((bytesRead = fileStream.Read(buffer, 0, buffer.Length)) > 0)
 				{
-					crc.Update(new ArraySegment<byte>(array, 0, ret));
+					crc.Update(new ArraySegment<byte>(buffer, 0, bytesRead));
 				}
 			}
 		}
