@@ -110,7 +110,7 @@ public class CarrierIABManager : MonoBehaviour
             string number = string.Empty;
 
             // When the JSON cannot be parsed, listeners get empty ddd and number values.
-            Syvelix.BravaVo.PhoneData phoneData = Syvelix.BravaVo.PhoneData.FromJson(json);
+            PhoneData phoneData = PhoneData.FromJson(json);
 
             if (phoneData != null) {
                 ddd = phoneData.ddd;
@@ -144,7 +144,7 @@ public class CarrierIABManager : MonoBehaviour
             string ddd = string.Empty;
             string number = string.Empty;
 			
-            Syvelix.BravaVo.PhoneData phoneData = Syvelix.BravaVo.PhoneData.FromJson(json);
+            PhoneData phoneData = PhoneData.FromJson(json);
 			
             if (phoneData != null) {
                 ddd = phoneData.ddd;
