@@ -60,7 +60,7 @@ public class DownloadManager : MonoBehaviour
 		}
 	}
 
-	private Dictionary<string, DownloadManager.DownloadInfo> SubtitleAndVideoProgress
+	private Dictionary<string, DownloadInfo> SubtitleAndVideoProgress
 	{
 		get;
 		set;
@@ -76,23 +76,23 @@ public class DownloadManager : MonoBehaviour
 	{
 		get
 		{
-			if (DownloadManager._instance == null)
+			if (_instance == null)
 			{
-				DownloadManager._instance = (DownloadManager)UnityEngine.Object.FindObjectOfType(typeof(DownloadManager));
-				if (DownloadManager._instance == null)
+				_instance = (DownloadManager)FindObjectOfType(typeof(DownloadManager));
+				if (_instance == null)
 				{
 					Debug.LogWarning("[DownloadManager] Something is realy wrong here!");
 				}
 			}
-			return DownloadManager._instance;
+			return _instance;
 		}
 	}
 
 	private void Awake()
 	{
 		// This instance persists across scene loads and becomes the singleton.
-		UnityEngine.Object.DontDestroyOnLoad(this);
-		DownloadManager._instance = this;
+		DontDestroyOnLoad(this);
+		_instance = this;
 		this._currentThumbResolutionSuffix = PortabilityConstraints.GetThumbResolutionSuffix();
 	}
 
@@ -102,8 +102,8 @@ public class DownloadManager : MonoBehaviour
 	/// </summary>
 	public string GetImageURL(string imageUrl)
 	{
-		string newValue = this._currentThumbResolutionSuffix + ".jpg";
-		return imageUrl.Replace(".jpg", newValue);
+		string suffixedExtension = this._currentThumbResolutionSuffix + ".jpg";
+		return imageUrl.Replace(".jpg", suffixedExtension);
 	}
 
 	/// <summary>
@@ -222,11 +222,11 @@ public class DownloadManager : MonoBehaviour
 		try
 		{
 			string[] files = Directory.GetFiles(folderPath);
-			foreach (string text in files)
+			foreach (string file in files)
 			{
-				if (File.Exists(text))
+				if (File.Exists(file))
 				{
-					File.Delete(text);
+					File.Delete(file);
 					result = true;
 				}
 			}
@@ -240,7 +240,7 @@ public class DownloadManager : MonoBehaviour
 
 	public void LoadCharactersThumbs()
 	{
-		base.StartCoroutine(this.WaitAndLoadCharactersThumbs());
+		StartCoroutine(this.WaitAndLoadCharactersThumbs());
 	}
 
 	public IEnumerator WaitAndLoadCharactersThumbs()
@@ -250,14 +250,14 @@ public class DownloadManager : MonoBehaviour
 		{
 			yield return null;
 		}
-		yield return base.StartCoroutine(LoadDataManager.Instance.LoadCharactersThumbs());
+		yield return StartCoroutine(LoadDataManager.Instance.LoadCharactersThumbs());
 		yield break;
 	}
 
 	public IEnumerator DownloadGeoIpData(string url, GeoIpData data, Action successHandler, Action connectionErrorHandler, Action jsonErrorHandler)
 	{
 		HTTPDownloader downloader = new HTTPDownloader(url);
-		yield return base.StartCoroutine(downloader.Download(null, 0.5f));
+		yield return StartCoroutine(downloader.Download(null, 0.5f));
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
 		{
 			Debug.LogWarning("[DownloadManager] Download error. Could not download " + url);
@@ -295,7 +295,7 @@ public class DownloadManager : MonoBehaviour
 		if (!localFileExists || forceUpdate)
 		{
 			HTTPDownloader downloader = new HTTPDownloader(url);
-			yield return base.StartCoroutine(downloader.Download(null, 1f));
+			yield return StartCoroutine(downloader.Download(null, 1f));
 			if (downloader.DownloadState == HTTPDownloader.State.Error)
 			{
 				// 403 and 404 are additionally reported to analytics, but only once per manager
@@ -353,20 +353,20 @@ public class DownloadManager : MonoBehaviour
 	{
 		try
 		{
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			dictionary.Add("FileUrl", url);
-			dictionary.Add("FilePath", filePath);
+			Dictionary<string, string> parameters = new Dictionary<string, string>();
+			parameters.Add("FileUrl", url);
+			parameters.Add("FilePath", filePath);
 			if (!string.IsNullOrEmpty(jsonString))
 			{
-				dictionary.Add("IsFileNull", "No");
-				dictionary.Add("StartingFileContent", jsonString.GetStartingCharacters(100));
-				dictionary.Add("EndingFileContent", jsonString.GetEndingCharacters(100));
+				parameters.Add("IsFileNull", "No");
+				parameters.Add("StartingFileContent", jsonString.GetStartingCharacters(100));
+				parameters.Add("EndingFileContent", jsonString.GetEndingCharacters(100));
 			}
 			else
 			{
-				dictionary.Add("IsFileNull", "Yes");
+				parameters.Add("IsFileNull", "Yes");
 			}
-			AnalyticsManager.Instance.LogEvent("Error-DownloadMainJson", dictionary, 9, true);
+			AnalyticsManager.Instance.LogEvent("Error-DownloadMainJson", parameters, 9, true);
 		}
 		catch
 		{
@@ -381,7 +381,7 @@ public class DownloadManager : MonoBehaviour
 		if (!localFileExists || forceUpdate)
 		{
 			HTTPDownloader downloader = new HTTPDownloader(url);
-			yield return base.StartCoroutine(downloader.Download(null, 1f));
+			yield return StartCoroutine(downloader.Download(null, 1f));
 			if (downloader.DownloadState == HTTPDownloader.State.Error)
 			{
 				Debug.LogWarning("[DownloadManager] Download error. Could not download " + url);
@@ -431,7 +431,7 @@ public class DownloadManager : MonoBehaviour
 	public IEnumerator DownloadBundlesProperties(string url, AssetBundleProperties outProperties)
 	{
 		HTTPDownloader downloader = new HTTPDownloader(url);
-		yield return base.StartCoroutine(downloader.Download(null, 1f));
+		yield return StartCoroutine(downloader.Download(null, 1f));
 		// On error or a parse failure, outProperties keeps its previous values. Callers have to
 		// check them themselves.
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
@@ -457,7 +457,7 @@ public class DownloadManager : MonoBehaviour
 	public IEnumerator DownloadBundlesProperties(string localFilePath, string url, BundlesProperties outProperties, Action connectionErrorFeedback, Action genericErrorFeedback)
 	{
 		HTTPDownloader downloader = new HTTPDownloader(url);
-		yield return base.StartCoroutine(downloader.Download(null, 1f));
+		yield return StartCoroutine(downloader.Download(null, 1f));
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
 		{
 			if (downloader.DownloadError == HTTPDownloader.Error.NoInternet)
@@ -508,7 +508,7 @@ public class DownloadManager : MonoBehaviour
 	public IEnumerator DownloadZipProperties(string url, AssetZipProperties outProperties)
 	{
 		HTTPDownloader downloader = new HTTPDownloader(url);
-		yield return base.StartCoroutine(downloader.Download(null, 1f));
+		yield return StartCoroutine(downloader.Download(null, 1f));
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
 		{
 			Debug.LogWarning("[DownloadManager] Download error. Could not download " + url);
@@ -531,7 +531,7 @@ public class DownloadManager : MonoBehaviour
 	public IEnumerator DownloadZipsProperties(string localFilePath, string url, ZipProperties outProperties)
 	{
 		HTTPDownloader downloader = new HTTPDownloader(url);
-		yield return base.StartCoroutine(downloader.Download(null, 1f));
+		yield return StartCoroutine(downloader.Download(null, 1f));
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
 		{
 			Debug.LogWarning("[DownloadManager] Download error. Could not download " + url);
@@ -569,7 +569,7 @@ public class DownloadManager : MonoBehaviour
 	private IEnumerator DownloadToFile(string url, string pathToSave, int bufferSize, Action<float, int, int> progressionFeedback)
 	{
 		HTTPDownloader downloader = new HTTPDownloader(url, pathToSave, bufferSize);
-		yield return base.StartCoroutine(downloader.Download(progressionFeedback, 1f));
+		yield return StartCoroutine(downloader.Download(progressionFeedback, 1f));
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
 		{
 			Debug.LogWarning("[DownloadManager] Download error. Could not download " + url);
@@ -583,7 +583,7 @@ public class DownloadManager : MonoBehaviour
 
 	public IEnumerator DownloadGenericFile(string url, string pathToSave, int bufferSize, Action<float, int, int> progressionFeedback)
 	{
-		yield return base.StartCoroutine(this.DownloadToFile(url, pathToSave, bufferSize, progressionFeedback));
+		yield return StartCoroutine(this.DownloadToFile(url, pathToSave, bufferSize, progressionFeedback));
 		yield break;
 	}
 
@@ -592,7 +592,7 @@ public class DownloadManager : MonoBehaviour
 		// The buffer is 256 KiB (262144 bytes). A checksum mismatch deletes the file so a
 		// corrupted bundle is never left on disk.
 		HTTPDownloader downloader = new HTTPDownloader(url, pathToSave, 262144);
-		yield return base.StartCoroutine(downloader.Download(progressionFeedback, 0.75f));
+		yield return StartCoroutine(downloader.Download(progressionFeedback, 0.75f));
 
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
 		{
@@ -623,7 +623,7 @@ public class DownloadManager : MonoBehaviour
 	public IEnumerator DownloadZipToFile(string url, string pathToSave, long crc, Action<float, int, int> progressionFeedback, Action connectionErrorFeedback, Action corruptedFileErrorFeedback)
 	{
 		HTTPDownloader downloader = new HTTPDownloader(url, pathToSave, 262144);
-		yield return base.StartCoroutine(downloader.Download(progressionFeedback, 0.75f));
+		yield return StartCoroutine(downloader.Download(progressionFeedback, 0.75f));
 		// Every download error is reported through connectionErrorFeedback, not only a missing
 		// connection.
 		if (downloader.DownloadState == HTTPDownloader.State.Error)
@@ -648,7 +648,7 @@ public class DownloadManager : MonoBehaviour
 	{
 		if (url.hasSubtitle)
 		{
-			yield return base.StartCoroutine(DownloadContent(url, pathToSave, null, null, ".srt"));
+			yield return StartCoroutine(DownloadContent(url, pathToSave, null, null, ".srt"));
 		}
 		yield break;
 	}
@@ -657,8 +657,8 @@ public class DownloadManager : MonoBehaviour
 	{
 		// Subtitles are fetched first and in sequence. They pass null status and sizeResult, so
 		// only the video affects the reported state.
-		yield return base.StartCoroutine(DownloadSubtitles(url, pathToSave));
-		yield return base.StartCoroutine(DownloadContent(url, pathToSave, status, sizeResult, fileExtension));
+		yield return StartCoroutine(DownloadSubtitles(url, pathToSave));
+		yield return StartCoroutine(DownloadContent(url, pathToSave, status, sizeResult, fileExtension));
 		yield break;
 	}
 
@@ -697,7 +697,7 @@ public class DownloadManager : MonoBehaviour
 		
 		if (this.SubtitleAndVideoProgress == null)
 		{
-			this.SubtitleAndVideoProgress = new Dictionary<string, DownloadManager.DownloadInfo>();
+			this.SubtitleAndVideoProgress = new Dictionary<string, DownloadInfo>();
 		}
 		// A leftover entry from an earlier run of this URL would end the progress wait at once
 		// with its old result.
@@ -789,11 +789,11 @@ public class DownloadManager : MonoBehaviour
 			status.State = VideoManager.VideoState.Downloaded;
 			status.Progress = this.SubtitleAndVideoProgress[stringUrl].GetProgress();
 		}
-		int num = this.SubtitleAndVideoProgress[stringUrl].SizeInBytes;
-		DownloadManager.LogAnalyticsVideoDownload(elapsedMilliseconds, num);
+		int sizeInBytes = this.SubtitleAndVideoProgress[stringUrl].SizeInBytes;
+		LogAnalyticsVideoDownload(elapsedMilliseconds, sizeInBytes);
 		if (sizeResult != null)
 		{
-			sizeResult(num);
+			sizeResult(sizeInBytes);
 		}
 	}
 
@@ -830,12 +830,12 @@ public class DownloadManager : MonoBehaviour
 		if (totalBytes > 0)
 		{
 			string locationCode = LocationProvider.Instance.CurrentContentLocation.LocationCode;
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
+			Dictionary<string, string> parameters = new Dictionary<string, string>();
 			// The rate is in bytes per millisecond. For example, 5,000,000 bytes in 2,000 ms is
 			// logged as "2500.00". Downloads with no reported size are not logged.
-			float num = (float)totalBytes / (float)elapsedMilliseconds;
-			dictionary["ByteRate"] = num.ToString("0.00");
-			AnalyticsManager.Instance.LogEvent("Video Download - ByteRate " + locationCode, dictionary, 1, true);
+			float byteRate = (float)totalBytes / elapsedMilliseconds;
+			parameters["ByteRate"] = byteRate.ToString("0.00");
+			AnalyticsManager.Instance.LogEvent("Video Download - ByteRate " + locationCode, parameters, AnalyticsManager.TYPE_FLURRY, true);
 		}
 	}
 
@@ -846,17 +846,17 @@ public class DownloadManager : MonoBehaviour
 	/// </summary>
 	public void DownloadSubtitleAndVideoProgress(string jsonResponse)
 	{
-		Dictionary<string, object> dictionary = Json.Deserialize(jsonResponse) as Dictionary<string, object>;
-		string text = DictionaryUtils.GetString(dictionary, "url");
-		int num = (int)DictionaryUtils.GetLong(dictionary, "progress");
-		int num2 = (int)DictionaryUtils.GetLong(dictionary, "sizeInBytes");
-		if (!this.SubtitleAndVideoProgress.ContainsKey(text))
+		Dictionary<string, object> progressData = Json.Deserialize(jsonResponse) as Dictionary<string, object>;
+		string url = DictionaryUtils.GetString(progressData, "url");
+		int progress = (int)DictionaryUtils.GetLong(progressData, "progress");
+		int sizeInBytes = (int)DictionaryUtils.GetLong(progressData, "sizeInBytes");
+		if (!this.SubtitleAndVideoProgress.ContainsKey(url))
 		{
-			this.SubtitleAndVideoProgress.Add(text, new DownloadManager.DownloadInfo(num, num2));
+			this.SubtitleAndVideoProgress.Add(url, new DownloadInfo(progress, sizeInBytes));
 		}
 		else
 		{
-			this.SubtitleAndVideoProgress[text].Progress = num;
+			this.SubtitleAndVideoProgress[url].Progress = progress;
 		}
 	}
 	
@@ -865,10 +865,10 @@ public class DownloadManager : MonoBehaviour
 		if (!characterJsonDownloadFirstAtempt)
 		{
 			characterJsonDownloadFirstAtempt = true;
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			dictionary.Add("locationCode", LocationProvider.Instance.CurrentContentLocation.LocationCode);
-			dictionary.Add("url", url);
-			AnalyticsManager.Instance.LogEvent("MainContentJsonAlert", dictionary, 5, true);
+			Dictionary<string, string> parameters = new Dictionary<string, string>();
+			parameters.Add("locationCode", LocationProvider.Instance.CurrentContentLocation.LocationCode);
+			parameters.Add("url", url);
+			AnalyticsManager.Instance.LogEvent("MainContentJsonAlert", parameters, 5, true);
 		}
 	}
 
