@@ -105,74 +105,72 @@ public class Key : MonoBehaviour
 	{
 		if (_keyboardMode == KeyboardMode.Phone)
 		{
-			string text = _ddd.text;
-			string text2 = _phone.text;
+			string ddd = _ddd.text;
+			string phone = _phone.text;
 			// A zero prefix length means everything goes into the phone field.
-			bool flag = _dddLength > 0;
-			int phoneLength = _phoneLength;
-			int dddLength = _dddLength;
-			if (_input != string.Empty && ((flag && text.Length == 0) || (!flag && text2.Length == 0)))
+			bool hasDdd = _dddLength > 0;
+			if (_input != string.Empty && ((hasDdd && ddd.Length == 0) || (!hasDdd && phone.Length == 0)))
 			{
 				_hint.gameObject.SetActive(false);
 			}
 			// The prefix fills first; typing moves to the phone once it is full.
-			if (flag && text.Length < dddLength)
+			if (hasDdd && ddd.Length < _dddLength)
 			{
-				if (_input == string.Empty && text.Length > 0)
+				if (_input == string.Empty && ddd.Length > 0)
 				{
-					_ddd.text = _ddd.text.Substring(0, text.Length - 1);
+					_ddd.text = _ddd.text.Substring(0, ddd.Length - 1);
 				}
 				else if (_input != string.Empty)
 				{
 					_ddd.text += _input;
 				}
 			}
-			else if (text2.Length < phoneLength)
+			else if (phone.Length < _phoneLength)
 			{
 				// Backspace on an empty phone removes the last prefix character.
-				if (_input == string.Empty && text2.Length == 0 && flag)
+				if (_input == string.Empty && phone.Length == 0 && hasDdd)
 				{
-					_ddd.text = _ddd.text.Substring(0, text.Length - 1);
+					_ddd.text = _ddd.text.Substring(0, ddd.Length - 1);
 				}
-				else if (_input == string.Empty && text2.Length > 0)
+				else if (_input == string.Empty && phone.Length > 0)
 				{
-					_phone.text = _phone.text.Substring(0, text2.Length - 1);
+					_phone.text = _phone.text.Substring(0, phone.Length - 1);
 				}
 				else if (_input != string.Empty)
 				{
 					_phone.text += _input;
 				}
 			}
-			else if (text2.Length == phoneLength && _input == string.Empty)
+			else if (phone.Length == _phoneLength && _input == string.Empty)
 			{
-				_phone.text = _phone.text.Substring(0, text2.Length - 1);
+				_phone.text = _phone.text.Substring(0, phone.Length - 1);
 			}
-			text = _ddd.text;
-			text2 = _phone.text;
+			ddd = _ddd.text;
+			phone = _phone.text;
 			// The hint reappears once the first field in use is empty; the panel is refreshed to
 			// redraw it.
-			if ((flag && text.Length == 0) || (!flag && text2.Length == 0))
+			if ((hasDdd && ddd.Length == 0) || (!hasDdd && phone.Length == 0))
 			{
 				_hint.gameObject.SetActive(true);
 				_panel.Refresh();
 			}
 			return;
 		}
-		string text3 = _pinCode.text;
-		if (_input != string.Empty && text3.Length == 0)
+		string pinCode = _pinCode.text;
+		if (_input != string.Empty && pinCode.Length == 0)
 		{
 			_hint.gameObject.SetActive(false);
 		}
-		if (_input == string.Empty && text3.Length > 0)
+		if (_input == string.Empty && pinCode.Length > 0)
 		{
-			_pinCode.text = _pinCode.text.Substring(0, text3.Length - 1);
+			_pinCode.text = _pinCode.text.Substring(0, pinCode.Length - 1);
 		}
-		else if (_input != string.Empty && text3.Length < 4)
+		else if (_input != string.Empty && pinCode.Length < 4)
 		{
 			_pinCode.text += _input;
 		}
-		text3 = _pinCode.text;
-		if (text3.Length == 0)
+		pinCode = _pinCode.text;
+		if (pinCode.Length == 0)
 		{
 			_hint.gameObject.SetActive(true);
 			_panel.Refresh();
@@ -188,15 +186,15 @@ public class Key : MonoBehaviour
 		}
 		if (_keyboardMode == KeyboardMode.Phone)
 		{
-			string text = _ddd.text;
-			string text2 = _phone.text;
+			string ddd = _ddd.text;
+			string phone = _phone.text;
 			// Repeats while either field holds a digit (the prefix is empty when its length is zero).
-			if (text.Length > 0 || text2.Length > 0)
+			if (ddd.Length > 0 || phone.Length > 0)
 			{
 				if (_time >= _startTime && _speedCounter >= _speed)
 				{
 					_speedCounter = 0f;
-					if (text2.Length > 0)
+					if (phone.Length > 0)
 					{
 						_phone.text = _phone.text.Substring(0, _phone.text.Length - 1);
 					}
@@ -205,8 +203,8 @@ public class Key : MonoBehaviour
 						_ddd.text = _ddd.text.Substring(0, _ddd.text.Length - 1);
 					}
 					// The hint returns once the first field in use is empty.
-					text = _dddLength > 0 ? _ddd.text : _phone.text;
-					if (text.Length == 0)
+					string firstField = _dddLength > 0 ? _ddd.text : _phone.text;
+					if (firstField.Length == 0)
 					{
 						_hint.gameObject.SetActive(true);
 						_panel.Refresh();
@@ -218,15 +216,15 @@ public class Key : MonoBehaviour
 			}
 			return;
 		}
-		string text3 = _pinCode.text;
-		if (text3.Length > 0)
+		string pinCode = _pinCode.text;
+		if (pinCode.Length > 0)
 		{
 			if (_time >= _startTime && _speedCounter >= _speed)
 			{
 				_speedCounter = 0f;
 				_pinCode.text = _pinCode.text.Substring(0, _pinCode.text.Length - 1);
-				text3 = _pinCode.text;
-				if (text3.Length == 0)
+				pinCode = _pinCode.text;
+				if (pinCode.Length == 0)
 				{
 					_hint.gameObject.SetActive(true);
 					_panel.Refresh();
