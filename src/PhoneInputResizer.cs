@@ -23,22 +23,21 @@ public class PhoneInputResizer : MonoBehaviour
 
 	public void Resize(int dddLength, int phoneLength)
 	{
-		float x = _phone.localSize.x;
+		float charWidth = _phone.localSize.x;
 		// Width is one character per digit plus two spare; e.g. width 20 with lengths 2 and 9
 		// gives 260.
-		float num = x * (float)(dddLength + phoneLength + 2);
-		_inputBack.width = (int)num;
-		_normal.width = (int)num;
-		_pressed.width = (int)num;
-		_buttonCollider.size = new Vector3((int)num, _buttonCollider.size.y, _buttonCollider.size.z);
-		Vector3 localPosition = _ddd.transform.localPosition;
-		Vector3 localPosition2 = _phone.transform.localPosition;
+		float width = charWidth * (dddLength + phoneLength + 2);
+		_inputBack.width = (int)width;
+		_normal.width = (int)width;
+		_pressed.width = (int)width;
+		_buttonCollider.size = new Vector3((int)width, _buttonCollider.size.y, _buttonCollider.size.z);
+		Vector3 dddPosition = _ddd.transform.localPosition;
+		Vector3 phonePosition = _phone.transform.localPosition;
 		// The prefix starts half a character in from the left edge; the phone sits phoneLength +
 		// 0.5 characters in from the right edge.
-		_ddd.transform.localPosition = new Vector3(x * 0.5f - num / 2f, localPosition.y, localPosition.z);
-		_phone.transform.localPosition = new Vector3(num * 0.5f - x * ((float)phoneLength + 0.5f), localPosition2.y, localPosition2.z);
-		Key[] keys = _keys;
-		foreach (Key key in keys)
+		_ddd.transform.localPosition = new Vector3(charWidth * 0.5f - width / 2f, dddPosition.y, dddPosition.z);
+		_phone.transform.localPosition = new Vector3(width * 0.5f - charWidth * (phoneLength + 0.5f), phonePosition.y, phonePosition.z);
+		foreach (Key key in _keys)
 		{
 			key.DddLenght = dddLength;
 			key.PhoneLength = phoneLength;
