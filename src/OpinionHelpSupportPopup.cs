@@ -30,7 +30,7 @@ public class OpinionHelpSupportPopup : AbstractPopup
 
 	public UILabel _helpSupportDescriptionText;
 
-	private global::OpinionHelpSupportPopup.ScreenState _state = global::OpinionHelpSupportPopup.ScreenState.None;
+	private ScreenState _state = ScreenState.None;
 
 	private Action _closeCallback;
 
@@ -65,9 +65,9 @@ public class OpinionHelpSupportPopup : AbstractPopup
 	/// Only None or WaitInput may be left, so a running fade cannot be interrupted; returns false
 	/// when the request is ignored.
 	/// </summary>
-	public bool ChangeState(global::OpinionHelpSupportPopup.ScreenState state)
+	public bool ChangeState(ScreenState state)
 	{
-		if (_state == global::OpinionHelpSupportPopup.ScreenState.None || _state == global::OpinionHelpSupportPopup.ScreenState.WaitInput)
+		if (_state == ScreenState.None || _state == ScreenState.WaitInput)
 		{
 			_state = state;
 			_currentTime = 0f;
@@ -83,13 +83,13 @@ public class OpinionHelpSupportPopup : AbstractPopup
 	{
 		switch (_state)
 		{
-		case global::OpinionHelpSupportPopup.ScreenState.FadeIn:
+		case ScreenState.FadeIn:
 			FadeIn();
 			break;
-		case global::OpinionHelpSupportPopup.ScreenState.FadeOut:
+		case ScreenState.FadeOut:
 			FadeOut();
 			break;
-		case global::OpinionHelpSupportPopup.ScreenState.WaitInput:
+		case ScreenState.WaitInput:
 			UpdateEscapeButton(CloseFadingOut);
 			break;
 		}
@@ -104,12 +104,12 @@ public class OpinionHelpSupportPopup : AbstractPopup
 		if (_currentTime >= _fadeInTime)
 		{
 			_panel.alpha = 1f;
-			_state = global::OpinionHelpSupportPopup.ScreenState.WaitInput;
+			_state = ScreenState.WaitInput;
 			return;
 		}
-		_currentTime += UnityEngine.Time.deltaTime;
+		_currentTime += Time.deltaTime;
 		float t = _fadeInCurve.Evaluate(_currentTime / _fadeInTime);
-		_panel.alpha = UnityEngine.Mathf.Lerp(0f, 1f, t);
+		_panel.alpha = Mathf.Lerp(0f, 1f, t);
 	}
 
 	/// <summary>
@@ -120,13 +120,13 @@ public class OpinionHelpSupportPopup : AbstractPopup
 	{
 		if (_currentTime >= _fadeOutTime)
 		{
-			_state = global::OpinionHelpSupportPopup.ScreenState.None;
+			_state = ScreenState.None;
 			Close();
 			return;
 		}
-		_currentTime += UnityEngine.Time.deltaTime;
+		_currentTime += Time.deltaTime;
 		float t = _fadeOutCurve.Evaluate(_currentTime / _fadeOutTime);
-		_panel.alpha = UnityEngine.Mathf.Lerp(1f, 0f, t);
+		_panel.alpha = Mathf.Lerp(1f, 0f, t);
 	}
 
 	/// <summary>
@@ -141,7 +141,7 @@ public class OpinionHelpSupportPopup : AbstractPopup
 
 	private void CloseFadingOut()
 	{
-		ChangeState(global::OpinionHelpSupportPopup.ScreenState.FadeOut);
+		ChangeState(ScreenState.FadeOut);
 	}
 
 	private void CloseButtonClick()
@@ -181,11 +181,11 @@ public class OpinionHelpSupportPopup : AbstractPopup
 		LogFeatureHit("HelpSupportButton", FeatureBase.ContextState.Support);
 		if (LocationProvider.Instance.CurrentContentLocation.LocationCode.Equals("BR"))
 		{
-			UnityEngine.Application.OpenURL("http://support.vendor.example/hc/pt-br");
+			Application.OpenURL("http://support.vendor.example/hc/pt-br");
 		}
 		else
 		{
-			UnityEngine.Application.OpenURL("http://support.vendor.example/hc/");
+			Application.OpenURL("http://support.vendor.example/hc/");
 		}
 	}
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 /// Holds a reference to a prefab and exposes it read-only; Start and Update do nothing.
 /// </summary>
 public class ProductPrefabLinkTool : MonoBehaviour {
-	public UnityEngine.GameObject _prefabToLink;
+	public GameObject _prefabToLink;
 
 	public GameObject PrefabToLink => _prefabToLink;
 
