@@ -211,8 +211,8 @@ public class Key : MonoBehaviour
 					}
 				}
 				// Timers advance only while there is text, so they stop once cleared.
-				_time += UnityEngine.Time.deltaTime;
-				_speedCounter += UnityEngine.Time.deltaTime;
+				_time += Time.deltaTime;
+				_speedCounter += Time.deltaTime;
 			}
 			return;
 		}
@@ -230,8 +230,8 @@ public class Key : MonoBehaviour
 					_panel.Refresh();
 				}
 			}
-			_time += UnityEngine.Time.deltaTime;
-			_speedCounter += UnityEngine.Time.deltaTime;
+			_time += Time.deltaTime;
+			_speedCounter += Time.deltaTime;
 		}
 	}
 }
