@@ -30,7 +30,7 @@ public class InformationPopup : AbstractPopup
 		if (hasButton)
 		{
 			_buttonLabel.text = buttonText;
-			_button.AddMethodToCallOnClick((Action)ButtonHandler);
+			_button.AddMethodToCallOnClick(ButtonHandler);
 		}
 	}
 

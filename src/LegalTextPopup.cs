@@ -38,7 +38,7 @@ public class LegalTextPopup : AbstractPopup
 		_agreeButton.gameObject.SetActive(false);
 		_disagreeButton.gameObject.SetActive(false);
 		_closeButton.gameObject.SetActive(true);
-		_closeButton.AddMethodToCallOnClick((Action)Close);
+		_closeButton.AddMethodToCallOnClick(Close);
 		_wrapper.CloseWhenClickOutside = Close;
 	}
 
@@ -53,8 +53,8 @@ public class LegalTextPopup : AbstractPopup
 		_disagreeButton.gameObject.SetActive(true);
 		_agreeLabel.text = LocationProvider.Instance.GetString("Agree");
 		_disagreeLabel.text = LocationProvider.Instance.GetString("Disagree");
-		_agreeButton.AddMethodToCallOnClick((Action)Agree);
-		_disagreeButton.AddMethodToCallOnClick((Action)Disagree);
+		_agreeButton.AddMethodToCallOnClick(Agree);
+		_disagreeButton.AddMethodToCallOnClick(Disagree);
 	}
 
 	public override IEnumerator Init()
@@ -67,9 +67,9 @@ public class LegalTextPopup : AbstractPopup
 	/// </summary>
 	public override IEnumerator Exit()
 	{
-		_closeButton.RemoveMethodToCallOnClick((Action)Close);
-		_agreeButton.RemoveMethodToCallOnClick((Action)Agree);
-		_disagreeButton.RemoveMethodToCallOnClick((Action)Disagree);
+		_closeButton.RemoveMethodToCallOnClick(Close);
+		_agreeButton.RemoveMethodToCallOnClick(Agree);
+		_disagreeButton.RemoveMethodToCallOnClick(Disagree);
 		yield return null;
 	}
 

@@ -28,7 +28,7 @@ public class MessagePopup : AbstractPopup
 		_message.text = message;
 		_buttonLabel.text = buttonText;
 		_okAction = okAction;
-		_okButton.AddMethodToCallOnClick((Action)OkHandler);
+		_okButton.AddMethodToCallOnClick(OkHandler);
 	}
 
 	public override IEnumerator Init()
@@ -38,7 +38,7 @@ public class MessagePopup : AbstractPopup
 
 	public override IEnumerator Exit()
 	{
-		_okButton.RemoveMethodToCallOnClick((Action)OkHandler);
+		_okButton.RemoveMethodToCallOnClick(OkHandler);
 		yield return null;
 	}
 

@@ -155,14 +155,14 @@ public class OpinionHelpSupportPopup : AbstractPopup
 	/// </summary>
 	public void SetupPopup(Action closeCallback = null)
 	{
-		_closeButton.AddMethodToCallOnClick((Action)CloseButtonClick);
+		_closeButton.AddMethodToCallOnClick(CloseButtonClick);
 		_buttonOpinionText.text = LocationProvider.Instance.GetString("OpinionButton");
 		_buttonHelpSupportText.text = LocationProvider.Instance.GetString("HelpSupportButton");
 		_opinionDescriptionText.text = LocationProvider.Instance.GetString("OpinionDescription");
 		_helpSupportDescriptionText.text = LocationProvider.Instance.GetString("HelpSuportDescription");
 		_closeCallback = closeCallback;
-		_opinionButton.AddMethodToCallOnClick((Action)OpenOpinionScreen);
-		_helpSupportButton.AddMethodToCallOnClick((Action)OpenHelpSupportScreen);
+		_opinionButton.AddMethodToCallOnClick(OpenOpinionScreen);
+		_helpSupportButton.AddMethodToCallOnClick(OpenHelpSupportScreen);
 	}
 
 	private void OpenOpinionScreen()

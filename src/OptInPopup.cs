@@ -45,12 +45,12 @@ public class OptInPopup : AbstractPopup
 		{
 			_noButton.AddMethodToCallOnClick(_noAction);
 		}
-		_noButton.AddMethodToCallOnClick((Action)Close);
+		_noButton.AddMethodToCallOnClick(Close);
 		if (_yesAction != null)
 		{
 			_yesButton.AddMethodToCallOnClick(_yesAction);
 		}
-		_yesButton.AddMethodToCallOnClick((Action)Close);
+		_yesButton.AddMethodToCallOnClick(Close);
 		_yesLabel.text = LocationProvider.Instance.GetString("Yes");
 		_noLabel.text = LocationProvider.Instance.GetString("No");
 		// The Orange template shows the button labels in upper case.
@@ -70,12 +70,12 @@ public class OptInPopup : AbstractPopup
 		{
 			_noButton.RemoveMethodToCallOnClick(_noAction);
 		}
-		_noButton.RemoveMethodToCallOnClick((Action)Close);
+		_noButton.RemoveMethodToCallOnClick(Close);
 		if (_yesAction != null)
 		{
 			_yesButton.RemoveMethodToCallOnClick(_yesAction);
 		}
-		_yesButton.RemoveMethodToCallOnClick((Action)Close);
+		_yesButton.RemoveMethodToCallOnClick(Close);
 		yield return null;
 	}
 }
