@@ -17,10 +17,10 @@ public class ListItemBabyMode : FeatureBase
 			_title.text = LocationProvider.Instance.GetString("SettingsMenuItemBabyMode");
 
 		_toggleButton.CurrentState = PlayerPrefs.GetInt("baby_mode", 0) == 1 ? true : false;
-		_toggleButton._touchNotification = ToggleAutoRepeat;
+		_toggleButton._touchNotification = ToggleBabyMode;
 	}
 
-	private void ToggleAutoRepeat()
+	private void ToggleBabyMode()
 	{
 		LogFeatureHit(name, ContextState.Settings);
 		if(AudioManager.Instance != null)

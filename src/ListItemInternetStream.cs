@@ -17,10 +17,10 @@ public class ListItemInternetStream : FeatureBase
 			_title.text = LocationProvider.Instance.GetString("SettingsMenuItemInternetStream");
 
 		_toggleButton.CurrentState = !VideoManager.Instance.StreamVideos;
-		_toggleButton._touchNotification = ToggleAutoRepeat;
+		_toggleButton._touchNotification = ToggleInternetStream;
 	}
 
-	private void ToggleAutoRepeat()
+	private void ToggleInternetStream()
 	{
 		LogFeatureHit(name, ContextState.Settings);
 		if(AudioManager.Instance != null)

@@ -15,10 +15,10 @@ public class ListItemThreeGDownload : FeatureBase {
         // The toggle starts from the stored VideoManager setting, so the row shows the current
         // value.
         _toggleButton.CurrentState = VideoManager.Instance.Download3G;
-        _toggleButton._touchNotification = ToggleAutoRepeat;
+        _toggleButton._touchNotification = ToggleThreeGDownload;
     }
 
-    private void ToggleAutoRepeat() {
+    private void ToggleThreeGDownload() {
         LogFeatureHit (name, ContextState.Settings);
         if (AudioManager.Instance != null) {
             AudioManager.Instance.Play("Select", false);

@@ -16,10 +16,10 @@ public class ListItemVideoQuality : FeatureBase {
         // The initial state comes from PortabilityConstraints, which may not be the same as the
         // raw preference.
         _toggleButton.CurrentState = PortabilityConstraints.UseHighResolutionVideos();
-        _toggleButton._touchNotification = ToggleAutoRepeat;
+        _toggleButton._touchNotification = ToggleVideoQuality;
     }
 
-    private void ToggleAutoRepeat() {
+    private void ToggleVideoQuality() {
         LogFeatureHit (name, ContextState.Settings);
         if (AudioManager.Instance != null) {
             AudioManager.Instance.Play("Select", false);
