@@ -27,16 +27,16 @@ public class LearnToDrawGameController : MiniGameBase, ISceneLifeCycleListener
 
 		// The list file holds a JSON array of lesson objects, one per button in array order.
 		string json = IOUtils.GetFileContent(Application.persistentDataPath + "/MiniGames/LearnToDraw/learn_to_draw.json");
-		var obj = Json.Deserialize(json) as List<object>;
-		if(_learnToDrawButtonArray != null && _learnToDrawButtonArray.Length > 0 && obj != null && obj.Count > 0)
+		var lessons = Json.Deserialize(json) as List<object>;
+		if(_learnToDrawButtonArray != null && _learnToDrawButtonArray.Length > 0 && lessons != null && lessons.Count > 0)
 		{
 			// When the array length differs from the button count, no button gets a handler or
 			// info, so none of them opens a lesson.
-			if(_learnToDrawButtonArray.Length == obj.Count)
+			if(_learnToDrawButtonArray.Length == lessons.Count)
 			{
 				for (int i = 0; i < _learnToDrawButtonArray.Length; i++) 
 				{
-					Dictionary<string, object> dictionariedData = obj[i] as Dictionary<string, object>;
+					Dictionary<string, object> dictionariedData = lessons[i] as Dictionary<string, object>;
 					_learnToDrawButtonArray[i].Clicked = ClickedButton;
 					_learnToDrawButtonArray[i].SetLearnToDrawInfo(LearnToDrawButtonInfo.FromDictionary(dictionariedData));
 				}
