@@ -20,8 +20,8 @@ public class ListItemQualification : FeatureBase
 		_button.TouchNotification = TouchNotificationHandler;
 	
 		// Runs AndroidJavaClass in Awake; this works only when the Android player is running.
-		using (AndroidJavaClass @class = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-			_activityInstance = @class.GetStatic<AndroidJavaObject>("currentActivity");
+		using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			_activityInstance = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 	}
 
 	public void TouchNotificationHandler()
