@@ -7,24 +7,24 @@ public class MaterialDebugger
 	public static void ListMaterial()
 	{
 		// Includes textures that are not in the scene, so the count covers every loaded texture.
-		var l = Resources.FindObjectsOfTypeAll(typeof(Texture));
+		var textures = Resources.FindObjectsOfTypeAll(typeof(Texture));
 
-		var list = new List<string>();
+		var descriptions = new List<string>();
 
-		foreach (var obj in l)
+		foreach (var obj in textures)
 		{
 			var t = obj as Texture;
 
 			if (t != null)
 			{
-				list.Add($"{t.name}({t.width}x{t.height})");
+				descriptions.Add($"{t.name}({t.width}x{t.height})");
 			}
 		}
 
-		Debug.Log("Textures: " + list.Count);
-		for (var i = 0; i < list.Count; i++)
+		Debug.Log("Textures: " + descriptions.Count);
+		for (var i = 0; i < descriptions.Count; i++)
 		{
-			Debug.Log(list[i]);
+			Debug.Log(descriptions[i]);
 		}
 	}
 }
