@@ -261,9 +261,9 @@ public class LocomotiveController : MonoBehaviour
 	/// Position accumulates the angular length of the train; each wagon is placed at
 	/// WagonInitialAngle minus the running total.
 	/// </summary>
-	private float InitVideoWagon(float position, CharacterCollection charactersCollection, int count)
+	private float InitVideoWagon(float position, CharacterCollection charactersCollection, int index)
 	{
-		var character = charactersCollection.characters[count];
+		var character = charactersCollection.characters[index];
 		
 		GameObject wagonItem = Instantiate(_wagonPrefab) as GameObject;
 		_locomotiveItems.Add(wagonItem);
@@ -280,17 +280,17 @@ public class LocomotiveController : MonoBehaviour
 			return SceneData.SceneCategory.VideoWagon;
 		};
 		wagonItem.GetComponent<WagonController>().WagonId = character.id;
-		wagonItem.GetComponent<WagonController>().WagonPosition = count;
+		wagonItem.GetComponent<WagonController>().WagonPosition = index;
 		var circleController = wagonItem.GetComponent<CircleController>();
 		WorldManager.LastLocomotiveCircleController = circleController;
 		// The wagon right after the playground gets a wider gap, 20 * 0.175 = 3.5 instead of 3.
-		var offset = count != PlaygroundWagonPosition ? SceneCameraScale * 0.15f : SceneCameraScale * 0.175f;
+		var offset = index != PlaygroundWagonPosition ? SceneCameraScale * 0.15f : SceneCameraScale * 0.175f;
 		position += wagonItem.GetComponent<VideoWagonController>().WagonSprite.GetComponent<Renderer>().bounds.size.x * SceneCameraScale + offset;
 		circleController.Init(LocomotiveRadius + WagonRadiusOffset, new Vector2(0f, 0f), WagonInitialAngle - position, 360, false);
 		return position;
 	}
 	
-	private float InitPlayground(float position, bool isLast, int count)
+	private float InitPlayground(float position, bool isLast, int wagonPosition)
 	{
 		GameObject playgroundItem = Instantiate(_playgroundPrefab) as GameObject;
 		
@@ -305,7 +305,7 @@ public class LocomotiveController : MonoBehaviour
 		
 		var wagon = playgroundItem.GetComponent<WagonController>();
 		wagon.WagonId = playgroundItem.gameObject.name;
-		wagon.WagonPosition = count;
+		wagon.WagonPosition = wagonPosition;
 		wagon.OnClickAction = () => 
 		{
 			var param = new Dictionary<string, string>();
