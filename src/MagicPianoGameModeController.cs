@@ -23,11 +23,9 @@ public class MagicPianoGameModeController : MonoBehaviour
 		{
 			Vector3 worldPos = _camera.ScreenToWorldPoint(new Vector3(Screen.width, 0,0));
 			
-			float safeAreaPosition = _root.transform.localScale.x;
-			
 			// Visible width in root-local units, twice the right screen edge divided by root
 			// scale.
-			float width = 2*(worldPos.x/safeAreaPosition);
+			float width = 2*(worldPos.x/_root.transform.localScale.x);
 			float buttonCount = _buttons.Length;
 			float spacing = 3f;
 			float margin = (width - (buttonCount - 1) * (spacing/2))/ buttonCount;
