@@ -221,7 +221,7 @@ public class ParentalGateOrangePopup : AbstractPopup
 	
 	private void LogCompleteParentalGate(string type, bool status)
 	{
-		var dictionary = new Dictionary<string, string>{
+		var parameters = new Dictionary<string, string>{
 			{"Type",	type},
 			{"Number of Tries", _unlockTries.ToString()},
 			{"Success",	status.ToString()}
@@ -230,7 +230,7 @@ public class ParentalGateOrangePopup : AbstractPopup
 		// The try count resets here, after it has been copied into the event.
 		_unlockTries = 0;
 
-		AnalyticsManager.Instance.LogEvent("Complete Parental Gate", dictionary, AnalyticsOptions.FACEBOOK);
+		AnalyticsManager.Instance.LogEvent("Complete Parental Gate", parameters, AnalyticsOptions.FACEBOOK);
 	}
 
 	#endregion
