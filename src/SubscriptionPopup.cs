@@ -106,14 +106,13 @@ public class SubscriptionPopup : AbstractPopup
     /// </summary>
     protected void SetupButtons()
     {
-        ShowSubscriptionPopupAction action = _showSubscriptionPopupAction;
-        ShowSubscriptionPopupAction.Button[] buttonList = new[] { action.Button1, action.Button2, action.Button3 };
+        ShowSubscriptionPopupAction.Button[] buttonList = new[] { _showSubscriptionPopupAction.Button1, _showSubscriptionPopupAction.Button2, _showSubscriptionPopupAction.Button3 };
         
         System.Action[] actionList = new System.Action[] { Button01Callback, Button02Callback, Button03Callback };
         SubscriptionButton[] subscriptionButtonList = { };
 
-        _closeButtonEnabled = action.CloseEnabled;
-        _closeWhenClickOutside = action.CloseWhenClickedOutside;
+        _closeButtonEnabled = _showSubscriptionPopupAction.CloseEnabled;
+        _closeWhenClickOutside = _showSubscriptionPopupAction.CloseWhenClickedOutside;
         // The backdrop handler is only set when enabled, so the backdrop otherwise does nothing on
         // click.
         if (_closeWhenClickOutside)

@@ -9,17 +9,14 @@ public class SubscriptionPopupOrange : SubscriptionPopup {
     public OrangeTemplateComponents _layoutComponents;
 
    	override protected void SetupTexts() {
-		// This cast is only a rename; the Orange template uses the base action type.
-		Syvelix.BravaVo.ShowSubscriptionPopupAction showSubscriptionPopupAction = _showSubscriptionPopupAction;
-
         if (_layoutComponents.Title != null) {
-			_layoutComponents.Title.text = showSubscriptionPopupAction.Title;
+			_layoutComponents.Title.text = _showSubscriptionPopupAction.Title;
         }
         if (_layoutComponents.Subtitle != null) {
-			_layoutComponents.Subtitle.text = showSubscriptionPopupAction.Subtitle;
+			_layoutComponents.Subtitle.text = _showSubscriptionPopupAction.Subtitle;
         }
         if (_layoutComponents.RestoreText != null) {
-			_layoutComponents.RestoreText.text = showSubscriptionPopupAction.RestoreButtonText;
+			_layoutComponents.RestoreText.text = _showSubscriptionPopupAction.RestoreButtonText;
         }
     }
 

@@ -18,16 +18,14 @@ public class SubscriptionPopupOrangePartnerRestore : SubscriptionPopup {
     private RestoreItemController[] _items;
     
     override protected void SetupTexts() {
-		Syvelix.BravaVo.ShowSubscriptionPopupAction showSubscriptionPopupAction = _showSubscriptionPopupAction;
-
         if (_layoutComponents.Title != null) {
-			_layoutComponents.Title.text = showSubscriptionPopupAction.Title;
+			_layoutComponents.Title.text = _showSubscriptionPopupAction.Title;
         }
         if (_layoutComponents.Subtitle != null) {
-			_layoutComponents.Subtitle.text = showSubscriptionPopupAction.Subtitle;
+			_layoutComponents.Subtitle.text = _showSubscriptionPopupAction.Subtitle;
         }
         if (_layoutComponents.RestoreText != null) {
-			_layoutComponents.RestoreText.text = showSubscriptionPopupAction.RestoreButtonText;
+			_layoutComponents.RestoreText.text = _showSubscriptionPopupAction.RestoreButtonText;
         }
     }
 
