@@ -66,13 +66,12 @@ public class SubscriptionPopupOrangePartnerRestore : SubscriptionPopup {
             // After the last item, the background collider is widened to cover the whole row so
             // that dragging works over its full length.
             if (i == _items.Length-1){
-                Vector3 size = _scrollPanelBackgroundCollider.size;
-                float WindowSizeHalfX = size.x;
+                float colliderWidth = _scrollPanelBackgroundCollider.size.x;
                 float BoundsEndX = padding + bounds + _items[i].GetSize().x/2 + (i+1) * (padding + _items[i].GetSize().x) + _items[i].GetSize().x;
                 // The collider only grows, and only when the row's end goes past the collider's
                 // current width.
-                if (BoundsEndX > WindowSizeHalfX){
-                    _scrollPanelBackgroundCollider.center = new Vector3((BoundsEndX- WindowSizeHalfX)/2.0f + padding, 0,0);
+                if (BoundsEndX > colliderWidth){
+                    _scrollPanelBackgroundCollider.center = new Vector3((BoundsEndX- colliderWidth)/2.0f + padding, 0,0);
                     _scrollPanelBackgroundCollider.size = new Vector3(BoundsEndX, _scrollPanelBackgroundCollider.size.y , _scrollPanelBackgroundCollider.size.z);
                 }
             }
