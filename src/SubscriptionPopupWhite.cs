@@ -14,11 +14,11 @@ public class SubscriptionPopupWhite : SubscriptionPopup {
     override protected void SetupTexts() {
         ShowWhiteSubscriptionPopupAction showSubscriptionPopupAction = _showSubscriptionPopupAction as ShowWhiteSubscriptionPopupAction;
         
-        string text01 = showSubscriptionPopupAction.Message1;
-        text01 += !string.IsNullOrEmpty(showSubscriptionPopupAction.Message2) ? "\n" + showSubscriptionPopupAction.Message2 : string.Empty;
-        text01 += !string.IsNullOrEmpty(showSubscriptionPopupAction.Message3) ? "\n" + showSubscriptionPopupAction.Message3 : string.Empty;
+        string message = showSubscriptionPopupAction.Message1;
+        message += !string.IsNullOrEmpty(showSubscriptionPopupAction.Message2) ? "\n" + showSubscriptionPopupAction.Message2 : string.Empty;
+        message += !string.IsNullOrEmpty(showSubscriptionPopupAction.Message3) ? "\n" + showSubscriptionPopupAction.Message3 : string.Empty;
         _layoutComponents.Title.text = showSubscriptionPopupAction.Title;
-        _layoutComponents.Text01.text = text01;
+        _layoutComponents.Text01.text = message;
         _layoutComponents.RestoreText.text = showSubscriptionPopupAction.RestoreButtonText;
     }
 
