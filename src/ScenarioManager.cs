@@ -407,7 +407,7 @@ public class ScenarioManager : MonoBehaviour
 		{
 			var template = GetFlowTemplate();
 			
-			AnalyticsManager.Instance.LogEvent("CF2_SUBSCRIPTION_FAIL_POPUP", 1);
+			AnalyticsManager.Instance.LogEvent("CF2_SUBSCRIPTION_FAIL_POPUP", AnalyticsManager.TYPE_FLURRY);
 			WindowsManager.Instance.ShowOptInPopup(
 				LocationProvider.Instance.GetString("CarrierBillingTryAgainTitle"),
 				LocationProvider.Instance.GetString("CarrierBillingTryAgainMessage"),
@@ -444,7 +444,7 @@ public class ScenarioManager : MonoBehaviour
 
 	void Subscribe()
 	{
-		AnalyticsManager.Instance.LogEvent("CF2_SUBSCRIPTION_FAIL_CLICK_YES", 1);
+		AnalyticsManager.Instance.LogEvent("CF2_SUBSCRIPTION_FAIL_CLICK_YES", AnalyticsManager.TYPE_FLURRY);
 		ShowPopupNextOpenAction( true);
 	}
 
@@ -500,7 +500,7 @@ public class ScenarioManager : MonoBehaviour
 
 	void Cancel()
 	{
-		AnalyticsManager.Instance.LogEvent("CF2_SUBSCRIPTION_FAIL_CLICK_NO", 1);
+		AnalyticsManager.Instance.LogEvent("CF2_SUBSCRIPTION_FAIL_CLICK_NO", AnalyticsManager.TYPE_FLURRY);
 	}
 
     /// <summary>

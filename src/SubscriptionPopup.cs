@@ -79,7 +79,7 @@ public class SubscriptionPopup : AbstractPopup
         Dictionary<string, string> parameters = new Dictionary<string, string>();
         parameters.Add("tela", SubscriptionUtils.GetStringOrigin());
 
-        AnalyticsManager.Instance.LogEvent("Subscription - Show Popup", parameters, 1, true);
+        AnalyticsManager.Instance.LogEvent("Subscription - Show Popup", parameters, AnalyticsManager.TYPE_FLURRY, true);
 
         ChangeState(ScreenState.AnimationIn);
     }
@@ -169,7 +169,7 @@ public class SubscriptionPopup : AbstractPopup
     private void TrackSubscriptionClick(string text)
     {
         Debug.Log("====!!==!!== clicked subscribe! ====!!==!!==");
-        AnalyticsManager.Instance.LogEvent("click_subscribe_button", MixpanelTool.BuildClickedSubscribeButtonEvent(text, _carrierSku), 2, false);
+        AnalyticsManager.Instance.LogEvent("click_subscribe_button", MixpanelTool.BuildClickedSubscribeButtonEvent(text, _carrierSku), AnalyticsManager.TYPE_MIXPANEL, false);
     }
 
     private void LateUpdate()
@@ -209,7 +209,7 @@ public class SubscriptionPopup : AbstractPopup
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("button", "1");
 
-            AnalyticsManager.Instance.LogEvent("Subscription- Popup button clicked", parameters, 1, true);
+            AnalyticsManager.Instance.LogEvent("Subscription- Popup button clicked", parameters, AnalyticsManager.TYPE_FLURRY, true);
             if (_showSubscriptionPopupAction.SubscriptionAction01 != null
                 && _showSubscriptionPopupAction.SubscriptionAction01.IsValid())
             {
@@ -230,7 +230,7 @@ public class SubscriptionPopup : AbstractPopup
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("button", "2");
 
-            AnalyticsManager.Instance.LogEvent("Subscription- Popup button clicked", parameters, 1, true);
+            AnalyticsManager.Instance.LogEvent("Subscription- Popup button clicked", parameters, AnalyticsManager.TYPE_FLURRY, true);
             if (_showSubscriptionPopupAction.SubscriptionAction02 != null
                 && _showSubscriptionPopupAction.SubscriptionAction02.IsValid())
             {
@@ -249,7 +249,7 @@ public class SubscriptionPopup : AbstractPopup
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("button", "3");
 
-            AnalyticsManager.Instance.LogEvent("Subscription- Popup button clicked", parameters, 1, true);
+            AnalyticsManager.Instance.LogEvent("Subscription- Popup button clicked", parameters, AnalyticsManager.TYPE_FLURRY, true);
             if (_showSubscriptionPopupAction.SubscriptionAction03 != null
                 && _showSubscriptionPopupAction.SubscriptionAction03.IsValid())
             {
@@ -285,7 +285,7 @@ public class SubscriptionPopup : AbstractPopup
         SubscriptionUtils.ResetOrigin();
         
         ChangeState(ScreenState.AnimationOut);
-        AnalyticsManager.Instance.LogEvent("Subscription - Close Popup", 1);
+        AnalyticsManager.Instance.LogEvent("Subscription - Close Popup", AnalyticsManager.TYPE_FLURRY);
     }
 
     
