@@ -247,7 +247,7 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 		
 		// Rounds up to whole tiles, never fewer than one, e.g. 2500 over 1000 gives 3 tiles and
 		// width 3000.
-		float numberOfTiles = Math.Max(1, Mathf.Ceil((centerLength)/(float)this._originalCenterSize));
+		float numberOfTiles = Math.Max(1, Mathf.Ceil((centerLength)/this._originalCenterSize));
 		this._centerBackgroundSprite.width = (int)(this._originalCenterSize*((int)numberOfTiles));
         yield return null;
 
@@ -266,7 +266,7 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 		int initialLeftPosRight = 0;
 		// Odd indices fill the top row and are named from ceil(n/2) upward; even indices fill the
 		// bottom row from 0. Names double as the grid sort key.
-		int initialLeftPosLeft = (int)Mathf.CeilToInt(_numberOfGroups/2f);
+		int initialLeftPosLeft = Mathf.CeilToInt(_numberOfGroups/2f);
 		int lastLeftPos;
 		for (int i = 0; i < this._numberOfGroups - 1; i++)
 		{
@@ -318,11 +318,11 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 		// Bottom row length for the grid; the excluded last box is not counted.
 		if(lastLeftPos%2 > 0)
 		{
-			grid.maxPerLine = (int)(lastLeftPos/2) + 1;
+			grid.maxPerLine = lastLeftPos/2 + 1;
 		}
 		else
 		{
-			grid.maxPerLine = (int)(lastLeftPos/2) ;
+			grid.maxPerLine = lastLeftPos/2 ;
 		}
 
         // Cell size comes from the first box, so at least one group is required.
