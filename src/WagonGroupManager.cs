@@ -205,19 +205,19 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 		{
 	        // Every group gets an entry, with null data when no response exists, keeping _response
 	        // index-aligned with the groups and controllers.
-	        VideoResponse goodResponse = new VideoResponse();
+	        VideoResponse filteredResponse = new VideoResponse();
 			VideoResponse response = WagonVideoDataProvider.Instance.GetVideoResponseById(this._groupResponse.groups[i].id);
 		    if(response != null)
 			{
-				goodResponse.DeepCopy(response);
-				goodResponse.data.FilterVideos(this._groupResponse.groups[i].videoList);
+				filteredResponse.DeepCopy(response);
+				filteredResponse.data.FilterVideos(this._groupResponse.groups[i].videoList);
 			}	
 		    else
 		    {
-			    goodResponse.data = null;
+			    filteredResponse.data = null;
 		    }
 
-	        this._response.Add(goodResponse);
+	        this._response.Add(filteredResponse);
 		}
     }
 
@@ -271,7 +271,7 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 		for (int i = 0; i < this._numberOfGroups - 1; i++)
 		{
 			bool lineup = false;
-			GameObject obj = Instantiate(this._videoGroupBoxPrefab.gameObject) as GameObject;
+			GameObject boxObject = Instantiate(this._videoGroupBoxPrefab.gameObject) as GameObject;
 			if(i%2 > 0)
 			{
 		    	lineup = true;
@@ -281,19 +281,19 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 			// slot and the box is named one past the top row, keeping the rows aligned.
 			if((i == this._numberOfGroups-2) && !lineup)
 			{
-				GameObject secondElementObj = new GameObject();
-				secondElementObj.name = GroupPrefix + position;
-				secondElementObj.transform.SetParentAndCopyTransform(_cleanupParent);
-				obj.name = GroupPrefix + (initialLeftPosLeft+1);
+				GameObject placeholder = new GameObject();
+				placeholder.name = GroupPrefix + position;
+				placeholder.transform.SetParentAndCopyTransform(_cleanupParent);
+				boxObject.name = GroupPrefix + (initialLeftPosLeft+1);
 			}
 			else
 			{
-				obj.name = GroupPrefix + position;
+				boxObject.name = GroupPrefix + position;
 			}
 			
-			obj.transform.SetParentAndCopyTransform(this._cleanupParent);
+			boxObject.transform.SetParentAndCopyTransform(this._cleanupParent);
 			
-			this._videoGroupBoxController[i] = obj.GetComponent<VideoGroupBoxController>();
+			this._videoGroupBoxController[i] = boxObject.GetComponent<VideoGroupBoxController>();
 			this._videoGroupBoxController[i].EnterGroup += EnterGroup;
 			this._videoGroupBoxController[i].VideoIndex = i;
 			if (lineup)
@@ -307,10 +307,10 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 		}
 		// The last group is kept out of the grid and parented to _lastGroupPosition.
 		lastLeftPos = this._numberOfGroups-1;
-		GameObject lastObj = Instantiate(this._videoGroupBoxPrefab.gameObject) as GameObject;
-		lastObj.name = GroupPrefix + (lastLeftPos + 1);
-		lastObj.transform.SetParentAndCopyTransform(_lastGroupPosition.transform);
-		this._videoGroupBoxController[lastLeftPos] = lastObj.GetComponent<VideoGroupBoxController>();
+		GameObject lastBoxObject = Instantiate(this._videoGroupBoxPrefab.gameObject) as GameObject;
+		lastBoxObject.name = GroupPrefix + (lastLeftPos + 1);
+		lastBoxObject.transform.SetParentAndCopyTransform(_lastGroupPosition.transform);
+		this._videoGroupBoxController[lastLeftPos] = lastBoxObject.GetComponent<VideoGroupBoxController>();
 		this._videoGroupBoxController[lastLeftPos].EnterGroup += EnterGroup;
 		this._videoGroupBoxController[lastLeftPos].VideoIndex = this._numberOfGroups-1;
 
