@@ -216,11 +216,11 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
 		// response is deep-copied first so that filtering never changes the cached data.
 		if (_videoList != null && _videoList.Length >= 0)
 		{
-			VideoResponse tempResponse = new VideoResponse();
-			tempResponse.DeepCopy(WagonVideoDataProvider.Instance.GetVideoResponseById(_character.id));
-			tempResponse.data.FilterVideos(_videoList);
+			VideoResponse filteredResponse = new VideoResponse();
+			filteredResponse.DeepCopy(WagonVideoDataProvider.Instance.GetVideoResponseById(_character.id));
+			filteredResponse.data.FilterVideos(_videoList);
 			
-			_response = tempResponse;
+			_response = filteredResponse;
 		}
 		else
 		{
@@ -313,8 +313,7 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
 			instance.name = VideoPrefix + (index);
 
 			instance.transform.SetParentAndCopyTransform(_cleanupParent);
-			var controller = instance.GetComponent<VideoBoxController>();
-			_videoBoxController[i] = controller;
+			_videoBoxController[i] = instance.GetComponent<VideoBoxController>();
 			
 			_videoBoxController[i].PlayVideo += PlayVideo;
 			_videoBoxController[i].VideoIndex = i;
@@ -615,10 +614,8 @@ public class WagonManager : MonoBehaviour, IDayCycleListener, ISceneLifeCycleLis
 	private IEnumerator GetBanner()
 	{
 		
-		CharacterData character = _character;
-		
 		//HACK: Change Banner Location to V3 folder. Temporary solution until backend supports for new response
-		string imageUrl = character.bannerImageUrl;
+		string imageUrl = _character.bannerImageUrl;
 		if(SkinManager.Instance.UseBannerV3())
 		{
 			// Points the banner URL at the v3 character folder, which must match the local folder
