@@ -92,12 +92,10 @@ public class RealAnimalCard : MonoBehaviour
 		_imageName  = assets.imageName;
 		_nameKey    = assets.nameKey;
 
-		string textureName = _imageName;
 		if (!BundlesManager.Instance.DisableBundles) {            
-            _imageTexture.mainTexture = (Texture2D) BundlesManager.Instance.AnimalsResource.Bundle.LoadAsset(textureName, typeof(Texture2D));
+            _imageTexture.mainTexture = (Texture2D) BundlesManager.Instance.AnimalsResource.Bundle.LoadAsset(_imageName, typeof(Texture2D));
 		}else{
-			var img = Resources.Load(textureName) as Texture2D;
-			_imageTexture.mainTexture = img;
+			_imageTexture.mainTexture = Resources.Load(_imageName) as Texture2D;
 		}
 
         // An empty key hides the label instead of showing an empty text.
