@@ -6,7 +6,7 @@ using Syvelix.BravaVo;
 
 public class SkinnableLullabyController : MonoBehaviour, IDayCycleListener, ISceneLifeCycleListener {
 	[SerializeField]
-	private SkinnableLullabyController.LullabyObject[] _lullabyObjects;
+	private LullabyObject[] _lullabyObjects;
 	
 	[SerializeField]
 	private BackButton _backButton;
@@ -97,11 +97,11 @@ public class SkinnableLullabyController : MonoBehaviour, IDayCycleListener, ISce
 	}
 
 	private void SetupLullabyObjects(){
-		foreach (LullabyObject _lullabyObject in this._lullabyObjects) {
-			var lullabyInstance = InstantiateLullabyObject(_lullabyObject);
+		foreach (LullabyObject lullabyObject in this._lullabyObjects) {
+			var lullabyInstance = InstantiateLullabyObject(lullabyObject);
 			_lullabyObjectInstances.Add(lullabyInstance);
 
-			if (_lullabyObject.SlotName == _lampSlot) {
+			if (lullabyObject.SlotName == _lampSlot) {
 				SkinnableLullabyPlayer lampPlayer = lullabyInstance.GetComponent<SkinnableLullabyPlayer>();
 				lampPlayer.Init(_camera);
 			}
@@ -139,17 +139,17 @@ public class SkinnableLullabyController : MonoBehaviour, IDayCycleListener, ISce
 			_screenAspectRatio = screenAspectRatio;
 
 			// This factor indicates to what extent the screen aspect ratio has changed relative to the desired aspect ratio
-			var _scaleFactor = _screenAspectRatio/_backgroundAspectRatio;
+			var scaleFactor = _screenAspectRatio/_backgroundAspectRatio;
 
 			// Update the background scale
-			Vector3 _newScale = _initialScale;
-			_newScale.x = _newScale.x * _scaleFactor;
-			_background.transform.localScale = _newScale;
+			Vector3 newScale = _initialScale;
+			newScale.x = newScale.x * scaleFactor;
+			_background.transform.localScale = newScale;
 
 			// Update the background position
-			Vector3 _newPosition = _initialPosition;
-			_newPosition.x = _newPosition.x * _scaleFactor;
-			_background.transform.localPosition = _newPosition;
+			Vector3 newPosition = _initialPosition;
+			newPosition.x = newPosition.x * scaleFactor;
+			_background.transform.localPosition = newPosition;
 
 			foreach (var tentativeLullabyObject in _lullabyObjectInstances) {
 				ResetLullabyObjectScale(tentativeLullabyObject);
