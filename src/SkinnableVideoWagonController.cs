@@ -44,7 +44,7 @@ public class SkinnableVideoWagonController : SkinnableWagonController, IDayCycle
         // below.
         AttachObjectsToSpine();        
         _flagObject.gameObject.SetActive(false);
-        _flagSkeleton = (_flagObject.GetComponent<SkeletonAnimation>() as SkeletonAnimation).skeleton;
+        _flagSkeleton = _flagObject.GetComponent<SkeletonAnimation>().skeleton;
         // The flag is applied one frame later; see SetWagonFlagState.
         StartCoroutine(SetWagonFlagState(BadgeManager.GetWagonState(_wagonId)));
     }
