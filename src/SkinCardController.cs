@@ -234,9 +234,9 @@ public class SkinCardController : FeatureBase
         // A null free list means no skin is free.
         if (freeSkins != null)
         {
-            foreach (SceneData.SkinType f in freeSkins)
+            foreach (SceneData.SkinType freeSkin in freeSkins)
             {
-                if (f == this._skin)
+                if (freeSkin == this._skin)
                 {
                     return true;
                 }
