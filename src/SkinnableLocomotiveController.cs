@@ -84,10 +84,10 @@ public class SkinnableLocomotiveController : MonoBehaviour
 	
 	private void SetupWagons()
 	{
-		foreach (GameObject go in _locomotiveItems) {
-			SkinnableWagonController sw = go.GetComponent<SkinnableWagonController>();
-			if (sw)	{
-				sw.Setup();
+		foreach (GameObject locomotiveItem in _locomotiveItems) {
+			SkinnableWagonController wagon = locomotiveItem.GetComponent<SkinnableWagonController>();
+			if (wagon)	{
+				wagon.Setup();
 			}
 		}
 	}
@@ -312,20 +312,20 @@ public class SkinnableLocomotiveController : MonoBehaviour
 	}
 
 	private void InitLocomotive(){
-		GameObject loc = Instantiate(_locomotivePrefab) as GameObject;
-		loc.transform.SetParentAndCopyTransform(this.transform);
-		_locomotiveItems.Add(loc);
+		GameObject locomotive = Instantiate(_locomotivePrefab) as GameObject;
+		locomotive.transform.SetParentAndCopyTransform(this.transform);
+		_locomotiveItems.Add(locomotive);
 		
-		_wagonCicleControllers.Add(loc.GetComponent<CircleController>());
-        WorldManager.FirstLocomotiveCircleController = loc.GetComponent<CircleController>();
+		_wagonCicleControllers.Add(locomotive.GetComponent<CircleController>());
+        WorldManager.FirstLocomotiveCircleController = locomotive.GetComponent<CircleController>();
 
-		WagonController wc = loc.GetComponent<WagonController>();
-		wc.WagonId = loc.gameObject.name;
+		WagonController wagonController = locomotive.GetComponent<WagonController>();
+		wagonController.WagonId = locomotive.gameObject.name;
 		
 		// The locomotive sits 2 degrees ahead of WagonInitialAngle and starts out as both first
 		// and last controller.
-		loc.GetComponent<CircleController>().Init(LocomotiveRadius, new Vector2(0, 0), WagonInitialAngle + 2f, 360, false);
-        WorldManager.LastLocomotiveCircleController = loc.GetComponent<CircleController>();
+		locomotive.GetComponent<CircleController>().Init(LocomotiveRadius, new Vector2(0, 0), WagonInitialAngle + 2f, 360, false);
+        WorldManager.LastLocomotiveCircleController = locomotive.GetComponent<CircleController>();
 	}
 	
 	private float InitVideoWagon(float position, CharacterCollection charactersCollection, int count){
@@ -376,20 +376,20 @@ public class SkinnableLocomotiveController : MonoBehaviour
 	}
 	
 	private float InitPlayground(float position, bool isLast){
-		var playg = Instantiate(_playgroundPrefab) as GameObject;
+		var playground = Instantiate(_playgroundPrefab) as GameObject;
 		
 		if(isLast) {
-            WorldManager.LastLocomotiveCircleController = playg.GetComponent<CircleController>();
+            WorldManager.LastLocomotiveCircleController = playground.GetComponent<CircleController>();
         }
 		
-		_locomotiveItems.Add(playg);
-		_wagonCicleControllers.Add(playg.GetComponent<CircleController>());
+		_locomotiveItems.Add(playground);
+		_wagonCicleControllers.Add(playground.GetComponent<CircleController>());
 
-		playg.transform.SetParentAndCopyTransform(this.transform);
+		playground.transform.SetParentAndCopyTransform(this.transform);
 		
-		WagonController wc = playg.GetComponent<WagonController>();
-		wc.WagonId = playg.gameObject.name;
-		wc.OnClickAction = () => 
+		WagonController wagonController = playground.GetComponent<WagonController>();
+		wagonController.WagonId = playground.gameObject.name;
+		wagonController.OnClickAction = () => 
 		{
 			Dictionary<string, string> eventParams = new Dictionary<string, string>();
 			
@@ -398,7 +398,7 @@ public class SkinnableLocomotiveController : MonoBehaviour
 			return SceneData.SceneCategory.Playground;
 		};
 		
-		SkinnableWagonController wagon = playg.GetComponent<SkinnableWagonController>();
+		SkinnableWagonController wagon = playground.GetComponent<SkinnableWagonController>();
 		this.InitNeighbourWagons(wagon, 0);
 		
 		Skeleton skeleton = wagon.SkeletonAnimation.skeleton;
@@ -406,9 +406,9 @@ public class SkinnableLocomotiveController : MonoBehaviour
 
 		// PlayGroundOffSet pulls the next car closer by that many degrees.
 		position += distance - PlayGroundOffSet;
-		playg.GetComponent<CircleController>().Init(LocomotiveRadius, new Vector2(0, 0), WagonInitialAngle - position, 360, false);
+		playground.GetComponent<CircleController>().Init(LocomotiveRadius, new Vector2(0, 0), WagonInitialAngle - position, 360, false);
 		
-		SceneManager.RegisterLifeCycleListener(playg, wc);
+		SceneManager.RegisterLifeCycleListener(playground, wagonController);
 		
 		return position;
 	}
@@ -422,9 +422,9 @@ public class SkinnableLocomotiveController : MonoBehaviour
 		
 		lullaby.transform.SetParentAndCopyTransform(this.transform);
 		
-		WagonController wc = lullaby.GetComponent<WagonController>();
-		wc.WagonId = lullaby.gameObject.name;
-		wc.OnClickAction = () => 
+		WagonController wagonController = lullaby.GetComponent<WagonController>();
+		wagonController.WagonId = lullaby.gameObject.name;
+		wagonController.OnClickAction = () => 
 		{
 			Dictionary<string, string> eventParams = new Dictionary<string, string>();
 			
@@ -445,7 +445,7 @@ public class SkinnableLocomotiveController : MonoBehaviour
 		// before it.
 		lullaby.GetComponent<CircleController>().Init(LocomotiveRadius, new Vector2(0, 0), WagonInitialAngle - position, 360, false, VideoWagonDepthOffset * _locomotiveItems.Count);
 		
-		SceneManager.RegisterLifeCycleListener(lullaby, wc);
+		SceneManager.RegisterLifeCycleListener(lullaby, wagonController);
 		
 		return position;
 	}
