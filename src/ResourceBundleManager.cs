@@ -8,7 +8,7 @@ using Syvelix.BravaVo;
 public class ResourceBundleManager : MonoBehaviour {
     private string _bundleURL;
     private bool _executingDownloading;
-    private Syvelix.BravaVo.BundleDownloader _downloader;
+    private BundleDownloader _downloader;
 
     public System.Action NotifyJsonDownloaded;
     public System.Action<float, int, int> NotifyDownloadProgress;
@@ -28,7 +28,7 @@ public class ResourceBundleManager : MonoBehaviour {
         _executingDownloading = false;
         _bundleURL = bundleURL;
 
-        _downloader = new Syvelix.BravaVo.BundleDownloader(this, _bundleURL, bundleInformation, false, false, false);
+        _downloader = new BundleDownloader(this, _bundleURL, bundleInformation, false, false, false);
         if (_downloader != null) {
             _downloader.NotifyInternetError += InternetError;
             _downloader.NotifyCorruptedFileError += CorruptedFileError;
