@@ -205,19 +205,19 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 		{
 	        // Every group gets an entry, with null data when no response exists, keeping _response
 	        // index-aligned with the groups and controllers.
-	        VideoResponse goodResponse = new VideoResponse();
+	        VideoResponse filteredResponse = new VideoResponse();
 			VideoResponse response = WagonVideoDataProvider.Instance.GetVideoResponseById(this._groupResponse.groups[i].id);
 		    if(response != null)
 			{
-				goodResponse.DeepCopy(response);
-				goodResponse.data.FilterVideos(this._groupResponse.groups[i].videoList);
+				filteredResponse.DeepCopy(response);
+				filteredResponse.data.FilterVideos(this._groupResponse.groups[i].videoList);
 			}	
 		    else
 		    {
-			    goodResponse.data = null;
+			    filteredResponse.data = null;
 		    }
 
-	        this._response.Add(goodResponse);
+	        this._response.Add(filteredResponse);
 		}
     }
 
@@ -247,7 +247,7 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 		
 		// Rounds up to whole tiles, never fewer than one, e.g. 2500 over 1000 gives 3 tiles and
 		// width 3000.
-		float numberOfTiles = Math.Max(1, Mathf.Ceil((centerLength)/(float)this._originalCenterSize));
+		float numberOfTiles = Math.Max(1, Mathf.Ceil((centerLength)/this._originalCenterSize));
 		this._centerBackgroundSprite.width = (int)(this._originalCenterSize*((int)numberOfTiles));
         yield return null;
 
@@ -266,12 +266,12 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 		int initialLeftPosRight = 0;
 		// Odd indices fill the top row and are named from ceil(n/2) upward; even indices fill the
 		// bottom row from 0. Names double as the grid sort key.
-		int initialLeftPosLeft = (int)Mathf.CeilToInt(_numberOfGroups/2f);
+		int initialLeftPosLeft = Mathf.CeilToInt(_numberOfGroups/2f);
 		int lastLeftPos;
 		for (int i = 0; i < this._numberOfGroups - 1; i++)
 		{
 			bool lineup = false;
-			GameObject obj = Instantiate(this._videoGroupBoxPrefab.gameObject) as GameObject;
+			GameObject boxObject = Instantiate(this._videoGroupBoxPrefab.gameObject) as GameObject;
 			if(i%2 > 0)
 			{
 		    	lineup = true;
@@ -281,19 +281,19 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 			// slot and the box is named one past the top row, keeping the rows aligned.
 			if((i == this._numberOfGroups-2) && !lineup)
 			{
-				GameObject secondElementObj = new GameObject();
-				secondElementObj.name = GroupPrefix + position;
-				secondElementObj.transform.SetParentAndCopyTransform(_cleanupParent);
-				obj.name = GroupPrefix + (initialLeftPosLeft+1);
+				GameObject placeholder = new GameObject();
+				placeholder.name = GroupPrefix + position;
+				placeholder.transform.SetParentAndCopyTransform(_cleanupParent);
+				boxObject.name = GroupPrefix + (initialLeftPosLeft+1);
 			}
 			else
 			{
-				obj.name = GroupPrefix + position;
+				boxObject.name = GroupPrefix + position;
 			}
 			
-			obj.transform.SetParentAndCopyTransform(this._cleanupParent);
+			boxObject.transform.SetParentAndCopyTransform(this._cleanupParent);
 			
-			this._videoGroupBoxController[i] = obj.GetComponent<VideoGroupBoxController>();
+			this._videoGroupBoxController[i] = boxObject.GetComponent<VideoGroupBoxController>();
 			this._videoGroupBoxController[i].EnterGroup += EnterGroup;
 			this._videoGroupBoxController[i].VideoIndex = i;
 			if (lineup)
@@ -307,10 +307,10 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 		}
 		// The last group is kept out of the grid and parented to _lastGroupPosition.
 		lastLeftPos = this._numberOfGroups-1;
-		GameObject lastObj = Instantiate(this._videoGroupBoxPrefab.gameObject) as GameObject;
-		lastObj.name = GroupPrefix + (lastLeftPos + 1);
-		lastObj.transform.SetParentAndCopyTransform(_lastGroupPosition.transform);
-		this._videoGroupBoxController[lastLeftPos] = lastObj.GetComponent<VideoGroupBoxController>();
+		GameObject lastBoxObject = Instantiate(this._videoGroupBoxPrefab.gameObject) as GameObject;
+		lastBoxObject.name = GroupPrefix + (lastLeftPos + 1);
+		lastBoxObject.transform.SetParentAndCopyTransform(_lastGroupPosition.transform);
+		this._videoGroupBoxController[lastLeftPos] = lastBoxObject.GetComponent<VideoGroupBoxController>();
 		this._videoGroupBoxController[lastLeftPos].EnterGroup += EnterGroup;
 		this._videoGroupBoxController[lastLeftPos].VideoIndex = this._numberOfGroups-1;
 
@@ -318,11 +318,11 @@ public class WagonGroupManager : MonoBehaviour,IDayCycleListener, ISceneLifeCycl
 		// Bottom row length for the grid; the excluded last box is not counted.
 		if(lastLeftPos%2 > 0)
 		{
-			grid.maxPerLine = (int)(lastLeftPos/2) + 1;
+			grid.maxPerLine = lastLeftPos/2 + 1;
 		}
 		else
 		{
-			grid.maxPerLine = (int)(lastLeftPos/2) ;
+			grid.maxPerLine = lastLeftPos/2 ;
 		}
 
         // Cell size comes from the first box, so at least one group is required.
