@@ -21,36 +21,36 @@ namespace Syvelix.BravaVo
         {
             // The using block disposes the Java class handle after each call; nothing is cached
             // between calls.
-            using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
                 return currentActivityObject.Call<bool>("isConnected");
             }
         }
 
         public static bool IsConnectedViaWifi()
         {
-            using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
                 return currentActivityObject.Call<bool>("isConnectedViaWifi");
             }
         }
 
         public static bool IsConnectedVia3G()
         {
-            using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
                 return currentActivityObject.Call<bool>("isConnectedVia3G");
             }
         }
 
         public static bool HasSufficientMemory(int percent, int megabytes)
         {
-            using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
                 // Both limits pass through as Java ints; how they combine is decided on the Java
                 // side.
                 return currentActivityObject.Call<bool>("hasSufficientMemory", percent, megabytes);
@@ -59,9 +59,9 @@ namespace Syvelix.BravaVo
 
         public static float GetFreeMBSpace()
         {
-            using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
                 // The returned value is treated as bytes.
                 long freeSpace = currentActivityObject.Call<long>("getFreeSpace");
                 const float kilo = 1024;
@@ -74,9 +74,9 @@ namespace Syvelix.BravaVo
 
         public static string GetMsisdn()
         {
-            using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
                 return currentActivityObject.Call<string>("getMsisdn");
             }
         }
@@ -88,27 +88,27 @@ namespace Syvelix.BravaVo
 
         public static bool HasSimcard()
         {
-            using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
                 return currentActivityObject.Call<bool>("hasSimcard");
             }
         }
 
         public static int GetVersionCode()
         {
-            using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
                 return currentActivityObject.Call<int>("getVersionCode");
             }
         }
 
         public static bool HasSNISupport()
         {
-            using (var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using var currentActivityObject = activity.GetStatic<AndroidJavaObject>("currentActivity");
+                using var currentActivityObject = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
                 return currentActivityObject.Call<bool>("hasSNISupport");
             }
         }
