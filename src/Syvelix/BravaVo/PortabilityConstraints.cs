@@ -117,12 +117,12 @@ namespace Syvelix.BravaVo
 			}
 			else 
 			{
-				var device = Math.Min(Screen.currentResolution.height, Screen.currentResolution.width);
-				if ( device < 480 )
+				var deviceResolution = Math.Min(Screen.currentResolution.height, Screen.currentResolution.width);
+				if ( deviceResolution < 480 )
 				{
 					return 2;
 				}
-				else if ( device < 720 )
+				else if ( deviceResolution < 720 )
 				{
 					return 1;
 				}
@@ -145,12 +145,12 @@ namespace Syvelix.BravaVo
 			}
 			else
 			{
-				var device = Math.Min(Screen.currentResolution.height, Screen.currentResolution.width);
-				if ( device < 480 )
+				var deviceResolution = Math.Min(Screen.currentResolution.height, Screen.currentResolution.width);
+				if ( deviceResolution < 480 )
 				{
 					return 1;
 				}
-				else if ( device < 720 )
+				else if ( deviceResolution < 720 )
 				{
 					return 2;
 				}
