@@ -19,8 +19,7 @@ namespace Syvelix.BravaVo {
 			if(isFrance || isUK) {
 				restoreController = new RestoreControllerKiwi(isFrance ? FortumoManager.Instance.Skus : BokuManager.Instance.Skus, flowTemplate);
 			} else {
-				RestoreControllerCarrier resturearController = new RestoreControllerCarrier(carrierSku, dddNineDigits, true, flowTemplate);
-				restoreController = resturearController;
+				restoreController = new RestoreControllerCarrier(carrierSku, dddNineDigits, true, flowTemplate);
 			}
 
 			// Returns null instead of an invalid controller, so callers must check for null.
