@@ -20,10 +20,10 @@ namespace Syvelix.BravaVo
 
         private string carrierId = string.Empty;
         /// <summary>
-        /// callSku counts restore attempts and is never reset. The first submit sets it to 1, so
+        /// restoreAttempts counts restore attempts and is never reset. The first submit sets it to 1, so
         /// PhoneInputPopupFail retries once (1 -&gt; 2) before failing.
         /// </summary>
-        private Int32 callSku;
+        private Int32 restoreAttempts;
 
         public RestoreCarrierPopupFlow(string sku, List<string> dddNineDigits, bool tryInterceptSMS,
                                        SubscriptionAction.SubscriptionPopupFlowTemplate flowTemplate)
@@ -50,7 +50,7 @@ namespace Syvelix.BravaVo
             // The lookup uses DDD and phone joined as one string, e.g. "11" + "912345678" gives
             // "11912345678".
             CarrierIAB.GetCarrierId(ddd + phone);
-            callSku ++;
+            restoreAttempts ++;
         }
 
         private void GetCarrierSuccess(string carrierId)
@@ -71,7 +71,7 @@ namespace Syvelix.BravaVo
             CarrierIABManager.restorePinCodeCaptureTimedOutEvent = PhoneInputPopupTimeOut;
             CarrierIABManager.restoreFailedEvent = PhoneInputPopupFail;
 
-            Debug.Log("run " + callSku + "Sku: " + _sku);
+            Debug.Log("run " + restoreAttempts + "Sku: " + _sku);
             CarrierIAB.RestoreSubscriptionSubmit(ddd, phone, carrierId, _sku, _tryInterceptSMS);
         }
 
@@ -117,8 +117,8 @@ namespace Syvelix.BravaVo
         private void PhoneInputPopupFail(String error)
         {
             // Retries with the carrier id saved from the last successful lookup.
-            if (callSku < 2) {
-                callSku ++;
+            if (restoreAttempts < 2) {
+                restoreAttempts ++;
                 GetCarrierSuccess(carrierId);
             }
             else {
