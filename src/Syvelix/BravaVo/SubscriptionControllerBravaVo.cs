@@ -76,8 +76,8 @@ namespace Syvelix.BravaVo
                     _flowTemplate       = flowTemplate;
                     // The DDD list is written as JSON so that it can be read back from the single
                     // PlayerPrefs string.
-                    string ddd          = Json.Serialize(dddNineDigits);
-                    PlayerPrefs.SetString(DDD_NINE_DIGITS_KEY, ddd);
+                    string dddNineDigitsJson = Json.Serialize(dddNineDigits);
+                    PlayerPrefs.SetString(DDD_NINE_DIGITS_KEY, dddNineDigitsJson);
                     PlayerPrefs.SetString(CARRIER_SKU_KEY, carrierSku);
                     PlayerPrefs.SetString(WAITING_TITLE_KEY, waitingTitle);
                     PlayerPrefs.SetString(WAITING_MESSAGE_KEY, waitingMessage);
