@@ -63,11 +63,11 @@ namespace Syvelix.BravaVo {
 			parameters.Add("produto", purchase.sku);
 			parameters.Add("tela", SubscriptionUtils.GetStringOrigin());
 			AnalyticsManager.Instance.LogEvent("Subscription - Sucesso Asinatura", parameters, 1, true);
-			Dictionary<string, string> parameters2 = new Dictionary<string, string>();
-			parameters2.Add("Popup Type", AnalyticsManager.Instance.SubscriptionPopupType);
-			parameters2.Add("SKU", purchase.sku);
-			parameters2.Add("Trial", purchase.createdAsTrial.ToString());
-			AnalyticsManager.Instance.LogEvent("Subscribed", parameters2, 8, false);
+			Dictionary<string, string> subscribedParameters = new Dictionary<string, string>();
+			subscribedParameters.Add("Popup Type", AnalyticsManager.Instance.SubscriptionPopupType);
+			subscribedParameters.Add("SKU", purchase.sku);
+			subscribedParameters.Add("Trial", purchase.createdAsTrial.ToString());
+			AnalyticsManager.Instance.LogEvent("Subscribed", subscribedParameters, 8, false);
 			SubscriptionUtils.ResetOrigin();
 			// The origin is reset after it has been logged, so the next flow starts with a fresh
 			// origin.
