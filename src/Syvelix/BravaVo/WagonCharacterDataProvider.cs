@@ -128,11 +128,11 @@ namespace Syvelix.BravaVo
             if (currentCharacterResponse != null)
             {
                 _charactersUpdated.Clear();
-                foreach (CharacterData item in newCharacterResponse.data.characters)
+                foreach (CharacterData character in newCharacterResponse.data.characters)
                 {
-                    if (IsNew(currentCharacterResponse, item))
+                    if (IsNew(currentCharacterResponse, character))
                     {
-                        _charactersUpdated.Add(item.id);
+                        _charactersUpdated.Add(character.id);
                     }
                 }
                 _jsonsSizeDifferent = newCharacterResponse.data.characters.Count != currentCharacterResponse.data.characters.Count;
@@ -145,13 +145,13 @@ namespace Syvelix.BravaVo
         /// A character counts as new unless an entry with the same id and the same version already
         /// exists; a version bump marks it updated.
         /// </summary>
-        private bool IsNew(CharacterResponse characterResponse, CharacterData item)
+        private bool IsNew(CharacterResponse characterResponse, CharacterData character)
         {
             if (characterResponse != null)
             {
-                foreach (CharacterData currentItem in characterResponse.data.characters)
+                foreach (CharacterData currentCharacter in characterResponse.data.characters)
                 {
-                    if (item.id == currentItem.id && item.version == currentItem.version)
+                    if (character.id == currentCharacter.id && character.version == currentCharacter.version)
                     {
                         return false;
                     }
