@@ -13,8 +13,8 @@ namespace Syvelix.BravaVo
             
             private static Dictionary<string, object> sceneSate = new Dictionary<string, object>();
             
-            public static void SetSceneState(string key, object o) {
-                    sceneSate[key] = o;
+            public static void SetSceneState(string key, object value) {
+                    sceneSate[key] = value;
             }
             
             /// <summary>
