@@ -6,7 +6,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// J41: analytics from the host's start as the plugin stand-ins (the app's analytics class and
+// Analytics from the host's start as the plugin stand-ins (the app's analytics class and
 // FlurryAgent) record them, one JSON line a call.
 public class AnalyticsTests : IDisposable
 {

@@ -12,8 +12,8 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// J2, J13-J20, J42, J43: the content jobs from the host's start (its shelf scenes), each test with
-// its own data folder and content server.
+// The content from the host's start (its shelf scenes): bundles, catalogue, shelves, video downloads
+// and playback, badges, location and music, each test with its own data folder and content server.
 public class ContentTests : IDisposable
 {
 	const string Bundles = "bravavo_unity/bundles/android/2.2.5.unity5.0China";

@@ -1,4 +1,4 @@
-// The mini-games (J44-J46), each opened from the world through its playground button and left
+// The mini-games, each opened from the world through its playground button and left
 // through its back button, in the scenes the host registers.
 using System;
 using System.IO;

@@ -7,7 +7,7 @@ using Syvelix.BravaVo;
 using UnityEngine;
 using Xunit;
 
-// J36: the settings screen and each of its rows, on the host's start (the settings prefabs hold
+// The settings screen and each of its rows, on the host's start (the settings prefabs hold
 // their rows).
 public class SettingsTests : IDisposable
 {

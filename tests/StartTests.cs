@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// J1-J5: the start as the host runs it (its scenes and set-up), each test with its own data
+// The start as the host runs it (its scenes and set-up), each test with its own data
 // folder and content server; Start.Open resets the player.
 public class StartTests : IDisposable
 {

@@ -11,7 +11,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The subscription jobs through the code as the program joins them, on the unpaid billing stand-ins;
+// The subscription flows through the code as the program joins them, on the unpaid billing stand-ins;
 // each test opens the host's entry scene (its managers and popup prefabs) with a saved location and
 // taps.
 public class SubscriptionFlowTests : IDisposable

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The player's part in the window and subscription jobs (taps, the parental gate's digits as its keys show them, the keypads)
+// The player's part in the window and subscription tests (taps, the parental gate's digits as its keys show them, the keypads)
 // and the strings the tests read from the project's localisation data, on the host's start.
 static class Ui
 {

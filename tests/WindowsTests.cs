@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// J34, J35, J37-J40: windows, popups, parent menu, keypad, data-use consent and mute, on the
+// Windows, popups, parent menu, keypad, data-use consent and mute, on the
 // host's start (its scenes and managers) with the popup prefabs WindowsManager's fields hold.
 public class WindowsTests : IDisposable
 {
@@ -295,7 +295,7 @@ public class WindowsTests : IDisposable
 	}
 }
 
-// J39: the consent asked in Brazil on mobile data before the first world bundle downloads.
+// The consent asked in Brazil on mobile data before the first world bundle downloads.
 public class DataUseConsentTests : IDisposable
 {
 	public void Dispose()

@@ -1,4 +1,4 @@
-// World, train, wagons, lullaby room, playground and skins (J6-J12), each run from the start the host
+// World, train, wagons, lullaby room, playground and skins, each run from the start the host
 // plays (entry scene, loader, world) through the scenes the host registers.
 using System;
 using System.IO;
