@@ -50,7 +50,7 @@ public class MiniGameTests : IDisposable
 		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.Playground), 10f));
 	}
 
-	// ---- J44 ----
+	// ---- the magic piano ----
 
 	[Fact]
 	public void TheMagicPianoWheelPicksEachModeByItsAngleAndKeysPlayAndCount()
@@ -116,7 +116,7 @@ public class MiniGameTests : IDisposable
 		Assert.Equal("PIANOBoard", Object.FindObjectsOfType<MagicPianoGameModeController>().Single().name);
 	}
 
-	// ---- J45 ----
+	// ---- the animals game ----
 
 	[Fact]
 	public void AnAnimalThumbnailShowsItsBigCardWithItsSoundAndTapsCycleThePhotos()
@@ -163,7 +163,7 @@ public class MiniGameTests : IDisposable
 		Assert.Equal(1, Logged("Mini Game Level Changed", "AnimalsGame", "3"));
 	}
 
-	// ---- J46 ----
+	// ---- learn to draw ----
 
 	[Fact]
 	public void ALearnToDrawLessonStartsTheNativeLessonWithItsJson()

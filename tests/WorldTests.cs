@@ -80,7 +80,7 @@ public class WorldTests : IDisposable
 		return train.GetComponentsInChildren<CircleController>(true);
 	}
 
-	// ---- J6 ----
+	// ---- the train and the world's drag ----
 
 	[Fact]
 	public void TheTrainIsBuiltWithOneWagonPerCharacterOnItsCircle()
@@ -151,7 +151,7 @@ public class WorldTests : IDisposable
 		Assert.All(layers._worldLayers.Single().GetComponentsInChildren<CircleController>(), c => Assert.Equal(2f * c._angularSpeed, c.Speed, 3));
 	}
 
-	// ---- J7 ----
+	// ---- day and night ----
 
 	/// <summary>The phone's clock at that local hour: DateTime.Now follows the time zone.</summary>
 	static void ClockAt(int hour)
@@ -191,7 +191,7 @@ public class WorldTests : IDisposable
 		}
 	}
 
-	// ---- J8 ----
+	// ---- taps in the world ----
 
 	[Fact]
 	public void ATapOnTheMascotWhistlesAndIsLoggedAsAnInteraction()
@@ -240,7 +240,7 @@ public class WorldTests : IDisposable
 		Assert.DoesNotContain(log, l => l.Contains("Clip not found"));
 	}
 
-	// ---- J9 ----
+	// ---- the video wagons ----
 
 	[Fact]
 	public void AVideoWagonGoesFromErrorThroughRetryToReadyAndOpensItsShelf()
@@ -299,7 +299,7 @@ public class WorldTests : IDisposable
 		Assert.InRange(owl().GetComponent<CircleController>().AngleInDegrees, 87f, 93f);
 	}
 
-	// ---- J10 ----
+	// ---- the playground ----
 
 	/// <summary>A tap on the playground wagon once its bundle is in: the wagon turns up and the playground opens.</summary>
 	internal static void EnterPlayground()
@@ -354,7 +354,7 @@ public class WorldTests : IDisposable
 		Assert.True(Player.RunUntil(() => Current(SceneData.SceneCategory.AnimalsGame), 10f));
 	}
 
-	// ---- J11 ----
+	// ---- the lullaby room ----
 
 	/// <summary>A tap on a world wagon once its bundle is in: it turns up, zooms in and its scene opens.</summary>
 	static void EnterWagon<T>(Func<bool> bundleReady, SceneData.SceneCategory scene) where T : WagonController
@@ -412,7 +412,7 @@ public class WorldTests : IDisposable
 		Assert.Null(song());
 	}
 
-	// ---- J12 ----
+	// ---- the skin selector ----
 
 	[Fact]
 	public void TheSkinSelectorCentresTheSkinSendsLockedOnesToTheScenarioAndSwitchesTheWorld()
@@ -450,7 +450,7 @@ public class WorldTests : IDisposable
 		Assert.NotEmpty(Start.Train());
 	}
 
-	// ---- rules the jobs rest on ----
+	// ---- the shelves' scrolling and the world's backdrop ----
 
 	/// <summary>A copy of the server's data where the owl's videos and the dino's groups run far past the screen, each with its own thumbnail "long{i}.jpg".</summary>
 	static string LongShelves()
