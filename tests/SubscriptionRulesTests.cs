@@ -16,7 +16,7 @@ public class SubscriptionRulesTests
 
 	public SubscriptionRulesTests()
 	{
-		Settings.DataPath = Path.Combine(Path.GetTempPath(), "gamec-" + Guid.NewGuid().ToString("N"));
+		Settings.DataPath = Path.Combine(Path.GetTempPath(), "subscription-rules-" + Guid.NewGuid().ToString("N"));
 		Player.Reset();
 	}
 
