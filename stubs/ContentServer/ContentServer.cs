@@ -62,16 +62,16 @@ namespace StandIn
 				Port = port;
 				break;
 			}
-			HttpListener l = _listener;
-			Task.Run(() => Serve(l));
+			HttpListener started = _listener;
+			Task.Run(() => Serve(started));
 		}
 
 		public static void Stop()
 		{
-			HttpListener l = _listener;
+			HttpListener listener = _listener;
 			_listener = null;
-			if (l != null)
-				l.Close();
+			if (listener != null)
+				listener.Close();
 		}
 
 		// Sends the content host names to this server.
