@@ -139,7 +139,7 @@ namespace UnityEngine
 		static string s_folder;
 
 		static string FilePath { get { return Path.Combine(StandIn.Settings.DataPath, "playerprefs.json"); } }
-		static Store S
+		static Store Current
 		{
 			get
 			{
@@ -153,25 +153,25 @@ namespace UnityEngine
 			string file = FilePath;
 			s_store = File.Exists(file) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(file)) ?? new Store() : new Store();
 		}
-		static void Forget(string key) { S.Ints.Remove(key); S.Floats.Remove(key); S.Strings.Remove(key); }
+		static void Forget(string key) { Current.Ints.Remove(key); Current.Floats.Remove(key); Current.Strings.Remove(key); }
 
-		public static void SetInt(string key, int value) { Forget(key); S.Ints[key] = value; }
-		public static void SetFloat(string key, float value) { Forget(key); S.Floats[key] = value; }
-		public static void SetString(string key, string value) { Forget(key); S.Strings[key] = value ?? ""; }
+		public static void SetInt(string key, int value) { Forget(key); Current.Ints[key] = value; }
+		public static void SetFloat(string key, float value) { Forget(key); Current.Floats[key] = value; }
+		public static void SetString(string key, string value) { Forget(key); Current.Strings[key] = value ?? ""; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { int v; return S.Ints.TryGetValue(key, out v) ? v : defaultValue; }
+		public static int GetInt(string key, int defaultValue) { int v; return Current.Ints.TryGetValue(key, out v) ? v : defaultValue; }
 		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { float v; return S.Floats.TryGetValue(key, out v) ? v : defaultValue; }
+		public static float GetFloat(string key, float defaultValue) { float v; return Current.Floats.TryGetValue(key, out v) ? v : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { string v; return S.Strings.TryGetValue(key, out v) ? v : defaultValue; }
-		public static bool HasKey(string key) { return S.Ints.ContainsKey(key) || S.Floats.ContainsKey(key) || S.Strings.ContainsKey(key); }
+		public static string GetString(string key, string defaultValue) { string v; return Current.Strings.TryGetValue(key, out v) ? v : defaultValue; }
+		public static bool HasKey(string key) { return Current.Ints.ContainsKey(key) || Current.Floats.ContainsKey(key) || Current.Strings.ContainsKey(key); }
 		public static void DeleteKey(string key) { Forget(key); }
 		public static void DeleteAll() { s_store = new Store(); s_folder = StandIn.Settings.DataPath; }
 		public static void Save()
 		{
-			Store s = S;
+			Store store = Current;
 			Directory.CreateDirectory(StandIn.Settings.DataPath);
-			File.WriteAllText(FilePath, JsonSerializer.Serialize(s));
+			File.WriteAllText(FilePath, JsonSerializer.Serialize(store));
 		}
 	}
 }
